@@ -1,0 +1,10 @@
+namespace Facilities.Upgrade
+{
+    /// <summary>
+    /// One upgrade step for a data file.
+    /// </summary>
+    public interface IUpgrade
+    {
+        void Upgrade();
+    }
+}

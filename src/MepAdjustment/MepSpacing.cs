@@ -1,0 +1,21 @@
+namespace MepAdjustment
+{
+    /// <summary>
+    /// SameAs copies spacing from an existing reference.
+    /// </summary>
+    public enum SpacingMethod
+    {
+        Center,
+
+        Exterior,
+
+        SameAs,
+    }
+
+    public enum SpacingOrient
+    {
+        Horizontal,
+
+        Vertical,
+    }
+}

@@ -1,0 +1,15 @@
+namespace MepConnection
+{
+    using Autodesk.Revit.DB;
+
+    public static class ConnectorExt
+    {
+        /// <summary>
+        /// Forwards to MepCurveUtils.ReconnectCurve with the old connector as first argument.
+        /// </summary>
+        public static void ReconnectCurve(this Connector oldCurveConn, MEPCurve newElem)
+        {
+            MepCurveUtils.ReconnectCurve(oldCurveConn, newElem);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.Runtime.CompilerServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Mechanical;
+using Common.Diagnose;
+using Common.Extension;
+using MepEngine.RevitRelated;
+using MepEngine.RevitRelated.QueryMep;
+using RevitCommon;
+
+namespace MepConnection
+{
+    /// <summary>
+    /// Static helpers for connectors; this class currently declares no members.
+    /// </summary>
+    internal static class ConnectorUtils
+    {
+
+    }
+}

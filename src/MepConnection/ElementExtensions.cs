@@ -1,0 +1,14 @@
+namespace MepConnection
+{
+    using Autodesk.Revit.DB;
+    using Common;
+    using MepBase;
+
+    using Ext = RevitCommon.ElementExt;
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    internal static class ElementExtensions
+    {
+    }
+}

@@ -1,0 +1,44 @@
+using Common;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+namespace RevitCommon
+{
+    /// <summary>
+    /// 自定义double相等比较器
+    /// </summary>
+    public sealed class AlmostEqualComparer : IEqualityComparer<double>
+    {
+        /// <summary>
+        /// The comparer is stateless, so one shared instance is used.
+        /// </summary>
+        static readonly AlmostEqualComparer dqe = new AlmostEqualComparer();
+
+        /// <summary>
+        /// 误差范围内相等的double比较器
+        /// </summary>
+        public static AlmostEqualComparer Default => dqe;
+
+        /// <summary>
+        /// 比较两个double是否误差范围内相等
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool Equals(double x, double y)
+        {
+            // Tolerance equality is not transitive, so chained near values may not group the same
+            // way in hashed sets.
+            return x.AlmostEquals(y);
+        }
+
+        /// <summary>
+        /// 用double的哈希代码吧。。。
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public int GetHashCode(double obj)
+        {
+            // The exact hash means two values that compare equal within tolerance can still hash
+            // differently, so hashed lookups may miss them.
+            return obj.GetHashCode();
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using Autodesk.Revit.DB;
+using Common;
+using NLog;
+
+namespace RevitCommon
+{
+    /// <summary>
+    /// 无效的族类别。
+    /// </summary>
+    [Serializable]
+    public sealed class InvalidCategoryException : NaiveException
+    {
+        /// <summary>
+        /// No constructor is shown that assigns this field, so Category stays at the enum's default
+        /// value.
+        /// </summary>
+        private readonly BuiltInCategory _category;
+
+        /// <summary>
+        /// 族类别。
+        /// </summary>
+        public BuiltInCategory Category => _category;
+    }
+}

@@ -1,0 +1,9 @@
+namespace RevitCommon
+{
+	/// <summary>
+	/// No members are defined.
+	/// </summary>
+	public static class UIApplicationExt
+	{
+	}
+}
