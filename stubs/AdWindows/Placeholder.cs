@@ -1,0 +1,1 @@
+// AdWindows: types are added as the project calls them.

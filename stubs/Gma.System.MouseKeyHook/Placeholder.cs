@@ -1,0 +1,1 @@
+// Gma.System.MouseKeyHook: types are added as the project calls them.

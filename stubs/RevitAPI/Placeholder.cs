@@ -1,0 +1,1 @@
+// RevitAPI: types are added as the project calls them.

@@ -1,0 +1,1 @@
+// RevitAPIUI: types are added as the project calls them.

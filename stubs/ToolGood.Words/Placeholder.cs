@@ -1,0 +1,1 @@
+// ToolGood.Words: types are added as the project calls them.

@@ -1,0 +1,1 @@
+// UIFramework: types are added as the project calls them.

@@ -1,0 +1,1 @@
+// Wintellect.PowerCollections: types are added as the project calls them.

@@ -1,0 +1,1 @@
+// Xceed.Document.NET: types are added as the project calls them.

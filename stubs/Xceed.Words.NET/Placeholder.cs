@@ -1,0 +1,1 @@
+// Xceed.Words.NET: types are added as the project calls them.
