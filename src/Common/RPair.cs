@@ -75,6 +75,14 @@ namespace Common
             Second = second;
         }
 
+        public RPair(KeyValuePair<TFirst, TSecond> keyAndValue)
+            : this(keyAndValue.Key, keyAndValue.Value)
+        { }
+
+        public RPair(Wintellect.PowerCollections.Pair<TFirst, TSecond> pair)
+            : this(pair.First, pair.Second)
+        { }
+
 
         /// <summary>
         /// Gets the first element of the pair.  Can only be
@@ -86,7 +94,7 @@ namespace Common
 
             // Derived classes may replace values after construction, but GetHashCode reads them,
             // so changing a pair that is already a hash key makes later lookups miss it.
-            protected set { _first = value; }
+            protected internal set { _first = value; }
         }
 
         /// <summary>
@@ -97,7 +105,7 @@ namespace Common
         {
             get { return _second; }
 
-            protected set { _second = value; }
+            protected internal set { _second = value; }
         }
 
 

@@ -156,7 +156,7 @@ namespace Common {
             if (updateChildren && isChecked.HasValue) {
                 // Children are updated with updateParent false, so the parent is re-evaluated once
                 // here instead of once per child.
-                Children.ForEach(a => a.SetIsChecked(isChecked, true, false));
+                Children.ToList().ForEach(a => a.SetIsChecked(isChecked, true, false));
             }
             //更新前代节点。
             if (updateParent && Parent != null) {

@@ -41,6 +41,10 @@ namespace Common
         /// </summary>
         /// <param name="first">An object of type T.</param>
         /// <param name="second">An object of type T.</param>
+        public UnorderedPair(KeyValuePair<T, T> keyAndValue)
+            : this(keyAndValue.Key, keyAndValue.Value)
+        { }
+
         public UnorderedPair(T first, T second)
         {
             // Sorting here is what makes UnorderedPair(M, N) equal UnorderedPair(N, M): (6, 5) and

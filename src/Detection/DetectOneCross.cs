@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using Common;
 using RevitCommon;
 using Detection;
-using RevitCommon.Extraction;
 
 namespace Detection
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Common;
 using RevitCommon;
-using RevitCommon.Extraction;
 
 namespace Detection
 {

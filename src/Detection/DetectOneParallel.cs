@@ -1,9 +1,7 @@
 using System;
 using Autodesk.Revit.DB;
 using Common;
-using Detection.RuleExpressions;
 using RevitCommon;
-using RevitCommon.Extensions;
 
 namespace Detection
 {

@@ -8,7 +8,6 @@ using Wintellect.PowerCollections;
 using Forms = System.Windows.Forms;
 using Gma.System.MouseKeyHook;
 using ViewModelLocator = MainUi.ViewModel.ViewModelLocator;
-using RevitCommon.Workspace;
 using MainUi.Detection;
 
 namespace Detection

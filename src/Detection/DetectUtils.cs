@@ -8,8 +8,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
-using EnumerableEx = System.Linq.EnumerableEx;
-using Transform = Common.Geometry.Transform;
 
 namespace Detection
 {

@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using System.Security.Permissions;
 using System.Xml.Serialization;
 using Common;
-using PowerCollections;
 using RevitCommon;
 
 namespace Detection {

@@ -2,7 +2,6 @@ using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
 using Common;
 using RevitCommon;
-using RevitDB;
 
 namespace Detection
 {

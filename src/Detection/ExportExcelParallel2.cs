@@ -5,7 +5,6 @@ using System.IO;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
 using OfficeOpenXml.Drawing;
-using View;
 
 namespace Detection
 {

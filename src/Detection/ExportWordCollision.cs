@@ -74,20 +74,4 @@ namespace Detection
             Table.Rows[rowIndex].Cells[2].Paragraphs[0].Append(twoString).FontSize(9);
         }
     }
-
-    /// <summary>
-    /// 导出相关数据到docx文件－－碰撞检查－－碰撞对矩阵带图
-    /// </summary>
-    [System.CLSCompliant(false)]
-    public class ExportWordCollision2 : ExportWordCollision1
-    {
-        /// <summary>
-        /// 给派生类用的构造器
-        /// </summary>
-        /// <param name="exportData">导出的相关数据</param>
-        public ExportWordCollision2(ExportData exportData)
-            : base(exportData)
-        {
-        }
-    }
 }

@@ -83,20 +83,4 @@ namespace Detection
             Table.Rows[rowIndex].Cells[3].Paragraphs[0].Append(threeString).FontSize(9);
         }
     }
-
-    /// <summary>
-    /// 导出相关数据到docx文件－－穿插检查－－穿插对矩阵带图
-    /// </summary>
-    [System.CLSCompliant(false)]
-    public class ExportWordCross2 : ExportWordCross1
-    {
-        /// <summary>
-        /// 给派生类用的构造器
-        /// </summary>
-        /// <param name="exportData">导出的相关数据</param>
-        public ExportWordCross2(ExportData exportData)
-            : base(exportData)
-        {
-        }
-    }
 }

@@ -77,20 +77,4 @@ namespace Detection
             Table.Rows[rowIndex].Cells[3].InsertParagraph(string.Format("ID：{0}", aboutInfo.ElemWrap2.IdValue)).FontSize(9);
         }
     }
-
-    /// <summary>
-    /// 导出相关数据到docx文件－－开洞检查－－洞墙对矩阵带图
-    /// </summary>
-    [System.CLSCompliant(false)]
-    public class ExportWordOpening2 : ExportWordOpening1
-    {
-        /// <summary>
-        /// 给派生类用的构造器
-        /// </summary>
-        /// <param name="exportData">导出的相关数据</param>
-        public ExportWordOpening2(ExportData exportData)
-            : base(exportData)
-        {
-        }
-    }
 }

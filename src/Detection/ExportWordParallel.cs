@@ -82,20 +82,4 @@ namespace Detection
             Table.Rows[rowIndex].Cells[3].Paragraphs[0].Append(threeString).FontSize(9);
         }
     }
-
-    /// <summary>
-    /// 导出相关数据到docx文件－－平行检查－－平行对矩阵带图
-    /// </summary>
-    [System.CLSCompliant(false)]
-    public class ExportWordParallel2 : ExportWordParallel1
-    {
-        /// <summary>
-        /// 给派生类用的构造器
-        /// </summary>
-        /// <param name="exportData">导出的相关数据</param>
-        public ExportWordParallel2(ExportData exportData)
-            : base(exportData)
-        {
-        }
-    }
 }

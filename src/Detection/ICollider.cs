@@ -9,37 +9,6 @@ using RevitCommon;
 namespace Detection
 {
 	/// <summary>
-	/// 碰撞器类型枚举。
-	/// </summary>
-	public enum ColliderType
-	{
-		/// <summary>
-		/// 实体。
-		/// </summary>
-		Solid,
-
-		/// <summary>
-		/// 线。
-		/// </summary>
-		Line,
-
-		/// <summary>
-		/// 矩形。
-		/// </summary>
-		Rectangular,
-
-		/// <summary>
-		/// 圆形。
-		/// </summary>
-		Round,
-
-		/// <summary>
-		/// 椭圆。
-		/// </summary>
-		Oval
-	}
-
-	/// <summary>
 	/// 碰撞器接口。
 	/// </summary>
 	public interface ICollider
@@ -68,6 +37,18 @@ namespace Detection
 		ColliderType ColliderType { get; }
 
 		/// <summary>
+		/// 对应的图元。
+		/// </summary>
+		ElemWrap ElemWrap { get; set; }
+
+		/// <summary>
+		/// Insulation and Expand change the effective size used by Check.
+		/// </summary>
+		bool Insulation { get; set; }
+
+		double Expand { get; set; }
+
+		/// <summary>
 		/// 碰撞器基线。
 		/// </summary>
 		Line BaseLine { get; }
@@ -93,6 +74,13 @@ namespace Detection
 		/// false表示没有负空间碰撞或只有正空间碰撞；
 		/// null表示异常结果。</returns>
 		bool? Check(ICollider other);
+
+		/// <summary>
+		/// 检测与图元的碰撞。
+		/// </summary>
+		/// <param name="elem"></param>
+		/// <returns></returns>
+		bool Check(Element elem);
 	}
 
 	/// <summary>

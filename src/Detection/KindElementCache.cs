@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Common.Geometry;
 using RevitCommon;
 
 namespace Detection

@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using UiCommon;
 using RevitCommon;
 using Common;
-using Ui;
 using Wintellect.PowerCollections;
 namespace Detection
 {

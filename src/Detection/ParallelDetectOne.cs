@@ -6,7 +6,6 @@ namespace Detection
     using Autodesk.Revit.UI;
     using Common;
     using RevitCommon;
-    using RevitCommon.Extensions;
     using Path = System.IO.Path;
 
     /// <summary>

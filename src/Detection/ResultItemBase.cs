@@ -6,7 +6,6 @@ using System.Windows.Media.Imaging;
 using Autodesk.Revit.DB;
 using Common;
 using GalaSoft.MvvmLight;
-using Microsoft.Practices.ServiceLocation;
 using RevitCommon;
 
 namespace Detection

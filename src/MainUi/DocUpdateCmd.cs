@@ -5,7 +5,6 @@ using Autodesk.Revit.Attributes;
 using Common;
 using RevitCommon;
 using MainUi.ViewModel;
-using RevitCommon.Workspace;
 
 namespace MainUi
 {

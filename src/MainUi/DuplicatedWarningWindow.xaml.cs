@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using UiCommon;
-using RevitCommon.Workspace;
+using static RevitCommon.Workspace;
 
 namespace MainUi
 {

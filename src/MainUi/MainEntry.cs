@@ -8,7 +8,6 @@ using Detection;
 using GalaSoft.MvvmLight.Threading;
 using RevitCommon;
 using RevitCommon.Ribbon;
-using RevitCommon.Workspace;
 using UiCommon;
 
 namespace MainUi

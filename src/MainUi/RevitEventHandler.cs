@@ -8,14 +8,12 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using Common;
 using Detection;
-using Detection.ResultManager;
 using RevitCommon;
 using Facilities.Upgrade;
 using RevitCommon.Ribbon;
 using GalaSoft.MvvmLight.Messaging;
 using MainUi.Detection;
 using MainUi.ViewModel;
-using RevitCommon.Workspace;
 using UiCommon;
 
 namespace MainUi
@@ -248,7 +246,7 @@ namespace MainUi
             DocInfoManager.TryGetGuid(e.Document, out Guid guid);
 
             // 移除分析结果。
-            ResultsModel.RemoveResults(guid);
+            ResultManager.ResultsModel.RemoveResults(guid);
             // 重置视图模型
             Singleton<ViewModelLocator>.Instance.Detect.ResetModel();
 

@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Common;
-using Helper;
+using JetBrains.Annotations;
 using RevitCommon;
 using ArgumentException = Autodesk.Revit.Exceptions.ArgumentException;
 

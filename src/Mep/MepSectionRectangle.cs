@@ -7,7 +7,6 @@ namespace Mep
     using Autodesk.Revit.DB;
     using Common;
     using RevitCommon;
-    using static Common.MathExtensions;
     using static RevitCommon.CurveExtensions;
     using static RevitCommon.XyzExtensions;
 

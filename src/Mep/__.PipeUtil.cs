@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 using Common;
-using Helper;
+using JetBrains.Annotations;
 using RevitCommon;
 using Pipe = Autodesk.Revit.DB.Plumbing.Pipe;
 

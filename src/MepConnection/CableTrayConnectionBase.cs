@@ -3,9 +3,6 @@ namespace MepConnection
     using System;
     using Autodesk.Revit.DB;
     using Common;
-    using dd = Dd.Math;
-
-    using NaiveUtils = RevitCommon.Utility.NaiveUtils;
 
     /// <summary>
     /// These abstract bases only pass their curves on to ConnectionBase.

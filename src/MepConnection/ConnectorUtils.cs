@@ -1,10 +1,6 @@
 using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
-using Common.Diagnose;
-using Common.Extension;
-using MepEngine.RevitRelated;
-using MepEngine.RevitRelated.QueryMep;
 using RevitCommon;
 
 namespace MepConnection

@@ -4,10 +4,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Common;
-using MepConnection.Routers;
 using RevitCommon;
 using Wintellect.PowerCollections;
-using CurveElement = MepConnection.Routers.CurveElement;
 
 namespace MepConnection
 {

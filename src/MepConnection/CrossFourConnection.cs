@@ -3,7 +3,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Common;
 using RevitCommon;
-using RevitCommon.Utilities;
 
 namespace MepConnection
 {

@@ -2,7 +2,6 @@ namespace MepConnection
 {
     using Autodesk.Revit.DB;
     using Common;
-    using MepBase;
 
     using Ext = RevitCommon.ElementExt;
     /// <summary>

@@ -7,7 +7,6 @@ namespace MepConnection
     using System.Runtime.CompilerServices;
     using Autodesk.Revit.DB;
     using Common;
-    using Dd;
     using RevitCommon;
     using Wintellect.PowerCollections;
 

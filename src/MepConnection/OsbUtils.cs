@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Common;
 using RevitCommon;
-using RevitCommon.BCL;
 using Wintellect.PowerCollections;
 
 namespace MepConnection

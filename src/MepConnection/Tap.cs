@@ -7,7 +7,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using RevitCommon;
-using RevitCommon.Algorithm;
 
 namespace MepConnection
 {

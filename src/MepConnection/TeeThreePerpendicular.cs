@@ -3,7 +3,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Common;
-using Common.Algorithm;
 using RevitCommon;
 
 namespace MepConnection

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Common;
-using RevitCommon.StringExts;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;

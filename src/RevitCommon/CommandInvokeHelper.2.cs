@@ -1,6 +1,7 @@
 using ComponentManager = Autodesk.Windows.ComponentManager;
 using Trace = System.Diagnostics.Trace;
 using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Internal.Windows;
 using Autodesk.Windows;

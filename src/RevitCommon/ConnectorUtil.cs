@@ -9,8 +9,6 @@ using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.Exceptions;
-using CateliaRvtUI;
-using CateliaRvtUI.Model;
 using Common;
 using JetBrains.Annotations;
 using Wintellect.PowerCollections;

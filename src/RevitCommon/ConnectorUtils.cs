@@ -9,7 +9,6 @@ using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.DB.Structure;
 using Common;
 using NLog;
-using RevitCommon.Model;
 using Autodesk.Revit.Exceptions;
 using InvalidOperationException = System.InvalidOperationException;
 using Wintellect.PowerCollections;

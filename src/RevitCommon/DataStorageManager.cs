@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
 using Common;
+using JetBrains.Annotations;
 
 namespace RevitCommon
 {

@@ -2,6 +2,7 @@ using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Common;
+using JetBrains.Annotations;
 
 namespace RevitCommon
 {

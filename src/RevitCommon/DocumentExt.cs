@@ -9,8 +9,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using RevitCommon.Common;
-using RevitCommon.ParameterFilter;
+using Common;
 
 namespace RevitCommon
 {

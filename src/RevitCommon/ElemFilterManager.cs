@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
 using Common;
+using JetBrains.Annotations;
 
 namespace RevitCommon
 {

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using MoreEnumerable = System.Linq.EnumerableEx;
+using MoreEnumerable = Common.Collections.EnumerableExt;
 
 namespace RevitCommon
 {

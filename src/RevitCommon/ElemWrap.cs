@@ -7,8 +7,6 @@ using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using Common;
-using Common.Query;
-using MiscUtils;
 using Wintellect.PowerCollections;
 
 namespace RevitCommon

@@ -1,14 +1,11 @@
 using System;
 
-using System.Windows;
-
 
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.ApplicationServices;
 
 using Common;
-using Selnelia.Wpf;
 
 namespace RevitCommon {
     /// <summary>

@@ -5,7 +5,6 @@ using System.Windows;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Windows.Threading;
-using RevitCommon.CmdExecute;
 using Common;
 using System.IO;
 using System.Runtime.CompilerServices;
@@ -14,7 +13,6 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI.Events;
 using Autodesk.Windows;
 using Autodesk.Internal.Windows;
-using RevitCommon.MouseCommand;
 
 namespace RevitCommon
 {

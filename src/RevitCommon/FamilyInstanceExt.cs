@@ -9,7 +9,6 @@ namespace RevitCommon
     using Autodesk.Revit.DB.Plumbing;
 
     using Common;
-    using RevitCommon.Mep;
 
     /// <summary>
     /// 族实例扩展。

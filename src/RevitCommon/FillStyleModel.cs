@@ -2,7 +2,6 @@ using System.Windows;
 using RevitCommon;
 using Autodesk.Revit.DB;
 using Common;
-using Common.Xaml;
 using RevitCommon;
 using System;
 using System.Security.Permissions;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using Autodesk.Revit.UI;
 using Common;
+using JetBrains.Annotations;
 using Microsoft.Win32;
 
 namespace RevitCommon

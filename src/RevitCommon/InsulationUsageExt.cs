@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using Autodesk.Revit.DB;
 using Common;
-using DataAccess;
-using Storage;
 
 namespace RevitCommon
 {

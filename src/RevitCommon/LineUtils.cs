@@ -9,7 +9,6 @@ using RPair = Common.RPair;
 using Math = System.Math;
 
 using Common;
-using Common.Extensions;
 using System.Runtime.CompilerServices;
 #endregion
 

@@ -2,6 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
 using Common;
+using JetBrains.Annotations;
 
 namespace RevitCommon
 {

@@ -11,12 +11,8 @@ using Autodesk.Revit.ApplicationServices;
 
 using Common;
 
-using RevitCommon.Geometric;
-using RevitCommon.Gui.Wpf;
-using RevitCommon.Selection;
 using System.Runtime.CompilerServices;
 using Wintellect.PowerCollections;
-using static RevitCommon.GeometryUtils;
 
 
 namespace RevitCommon

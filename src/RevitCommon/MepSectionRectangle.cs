@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
 using Common;
+using JetBrains.Annotations;
 using Line2D = Autodesk.Revit.DB.Line;
 
 namespace RevitCommon

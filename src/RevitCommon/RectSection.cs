@@ -7,39 +7,6 @@ using Common;
 namespace RevitCommon
 {
     /// <summary>
-    /// Common contract for duct sections: shape, placement and orientation in model space, plus the
-    /// long-axis test.
-    /// </summary>
-    public interface ISection
-    {
-        /// <summary>
-        /// 获取风管形状.
-        /// </summary>
-        DuctShape Shape { get; }
-
-        /// <summary>
-        /// 获取此截面正中心坐标.
-        /// </summary>
-        XYZ Center { get; set; }
-
-        /// <summary>
-        /// 获取垂直于此风管截面的法线方向向量.
-        /// 方向沿水流方向.
-        /// </summary>
-        XYZ NormalDirection { get; set; }
-
-        /// <summary>
-        /// 获取或设置此截面向上的单位方向向量.
-        /// </summary>
-        XYZ TopDirection { get; set; }
-        
-        /// <summary>
-        /// 获取此截面的长轴是否与其同心截面的长轴垂直.
-        /// </summary>
-        bool IsLongitudinal();
-    }
-
-    /// <summary>
     /// 定义平面中的矩形风管截面
     /// 试图用Length和Width描述矩形風管的參數, 只存储在XY平面中的参数. 其他属性则由此而来.
     /// 默认的截面坐标系为全局坐标系.

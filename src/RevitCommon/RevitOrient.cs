@@ -7,6 +7,7 @@ using System.Windows.Data;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.UI;
 using Common;
+using JetBrains.Annotations;
 using WindowsRect = System.Windows.Rect;
 using WindowsPoint = System.Windows.Point;
 using XYZ = Autodesk.Revit.DB.XYZ;

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using System.Runtime.CompilerServices;
-using static Common.DoubleUtils;
 
 namespace RevitCommon
 {

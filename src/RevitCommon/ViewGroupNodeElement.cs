@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
 using Common;
+using JetBrains.Annotations;
 
 namespace RevitCommon
 {

@@ -3,7 +3,6 @@ using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Common;
-using Common.Win32.User;
 
 namespace RevitCommon
 {

@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using FF.Wpf;
 using RevitCommon;
 
 // ReSharper disable once CheckNamespace

@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using MainUi.ViewModel;
 using UiCommon;
+using NaiveVmBase = MainUi.ViewModel.NaiveVmBase;
 
 namespace TestCmd
 {

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Diagnostics;
 using Common;
-using RevitCommon.Workspace;
+using static RevitCommon.Workspace;
 
 namespace UiCommon
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Threading;
-using RevitCommon.Workspace;
+using static RevitCommon.Workspace;
 using Application = System.Windows.Application;
 
 namespace UiCommon

@@ -7,6 +7,7 @@ namespace AppContext.Encrypt
     using System.Text;
 
     using Common;
+    using NativeData;
 
     public static class CryptoUtils
     {

@@ -7,7 +7,6 @@ using MepConnection;
 using MvvmDialogs;
 using MvvmDialogs.FrameworkDialogs.OpenFile;
 using RevitCommon;
-using RevitCommon.Workspace;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -79,7 +78,7 @@ namespace MainUi.AlignMepCurve {
                 // The choice is saved to the config only when it actually changes, so it can be
                 // restored the next time the window loads.
                 if (this.alignment != value) {
-                    GuiConfig.AlignMepAlignHor = value.ToString();
+                    Workspace.GuiConfig.AlignMepAlignHor = value.ToString();
                     this.Set(() => this.Alignment, ref this.alignment, value);
                 }
             }
@@ -97,7 +96,7 @@ namespace MainUi.AlignMepCurve {
             set {
                 // Saved to the config only on change, the same as Alignment.
                 if (this.selectedInsulationUsage != value) {
-                    GuiConfig.AlignMepInsulationUsage = value.ToString();
+                    Workspace.GuiConfig.AlignMepInsulationUsage = value.ToString();
                     this.Set(() => this.SelectedInsulationUsage, ref this.selectedInsulationUsage, value);
                 }
             }
@@ -115,16 +114,16 @@ namespace MainUi.AlignMepCurve {
 
             // Any saved value other than Auto, including an empty one, falls back to aligning by
             // reference level.
-            if (GuiConfig.AlignMepHorAlignMethod.OrdinalEquals(AlignmentMethod.Auto.ToString())) {
+            if (Workspace.GuiConfig.AlignMepHorAlignMethod.OrdinalEquals(AlignmentMethod.Auto.ToString())) {
                 this.AlignMethod = AlignmentMethod.Auto;
             } else {
                 this.AlignMethod = AlignmentMethod.RefLevel;
             }
 
             // An unknown or missing saved value falls back to Center.
-            if (GuiConfig.AlignMepAlignHor.OrdinalEquals(AlignHor.Bottom.ToString())) {
+            if (Workspace.GuiConfig.AlignMepAlignHor.OrdinalEquals(AlignHor.Bottom.ToString())) {
                 this.Alignment = AlignHor.Bottom;
-            } else if (GuiConfig.AlignMepAlignHor.OrdinalEquals(AlignHor.Top.ToString())) {
+            } else if (Workspace.GuiConfig.AlignMepAlignHor.OrdinalEquals(AlignHor.Top.ToString())) {
                 this.Alignment = AlignHor.Top;
             } else {
                 this.Alignment = AlignHor.Center;
@@ -132,7 +131,7 @@ namespace MainUi.AlignMepCurve {
 
             // Only an exact match with WithoutInsulation turns insulation off; otherwise it is
             // included.
-            if (GuiConfig.AlignMepInsulationUsage.OrdinalEquals(InsulationUsage.WithoutInsulation.ToString())) {
+            if (Workspace.GuiConfig.AlignMepInsulationUsage.OrdinalEquals(InsulationUsage.WithoutInsulation.ToString())) {
                 this.SelectedInsulationUsage = InsulationUsage.WithoutInsulation;
             } else {
                 this.SelectedInsulationUsage = InsulationUsage.WithInsulation;

@@ -7,7 +7,6 @@ using Common;
 using Common.Collections;
 using GalaSoft.MvvmLight.Messaging;
 using MepConnection;
-using MepConnection.MepGenerator;
 using RevitCommon;
 using UiCommon;
 using Line = Autodesk.Revit.DB.Line;

@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using MainUi.GuiCommon;
 using RevitCommon;
-using RevitCommon.Workspace;
 using UiCommon;
 
 namespace MainUi.ConnectMepCurve

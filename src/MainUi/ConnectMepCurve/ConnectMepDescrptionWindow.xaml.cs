@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.CommandWpf;
 using Gma.System.MouseKeyHook;
-using RevitCommon.Workspace;
+using static RevitCommon.Workspace;
 using Forms = System.Windows.Forms;
 
 namespace MainUi.ConnectMepCurve

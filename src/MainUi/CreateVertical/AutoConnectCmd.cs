@@ -14,7 +14,6 @@ using RevitCommon;
 
 using RevitCommon.Ribbon;
 
-using RevitCommon.Workspace;
 
 using Common;
 
@@ -44,7 +43,7 @@ namespace MainUi.CreateVertical
                 }
                 // Saves the new state so later sessions and the creation window read the same
                 // choice.
-                GuiConfig.CreateVerticalAutoConnect = Button.Checked;
+                Workspace.GuiConfig.CreateVerticalAutoConnect = Button.Checked;
                 return Result.Succeeded;
             }
             catch (Exception e)
@@ -57,7 +56,7 @@ namespace MainUi.CreateVertical
         {
             // Re-syncs the button from the saved setting each time availability is queried, so a
             // change made elsewhere shows up on the ribbon.
-            Button.SetChecked(GuiConfig.CreateVerticalAutoConnect);
+            Button.SetChecked(Workspace.GuiConfig.CreateVerticalAutoConnect);
             return base.IsCommandAvailable(uiApp, selectedCategories);
         }
         static AutoConnectCmd()

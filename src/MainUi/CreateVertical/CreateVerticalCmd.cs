@@ -20,7 +20,6 @@ using RevitCommon;
 
 using RevitCommon.Ribbon;
 
-using RevitCommon.Workspace;
 
 using UiCommon;
 using MainUi.GuiCommon;
@@ -67,8 +66,8 @@ namespace MainUi.CreateVertical
                 LevelsInDoc = new FilteredElementCollector(Aid.Doc).OfClass(typeof(Level)).Cast<Level>().ToList();
                 // Brings both toggle buttons in line with the saved settings before the window
                 // reads them.
-                AutoRotateCmd.Button.SetChecked(GuiConfig.CreateVerticalAutoRotate);
-                AutoConnectCmd.Button.SetChecked(GuiConfig.CreateVerticalAutoConnect);
+                AutoRotateCmd.Button.SetChecked(Workspace.GuiConfig.CreateVerticalAutoRotate);
+                AutoConnectCmd.Button.SetChecked(Workspace.GuiConfig.CreateVerticalAutoConnect);
                 // Only one window at a time; a closed window reports IsLoaded false and is
                 // replaced.
                 if (WindowEntry == null || !WindowEntry.IsLoaded)

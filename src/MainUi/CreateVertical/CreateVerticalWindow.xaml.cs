@@ -2,8 +2,6 @@ using System.ComponentModel;
 using System.Windows;
 using Gma.System.MouseKeyHook;
 using MainUi.GuiCommon;
-using MainUi.GuiCommon.TemplateVerticals;
-using MainUi.ModelChecker;
 using RevitCommon;
 using UiCommon;
 using Forms = System.Windows.Forms;

@@ -17,7 +17,6 @@ using Detection;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
-using MainUi.Util;
 using MainUi.ViewModel;
 using RevitCommon;
 using UiCommon;

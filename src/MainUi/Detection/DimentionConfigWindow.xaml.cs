@@ -1,7 +1,6 @@
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Input;
-using DotNetUtils;
 using UiCommon;
 
 namespace MainUi.Detection

@@ -1,6 +1,5 @@
 using System.Windows;
 using Common;
-using Common.EnumerableExt;
 using UiCommon;
 
 namespace MainUi.Detection

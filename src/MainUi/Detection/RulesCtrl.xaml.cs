@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight.Messaging;
 using MainUi.Detection;
-using MainUi.Tips;
 using MainUi.ViewModel;
 using RevitCommon;
 using System.Windows;

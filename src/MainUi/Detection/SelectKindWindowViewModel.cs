@@ -1,6 +1,5 @@
 using Common;
 using Common.Collections;
-using Common.WpfEx;
 using Detection;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;

@@ -6,7 +6,7 @@ using Common;
 using MainUi.GuiCommon;
 using MainUi.Help;
 using RevitCommon;
-using RevitCommon.Workspace;
+using static RevitCommon.Workspace;
 
 namespace MainUi.Help
 {

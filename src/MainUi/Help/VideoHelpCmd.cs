@@ -7,7 +7,6 @@ using Common;
 using MainUi.GuiCommon;
 using MainUi.Help;
 using RevitCommon;
-using RevitCommon.Workspace;
 
 namespace MainUi.Help
 {

@@ -1,5 +1,4 @@
 using Common;
-using DataTransmission;
 using RevitCommon;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using DataTransmission;
 using RevitCommon;
 using System.Windows;
 using System.Windows.Input;

@@ -1,10 +1,6 @@
 using Autodesk.Revit.UI;
 using Common.Collections;
-using Common.Intf.DimensionOsb.GuiInput;
-using MainUi.Config;
-using MainUi.MultiViewsDimensionOsb;
 using MainUi.Properties;
-using MainUi.ViewTemplate;
 using System.Collections.Generic;
 using MepConnection;
 using RevitCommon;

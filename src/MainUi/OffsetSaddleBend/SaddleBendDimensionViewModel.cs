@@ -7,7 +7,6 @@ using RevitCommon;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.Attributes;
-using UiCommon.WPF;
 
 namespace MainUi.OffsetSaddleBend
 {

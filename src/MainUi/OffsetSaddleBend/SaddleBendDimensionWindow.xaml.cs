@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using UiCommon;
 using System.Windows.Input;
-using MepConnection.SW;
 using System.Windows;
 
 namespace MainUi.OffsetSaddleBend

@@ -3,6 +3,7 @@
 using System;
 using System.Windows;
 using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Common;
 using RevitCommon;

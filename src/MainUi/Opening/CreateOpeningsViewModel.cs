@@ -22,6 +22,7 @@ using RevitCommon;
 using UiCommon;
 using Wintellect.PowerCollections;
 using MessageBox = System.Windows.MessageBox;
+using OpeningPipeType = Detection.OpeningPipeType;
 
 #nullable enable
 

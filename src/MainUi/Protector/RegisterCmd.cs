@@ -1,5 +1,6 @@
 using System;
 using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Common;
 using RevitCommon;

@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.UI;
 using Common;
-using Common.Log;
 using RevitCommon;
 using System;
 using System.Collections.Generic;

@@ -8,13 +8,14 @@ namespace MainUi.SwapWidthHeight
     using Autodesk.Revit.DB.Mechanical;
     using Autodesk.Revit.DB.Plumbing;
     using Autodesk.Revit.UI;
+    using AppContext.Protector;
     using Locale;
     using RevitCommon;
     using UiCommon;
     using ExternalCommandData = Autodesk.Revit.UI.ExternalCommandData;
 
     [Transaction(TransactionMode.Manual)]
-    [AppContext.Protector.Auth(AppContext.Protector.AuthType.Registered)]
+    [Auth(AuthType.Registered)]
     public class SwapWidthHeightCmd: UniqueTransactionCmd
     {
         protected override Result Execute(ExternalCommandData cmd, ref string msg, ElementSet elems)

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Data;
-using RevitCommon.Workspace;
+using static RevitCommon.Workspace;
 
 namespace MainUi.Theme
 {

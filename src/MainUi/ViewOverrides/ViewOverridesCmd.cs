@@ -1,5 +1,5 @@
 using RevitCommon;
-using RevitCommon.Workspace;
+using static RevitCommon.Workspace;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;

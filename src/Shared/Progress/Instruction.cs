@@ -100,7 +100,7 @@ namespace Shared.Progress
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Instruction(string name, string parameter = null)
         {
-            Assert.NotNullOrEmpty(name, "name");
+            name.AssertNotNullOrEmpty("name");
 
             this.name = name;
             this.parameter = parameter;

@@ -1,0 +1,37 @@
+namespace Common.Expressions.Nodes
+{
+    /// <summary>
+    ///     Represents the logical or bitwise AND, a &amp; b.
+    /// </summary>
+    internal sealed class LogicalAndNode : LogicalNode
+    {
+        /// <summary>
+        ///     Initializes a new instance of the <see cref="LogicalAndNode" /> class.
+        /// </summary>
+        public LogicalAndNode(Node leftNode, Node rightNode)
+            : base(leftNode, rightNode)
+        {
+        }
+
+        /// <inheritdoc />
+        protected override string OperatorSymbols
+        {
+            get
+            {
+                return "&";
+            }
+        }
+
+        /// <inheritdoc />
+        protected override bool Compute(bool left, bool right)
+        {
+            return left & right;
+        }
+
+        /// <inheritdoc />
+        protected override long Compute(long left, long right)
+        {
+            return left & right;
+        }
+    }
+}

@@ -1,1 +1,0 @@
-// AdWindows: types are added as the project calls them.

@@ -1,1 +1,0 @@
-// Gma.System.MouseKeyHook: types are added as the project calls them.

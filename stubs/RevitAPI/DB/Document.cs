@@ -1,0 +1,385 @@
+// Stand-in for the host's Autodesk.Revit.DB.Document (RevitAPI): an in-memory model that holds its
+// elements by id, adds and deletes them, and keeps its transactions' state.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class Document : IDisposable
+    {
+        private readonly SortedDictionary<int, Element> elements = new SortedDictionary<int, Element>();
+        private readonly Dictionary<BuiltInCategory, Category> categories = new Dictionary<BuiltInCategory, Category>();
+        private int nextId = 1;
+        private string title;
+        private bool closed;
+
+        public Document()
+            : this(string.Empty)
+        {
+        }
+
+        public Document(string pathName)
+        {
+            PathName = pathName ?? string.Empty;
+        }
+
+        public string PathName { get; internal set; }
+
+        public string Title
+        {
+            get
+            {
+                if (!string.IsNullOrEmpty(title))
+                {
+                    return title;
+                }
+                return string.IsNullOrEmpty(PathName) ? "Project1" : Path.GetFileNameWithoutExtension(PathName);
+            }
+            internal set { title = value; }
+        }
+
+        public bool IsFamilyDocument { get; internal set; }
+
+        public bool IsLinked { get; internal set; }
+
+        public bool IsReadOnly { get; internal set; }
+
+        public bool IsValidObject
+        {
+            get { return !closed; }
+        }
+
+        /// <summary>True while a transaction or sub-transaction of the document is open.</summary>
+        public bool IsModifiable
+        {
+            get { return OpenTransaction != null; }
+        }
+
+        public View ActiveView { get; internal set; }
+
+        public Autodesk.Revit.ApplicationServices.Application Application { get; internal set; }
+
+        private Autodesk.Revit.Creation.Document create;
+        private Autodesk.Revit.Creation.FamilyItemFactory familyCreate;
+
+        /// <summary>Creates elements in the document.</summary>
+        public Autodesk.Revit.Creation.Document Create
+        {
+            get { return create ?? (create = new Autodesk.Revit.Creation.Document(this)); }
+        }
+
+        /// <summary>Creates elements in a family document; null for a project.</summary>
+        public Autodesk.Revit.Creation.FamilyItemFactory FamilyCreate
+        {
+            get { return IsFamilyDocument ? familyCreate ?? (familyCreate = new Autodesk.Revit.Creation.FamilyItemFactory(this)) : null; }
+        }
+
+        public ProjectInfo ProjectInformation
+        {
+            get { return elements.Values.OfType<ProjectInfo>().FirstOrDefault(); }
+        }
+
+        /// <summary>The innermost open transaction or sub-transaction.</summary>
+        internal TransactionLog OpenTransaction { get; set; }
+
+        /// <summary>The innermost open transaction group.</summary>
+        internal TransactionLog OpenGroup { get; set; }
+
+        /// <summary>The open transaction (not sub-transaction) of the document.</summary>
+        internal Transaction ActiveTransaction { get; set; }
+
+        /// <summary>The elements of the model, in id order.</summary>
+        internal IEnumerable<Element> Elements
+        {
+            get { return elements.Values; }
+        }
+
+        /// <summary>Adds an element to the model, gives it its id and unique id, and returns the id.</summary>
+        internal ElementId AddElement(Element element)
+        {
+            if (element == null)
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(element));
+            }
+            var id = new ElementId(nextId++);
+            element.Id = id;
+            element.Document = this;
+            if (string.IsNullOrEmpty(element.UniqueId))
+            {
+                element.UniqueId = Guid.NewGuid().ToString() + "-" + id.IntegerValue.ToString("x8");
+            }
+            elements[id.IntegerValue] = element;
+            OpenTransaction?.RecordAdded(element);
+            return id;
+        }
+
+        internal bool Contains(Element element)
+        {
+            return element != null && element.Id != null && elements.TryGetValue(element.Id.IntegerValue, out Element e) && ReferenceEquals(e, element);
+        }
+
+        /// <summary>The category of the document for a built-in category; made on first use.</summary>
+        internal Category GetCategory(BuiltInCategory builtInCategory)
+        {
+            if (builtInCategory == BuiltInCategory.INVALID)
+            {
+                return null;
+            }
+            if (!categories.TryGetValue(builtInCategory, out Category category))
+            {
+                string name = builtInCategory.ToString();
+                if (name.StartsWith("OST_", StringComparison.Ordinal))
+                {
+                    name = name.Substring(4);
+                }
+                category = new Category(new ElementId(builtInCategory), name, builtInCategory == BuiltInCategory.OST_Views
+                    || builtInCategory == BuiltInCategory.OST_Viewports || builtInCategory == BuiltInCategory.OST_SectionBox
+                    || builtInCategory == BuiltInCategory.OST_Cameras ? CategoryType.Annotation : CategoryType.Model);
+                categories[builtInCategory] = category;
+            }
+            return category;
+        }
+
+        /// <summary>The category of the document with the given id, or null.</summary>
+        internal Category GetCategory(ElementId categoryId)
+        {
+            if (categoryId == null || !Enum.IsDefined(typeof(BuiltInCategory), categoryId.IntegerValue))
+            {
+                return null;
+            }
+            return GetCategory((BuiltInCategory)categoryId.IntegerValue);
+        }
+
+        public Element GetElement(ElementId id)
+        {
+            if (id == null)
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(id));
+            }
+            return elements.TryGetValue(id.IntegerValue, out Element element) ? element : null;
+        }
+
+        public Element GetElement(string uniqueId)
+        {
+            if (uniqueId == null)
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(uniqueId));
+            }
+            return elements.Values.FirstOrDefault(e => e.UniqueId == uniqueId);
+        }
+
+        public Element GetElement(Reference reference)
+        {
+            if (reference == null)
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(reference));
+            }
+            return GetElement(reference.ElementId);
+        }
+
+        /// <summary>Loads a family file: a family named after the file, with one symbol of that name. The
+        /// stand-in reads no family content, so the family is a generic model. False when the file is missing
+        /// or a family of that name is already loaded.</summary>
+        public bool LoadFamily(string filename, out Family family)
+        {
+            family = null;
+            string name = Path.GetFileNameWithoutExtension(filename ?? string.Empty);
+            if (!File.Exists(filename) || FindFamily(name) != null)
+            {
+                return false;
+            }
+            family = AddFamily(name);
+            AddSymbol(family, name);
+            return true;
+        }
+
+        /// <summary>Loads one symbol of a family file (the family too when it is not loaded yet). False when
+        /// the file is missing or the family already has a symbol of that name.</summary>
+        public bool LoadFamilySymbol(string filename, string name, out FamilySymbol symbol)
+        {
+            symbol = null;
+            string familyName = Path.GetFileNameWithoutExtension(filename ?? string.Empty);
+            if (!File.Exists(filename) || string.IsNullOrEmpty(name))
+            {
+                return false;
+            }
+            Family family = FindFamily(familyName) ?? AddFamily(familyName);
+            if (elements.Values.OfType<FamilySymbol>().Any(s => s.FamilyId == family.Id && s.Name == name))
+            {
+                return false;
+            }
+            symbol = AddSymbol(family, name);
+            return true;
+        }
+
+        private Family FindFamily(string name)
+        {
+            return elements.Values.OfType<Family>().FirstOrDefault(f => f.Name == name);
+        }
+
+        private Family AddFamily(string name)
+        {
+            var family = new Family { Name = name };
+            AddElement(family);
+            family.Category = GetCategory(BuiltInCategory.OST_GenericModel);
+            return family;
+        }
+
+        private FamilySymbol AddSymbol(Family family, string name)
+        {
+            var symbol = new FamilySymbol { Name = name, FamilyId = family.Id };
+            AddElement(symbol);
+            symbol.Category = family.Category;
+            return symbol;
+        }
+
+        public ICollection<ElementId> Delete(ElementId elementId)
+        {
+            if (elementId == null)
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(elementId));
+            }
+            if (!elements.ContainsKey(elementId.IntegerValue))
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The element does not exist in the document.");
+            }
+            var deleted = new List<ElementId>();
+            DeleteWithDependents(elementId, deleted);
+            return deleted;
+        }
+
+        public ICollection<ElementId> Delete(ICollection<ElementId> elementIds)
+        {
+            if (elementIds == null)
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(elementIds));
+            }
+            var deleted = new List<ElementId>();
+            foreach (ElementId id in elementIds.ToList())
+            {
+                DeleteWithDependents(id, deleted);
+            }
+            return deleted;
+        }
+
+        private void DeleteWithDependents(ElementId id, List<ElementId> deleted)
+        {
+            if (id == null || !elements.TryGetValue(id.IntegerValue, out Element element))
+            {
+                return;
+            }
+            elements.Remove(id.IntegerValue);
+            deleted.Add(id);
+            OpenTransaction?.RecordDeleted(element);
+            foreach (ElementId dependent in element.GetDeletedWith().ToList())
+            {
+                DeleteWithDependents(dependent, deleted);
+            }
+            foreach (Element other in elements.Values.Where(e => e.OwnerViewId == id).ToList())
+            {
+                DeleteWithDependents(other.Id, deleted);
+            }
+            element.OnDeleted();
+        }
+
+        /// <summary>Puts an element deleted in a rolled-back transaction back into the model.</summary>
+        internal void Restore(Element element)
+        {
+            elements[element.Id.IntegerValue] = element;
+        }
+
+        /// <summary>Takes an element added in a rolled-back transaction out of the model.</summary>
+        internal void Remove(ElementId id)
+        {
+            if (elements.TryGetValue(id.IntegerValue, out Element element))
+            {
+                elements.Remove(id.IntegerValue);
+                element.OnDeleted();
+            }
+        }
+
+        /// <summary>The first type of the group in the model (the model's default type of a group).</summary>
+        public ElementId GetDefaultElementTypeId(ElementTypeGroup defaultTypeId)
+        {
+            ViewFamily family = defaultTypeId == ElementTypeGroup.ViewType3D ? ViewFamily.ThreeDimensional
+                : defaultTypeId == ElementTypeGroup.ViewTypeFloorPlan ? ViewFamily.FloorPlan : ViewFamily.Section;
+            return elements.Values.OfType<ViewFamilyType>().FirstOrDefault(t => t.ViewFamily == family)?.Id ?? ElementId.InvalidElementId;
+        }
+
+        /// <summary>The image exports the document was asked for, in order.</summary>
+        internal IList<ImageExportOptions> ImageExports { get; } = new List<ImageExportOptions>();
+
+        /// <summary>Records the request; the stand-in host draws nothing, so no image is written and the
+        /// export fails as the host's does when it cannot draw the view.</summary>
+        public void ExportImage(ImageExportOptions options)
+        {
+            if (options == null)
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(options));
+            }
+            ImageExports.Add(options);
+            throw new Autodesk.Revit.Exceptions.InvalidOperationException("The host draws no views here; no image was exported.");
+        }
+
+        /// <summary>The model has no derived data to bring up to date: every change applies at once.</summary>
+        public void Regenerate()
+        {
+        }
+
+        public void AutoJoinElements()
+        {
+        }
+
+        public void Save()
+        {
+            if (string.IsNullOrEmpty(PathName))
+            {
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document has never been saved.");
+            }
+            if (IsReadOnly || IsModifiable)
+            {
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document cannot be saved now.");
+            }
+        }
+
+        public void SaveAs(string filepath, SaveAsOptions options)
+        {
+            if (string.IsNullOrEmpty(filepath))
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(filepath));
+            }
+            if (File.Exists(filepath) && (options == null || !options.OverwriteExistingFile))
+            {
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The file already exists.");
+            }
+            if (IsModifiable)
+            {
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document has an open transaction.");
+            }
+            File.WriteAllLines(filepath, new[] { BasicFileInfo.Header + BasicFileInfo.CurrentFormat }
+                .Concat(elements.Values.Select(e => e.Id.IntegerValue + "\t" + e.GetType().Name + "\t" + e.Name)));
+            PathName = filepath;
+            title = null;
+        }
+
+        public bool Close(bool saveModified)
+        {
+            if (IsModifiable)
+            {
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The document has an open transaction.");
+            }
+            if (saveModified && !string.IsNullOrEmpty(PathName))
+            {
+                Save();
+            }
+            closed = true;
+            return true;
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for the host's Autodesk.Revit.DB.ElementType (RevitAPI): the type of elements.
+namespace Autodesk.Revit.DB
+{
+    public class ElementType : Element
+    {
+        internal ElementType()
+        {
+        }
+
+        /// <summary>The name of the type's family; system types keep their own family name.</summary>
+        public virtual string FamilyName
+        {
+            get { return SystemFamilyName ?? string.Empty; }
+        }
+
+        internal string SystemFamilyName { get; set; }
+    }
+}

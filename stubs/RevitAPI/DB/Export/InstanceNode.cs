@@ -1,0 +1,11 @@
+// Stand-in for the host's Autodesk.Revit.DB.InstanceNode (RevitAPI): a node of an export; the stand-in's
+// exporter walks elements and links only, so it makes none of these.
+namespace Autodesk.Revit.DB
+{
+    public class InstanceNode : RenderNode
+    {
+        private InstanceNode()
+        {
+        }
+    }
+}

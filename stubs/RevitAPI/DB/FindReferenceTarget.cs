@@ -1,0 +1,13 @@
+// Stand-in for the host's Autodesk.Revit.DB.FindReferenceTarget (RevitAPI).
+namespace Autodesk.Revit.DB
+{
+    public enum FindReferenceTarget
+    {
+        Element = 0,
+        Mesh = 1,
+        Edge = 2,
+        Curve = 3,
+        Face = 4,
+        All = 5,
+    }
+}

@@ -1,0 +1,43 @@
+// Stand-in for the host's Autodesk.Revit.DB.RevitLinkType (RevitAPI): the type of a linked model, which holds
+// the linked document while it is loaded.
+namespace Autodesk.Revit.DB
+{
+    public class RevitLinkType : ElementType
+    {
+        private readonly string path;
+
+        internal RevitLinkType(string path)
+        {
+            this.path = path ?? string.Empty;
+            SystemFamilyName = "Linked Revit Model";
+        }
+
+        /// <summary>The linked document while it is loaded, else null.</summary>
+        internal Document LinkedDocument { get; set; }
+
+        public static bool IsLoaded(Document document, ElementId typeId)
+        {
+            if (!(document?.GetElement(typeId) is RevitLinkType type))
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The id is not a link type of the document.");
+            }
+            return type.LinkedDocument != null;
+        }
+
+        public void Unload(ISaveSharedCoordinatesCallback callback)
+        {
+            LinkedDocument = null;
+            NotifyModified();
+        }
+
+        public override bool IsExternalFileReference()
+        {
+            return true;
+        }
+
+        public override ExternalFileReference GetExternalFileReference()
+        {
+            return new ExternalFileReference(ExternalFileReferenceType.RevitLink, path, LinkedDocument != null);
+        }
+    }
+}

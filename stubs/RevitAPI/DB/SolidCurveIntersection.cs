@@ -1,0 +1,14 @@
+// Stand-in for the host's Autodesk.Revit.DB.SolidCurveIntersection (RevitAPI).
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB
+{
+    public class SolidCurveIntersection : APIObject
+    {
+        internal List<Curve> Segments { get; } = new List<Curve>();
+
+        public int SegmentCount => Segments.Count;
+
+        public Curve GetCurveSegment(int index) => Segments[index];
+    }
+}

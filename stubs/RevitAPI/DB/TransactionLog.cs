@@ -1,0 +1,115 @@
+// Part of the stand-in for the host's transactions (RevitAPI): what an open transaction, sub-transaction or
+// transaction group changed in the document, so that a roll-back can undo it. Not a host type.
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB
+{
+    internal class TransactionLog
+    {
+        private readonly List<KeyValuePair<bool, Element>> changes = new List<KeyValuePair<bool, Element>>();
+        private readonly HashSet<ElementId> modified = new HashSet<ElementId>();
+
+        internal TransactionLog(Document document, TransactionLog parent)
+        {
+            Document = document;
+            Parent = parent;
+        }
+
+        internal Document Document { get; }
+
+        internal TransactionLog Parent { get; }
+
+        /// <summary>The ids of the elements added, in order.</summary>
+        internal IEnumerable<ElementId> AddedIds
+        {
+            get
+            {
+                foreach (var change in changes)
+                {
+                    if (change.Key)
+                    {
+                        yield return change.Value.Id;
+                    }
+                }
+            }
+        }
+
+        /// <summary>The ids of the elements deleted, in order.</summary>
+        internal IEnumerable<ElementId> DeletedIds
+        {
+            get
+            {
+                foreach (var change in changes)
+                {
+                    if (!change.Key)
+                    {
+                        yield return change.Value.Id;
+                    }
+                }
+            }
+        }
+
+        /// <summary>The elements deleted, in order.</summary>
+        internal IEnumerable<Element> DeletedElements
+        {
+            get
+            {
+                foreach (var change in changes)
+                {
+                    if (!change.Key)
+                    {
+                        yield return change.Value;
+                    }
+                }
+            }
+        }
+
+        internal IEnumerable<ElementId> ModifiedIds
+        {
+            get { return modified; }
+        }
+
+        internal void RecordAdded(Element element)
+        {
+            changes.Add(new KeyValuePair<bool, Element>(true, element));
+        }
+
+        internal void RecordDeleted(Element element)
+        {
+            changes.Add(new KeyValuePair<bool, Element>(false, element));
+        }
+
+        internal void RecordModified(ElementId id)
+        {
+            modified.Add(id);
+        }
+
+        /// <summary>Hands the changes on to the enclosing log, when there is one.</summary>
+        internal void MergeIntoParent()
+        {
+            if (Parent != null)
+            {
+                Parent.changes.AddRange(changes);
+                Parent.modified.UnionWith(modified);
+            }
+        }
+
+        /// <summary>Undoes the additions and deletions, the last first.</summary>
+        internal void Undo()
+        {
+            for (int i = changes.Count - 1; i >= 0; i--)
+            {
+                if (changes[i].Key)
+                {
+                    Document.Remove(changes[i].Value.Id);
+                }
+                else
+                {
+                    Document.Restore(changes[i].Value);
+                }
+            }
+            changes.Clear();
+            modified.Clear();
+        }
+    }
+}

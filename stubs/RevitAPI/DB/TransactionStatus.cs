@@ -1,0 +1,14 @@
+// Stand-in for the host's Autodesk.Revit.DB.TransactionStatus (RevitAPI).
+namespace Autodesk.Revit.DB
+{
+    public enum TransactionStatus
+    {
+        Uninitialized = 0,
+        Started = 1,
+        RolledBack = 2,
+        Committed = 3,
+        Pending = 4,
+        Error = 5,
+        Proceed = 6,
+    }
+}

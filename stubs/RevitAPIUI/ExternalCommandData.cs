@@ -1,0 +1,23 @@
+// Stand-in for the host's Autodesk.Revit.UI.ExternalCommandData (RevitAPIUI): what the host
+// hands a command; the host builds it with the session's UIApplication and the active view.
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.UI
+{
+    public class ExternalCommandData
+    {
+        public ExternalCommandData(UIApplication application, View view)
+        {
+            Application = application;
+            View = view;
+            JournalData = new Dictionary<string, string>();
+        }
+
+        public UIApplication Application { get; set; }
+
+        public View View { get; set; }
+
+        public IDictionary<string, string> JournalData { get; set; }
+    }
+}

@@ -1,1 +1,0 @@
-// RevitAPIUI: types are added as the project calls them.

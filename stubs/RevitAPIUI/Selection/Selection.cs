@@ -1,0 +1,156 @@
+// Stand-in for the host's Autodesk.Revit.UI.Selection.Selection (RevitAPIUI): no screen here, so
+// each pick answers from Picks, a queue that the host or a test fills beforehand (a Reference for
+// PickObject, an IList<Reference> for PickObjects, an XYZ for PickPoint); when none is left the
+// pick is cancelled as the user's Esc would, with OperationCanceledException.
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.Exceptions;
+
+namespace Autodesk.Revit.UI.Selection
+{
+    public class Selection
+    {
+        private readonly UIDocument _uiDocument;
+        private readonly List<ElementId> _selected = new List<ElementId>();
+
+        public Selection(UIDocument uiDocument)
+        {
+            _uiDocument = uiDocument;
+        }
+
+        /// <summary>The answers of the next picks, in order.</summary>
+        public Queue<object> Picks { get; } = new Queue<object>();
+
+        /// <summary>The prompts of the picks asked so far.</summary>
+        public List<string> Prompts { get; } = new List<string>();
+
+        public ICollection<ElementId> GetElementIds()
+        {
+            return new List<ElementId>(_selected);
+        }
+
+        public void SetElementIds(ICollection<ElementId> elementIds)
+        {
+            _selected.Clear();
+            if (elementIds != null)
+            {
+                _selected.AddRange(elementIds);
+            }
+        }
+
+        public Reference PickObject(ObjectType objectType)
+        {
+            return PickObject(objectType, null, null);
+        }
+
+        public Reference PickObject(ObjectType objectType, string statusPrompt)
+        {
+            return PickObject(objectType, null, statusPrompt);
+        }
+
+        public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter)
+        {
+            return PickObject(objectType, selectionFilter, null);
+        }
+
+        public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
+        {
+            Prompts.Add(statusPrompt);
+            while (true)
+            {
+                var reference = Next<Reference>();
+                // A pick the filter refuses is not taken, as the host would not let it be clicked.
+                if (Allows(objectType, selectionFilter, reference))
+                {
+                    return reference;
+                }
+            }
+        }
+
+        public IList<Reference> PickObjects(ObjectType objectType)
+        {
+            return PickObjects(objectType, null, null, null);
+        }
+
+        public IList<Reference> PickObjects(ObjectType objectType, string statusPrompt)
+        {
+            return PickObjects(objectType, null, statusPrompt, null);
+        }
+
+        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter)
+        {
+            return PickObjects(objectType, selectionFilter, null, null);
+        }
+
+        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
+        {
+            return PickObjects(objectType, selectionFilter, statusPrompt, null);
+        }
+
+        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt,
+            IList<Reference> pPreSelected)
+        {
+            Prompts.Add(statusPrompt);
+            var picked = Next<IEnumerable<Reference>>();
+            var result = new List<Reference>();
+            if (pPreSelected != null)
+            {
+                result.AddRange(pPreSelected);
+            }
+
+            result.AddRange(picked.Where(r => Allows(objectType, selectionFilter, r)));
+            return result;
+        }
+
+        public XYZ PickPoint()
+        {
+            return PickPoint(ObjectSnapTypes.None, null);
+        }
+
+        public XYZ PickPoint(string statusPrompt)
+        {
+            return PickPoint(ObjectSnapTypes.None, statusPrompt);
+        }
+
+        public XYZ PickPoint(ObjectSnapTypes snapSettings)
+        {
+            return PickPoint(snapSettings, null);
+        }
+
+        public XYZ PickPoint(ObjectSnapTypes snapSettings, string statusPrompt)
+        {
+            Prompts.Add(statusPrompt);
+            return Next<XYZ>();
+        }
+
+        private T Next<T>() where T : class
+        {
+            while (Picks.Count > 0)
+            {
+                if (Picks.Dequeue() is T answer)
+                {
+                    return answer;
+                }
+            }
+
+            throw new OperationCanceledException("The user aborted the pick operation.");
+        }
+
+        private bool Allows(ObjectType objectType, ISelectionFilter filter, Reference reference)
+        {
+            if (filter == null)
+            {
+                return true;
+            }
+
+            if (objectType == ObjectType.Element)
+            {
+                var element = _uiDocument.Document.GetElement(reference.ElementId);
+                return element != null && filter.AllowElement(element);
+            }
+
+            return filter.AllowReference(reference, reference.GlobalPoint);
+        }
+    }
+}

@@ -1,1 +1,0 @@
-// ToolGood.Words: types are added as the project calls them.

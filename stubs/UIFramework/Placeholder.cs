@@ -1,1 +1,0 @@
-// UIFramework: types are added as the project calls them.

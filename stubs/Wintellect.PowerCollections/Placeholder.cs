@@ -1,1 +1,0 @@
-// Wintellect.PowerCollections: types are added as the project calls them.

@@ -1,1 +1,0 @@
-// Xceed.Document.NET: types are added as the project calls them.

@@ -1,1 +1,0 @@
-// Xceed.Words.NET: types are added as the project calls them.
