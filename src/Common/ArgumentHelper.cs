@@ -70,7 +70,7 @@ namespace Common
     public static class ArgumentHelperExtensions
     {
         [DebuggerStepThrough]
-        public static void AssertNotNull<T>(this T arg, string argName)
+        public static void AssertNotNull<T>(this T arg, string argName = null)
         {
             ArgumentHelper.AssertNotNull(arg, argName);
         }

@@ -8,7 +8,7 @@ using RevitCommon;
 
 namespace Detection
 {
-    public sealed class CollisionDetectOne : DetectOneBase
+    internal sealed class CollisionDetectOne : DetectOneBase
     {
         public CollisionDetectOne(ElemWrap elem, IDetect detect) : this(elem, detect, null)
         {
@@ -44,13 +44,13 @@ namespace Detection
         /// 根据主构件Elem创建针对BoundingBox过滤器。
         /// 过滤器将可能会与主构件相碰撞的构件排除在外。
         /// </summary>
-        protected override ElementIntersectsFilter GetBaseFilter()
+        protected override ElementFilter GetBaseFilter()
         {
             // Coarse filter: keeps only elements whose geometry intersects the main element.
             return new ElementIntersectsElementFilter(EntityElem.Element);
         }
 
-        protected override bool FilterByBoundingBox(ElemWrap other)
+        protected override bool FilterByOutline(ElemWrap other)
         {
             var boxFilter = GetBoxFilter();
             if (boxFilter == null)

@@ -8,7 +8,7 @@ using Common;
 
 namespace Detection
 {
-    public sealed class CrossDetectOne : DistanceDetectOneBase
+    internal sealed class CrossDetectOne : DistanceDetectOneBase
     {
         public CrossDetectOne(ElemWrap elem, IDetect detect) : this(elem, detect, null)
         {

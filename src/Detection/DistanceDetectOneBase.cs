@@ -10,7 +10,7 @@ namespace Detection
     /// <summary>
     /// Base for checks that use a clearance distance around the main MEP curve.
     /// </summary>
-    public abstract class DistanceDetectOneBase : DetectOneBase
+    internal abstract class DistanceDetectOneBase : DetectOneBase
     {
         public static DisplayUnitType UnitType { get; set; } = DisplayUnitType.DUT_MILLIMETERS;
 
@@ -34,7 +34,7 @@ namespace Detection
             Distance = UnitUtils.ConvertToInternalUnits(ruleRecord.Distance, rule.UnitType);
         }
 
-        protected override ElementIntersectsFilter GetBaseFilter()
+        protected override ElementFilter GetBaseFilter()
         {
             if (!ElementPredicates.IsRegularMep(Elem.Element))
             {
@@ -49,7 +49,7 @@ namespace Detection
             return new ElementIntersectsSolidFilter(solid);
         }
 
-        protected override bool FilterByBoundingBox(ElemWrap elem)
+        protected override bool FilterByOutline(ElemWrap elem)
         {
             var boxFilter = GetExpandedBoxFilter(Distance);
             if (boxFilter == null)

@@ -8,7 +8,7 @@ using Common;
 using Wintellect.PowerCollections;
 namespace Detection
 {
-    public sealed class OpeningDetectOne : DetectOneBase
+    internal sealed class OpeningDetectOne : DetectOneBase
     {
         #region 属性
 
@@ -85,7 +85,7 @@ namespace Detection
             #region 检测孔洞专用的前置基础条件，例如相似元素、构件包围盒检测
 
             if (other.Id == Elem.Id) { return false; }
-            if (!FilterByBoundingBox(other)) { return false; }
+            if (!FilterByOutline(other)) { return false; }
             if (!(other.Element is MEPCurve targetPipe)) { return false; }
 
             #endregion
@@ -604,11 +604,11 @@ namespace Detection
 
         #region 碰撞体
 
-        protected override Autodesk.Revit.DB.ElementIntersectsFilter GetBaseFilter()
+        protected override Autodesk.Revit.DB.ElementFilter GetBaseFilter()
         {
             return new Autodesk.Revit.DB.ElementIntersectsElementFilter(EntityElem.Element);
         }
-        protected override bool FilterByBoundingBox(ElemWrap other)
+        protected override bool FilterByOutline(ElemWrap other)
         {
             var filter = GetBoxFilter();
             if (filter == null) { return false; }

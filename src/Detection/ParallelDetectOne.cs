@@ -11,7 +11,7 @@ namespace Detection
     /// <summary>
     /// 平行相邻检测
     /// </summary>
-    public sealed class ParallelDetectOne : DistanceDetectOneBase
+    internal sealed class ParallelDetectOne : DistanceDetectOneBase
     {
         /// <summary>
         /// Chains to the three-argument constructor with no rule record; SetRuleRecord then returns

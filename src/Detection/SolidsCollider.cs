@@ -52,6 +52,17 @@ namespace Detection
             return this.csg;
         }
 
+        public override ICollider CreateTransformed(Transform transform)
+        {
+            transform.AssertNotNull("transform");
+            var solids = new List<Solid>();
+            foreach (var solid in this.csg)
+            {
+                solids.Add(SolidUtils.CreateTransformed(solid, transform));
+            }
+            return new SolidsCollider(solids);
+        }
+
         /// <summary>
         /// Returns true on a hit, false for no hit or a null collider, and null for collider types
         /// this group cannot test.

@@ -43,7 +43,7 @@ namespace MepConnection
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public TeeThreeConnection(MEPCurve master1, MEPCurve master2, MEPCurve slave,
-            double angle = Constants.DEGREES_90_AS_RADIANS) : base(master1, master2, slave)
+            double angle = Constants.RightAngle) : base(master1, master2, slave)
         {
             MEPCurve curve1 = null;
             MEPCurve curve2 = null;

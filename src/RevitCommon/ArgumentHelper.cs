@@ -90,6 +90,26 @@ namespace RevitCommon
     /// </summary>
     public static class ArgumentHelperExtensions
     {
+        /// <summary>
+        /// The generic checks, for calls written ArgumentHelperExtensions.AssertNotNull(x, "x")
+        /// inside RevitCommon; they forward to Common.ArgumentHelper. They are not extension
+        /// methods, so x.AssertNotNull("x") stays bound to Common.ArgumentHelperExtensions.
+        /// </summary>
+        public static void AssertNotNull<T>(T arg, string argName)
+        {
+            Common.ArgumentHelper.AssertNotNull(arg, argName);
+        }
+
+        public static void AssertNotNullOrEmpty(string arg, string argName)
+        {
+            Common.ArgumentHelper.AssertNotNullOrEmpty(arg, argName);
+        }
+
+        public static void AssertNotNullOrEmpty<T>(System.Collections.Generic.IEnumerable<T> arg, string argName)
+        {
+            Common.ArgumentHelper.AssertNotNullOrEmpty(arg, argName);
+        }
+
         public static void AssertNotNullAndValid(this ElementId arg, string argName)
         {
             ArgumentHelper.AssertNotNullAndValid(arg, argName: argName);

@@ -16,7 +16,7 @@ namespace UiCommon
         {
             // The same parameter goes to both IsAllTrueConverter and GetConditionalVisibility. The
             // cast requires IsAllTrueConverter to return a bool for every input.
-            return Common.ConverterHelper.GetConditionalVisibility((bool)new IsAllTrueConverter().Convert(values, typeof(bool), parameter, culture), parameter, true);
+            return ConverterHelper.GetConditionalVisibility((bool)new IsAllTrueConverter().Convert(values, typeof(bool), parameter, culture), parameter, true);
         }
 #pragma warning restore 1591
     }

@@ -5,8 +5,6 @@ namespace Autodesk.Windows
     {
         public string Id { get; set; }
 
-        public string Name { get; set; }
-
         public string Text { get; set; }
 
         public string AutomationName { get; set; }
@@ -14,7 +12,5 @@ namespace Autodesk.Windows
         public object ToolTip { get; set; }
 
         public bool IsVisible { get; set; } = true;
-
-        public bool IsEnabled { get; set; } = true;
     }
 }

@@ -6,7 +6,5 @@ namespace Autodesk.Windows
         public RibbonPanelSource Source { get; set; } = new RibbonPanelSource();
 
         public bool IsVisible { get; set; } = true;
-
-        public bool IsEnabled { get; set; } = true;
     }
 }

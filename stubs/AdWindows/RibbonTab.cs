@@ -8,8 +8,6 @@ namespace Autodesk.Windows
     {
         public string Id { get; set; }
 
-        public string Name { get; set; }
-
         public string Title { get; set; }
 
         public bool IsVisible { get; set; } = true;

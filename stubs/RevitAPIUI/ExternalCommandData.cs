@@ -1,6 +1,5 @@
 // Stand-in for the host's Autodesk.Revit.UI.ExternalCommandData (RevitAPIUI): what the host
 // hands a command; the host builds it with the session's UIApplication and the active view.
-using System.Collections.Generic;
 using Autodesk.Revit.DB;
 
 namespace Autodesk.Revit.UI
@@ -11,13 +10,10 @@ namespace Autodesk.Revit.UI
         {
             Application = application;
             View = view;
-            JournalData = new Dictionary<string, string>();
         }
 
         public UIApplication Application { get; set; }
 
         public View View { get; set; }
-
-        public IDictionary<string, string> JournalData { get; set; }
     }
 }

@@ -68,7 +68,23 @@ namespace Autodesk.Revit.UI
             var data = new ExternalCommandData(uiApp, uiApp.ActiveUIDocument?.ActiveView);
             var command = (IExternalCommand)Create(_button.ClassName);
             var message = string.Empty;
-            var result = command.Execute(data, ref message, new ElementSet());
+            Result result;
+            try
+            {
+                result = command.Execute(data, ref message, new ElementSet());
+            }
+            catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+            {
+                // As the host does, a pick the user cancelled ends the command as cancelled.
+                result = Result.Cancelled;
+            }
+            catch (Exception e)
+            {
+                // As the host does, a command that throws has failed; its message is reported.
+                result = Result.Failed;
+                message = e.GetType().Name + ": " + e.Message;
+            }
+
             Console.WriteLine("[Command] " + _button.Name + ": " + result
                 + (string.IsNullOrEmpty(message) ? string.Empty : " (" + message + ")"));
         }

@@ -8,15 +8,12 @@ namespace Autodesk.Revit.UI
 {
     public class RevitCommandId
     {
-        private RevitCommandId(string name, int id)
+        private RevitCommandId(string name)
         {
             Name = name;
-            Id = id;
         }
 
         public string Name { get; }
-
-        public int Id { get; }
 
         public static RevitCommandId LookupCommandId(string name)
         {
@@ -27,16 +24,16 @@ namespace Autodesk.Revit.UI
 
             if (name.StartsWith("ID_", StringComparison.Ordinal))
             {
-                return new RevitCommandId(name, name.GetHashCode());
+                return new RevitCommandId(name);
             }
 
-            return FindButton(name) == null ? null : new RevitCommandId(name, name.GetHashCode());
+            return FindButton(name) == null ? null : new RevitCommandId(name);
         }
 
         public static RevitCommandId LookupPostableCommandId(PostableCommand postableCommand)
         {
             var name = "ID_" + postableCommand.ToString().ToUpperInvariant();
-            return new RevitCommandId(name, (int)postableCommand);
+            return new RevitCommandId(name);
         }
 
         /// <summary>Runs the command: an add-in's button runs its external command; the host's own have nothing to draw here.</summary>

@@ -12,7 +12,6 @@ namespace Autodesk.Revit.UI
         {
             _item = item;
             Name = data.Name;
-            _item.Name = data.Name;
             _item.AutomationName = data.Name;
             ToolTip = data.ToolTip;
             LongDescription = data.LongDescription;
@@ -31,12 +30,6 @@ namespace Autodesk.Revit.UI
         {
             get { return _item.IsVisible; }
             set { _item.IsVisible = value; }
-        }
-
-        public bool Enabled
-        {
-            get { return _item.IsEnabled; }
-            set { _item.IsEnabled = value; }
         }
 
         public string ToolTip
@@ -60,16 +53,12 @@ namespace Autodesk.Revit.UI
             set { _toolTipImage = value; }
         }
 
-        public ContextualHelp ContextualHelp { get; private set; }
+        /// <summary>The contextual help set (F1).</summary>
+        internal ContextualHelp ContextualHelp { get; private set; }
 
         public void SetContextualHelp(ContextualHelp contextualHelp)
         {
             ContextualHelp = contextualHelp;
-        }
-
-        public ContextualHelp GetContextualHelp()
-        {
-            return ContextualHelp;
         }
 
         private Autodesk.Windows.RibbonToolTip ToolTipOf()

@@ -21,12 +21,6 @@ namespace Autodesk.Revit.UI
 
         public string Name { get; }
 
-        public string Title
-        {
-            get { return Panel.Source.Title; }
-            set { Panel.Source.Title = value; }
-        }
-
         /// <summary>The tab the panel is on.</summary>
         public string TabName { get; }
 
@@ -34,12 +28,6 @@ namespace Autodesk.Revit.UI
         {
             get { return Panel.IsVisible; }
             set { Panel.IsVisible = value; }
-        }
-
-        public bool Enabled
-        {
-            get { return Panel.IsEnabled; }
-            set { Panel.IsEnabled = value; }
         }
 
         /// <summary>The number of separators added.</summary>

@@ -135,28 +135,28 @@ namespace Autodesk.Revit.UI
             }
 
             var args = new IdlingEventArgs();
-            Idling?.Invoke(this, args);
+            Autodesk.Revit.ApplicationServices.EventRaiser.Raise(Idling, this, args, nameof(Idling));
             return args;
         }
 
         public void RaiseApplicationClosing(ApplicationClosingEventArgs args)
         {
-            ApplicationClosing?.Invoke(this, args);
+            Autodesk.Revit.ApplicationServices.EventRaiser.Raise(ApplicationClosing, this, args, nameof(ApplicationClosing));
         }
 
         internal void RaiseViewActivating(ViewActivatingEventArgs args)
         {
-            ViewActivating?.Invoke(this, args);
+            Autodesk.Revit.ApplicationServices.EventRaiser.Raise(ViewActivating, this, args, nameof(ViewActivating));
         }
 
         internal void RaiseViewActivated(ViewActivatedEventArgs args)
         {
-            ViewActivated?.Invoke(this, args);
+            Autodesk.Revit.ApplicationServices.EventRaiser.Raise(ViewActivated, this, args, nameof(ViewActivated));
         }
 
         internal void RaiseDockableFrameVisibilityChanged(DockableFrameVisibilityChangedEventArgs args)
         {
-            DockableFrameVisibilityChanged?.Invoke(this, args);
+            Autodesk.Revit.ApplicationServices.EventRaiser.Raise(DockableFrameVisibilityChanged, this, args, nameof(DockableFrameVisibilityChanged));
         }
 
         internal void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider)

@@ -113,7 +113,7 @@ namespace Autodesk.Revit.UI
                 throw new Autodesk.Revit.Exceptions.ArgumentException("A tab named " + tabName + " already exists.");
             }
 
-            ComponentManager.Ribbon.Tabs.Add(new RibbonTab { Id = tabName, Name = tabName, Title = tabName });
+            ComponentManager.Ribbon.Tabs.Add(new RibbonTab { Id = tabName, Title = tabName });
             _tabs.Add(tabName);
         }
 

@@ -33,6 +33,7 @@ namespace ToolGood.Words
 
         /// <summary>
         /// The keywords that contain <paramref name="key"/>, or whose pinyin first letters do (case-insensitive).
+        /// <paramref name="allowPart"/> is taken for the caller's form; matching on first letters has no partial syllables.
         /// </summary>
         public List<string> SearchTexts(string key, bool allowPart = false)
         {

@@ -136,27 +136,27 @@ namespace Autodesk.Revit.ApplicationServices
 
         public void RaiseDocumentChanged(DocumentChangedEventArgs args)
         {
-            DocumentChanged?.Invoke(this, args);
+            EventRaiser.Raise(DocumentChanged, this, args, nameof(DocumentChanged));
         }
 
         public void RaiseDocumentCreated(DocumentCreatedEventArgs args)
         {
-            DocumentCreated?.Invoke(this, args);
+            EventRaiser.Raise(DocumentCreated, this, args, nameof(DocumentCreated));
         }
 
         public void RaiseDocumentOpened(DocumentOpenedEventArgs args)
         {
-            DocumentOpened?.Invoke(this, args);
+            EventRaiser.Raise(DocumentOpened, this, args, nameof(DocumentOpened));
         }
 
         public void RaiseDocumentClosing(DocumentClosingEventArgs args)
         {
-            DocumentClosing?.Invoke(this, args);
+            EventRaiser.Raise(DocumentClosing, this, args, nameof(DocumentClosing));
         }
 
         public void RaiseDocumentClosed(DocumentClosedEventArgs args)
         {
-            DocumentClosed?.Invoke(this, args);
+            EventRaiser.Raise(DocumentClosed, this, args, nameof(DocumentClosed));
         }
     }
 }

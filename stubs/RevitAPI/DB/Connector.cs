@@ -64,6 +64,9 @@ namespace Autodesk.Revit.DB
             {
                 if (curve == null)
                 {
+                    var old = coordinateSystem;
+                    MEPCurve.RecordUndo(Owner, () => SetCoordinateSystem(old));
+                    coordinateSystem = new Transform(coordinateSystem);
                     origin = value;
                     coordinateSystem.Origin = value;
                     Owner?.NotifyModified();
@@ -105,7 +108,7 @@ namespace Autodesk.Revit.DB
                 radius = radius,
                 width = width,
                 height = height,
-                Angle = Angle
+                angle = angle
             };
         }
 
@@ -114,6 +117,8 @@ namespace Autodesk.Revit.DB
         {
             if (curve == null)
             {
+                var old = coordinateSystem;
+                MEPCurve.RecordUndo(Owner, () => SetCoordinateSystem(old));
                 SetCoordinateSystem(transform.Multiply(coordinateSystem));
             }
         }
@@ -129,6 +134,8 @@ namespace Autodesk.Revit.DB
                 }
                 else
                 {
+                    var old = radius;
+                    MEPCurve.RecordUndo(Owner, () => radius = old);
                     radius = value;
                 }
             }
@@ -145,6 +152,8 @@ namespace Autodesk.Revit.DB
                 }
                 else
                 {
+                    var old = width;
+                    MEPCurve.RecordUndo(Owner, () => width = old);
                     width = value;
                 }
             }
@@ -161,13 +170,32 @@ namespace Autodesk.Revit.DB
                 }
                 else
                 {
+                    var old = height;
+                    MEPCurve.RecordUndo(Owner, () => height = old);
                     height = value;
                 }
             }
         }
 
-        // The angle of a fitting connector (the bend of an elbow, the turn of a branch), in radians.
-        public double Angle { get; set; }
+        private double angle;
+
+        // The angle of a fitting connector (the bend of an elbow, the turn of a branch), in radians; a curve's
+        // connector has none.
+        public double Angle
+        {
+            get => angle;
+            set
+            {
+                if (curve != null)
+                {
+                    throw new Autodesk.Revit.Exceptions.InvalidOperationException("Failed to set angle.");
+                }
+                var old = angle;
+                MEPCurve.RecordUndo(Owner, () => angle = old);
+                angle = value;
+                Owner?.NotifyModified();
+            }
+        }
 
         public bool IsConnected => refs.Any(r => r.IsValidObject);
 
@@ -188,10 +216,12 @@ namespace Autodesk.Revit.DB
             if (!refs.Contains(connector))
             {
                 refs.Add(connector);
+                MEPCurve.RecordUndo(Owner, () => refs.Remove(connector));
             }
             if (!connector.refs.Contains(this))
             {
                 connector.refs.Add(this);
+                MEPCurve.RecordUndo(Owner, () => connector.refs.Remove(this));
             }
         }
 
@@ -203,6 +233,11 @@ namespace Autodesk.Revit.DB
             }
             refs.Remove(connector);
             connector.refs.Remove(this);
+            MEPCurve.RecordUndo(Owner, () =>
+            {
+                refs.Add(connector);
+                connector.refs.Add(this);
+            });
         }
 
         internal void DisconnectAll()

@@ -275,6 +275,70 @@ namespace Autodesk.Revit.DB
             return CurveIntersector.General(this, curve, resultArray);
         }
 
+        public void ComputeClosestPoints(Curve otherCurve, bool withinThisCurveBounds, bool withinOtherCurveBounds,
+            bool returnAllCriticalPoints, out IList<ClosestPointsPairBetweenTwoCurves> resultList)
+        {
+            var c1 = Clone();
+            var c2 = otherCurve.Clone();
+            if (!withinThisCurveBounds && c1.Bound)
+            {
+                c1.MakeUnbound();
+            }
+            if (!withinOtherCurveBounds && c2.Bound)
+            {
+                c2.MakeUnbound();
+            }
+            double s;
+            double t;
+            if (c1 is Line l1 && c2 is Line l2)
+            {
+                CurveIntersector.LineClosest(l1, l2, out s, out t);
+            }
+            else
+            {
+                // Start from the best sample of the one curve projected on the other, then alternate projections.
+                var first = c1.Bound || c1.IsCyclic ? c1 : c2;
+                var second = ReferenceEquals(first, c1) ? c2 : c1;
+                first.GetDomain(out var a, out var b);
+                var best = double.MaxValue;
+                double u = a;
+                double v = 0;
+                const int n = 128;
+                for (var i = 0; i <= n; i++)
+                {
+                    var x = a + (b - a) * i / n;
+                    var pr = second.Project(first.RawPoint(x));
+                    if (pr.Distance < best)
+                    {
+                        best = pr.Distance;
+                        u = x;
+                        v = pr.Parameter;
+                    }
+                }
+                for (var k = 0; k < 50; k++)
+                {
+                    var pu = first.Project(second.RawPoint(v));
+                    u = pu.Parameter;
+                    v = second.Project(first.RawPoint(u)).Parameter;
+                }
+                s = ReferenceEquals(first, c1) ? u : v;
+                t = ReferenceEquals(first, c1) ? v : u;
+            }
+            var p1 = c1.RawPoint(s);
+            var p2 = c2.RawPoint(t);
+            resultList = new List<ClosestPointsPairBetweenTwoCurves>
+            {
+                new ClosestPointsPairBetweenTwoCurves
+                {
+                    XYZPointOnFirstCurve = p1,
+                    XYZPointOnSecondCurve = p2,
+                    ParameterOnFirstCurve = s,
+                    ParameterOnSecondCurve = t,
+                    Distance = p1.DistanceTo(p2),
+                },
+            };
+        }
+
         public virtual IList<XYZ> Tessellate()
         {
             GetDomain(out var a, out var b);

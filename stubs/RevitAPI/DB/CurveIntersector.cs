@@ -114,6 +114,42 @@ namespace Autodesk.Revit.DB
             return SetComparisonResult.Overlap;
         }
 
+        /// <summary>Parameters of the closest points of two lines, each kept within its bounds if bound.</summary>
+        public static void LineClosest(Line l1, Line l2, out double s, out double t)
+        {
+            var d1 = l1.Direction;
+            var d2 = l2.Direction;
+            var w = l1.RawPoint(0) - l2.RawPoint(0);
+            var b = d1.DotProduct(d2);
+            var d = d1.DotProduct(w);
+            var e = d2.DotProduct(w);
+            var denom = 1 - b * b;
+            if (denom < 1e-12)
+            {
+                // Parallel: any pair will do; take the middle of the overlap seen from l1.
+                s = l1.Bound ? (l1.T0 + l1.T1) / 2 : 0;
+                t = l2.Project(l1.RawPoint(s)).Parameter;
+                s = l1.Project(l2.RawPoint(t)).Parameter;
+                return;
+            }
+            s = (b * e - d) / denom;
+            t = (e - b * d) / denom;
+            for (var k = 0; k < 3; k++)
+            {
+                // Clamp one, re-solve the other, until both lie within their bounds.
+                if (l1.Bound && (s < l1.T0 || s > l1.T1))
+                {
+                    s = System.Math.Max(l1.T0, System.Math.Min(l1.T1, s));
+                    t = l2.Project(l1.RawPoint(s)).Parameter;
+                }
+                if (l2.Bound && (t < l2.T0 || t > l2.T1))
+                {
+                    t = System.Math.Max(l2.T0, System.Math.Min(l2.T1, t));
+                    s = l1.Project(l2.RawPoint(t)).Parameter;
+                }
+            }
+        }
+
         public static SetComparisonResult LineArc(Line line, Arc arc, IntersectionResultArray results, bool arcIsThis)
         {
             var list = new List<IntersectionResult>();

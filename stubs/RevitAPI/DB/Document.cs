@@ -15,14 +15,21 @@ namespace Autodesk.Revit.DB
         private string title;
         private bool closed;
 
-        public Document()
+        internal Document()
             : this(string.Empty)
         {
         }
 
-        public Document(string pathName)
+        internal Document(string pathName)
         {
             PathName = pathName ?? string.Empty;
+            // What every project holds from the start: its information and the default view types.
+            var information = new ProjectInfo { Name = "Project Name" };
+            AddElement(information);
+            information.Category = GetCategory(BuiltInCategory.OST_ProjectInformation);
+            AddElement(new ViewFamilyType(ViewFamily.ThreeDimensional) { Name = "3D View" });
+            AddElement(new ViewFamilyType(ViewFamily.FloorPlan) { Name = "Floor Plan" });
+            AddElement(new ViewFamilyType(ViewFamily.Section) { Name = "Building Section" });
         }
 
         public string PathName { get; internal set; }
@@ -179,9 +186,8 @@ namespace Autodesk.Revit.DB
             return GetElement(reference.ElementId);
         }
 
-        /// <summary>Loads a family file: a family named after the file, with one symbol of that name. The
-        /// stand-in reads no family content, so the family is a generic model. False when the file is missing
-        /// or a family of that name is already loaded.</summary>
+        /// <summary>Loads a family file (see <see cref="FamilyFile"/>): a family named after the file with all
+        /// its types. False when the file is missing or a family of that name is already loaded.</summary>
         public bool LoadFamily(string filename, out Family family)
         {
             family = null;
@@ -190,13 +196,17 @@ namespace Autodesk.Revit.DB
             {
                 return false;
             }
-            family = AddFamily(name);
-            AddSymbol(family, name);
+            FamilyFile file = FamilyFile.Read(filename);
+            family = AddFamily(name, file.Category);
+            foreach (var type in file.Types)
+            {
+                AddSymbol(family, type.Key, type.Value);
+            }
             return true;
         }
 
-        /// <summary>Loads one symbol of a family file (the family too when it is not loaded yet). False when
-        /// the file is missing or the family already has a symbol of that name.</summary>
+        /// <summary>Loads one type of a family file (the family too when it is not loaded yet). False when
+        /// the file is missing, has no such type, or the family already has it.</summary>
         public bool LoadFamilySymbol(string filename, string name, out FamilySymbol symbol)
         {
             symbol = null;
@@ -205,12 +215,18 @@ namespace Autodesk.Revit.DB
             {
                 return false;
             }
-            Family family = FindFamily(familyName) ?? AddFamily(familyName);
-            if (elements.Values.OfType<FamilySymbol>().Any(s => s.FamilyId == family.Id && s.Name == name))
+            FamilyFile file = FamilyFile.Read(filename);
+            var type = file.Types.FirstOrDefault(t => t.Key == name);
+            if (type.Key == null)
             {
                 return false;
             }
-            symbol = AddSymbol(family, name);
+            Family family = FindFamily(familyName);
+            if (family != null && elements.Values.OfType<FamilySymbol>().Any(s => s.FamilyId == family.Id && s.Name == name))
+            {
+                return false;
+            }
+            symbol = AddSymbol(family ?? AddFamily(familyName, file.Category), name, type.Value);
             return true;
         }
 
@@ -219,19 +235,23 @@ namespace Autodesk.Revit.DB
             return elements.Values.OfType<Family>().FirstOrDefault(f => f.Name == name);
         }
 
-        private Family AddFamily(string name)
+        private Family AddFamily(string name, BuiltInCategory category)
         {
             var family = new Family { Name = name };
             AddElement(family);
-            family.Category = GetCategory(BuiltInCategory.OST_GenericModel);
+            family.Category = GetCategory(category);
             return family;
         }
 
-        private FamilySymbol AddSymbol(Family family, string name)
+        private FamilySymbol AddSymbol(Family family, string name, IEnumerable<Tuple<string, StorageType, object>> parameters)
         {
             var symbol = new FamilySymbol { Name = name, FamilyId = family.Id };
             AddElement(symbol);
             symbol.Category = family.Category;
+            foreach (var parameter in parameters)
+            {
+                symbol.AddParameter(new Parameter(new InternalDefinition(parameter.Item1, ParameterType.Invalid), parameter.Item2, parameter.Item3));
+            }
             return symbol;
         }
 

@@ -119,8 +119,16 @@ namespace Autodesk.Revit.DB
         /// <summary>The element's extent in model coordinates, or null when it has none.</summary>
         internal virtual BoundingBoxXYZ GetBoundingBox()
         {
-            return Extent == null ? null : new BoundingBoxXYZ { Min = Extent.Min, Max = Extent.Max };
+            if (Extent != null)
+            {
+                return new BoundingBoxXYZ { Min = Extent.Min, Max = Extent.Max };
+            }
+            return Shape?.GetBoundingBox();
         }
+
+        /// <summary>The solid that the model gives an element of a shape of its own (slabs, ...), in model
+        /// coordinates; moved with the element.</summary>
+        internal Solid Shape { get; set; }
 
         /// <summary>The element's geometry: its solids (null when it has none), their faces referring to the
         /// element when references are asked for.</summary>
@@ -166,6 +174,10 @@ namespace Autodesk.Revit.DB
         /// shape of their own (curves with a section, instances of a symbol) give theirs.</summary>
         internal virtual IList<Solid> GetSolids()
         {
+            if (Shape != null)
+            {
+                return new List<Solid> { Shape };
+            }
             BoundingBoxXYZ box = GetBoundingBox();
             Solid solid = box == null ? null : BoxSolid(box.Min, box.Max);
             return solid == null ? new List<Solid>() : new List<Solid> { solid };
@@ -310,6 +322,10 @@ namespace Autodesk.Revit.DB
             if (Extent != null)
             {
                 Extent = BoxOf(Extent, transform);
+            }
+            if (Shape != null)
+            {
+                Shape = SolidUtils.CreateTransformed(Shape, transform);
             }
             NotifyModified();
         }

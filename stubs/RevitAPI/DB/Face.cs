@@ -59,15 +59,58 @@ namespace Autodesk.Revit.DB
                     foreach (var loop in BoundaryLoops())
                     {
                         var array = new EdgeArray();
-                        for (var i = 0; i < loop.Count; i++)
+                        foreach (var edge in MergeTessellated(loop))
                         {
-                            array.Append(new Edge(loop[i], loop[(i + 1) % loop.Count]));
+                            array.Append(new Edge(edge));
                         }
                         edgeLoops.Append(array);
                     }
                 }
                 return edgeLoops;
             }
+        }
+
+        /// <summary>
+        /// Splits a boundary loop into edges: runs of short turns (at most the 5 degrees of the stand-in's
+        /// arc tessellation) are one edge, a whole circle two.
+        /// </summary>
+        private static List<List<XYZ>> MergeTessellated(List<XYZ> loop)
+        {
+            var n = loop.Count;
+            bool Smooth(int i)
+            {
+                var a = loop[(i - 1 + n) % n];
+                var b = loop[i];
+                var c = loop[(i + 1) % n];
+                return (b - a).AngleTo(c - b) < 5.5 * Math.PI / 180;
+            }
+            var corners = Enumerable.Range(0, n).Where(i => !Smooth(i)).ToList();
+            if (corners.Count == 0)
+            {
+                corners = new List<int> { 0, n / 2 };
+            }
+            else if (corners.Count == 1)
+            {
+                corners.Add((corners[0] + n / 2) % n);
+                corners.Sort();
+            }
+            var edges = new List<List<XYZ>>();
+            for (var k = 0; k < corners.Count; k++)
+            {
+                var from = corners[k];
+                var to = corners[(k + 1) % corners.Count];
+                var edge = new List<XYZ>();
+                for (var i = from; ; i = (i + 1) % n)
+                {
+                    edge.Add(loop[i]);
+                    if (i == to && edge.Count > 1)
+                    {
+                        break;
+                    }
+                }
+                edges.Add(edge);
+            }
+            return edges;
         }
 
         /// <summary>The polygon edges that no other polygon of the face shares, chained into loops.</summary>
@@ -112,6 +155,16 @@ namespace Autodesk.Revit.DB
                 }
             }
             return PolyMath.Chain(keep);
+        }
+
+        public BoundingBoxUV GetBoundingBox()
+        {
+            var uvs = Polys.SelectMany(p => p).Select(UVOf).ToList();
+            if (uvs.Count == 0)
+            {
+                return new BoundingBoxUV();
+            }
+            return new BoundingBoxUV(uvs.Min(u => u.U), uvs.Min(u => u.V), uvs.Max(u => u.U), uvs.Max(u => u.V));
         }
 
         public Mesh Triangulate() => Triangulate(0.5);

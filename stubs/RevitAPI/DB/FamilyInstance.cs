@@ -1,6 +1,7 @@
 // Stand-in for the host's Autodesk.Revit.DB.FamilyInstance (RevitAPI): a placed family symbol, with its
 // placement (origin and axes), host and level.
 using System;
+using System.Linq;
 using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
@@ -94,6 +95,18 @@ namespace Autodesk.Revit.DB
             document.AddElement(instance);
             instance.Category = symbol.Category ?? symbol.Family?.Category;
             instance.AddInstanceParameters();
+            // The family's own parameters, read from its file, are given to each instance with the type's values.
+            foreach (Parameter parameter in symbol.ParameterList.ToList())
+            {
+                if (parameter.Definition is InternalDefinition d && d.BuiltInParameter == BuiltInParameter.INVALID)
+                {
+                    Parameter own = parameter.CopyStored();
+                    if (own != null)
+                    {
+                        instance.AddParameter(own);
+                    }
+                }
+            }
             return instance;
         }
 
@@ -136,7 +149,7 @@ namespace Autodesk.Revit.DB
         internal override BoundingBoxXYZ GetBoundingBox()
         {
             BoundingBoxXYZ local = Symbol?.LocalBox;
-            return local == null ? null : BoxOf(local, placement);
+            return local == null ? base.GetBoundingBox() : BoxOf(local, placement);
         }
     }
 }

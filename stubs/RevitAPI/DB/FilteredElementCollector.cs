@@ -28,8 +28,7 @@ namespace Autodesk.Revit.DB
             {
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The id is not a view of the document.");
             }
-            source = document.Elements.Where(e => !(e is ElementType) && !(e is View) && e.Category != null
-                && (e.OwnerViewId == ElementId.InvalidElementId || e.OwnerViewId == viewId) && !view.IsElementHidden(e.Id));
+            source = document.Elements.Where(view.Shows);
             filtered = true;
         }
 

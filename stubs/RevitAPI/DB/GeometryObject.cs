@@ -16,6 +16,16 @@ namespace Autodesk.Revit.DB
 
         public bool IsElementGeometry { get; internal set; }
 
-        public Visibility Visibility { get; internal set; } = Visibility.Visible;
+        // The host's enum is not declared as Autodesk.Revit.DB.Visibility here: that name would clash with
+        // System.Windows.Visibility in the project's WPF code that imports both namespaces.
+        public VisibilityType Visibility { get; internal set; } = VisibilityType.Visible;
+
+        public enum VisibilityType
+        {
+            Invisible = 0,
+            Visible = 1,
+            Hidden = 2,
+            Unknown = 3,
+        }
     }
 }

@@ -24,6 +24,8 @@ namespace Autodesk.Revit.DB
                 {
                     throw new Autodesk.Revit.Exceptions.ArgumentOutOfRangeException(nameof(value));
                 }
+                var old = thickness;
+                RecordUndo(this, () => thickness = old);
                 thickness = value;
                 Touch();
             }

@@ -15,6 +15,8 @@ namespace Autodesk.Revit.DB
             get { return curve; }
             set
             {
+                var old = curve;
+                MEPCurve.RecordUndo(Owner, () => curve = old);
                 curve = value ?? throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(value));
                 Owner?.NotifyModified();
             }
@@ -27,6 +29,8 @@ namespace Autodesk.Revit.DB
 
         internal override void TransformBy(Transform transform)
         {
+            var old = curve;
+            MEPCurve.RecordUndo(Owner, () => curve = old);
             curve = curve.CreateTransformed(transform);
         }
     }

@@ -25,6 +25,8 @@ namespace Autodesk.Revit.DB
             get => diameter;
             set
             {
+                var old = diameter;
+                RecordUndo(this, () => diameter = old);
                 diameter = value;
                 Touch();
             }
@@ -35,6 +37,8 @@ namespace Autodesk.Revit.DB
             get => width;
             set
             {
+                var old = width;
+                RecordUndo(this, () => width = old);
                 width = value;
                 Touch();
             }
@@ -45,6 +49,8 @@ namespace Autodesk.Revit.DB
             get => height;
             set
             {
+                var old = height;
+                RecordUndo(this, () => height = old);
                 height = value;
                 Touch();
             }
@@ -55,6 +61,8 @@ namespace Autodesk.Revit.DB
             get => LevelId == ElementId.InvalidElementId ? null : Document?.GetElement(LevelId) as Level;
             set
             {
+                var old = LevelId;
+                RecordUndo(this, () => LevelId = old);
                 LevelId = value?.Id ?? ElementId.InvalidElementId;
                 Touch();
             }
@@ -85,6 +93,8 @@ namespace Autodesk.Revit.DB
             AddParameter(BuiltInParameter.CURVE_ELEM_LENGTH, StorageType.Double, () => LineOf().Length, null);
             AddParameter(BuiltInParameter.RBS_START_LEVEL_PARAM, StorageType.ElementId, () => LevelId, v =>
             {
+                var old = LevelId;
+                RecordUndo(this, () => LevelId = old);
                 LevelId = (ElementId)v;
                 Touch();
             });
@@ -139,6 +149,11 @@ namespace Autodesk.Revit.DB
             {
                 copy.ConnectorManager.All[1].ConnectTo(c);
             }
+            foreach (var cover in Document.Elements.OfType<InsulationLiningBase>().Where(e => e.HostElementId == Id).ToList())
+            {
+                InsulationLiningBase.Create((InsulationLiningBase)Activator.CreateInstance(cover.GetType(), true), Document, copy.Id,
+                    cover.GetTypeId(), cover.Thickness, (BuiltInCategory)cover.Category.Id.IntegerValue);
+            }
             return copy.Id;
         }
 
@@ -176,6 +191,8 @@ namespace Autodesk.Revit.DB
             {
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The id is not a " + typeof(TSystemType).Name + ".");
             }
+            var old = SystemId;
+            RecordUndo(this, () => SystemId = old);
             SystemId = MEPSystem.Of(Document, systemTypeId).Id;
             Touch();
         }
@@ -334,6 +351,8 @@ namespace Autodesk.Revit.DB
             base.ApplyTransform(transform);
             if (oldUp != null)
             {
+                var old = up;
+                RecordUndo(this, () => up = old);
                 up = transform.OfVector(oldUp);
             }
         }
@@ -347,6 +366,15 @@ namespace Autodesk.Revit.DB
         internal void Touch()
         {
             NotifyModified();
+        }
+
+        /// <summary>Records, in the document's open transaction, how to put back an element's state.</summary>
+        internal static void RecordUndo(Element element, Action undo)
+        {
+            if (element?.Document != null && element.Document.Contains(element))
+            {
+                element.Document.OpenTransaction?.RecordUndo(undo);
+            }
         }
     }
 }

@@ -80,7 +80,7 @@ namespace Autodesk.Revit.DB
             curve.ConnectorManager.Add(onCurve);
             toMain.ConnectTo(onCurve);
             toBranch.ConnectTo(connector);
-            return fitting;
+            return WithExtent(fitting);
         }
 
         /// <summary>The point where the lines of two connectors' curves meet (the middle of their closest points).</summary>
@@ -163,7 +163,7 @@ namespace Autodesk.Revit.DB
                 CopySize(c, mine);
                 mine.ConnectTo(c);
             }
-            return fitting;
+            return WithExtent(fitting);
         }
 
         /// <summary>The fitting that the curve's type puts in for a part type.</summary>
@@ -211,6 +211,28 @@ namespace Autodesk.Revit.DB
             var system = (first.Owner as MEPCurve)?.MEPSystem;
             fitting.AddParameter(BuiltInParameter.RBS_DUCT_PIPE_SYSTEM_TYPE_PARAM, StorageType.ElementId,
                 system?.GetTypeId() ?? ElementId.InvalidElementId, true);
+            return fitting;
+        }
+
+        /// <summary>Gives a new fitting the extent of its connectors' ends (it has no geometry of its own).</summary>
+        private static FamilyInstance WithExtent(FamilyInstance fitting)
+        {
+            var points = new List<XYZ>();
+            foreach (var c in fitting.MEPModel.ConnectorManager.All)
+            {
+                var f = c.CoordinateSystem;
+                var a = f.BasisX * (c.Shape == ConnectorProfileType.Round ? c.Radius : c.Width / 2);
+                var b = f.BasisY * (c.Shape == ConnectorProfileType.Round ? c.Radius : c.Height / 2);
+                points.AddRange(new[] { f.Origin - a - b, f.Origin + a - b, f.Origin + a + b, f.Origin - a + b });
+            }
+            if (points.Count > 0)
+            {
+                fitting.Extent = new BoundingBoxXYZ
+                {
+                    Min = new XYZ(points.Min(p => p.X), points.Min(p => p.Y), points.Min(p => p.Z)),
+                    Max = new XYZ(points.Max(p => p.X), points.Max(p => p.Y), points.Max(p => p.Z))
+                };
+            }
             return fitting;
         }
 

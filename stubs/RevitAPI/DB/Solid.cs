@@ -41,8 +41,7 @@ namespace Autodesk.Revit.DB
                     {
                         foreach (Edge edge in loop)
                         {
-                            if (seen.Any(e => (e.Start.DistanceTo(edge.Start) < 1e-7 && e.End.DistanceTo(edge.End) < 1e-7)
-                                || (e.Start.DistanceTo(edge.End) < 1e-7 && e.End.DistanceTo(edge.Start) < 1e-7)))
+                            if (seen.Any(e => e.SameAs(edge)))
                             {
                                 continue;
                             }

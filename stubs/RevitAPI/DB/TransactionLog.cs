@@ -1,5 +1,6 @@
 // Part of the stand-in for the host's transactions (RevitAPI): what an open transaction, sub-transaction or
 // transaction group changed in the document, so that a roll-back can undo it. Not a host type.
+using System;
 using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
@@ -8,6 +9,7 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<KeyValuePair<bool, Element>> changes = new List<KeyValuePair<bool, Element>>();
         private readonly HashSet<ElementId> modified = new HashSet<ElementId>();
+        private readonly List<Action> undos = new List<Action>();
 
         internal TransactionLog(Document document, TransactionLog parent)
         {
@@ -84,6 +86,12 @@ namespace Autodesk.Revit.DB
             modified.Add(id);
         }
 
+        /// <summary>Records how to put back a state that an element held before a change (run on roll-back).</summary>
+        internal void RecordUndo(Action undo)
+        {
+            undos.Add(undo);
+        }
+
         /// <summary>Hands the changes on to the enclosing log, when there is one.</summary>
         internal void MergeIntoParent()
         {
@@ -91,12 +99,18 @@ namespace Autodesk.Revit.DB
             {
                 Parent.changes.AddRange(changes);
                 Parent.modified.UnionWith(modified);
+                Parent.undos.AddRange(undos);
             }
         }
 
         /// <summary>Undoes the additions and deletions, the last first.</summary>
         internal void Undo()
         {
+            for (int i = undos.Count - 1; i >= 0; i--)
+            {
+                undos[i]();
+            }
+            undos.Clear();
             for (int i = changes.Count - 1; i >= 0; i--)
             {
                 if (changes[i].Key)

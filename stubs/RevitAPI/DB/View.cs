@@ -22,6 +22,20 @@ namespace Autodesk.Revit.DB
             CropBox = new BoundingBoxXYZ { Min = new XYZ(-100, -100, -100), Max = new XYZ(100, 100, 100) };
         }
 
+        /// <summary>A view's name is unique among the document's views.</summary>
+        public override string Name
+        {
+            get { return base.Name; }
+            set
+            {
+                if (Document != null && value != base.Name && Document.Elements.OfType<View>().Any(v => v != this && v.Name == value))
+                {
+                    throw new Autodesk.Revit.Exceptions.ArgumentException("The name is already used by another view.");
+                }
+                base.Name = value;
+            }
+        }
+
         public ViewType ViewType { get; internal set; }
 
         public bool IsTemplate { get; internal set; }
@@ -158,6 +172,14 @@ namespace Autodesk.Revit.DB
             {
                 isolated = null;
             }
+        }
+
+        /// <summary>Whether the element is shown in the view: a model element or one of the view's own, not a
+        /// type or a view, and not hidden.</summary>
+        internal bool Shows(Element element)
+        {
+            return element.Document == Document && !(element is ElementType) && !(element is View) && element.Category != null
+                && (element.OwnerViewId == ElementId.InvalidElementId || element.OwnerViewId == Id) && !IsElementHidden(element.Id);
         }
 
         /// <summary>Whether the element is hidden in the view (left out of a temporary isolation).</summary>

@@ -1,11 +1,12 @@
 // Stand-in for the host's Autodesk.Revit.UI.Selection.Selection (RevitAPIUI): no screen here, so
 // each pick answers from Picks, a queue that the host or a test fills beforehand (a Reference for
-// PickObject, an IList<Reference> for PickObjects, an XYZ for PickPoint); when none is left the
-// pick is cancelled as the user's Esc would, with OperationCanceledException.
+// PickObject, a Reference or an IList<Reference> for PickObjects, an XYZ for PickPoint); when
+// none is left the pick is cancelled as the user's Esc would, with OperationCanceledException.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.Exceptions;
+using OperationCanceledException = Autodesk.Revit.Exceptions.OperationCanceledException;
 
 namespace Autodesk.Revit.UI.Selection
 {
@@ -92,14 +93,15 @@ namespace Autodesk.Revit.UI.Selection
             IList<Reference> pPreSelected)
         {
             Prompts.Add(statusPrompt);
-            var picked = Next<IEnumerable<Reference>>();
+            var picked = NextAnswer(a => a is Reference || a is IEnumerable<Reference>);
+            var references = picked as IEnumerable<Reference> ?? new[] { (Reference)picked };
             var result = new List<Reference>();
             if (pPreSelected != null)
             {
                 result.AddRange(pPreSelected);
             }
 
-            result.AddRange(picked.Where(r => Allows(objectType, selectionFilter, r)));
+            result.AddRange(references.Where(r => Allows(objectType, selectionFilter, r)));
             return result;
         }
 
@@ -126,9 +128,16 @@ namespace Autodesk.Revit.UI.Selection
 
         private T Next<T>() where T : class
         {
+            return (T)NextAnswer(a => a is T);
+        }
+
+        /// <summary>The next answer of the kind asked (answers of another kind are passed over).</summary>
+        private object NextAnswer(Func<object, bool> isOfKind)
+        {
             while (Picks.Count > 0)
             {
-                if (Picks.Dequeue() is T answer)
+                var answer = Picks.Dequeue();
+                if (isOfKind(answer))
                 {
                     return answer;
                 }

@@ -10,7 +10,7 @@ namespace UIFrameworkServices
         public static bool CanExecute(string commandId)
         {
             var button = Find(commandId);
-            return button?.CommandHandler != null && button.IsEnabled && button.CommandHandler.CanExecute(button);
+            return button?.CommandHandler != null && button.CommandHandler.CanExecute(button);
         }
 
         public static void executeExternalCommand(string commandId)

@@ -40,7 +40,9 @@ namespace Autodesk.Revit.DB
             var camera = view.IsPerspective ? new CameraInfo(view.Origin.GetLength()) : null;
             if (_context.OnViewBegin(new ViewNode(view.Id, camera)) == RenderNodeAction.Proceed)
             {
-                var ids = new FilteredElementCollector(_document, view.Id).ToElementIds().ToList();
+                // The elements drawn in the view: those visible there that have geometry.
+                var ids = new FilteredElementCollector(_document, view.Id)
+                    .Where(e => e.get_BoundingBox(view) != null).Select(e => e.Id).ToList();
                 foreach (var id in ids)
                 {
                     if (_context.IsCanceled())
@@ -64,8 +66,8 @@ namespace Autodesk.Revit.DB
                 var node = new LinkNode(link.GetTypeId(), linked, link.GetTransform());
                 if (_context.OnLinkBegin(node) == RenderNodeAction.Proceed)
                 {
-                    var ids = new FilteredElementCollector(linked).WhereElementIsNotElementType().ToElementIds()
-                        .Where(i => !(linked.GetElement(i) is View) && linked.GetElement(i).Category != null).ToList();
+                    var ids = new FilteredElementCollector(linked).WhereElementIsNotElementType()
+                        .Where(e => !(e is View) && e.Category != null && e.get_BoundingBox(null) != null).Select(e => e.Id).ToList();
                     foreach (var linkedId in ids)
                     {
                         if (_context.IsCanceled())

@@ -13,7 +13,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
 
         /// <summary>An invalid entity: one of no schema.</summary>
-        public Entity()
+        internal Entity()
         {
         }
 
@@ -22,7 +22,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             Schema = schema ?? throw new ArgumentNullException(nameof(schema));
         }
 
-        public Schema Schema { get; }
+        internal Schema Schema { get; }
 
         public bool IsValid()
         {

@@ -13,12 +13,12 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             Documentation = documentation;
         }
 
-        public Schema Schema { get; }
+        internal Schema Schema { get; }
 
-        public string FieldName { get; }
+        internal string FieldName { get; }
 
-        public Type ValueType { get; }
+        internal Type ValueType { get; }
 
-        public string Documentation { get; }
+        internal string Documentation { get; }
     }
 }

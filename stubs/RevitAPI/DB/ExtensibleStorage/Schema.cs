@@ -24,19 +24,19 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             WriteAccessLevel = writeAccessLevel;
         }
 
-        public Guid GUID { get; }
+        internal Guid GUID { get; }
 
-        public string SchemaName { get; }
+        internal string SchemaName { get; }
 
-        public string VendorId { get; }
+        internal string VendorId { get; }
 
-        public string Documentation { get; }
+        internal string Documentation { get; }
 
-        public Guid ApplicationGUID { get; }
+        internal Guid ApplicationGUID { get; }
 
-        public AccessLevel ReadAccessLevel { get; }
+        internal AccessLevel ReadAccessLevel { get; }
 
-        public AccessLevel WriteAccessLevel { get; }
+        internal AccessLevel WriteAccessLevel { get; }
 
         public static Schema Lookup(Guid guid)
         {
@@ -46,7 +46,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             }
         }
 
-        public Field GetField(string fieldName)
+        internal Field GetField(string fieldName)
         {
             return _fields.FirstOrDefault(f => f.FieldName == fieldName);
         }
