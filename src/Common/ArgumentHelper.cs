@@ -18,6 +18,17 @@ namespace Common
                 throw new ArgumentNullException(argName);
         }
 
+        /// <summary>
+        /// With assertItems, every item must be non-null as well.
+        /// </summary>
+        [DebuggerStepThrough]
+        public static void AssertNotNull<T>(IEnumerable<T> arg, string argName, bool assertItems)
+        {
+            AssertNotNull(arg, argName);
+            if (assertItems && arg.Any(x => x == null))
+                throw ExceptionHelper.CollectionItemNull(argName);
+        }
+
         [DebuggerStepThrough]
         public static void AssertNotNullOrEmpty(string arg, string argName)
         {
@@ -73,6 +84,12 @@ namespace Common
         public static void AssertNotNull<T>(this T arg, string argName = null)
         {
             ArgumentHelper.AssertNotNull(arg, argName);
+        }
+
+        [DebuggerStepThrough]
+        public static void AssertNotNull<T>(this IEnumerable<T> arg, string argName, bool assertItems)
+        {
+            ArgumentHelper.AssertNotNull(arg, argName, assertItems);
         }
 
         /// <summary>

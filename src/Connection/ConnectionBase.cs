@@ -4,9 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Common;
-using Common.Accelerator;
 using RevitCommon;
-using RevitCommon.Exceptions;
 using Wintellect.PowerCollections;
 
 namespace Connection

@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Common;
 using RevitCommon;
-using RevitCommon.Obsolete;
 using System.Collections.Generic;
 using System.Linq;
 using Wintellect.PowerCollections;

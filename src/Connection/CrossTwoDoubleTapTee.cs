@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using RevitCommon;
-using RevitCommon.Obsolete;
 using System;
 using System.Collections.Generic;
 using Wintellect.PowerCollections;

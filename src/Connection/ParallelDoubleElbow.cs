@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using JetBrains.Annotations;
 using RevitCommon;
-using RevitCommon.Extensions;
 
 namespace Connection
 {

@@ -6,7 +6,6 @@ using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.Exceptions;
 using JetBrains.Annotations;
 using RevitCommon;
-using RevitCommon.Extensions;
 
 namespace Connection
 {

@@ -7,7 +7,6 @@ using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.Exceptions;
 using JetBrains.Annotations;
 using RevitCommon;
-using RevitCommon.Extensions;
 using InvalidOperationException = Autodesk.Revit.Exceptions.InvalidOperationException;
 
 namespace Connection

@@ -4,7 +4,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Wintellect.PowerCollections;
 using RevitCommon;
-using RevitCommon.Extension;
 using System.Runtime.CompilerServices;
 
 namespace Connection

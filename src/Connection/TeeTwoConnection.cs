@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using Wintellect.PowerCollections;
 using RevitCommon;
-using RevitCommon.Extension;
 using System.Runtime.CompilerServices;
 
 namespace Connection

@@ -107,7 +107,7 @@ namespace Detection
 
         protected override DetectOneBase Spawn(Element elem, IRuleRecord record)
         {
-            return new CollisionDetectOne(elem, Detect, record);
+            return new CollisionDetectOne((ElemWrap)elem, Detect, record);
         }
     }
 }

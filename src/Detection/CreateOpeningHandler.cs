@@ -140,7 +140,8 @@ namespace Detection
             doc.Regenerate();
 
             OpeningBody openingBody = new OpeningBody(doc, opening.Id,
-                openingResultRecord.ElemWrap1, openingResultRecord.ElemWrap2);
+                openingResultRecord.ElemWrap1?.LinkInstanceWrap?.UniqueId, openingResultRecord.ElemWrap1?.UniqueId,
+                openingResultRecord.ElemWrap2?.LinkInstanceWrap?.UniqueId, openingResultRecord.ElemWrap2?.UniqueId);
             openingBody.Insulation = openingData.Insulation;
             openingBody.Orthogonal = openingData.Orthogonal;
 

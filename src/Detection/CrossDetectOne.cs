@@ -132,7 +132,7 @@ namespace Detection
 
         protected override DetectOneBase Spawn(Element elem, IRuleRecord record)
         {
-            return new CrossDetectOne(elem, Detect, record);
+            return new CrossDetectOne((ElemWrap)elem, Detect, record);
         }
     }
 }

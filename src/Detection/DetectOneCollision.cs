@@ -145,7 +145,7 @@ namespace Detection
 
         protected override DetectOneBase Spawn(Element elem, IRuleRecord record)
         {
-            return new DetectOneCollision(elem, Detect, record);
+            return new DetectOneCollision((ElemWrap)elem, Detect, record);
         }
     }
 }

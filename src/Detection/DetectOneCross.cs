@@ -119,7 +119,7 @@ namespace Detection
 
         protected override DetectOneBase Spawn(Element elem, IRuleRecord record)
         {
-            return new DetectOneCross(elem, Detect, record);
+            return new DetectOneCross((ElemWrap)elem, Detect, record);
         }
     }
 }

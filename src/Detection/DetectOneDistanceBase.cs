@@ -49,7 +49,7 @@ namespace Detection
             var mepCurve = Elem.Elem as MEPCurve;
             // The clearance box is grown by Distance and sized to the outer or inner size of the
             // run, depending on whether the rule counts insulation.
-            var solid = mepCurve.GetRegularRectSolid(Distance, RuleInsulation() ? SizeType.Outer : SizeType.Inner);
+            var solid = mepCurve.GetRegularRectSolid(Distance, RuleInsulation() ? SizeType.Outside : SizeType.Inside);
 
             // A solid from a linked model is in the link's coordinates; it is moved into host
             // coordinates so the filter tests against host elements.
@@ -90,7 +90,7 @@ namespace Detection
             ICollider result = null;
             var info = GetThisColliderInfo();
             // A collider of type None is never cached, and then null is returned.
-            if (info.ColliderType != ColliderInfo.Type.None && !ColliderCache.TryGetCollider(info, out result))
+            if (info.ColliderType != ColliderType.None && !ColliderCache.TryGetCollider(info, out result))
             {
                 result = Elem.GetCollider(Distance, RuleInsulation());
                 ColliderCache.AddCollider(info, result);

@@ -269,7 +269,7 @@ namespace Detection
                 var lookupTable = LookupTableManager.GetTable(type);
                 // When Diameter is NaN, diff becomes NaN too, so no comparison holds and
                 // notReallyMax stays NaN.
-                var diameter = OpeningData.Diameter.IsNaN() ? pipeElem.GetDiameterForOpening(RuleInsulation() ? SizeType.WithInsulation : SizeType.Outer) : OpeningData.Diameter;
+                var diameter = OpeningData.Diameter.IsNaN() ? pipeElem.GetDiameterForOpening(RuleInsulation() ? SizeType.Insulation : SizeType.Outside) : OpeningData.Diameter;
                 var diff = OpeningData.Diameter - diameter;
                 var notReallyMax = OpeningData.Diameter;
                 // A casing diameter only a little larger than the pipe's own opening diameter is
@@ -873,19 +873,19 @@ namespace Detection
                 if ((instanceCategory == OpeningPipeType.Pipe || instanceCategory == OpeningPipeType.Conduit)
                     && IsCasing(pipe) && IsRoundPipe(pipe))
                 {
-                    OpeningData.Diameter = pipeMepCurve.GetDiameterForOpening(RuleInsulation() ? SizeType.WithInsulation : SizeType.Outer);
+                    OpeningData.Diameter = pipeMepCurve.GetDiameterForOpening(RuleInsulation() ? SizeType.Insulation : SizeType.Outside);
                 }
                 else
                 {
-                    OpeningData.Diameter = pipeMepCurve.GetDiameter(RuleInsulation() ? SizeType.WithInsulation : SizeType.Outer);
+                    OpeningData.Diameter = pipeMepCurve.GetDiameter(RuleInsulation() ? SizeType.Insulation : SizeType.Outside);
                 }
                 OpeningData.Width = OpeningData.Diameter;
                 OpeningData.Height = OpeningData.Diameter;
             }
             else //方管、椭圆形管
             {
-                OpeningData.Width = pipeMepCurve.GetWidth(RuleInsulation() ? SizeType.WithInsulation : SizeType.WithoutInsulation);
-                OpeningData.Height = pipeMepCurve.GetHeight(RuleInsulation() ? SizeType.WithInsulation : SizeType.WithoutInsulation);
+                OpeningData.Width = pipeMepCurve.GetWidth(RuleInsulation() ? SizeType.Insulation : SizeType.Outside);
+                OpeningData.Height = pipeMepCurve.GetHeight(RuleInsulation() ? SizeType.Insulation : SizeType.Outside);
                 OpeningData.Diameter = Math.Sqrt(OpeningData.Width * OpeningData.Width + OpeningData.Height * OpeningData.Height);
             }
 
@@ -966,7 +966,7 @@ namespace Detection
 
         protected override DetectOneBase Spawn(Element elem, IRuleRecord record)
         {
-            return new DetectOneOpening(elem, Detect, record);
+            return new DetectOneOpening((ElemWrap)elem, Detect, record);
         }
 
         #region GetSection
@@ -1042,9 +1042,9 @@ namespace Detection
             if ((instanceCategory == OpeningPipeType.Pipe || instanceCategory == OpeningPipeType.Conduit)
                 && IsCasing(elem))
             {
-                return elem.GetSection(RuleInsulation() ? SizeType.WithInsulation : SizeType.Outer, true);
+                return elem.GetSection(RuleInsulation() ? SizeType.Insulation : SizeType.Outside, true);
             }
-            return elem.GetSection(RuleInsulation() ? SizeType.WithInsulation : SizeType.WithoutInsulation, false);
+            return elem.GetSection(RuleInsulation() ? SizeType.Insulation : SizeType.Outside, false);
         }
 
         /// <summary>
@@ -1062,9 +1062,9 @@ namespace Detection
             if (instanceCategory == OpeningPipeType.Pipe || instanceCategory == OpeningPipeType.Conduit)
             {
                 if (IsCasing(elem))
-                    return elem.GetSectionSizeForOpening(dirMain, dirHeight, RuleInsulation() ? SizeType.WithInsulation : SizeType.Outer);
+                    return elem.GetSectionSizeForOpening(dirMain, dirHeight, RuleInsulation() ? SizeType.Insulation : SizeType.Outside);
             }
-            return elem.GetSectionSize(dirMain, dirHeight, RuleInsulation() ? SizeType.WithInsulation : SizeType.WithoutInsulation);
+            return elem.GetSectionSize(dirMain, dirHeight, RuleInsulation() ? SizeType.Insulation : SizeType.Outside);
         }
 
         /// <summary>
@@ -1226,7 +1226,7 @@ namespace Detection
                 return null;
             //返回两交点距离最短的一个
             return faceBoundingList
-                .MinBy(x => x.Item1.First.First.DistanceTo(x.Item1.Second.First))
+                .OrderBy(x => x.Item1.First.First.DistanceTo(x.Item1.Second.First))
                 .FirstOrDefault();
         }
 

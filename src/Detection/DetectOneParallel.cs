@@ -134,7 +134,7 @@ namespace Detection
 
         protected override DetectOneBase Spawn(Element elem, IRuleRecord record)
         {
-            return new DetectOneParallel(elem, Detect, record);
+            return new DetectOneParallel((ElemWrap)elem, Detect, record);
         }
     }
 }

@@ -35,7 +35,7 @@ namespace Detection
 
                 case CategoryKind categoryKind:
                 {
-                    var categories = categoryKind.Category.ExtendCategory();
+                    var categories = CategoryUtil.ExtendCategory(categoryKind.Category);
                     collector = collector.OfCategories(categories);
                     break;
                 }
@@ -44,7 +44,7 @@ namespace Detection
                 {
                     // The categories are applied before the element filter, so the element filter
                     // only sees elements already in those categories.
-                    var categories = filterKind.FilterModel.BuiltInCategoryList.ExtendCategories();
+                    var categories = CategoryUtil.ExtendCategories(filterKind.FilterModel.BuiltInCategoryList);
                     collector = collector.OfCategories(categories);
                     
                     // With no element filter, the result is restricted by category alone.
@@ -178,7 +178,7 @@ namespace Detection
         /// insulation takes its host duct's shape, pipe insulation is always round, and a duct of
         /// any other section shape or any other element gives None.
         /// </summary>
-        public static ColliderType GetColliderType(Element elem)
+        public static ColliderType GetColliderType(this Element elem)
         {
             switch (elem)
             {

@@ -44,7 +44,7 @@ namespace Detection
 
             // The coarse solid is the rectangular shell grown by Distance, using the outer size
             // when insulation applies.
-            var solid = mep.GetRegularRectSolid(Distance, RuleInsulation() ? SizeType.OuterSize : SizeType.InnerSize);
+            var solid = mep.GetRegularRectSolid(Distance, RuleInsulation() ? SizeType.Outside : SizeType.Inside);
             
             return new ElementIntersectsSolidFilter(solid);
         }

@@ -104,6 +104,13 @@ namespace Detection {
                 RaisePropertyChanged(nameof(Distance));
             }
         }
+
+
+        /// <summary>
+        /// 获取创建本记录的检测库版本（<see cref="Library.Version"/>）。
+        /// </summary>
+        [XmlIgnore]
+        public string DetectionVersion { get; protected set; }
         #endregion
     }
 }

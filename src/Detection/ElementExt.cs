@@ -11,7 +11,7 @@ namespace Detection
         /// <summary>
         /// 是否是孔洞宿主（如墙、板等）
         /// </summary>
-        public static bool IsOpeningHost(this Element elem)
+        public static bool IsOpeningHost(Element elem)
         {
             return OpeningUtil.IsHost(elem);
         }
@@ -19,7 +19,7 @@ namespace Detection
         /// <summary>
         /// 是否是开孔的管线
         /// </summary>
-        public static bool IsOpeningPipe(this Element elem)
+        public static bool IsOpeningPipe(Element elem)
         {
             return OpeningUtil.IsPipe(elem);
         }
@@ -27,7 +27,7 @@ namespace Detection
         /// <summary>
         /// 是否是孔洞元素（宿主或管线）
         /// </summary>
-        public static bool IsOpeningElement(this Element elem)
+        public static bool IsOpeningElement(Element elem)
         {
             return elem.IsOpeningHost() || elem.IsOpeningPipe();
         }
@@ -36,17 +36,17 @@ namespace Detection
         /// Each overload forwards here with defaults: no expansion, and no insulation unless asked
         /// for.
         /// </summary>
-        public static ICollider GetCollider(this Element elem)
+        public static ICollider GetCollider(Element elem)
         {
             return elem.GetCollider(0);
         }
 
-        public static ICollider GetCollider(this Element elem, bool insulation)
+        public static ICollider GetCollider(Element elem, bool insulation)
         {
             return elem.GetCollider(0, insulation);
         }
 
-        public static ICollider GetCollider(this Element elem, double expand)
+        public static ICollider GetCollider(Element elem, double expand)
         {
             return elem.GetCollider(expand, false);
         }
@@ -57,7 +57,7 @@ namespace Detection
         /// with expand 50 gives 500 x 300. Returns null for other elements and for unhandled duct
         /// shapes.
         /// </summary>
-        public static ICollider GetCollider(this Element elem, double expand, bool insulation)
+        public static ICollider GetCollider(Element elem, double expand, bool insulation)
         {
             ICollider collider = null;
 
@@ -72,24 +72,24 @@ namespace Detection
                         // With insulation the outer size is used; otherwise rectangular sections
                         // use their edge size while round pipes and conduits use their nominal
                         // diameter.
-                        var width = duct.GetWidth(insulation ? SizeType.Outsulation : SizeType.DefaultEdge);
+                        var width = duct.GetWidth(insulation ? SizeType.Insulation : SizeType.Outside);
                         width += expand * 2;
                         var height = duct.GetHeight(
-                            insulation ? SizeType.Outsulation : SizeType.DefaultEdge);
+                            insulation ? SizeType.Insulation : SizeType.Outside);
                         height += expand * 2;
                         var sectionDir = duct.GetSelfDirection(RevitOrient.Right);
                         collider = new RectObbCollider(line, width, height, sectionDir);
                         break;
                     case DuctShape.Round:
                         var dia = duct.GetDiameter(
-                            insulation ? SizeType.Outsulation : SizeType.DefaultEdge);
+                            insulation ? SizeType.Insulation : SizeType.Outside);
                         dia += expand * 2;
                         collider = new RoundObbCollider(line, dia);
                         break;
                     case DuctShape.Oval:
-                        width = duct.GetWidth(insulation ? SizeType.Outsulation : SizeType.DefaultEdge);
+                        width = duct.GetWidth(insulation ? SizeType.Insulation : SizeType.Outside);
                         width += expand * 2;
-                        height = duct.GetHeight(insulation ? SizeType.Outsulation : SizeType.DefaultEdge);
+                        height = duct.GetHeight(insulation ? SizeType.Insulation : SizeType.Outside);
                         height += expand * 2;
                         sectionDir = duct.GetSelfDirection(RevitOrient.Right);
                         collider = new OvalObbCollider(line, width, height, sectionDir);
@@ -106,7 +106,7 @@ namespace Detection
                 if (pipe != null)
                 {
                     var line = pipe.GetLine();
-                    var dia = pipe.GetDiameter(insulation ? SizeType.Outsulation : SizeType.Nominal);
+                    var dia = pipe.GetDiameter(insulation ? SizeType.Insulation : SizeType.Nominal);
                     dia += expand * 2;
                     collider = new RoundObbCollider(line, dia);
                 }
@@ -116,10 +116,10 @@ namespace Detection
                     if (cableTray != null)
                     {
                         var line = cableTray.GetLine();
-                        var width = cableTray.GetWidth(insulation ? SizeType.Outsulation : SizeType.DefaultEdge);
+                        var width = cableTray.GetWidth(insulation ? SizeType.Insulation : SizeType.Outside);
                         width += expand * 2;
                         var height = cableTray.GetHeight(
-                            insulation ? SizeType.Outsulation : SizeType.DefaultEdge);
+                            insulation ? SizeType.Insulation : SizeType.Outside);
                         height += expand * 2;
                         var sectionDir = cableTray.GetSelfDirection(RevitOrient.Right);
                         collider = new RectObbCollider(line, width, height, sectionDir);
@@ -130,7 +130,7 @@ namespace Detection
                         if (conduit != null)
                         {
                             var line = conduit.GetLine();
-                            var dia = conduit.GetDiameter(insulation ? SizeType.Outsulation : SizeType.Nominal);
+                            var dia = conduit.GetDiameter(insulation ? SizeType.Insulation : SizeType.Nominal);
                             dia += expand * 2;
                             collider = new RoundObbCollider(line, dia);
                         }
@@ -173,12 +173,12 @@ namespace Detection
         /// width and height. Only regular MEP runs and their insulation give a result; everything
         /// else returns null.
         /// </summary>
-        public static ICollider GetRegularCollider(this Element elem, double expand, bool insulation)
+        public static ICollider GetRegularCollider(Element elem, double expand, bool insulation)
         {
             if (elem.IsRegularMep())
             {
                 var mepCurve = elem as MEPCurve;
-                var funcSection = mepCurve.GetSection(insulation ? SizeType.Outsulation : SizeType.Nominal);
+                var funcSection = mepCurve.GetSection(insulation ? SizeType.Insulation : SizeType.Nominal);
                 var width = funcSection.GetRegularWidth();
                 width += expand * 2;
                 var height = funcSection.GetRegularHeight();
@@ -226,7 +226,7 @@ namespace Detection
         /// <summary>
         /// A bare centre-line collider, only for opening pipes that have a location line.
         /// </summary>
-        public static ICollider GetLineCollider(this Element elem)
+        public static ICollider GetLineCollider(Element elem)
         {
             if (!elem.IsOpeningPipe())
             {

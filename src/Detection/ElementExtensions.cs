@@ -71,22 +71,22 @@ namespace Detection
                     switch (ductShape)
                     {
                         case DuctShape.Rectangular:
-                            double width = duct.GetWidth(insulation ? SizeType.InsulationOuter : SizeType.Outer);
+                            double width = duct.GetWidth(insulation ? SizeType.Insulation : SizeType.Outside);
                             width += expand * 2;
-                            double height = duct.GetHeight(insulation ? SizeType.InsulationOuter : SizeType.Outer);
+                            double height = duct.GetHeight(insulation ? SizeType.Insulation : SizeType.Outside);
                             height += expand * 2;
                             XYZ selfDir = duct.GetSelfDirection(RevitOrient.Right);
                             result = new RectObbCollider(line, width, height, selfDir);
                             break;
                         case DuctShape.Round:
-                            double diameter = duct.GetDiameter(insulation ? SizeType.InsulationOuter : SizeType.Outer);
+                            double diameter = duct.GetDiameter(insulation ? SizeType.Insulation : SizeType.Outside);
                             diameter += expand * 2;
                             result = new RoundObbCollider(line, diameter);
                             break;
                         case DuctShape.Oval:
-                            width = duct.GetWidth(insulation ? SizeType.InsulationOuter : SizeType.Outer);
+                            width = duct.GetWidth(insulation ? SizeType.Insulation : SizeType.Outside);
                             width += expand * 2;
-                            height = duct.GetHeight(insulation ? SizeType.InsulationOuter : SizeType.Outer);
+                            height = duct.GetHeight(insulation ? SizeType.Insulation : SizeType.Outside);
                             height += expand * 2;
                             selfDir = duct.GetSelfDirection(RevitOrient.Right);
                             result = new OvalObbCollider(line, width, height, selfDir);
@@ -100,7 +100,7 @@ namespace Detection
                     Line line = pipe.GetLine();
                     // Pipes and conduits use their inner diameter when insulation is not
                     // requested. Ducts and cable trays use their outer size.
-                    double diameter = pipe.GetDiameter(insulation ? SizeType.InsulationOuter : SizeType.Inner);
+                    double diameter = pipe.GetDiameter(insulation ? SizeType.Insulation : SizeType.Inside);
                     diameter += expand * 2;
                     result = new RoundObbCollider(line, diameter);
                     break;
@@ -109,9 +109,9 @@ namespace Detection
                 case CableTray cableTray:
                 {
                     Line line = cableTray.GetLine();
-                    double width = cableTray.GetWidth(insulation ? SizeType.InsulationOuter : SizeType.Outer);
+                    double width = cableTray.GetWidth(insulation ? SizeType.Insulation : SizeType.Outside);
                     width += expand * 2;
-                    double height = cableTray.GetHeight(insulation ? SizeType.InsulationOuter : SizeType.Outer);
+                    double height = cableTray.GetHeight(insulation ? SizeType.Insulation : SizeType.Outside);
                     height += expand * 2;
                     XYZ selfDir = cableTray.GetSelfDirection(RevitOrient.Right);
                     result = new RectObbCollider(line, width, height, selfDir);
@@ -121,7 +121,7 @@ namespace Detection
                 case Conduit conduit:
                 {
                     Line line = conduit.GetLine();
-                    double diameter = conduit.GetDiameter(insulation ? SizeType.InsulationOuter : SizeType.Inner);
+                    double diameter = conduit.GetDiameter(insulation ? SizeType.Insulation : SizeType.Inside);
                     diameter += expand * 2;
                     result = new RoundObbCollider(line, diameter);
                     break;
@@ -148,7 +148,7 @@ namespace Detection
             {
                 result.Expand = expand;
                 result.Insulation = insulation && elem.GetInsulation() != null;
-                result.ElemWrap = elem;
+                result.ElemWrap = (ElemWrap)elem;
             }
 
             return result;
@@ -166,7 +166,7 @@ namespace Detection
             {
                 var mepCurve = elem as MEPCurve;
                 // Uses the inner section unless insulation is requested.
-                ISection section = mepCurve.GetSection(insulation ? SizeType.InsulationOuter : SizeType.Inner);
+                ISection section = mepCurve.GetSection(insulation ? SizeType.Insulation : SizeType.Inside);
 
                 double width = section.GetRegularWidth();
                 width += expand * 2;
@@ -175,7 +175,7 @@ namespace Detection
 
                 Line line = mepCurve.GetLine();
                 var basisX = line.Direction.GetSectionBasisX();
-                var result = new RectObbCollider(line, width, height, basisX) {ElemWrap = elem};
+                var result = new RectObbCollider(line, width, height, basisX) {ElemWrap = (ElemWrap)elem};
                 return result;
             }
 
@@ -209,7 +209,7 @@ namespace Detection
             }
 
             var solidCollider = new SolidCollider(solid);
-            solidCollider.ElemWrap = elem;
+            solidCollider.ElemWrap = (ElemWrap)elem;
 
             return solidCollider;
         }
@@ -228,7 +228,7 @@ namespace Detection
             if (line == null) return null;
 
             var lineCollider = new LineCollider(line);
-            lineCollider.ElemWrap = elem;
+            lineCollider.ElemWrap = (ElemWrap)elem;
 
             return lineCollider;
         }

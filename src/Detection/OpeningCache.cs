@@ -7,6 +7,7 @@ namespace Detection
   using Common;
   using Common.Collections;
   using RevitCommon;
+  using ArgumentHelperExtensions = Common.ArgumentHelperExtensions;
 
   /// <summary>
   /// Holds opening bodies for one document; set equality decides what counts as a duplicate.

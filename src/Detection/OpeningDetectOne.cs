@@ -445,14 +445,14 @@ namespace Detection
             OpeningData.Direction = outPos - inPos;
             if (pipe.IsRound())
             {
-                OpeningData.Diameter = pipe.GetDiameter(RuleInsulation() ? SizeType.Suit : SizeType.Nominal);
+                OpeningData.Diameter = pipe.GetDiameter(RuleInsulation() ? SizeType.Insulation : SizeType.Nominal);
                 OpeningData.Width = OpeningData.Diameter;
                 OpeningData.Height = OpeningData.Diameter;
             }
             else
             {
-                OpeningData.Width = pipe.GetWidth(RuleInsulation() ? SizeType.Suit : SizeType.Nominal);
-                OpeningData.Height = pipe.GetHeight(RuleInsulation() ? SizeType.Suit : SizeType.Nominal);
+                OpeningData.Width = pipe.GetWidth(RuleInsulation() ? SizeType.Insulation : SizeType.Nominal);
+                OpeningData.Height = pipe.GetHeight(RuleInsulation() ? SizeType.Insulation : SizeType.Nominal);
                 OpeningData.Diameter = Math.Max(OpeningData.Width, OpeningData.Height);
             }
 
@@ -514,9 +514,9 @@ namespace Detection
                 {
                     return pipe.GetSectionSize(widthDirection, heightDirection, SizeType.Nominal).First;
                 }
-                return pipe.GetSectionSize(widthDirection, heightDirection, RuleInsulation() ? SizeType.Suit : SizeType.Outer).First;
+                return pipe.GetSectionSize(widthDirection, heightDirection, RuleInsulation() ? SizeType.Insulation : SizeType.Outside).First;
             }
-            return pipe.GetSectionSize(widthDirection, heightDirection, RuleInsulation() ? SizeType.Suit : SizeType.Nominal).First;
+            return pipe.GetSectionSize(widthDirection, heightDirection, RuleInsulation() ? SizeType.Insulation : SizeType.Nominal).First;
         }
 
         #endregion
@@ -652,7 +652,7 @@ namespace Detection
 
         protected override DetectOneBase Spawn(Element elem, IRuleRecord record)
         {
-            return new OpeningDetectOne(elem, Detect, record);
+            return new OpeningDetectOne((ElemWrap)elem, Detect, record);
         }
     }
 }

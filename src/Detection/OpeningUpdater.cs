@@ -282,7 +282,7 @@ namespace Detection
                 return;
             }
 
-            var detect = new DetectOneOpening(hostElem)
+            var detect = new DetectOneOpening(hostElem, null)
             {
                 IsUpdatingCheck = true,
                 UpdatingOpening = opening,

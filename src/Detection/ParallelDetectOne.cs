@@ -143,7 +143,7 @@ namespace Detection
         /// </summary>
         protected override DetectOneBase Spawn(Element elem, IRuleRecord record)
         {
-            return new ParallelDetectOne(elem, Detect, record);
+            return new ParallelDetectOne((ElemWrap)elem, Detect, record);
         }
     }
 }

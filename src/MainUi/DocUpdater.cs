@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using ViewModelLocator = MainUi.ViewModel.ViewModelLocator;
 using Application = Autodesk.Revit.ApplicationServices.Application;
+using FileUtils = Common.FileUtils;
 
 namespace MainUi
 {

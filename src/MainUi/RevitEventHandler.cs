@@ -15,6 +15,7 @@ using GalaSoft.MvvmLight.Messaging;
 using MainUi.Detection;
 using MainUi.ViewModel;
 using UiCommon;
+using FileUtils = Common.FileUtils;
 
 namespace MainUi
 {

@@ -76,7 +76,7 @@ namespace MepConnection
                     // Which of the bridge's own width or height lies along the master's width
                     // direction decides which value goes to which setter.
                     var sizeS = mainBranch.GetWidthOrHeight(masterWidthDir);
-                    if (sizeS == RibSide.Height)
+                    if (sizeS == WidthOrHeight.Height)
                     {
                         mainBranch.SetWidth(slaveWidth);
                         mainBranch.SetHeight(masterWidth);
@@ -406,7 +406,7 @@ namespace MepConnection
                     var slaveWidth = slave.GetSectionSize(masterWidthDir, mainBranchDir).Item1;
 
                     var sizeS = mainBranch.GetWidthOrHeight(masterWidthDir);
-                    if (sizeS == RibSide.Height)
+                    if (sizeS == WidthOrHeight.Height)
                     {
                         mainBranch.SetWidth(slaveWidth);
                         mainBranch.SetHeight(masterWidth);

@@ -100,6 +100,16 @@ namespace RevitCommon
             Common.ArgumentHelper.AssertNotNull(arg, argName);
         }
 
+        /// <summary>
+        /// Extension form for files that import only RevitCommon. Where Common is imported as well,
+        /// Common.ArgumentHelperExtensions.AssertNotNull&lt;T&gt; is the better match, so the two
+        /// never clash; both throw the same ArgumentNullException.
+        /// </summary>
+        public static void AssertNotNull(this object arg, string argName)
+        {
+            Common.ArgumentHelper.AssertNotNull(arg, argName);
+        }
+
         public static void AssertNotNullOrEmpty(string arg, string argName)
         {
             Common.ArgumentHelper.AssertNotNullOrEmpty(arg, argName);

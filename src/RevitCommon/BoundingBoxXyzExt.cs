@@ -35,7 +35,7 @@ namespace RevitCommon
         /// The offsets are applied in box-local space, and only then is Transform applied, so the
         /// result is in model coordinates.
         /// </summary>
-        public static XYZ GetPoint(this BoundingBoxXYZ bbox, BoxPosition position)
+        public static XYZ GetPoint(BoundingBoxXYZ bbox, BoxPosition position)
         {
             XYZ center = (bbox.Min + bbox.Max) / 2;
             XYZ extents = bbox.GetExtents();
@@ -124,7 +124,7 @@ namespace RevitCommon
         #endregion
 
         #region IsEmpty
-        public static bool IsEmpty(this BoundingBoxXYZ bbox)
+        public static bool IsEmpty(BoundingBoxXYZ bbox)
         {
             // A box whose Min and Max are both at the origin counts as empty, even if its
             // Transform is not identity.
@@ -148,7 +148,7 @@ namespace RevitCommon
         /// Each point is moved into this box's local space before it widens Min and Max. An empty
         /// array leaves the box unchanged.
         /// </summary>
-        public static void ExpandToContain(this BoundingBoxXYZ bbox, params XYZ[] points)
+        public static void ExpandToContain(BoundingBoxXYZ bbox, params XYZ[] points)
         {
             foreach (XYZ point in points)
             {
@@ -158,7 +158,7 @@ namespace RevitCommon
             }
         }
 
-        public static void ExpandToContain(this BoundingBoxXYZ bbox, BoundingBoxXYZ other)
+        public static void ExpandToContain(BoundingBoxXYZ bbox, BoundingBoxXYZ other)
         {
             // All corners are used so that a rotated other box is fully covered in this box's
             // frame.
@@ -168,7 +168,7 @@ namespace RevitCommon
         #endregion Expand
 
         #region ToOutline
-        public static Outline ToOutline(this BoundingBoxXYZ bbox)
+        public static Outline ToOutline(BoundingBoxXYZ bbox)
         {
             // The corners here are transformed, so the outline bounds the box in model space.
             var points = bbox.CornerPoints().Values;
@@ -178,7 +178,7 @@ namespace RevitCommon
         #endregion ToOutline
 
         #region ToSolid
-        public static Solid ToSolid(this BoundingBoxXYZ bbox)
+        public static Solid ToSolid(BoundingBoxXYZ bbox)
         {
             Solid solid = CreationUtil.CreateBox(bbox.Min, bbox.Max);
             // The box is built from local Min and Max and then transformed, so a rotated box keeps
@@ -203,7 +203,7 @@ namespace RevitCommon
         #endregion MinLength
 
         #region Clone
-        public static BoundingBoxXYZ Clone(this BoundingBoxXYZ bbox)
+        public static BoundingBoxXYZ Clone(BoundingBoxXYZ bbox)
         {
             return BoundingBoxXyzUtils.Clone(bbox);
         }

@@ -25,7 +25,7 @@ namespace RevitCommon
         /// <param name="plane"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static SketchPlane CreateSketchPlane(this Document doc, Plane plane)
+        public static SketchPlane CreateSketchPlane(Document doc, Plane plane)
         {
             // Wraps SketchPlane.Create with no argument checks. Like every other element-creating
             // method here, it needs an open transaction on the document.
@@ -39,7 +39,7 @@ namespace RevitCommon
         /// <param name="line"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static SketchPlane CreateSketchPlaneContainsLine(this Document doc, Line line)
+        public static SketchPlane CreateSketchPlaneContainsLine(Document doc, Line line)
         {
             if (doc == null)
             {
@@ -203,7 +203,7 @@ namespace RevitCommon
         /// <param name="symbolName"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static FamilySymbol GetOrLoadAllSymbol(this Document doc, string familyPath, string symbolName)
+        public static FamilySymbol GetOrLoadAllSymbol(Document doc, string familyPath, string symbolName)
         {
             // Family documents are rejected because loading a family into a family document is not
             // what these helpers are meant for. The check relies on ArgumentWrongType to throw.
@@ -251,7 +251,7 @@ namespace RevitCommon
         /// <param name="familyPath"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static Family GetOrLoadFamily(this Document doc, string familyPath)
+        public static Family GetOrLoadFamily(Document doc, string familyPath)
         {
             if (doc.IsFamilyDocument)
             {
@@ -344,7 +344,7 @@ namespace RevitCommon
         /// </summary>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool HasElement(this Document doc, ElementId id)
+        public static bool HasElement(Document doc, ElementId id)
         {
             doc.AssertNotNull(nameof(doc));
             id.AssertNotNull(nameof(id));
@@ -381,7 +381,7 @@ namespace RevitCommon
         /// <param name="other"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsSame(this Document doc, Document other)
+        public static bool IsSame(Document doc, Document other)
         {
             return DocumentUtils.IsSame(doc, other);
         }
@@ -404,7 +404,7 @@ namespace RevitCommon
         /// <param name="doc"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static FilteredElementCollector OfClass<T>(this Document doc)
+        public static FilteredElementCollector OfClass<T>(Document doc)
             where T : Element
         {
             return new FilteredElementCollector(doc).OfClass(typeof(T));
@@ -418,7 +418,7 @@ namespace RevitCommon
         /// <param name="name"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static T GetFirstElement<T>(this Document doc, string name)
+        public static T GetFirstElement<T>(Document doc, string name)
             where T : Element
         {
             return DocumentUtils.GetFirstElement<T>(doc, name);
@@ -444,7 +444,7 @@ namespace RevitCommon
         /// <param name="names"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static IEnumerable<T> GetTypesByFamilyName<T>(this Document doc, params string[] names) where T : ElementType
+        public static IEnumerable<T> GetTypesByFamilyName<T>(Document doc, params string[] names) where T : ElementType
         {
             doc.AssertNotNull(nameof(doc));
             if (doc.IsFamilyDocument)
@@ -505,7 +505,7 @@ namespace RevitCommon
         /// <param name="point2"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static ModelLine DrawLine(this Document doc, XYZ point1, XYZ point2)
+        public static ModelLine DrawLine(Document doc, XYZ point1, XYZ point2)
         {
             if (doc == null)
             {
@@ -673,7 +673,7 @@ namespace RevitCommon
         /// <param name="points"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static ModelCurveArray DrawPolygon(this Document doc, List<XYZ> points)
+        public static ModelCurveArray DrawPolygon(Document doc, List<XYZ> points)
         {
             if (doc == null)
             {
@@ -797,7 +797,7 @@ namespace RevitCommon
         /// <param name="edge"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static ModelCurveArray DrawEdge(this Document doc, Edge edge)
+        public static ModelCurveArray DrawEdge(Document doc, Edge edge)
         {
             if (doc == null)
             {
@@ -853,7 +853,7 @@ namespace RevitCommon
         /// <param name="edges"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static ModelCurveArrArray DrawEdges(this Document doc, EdgeArray edges)
+        public static ModelCurveArrArray DrawEdges(Document doc, EdgeArray edges)
         {
             var ret = new ModelCurveArrArray();
             foreach (Edge item in edges)
@@ -874,7 +874,7 @@ namespace RevitCommon
         /// <param name="normalLen"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<ModelCurveArrArray> DrawFaceEadges(this Document doc, Face face, bool drawNormal = false, double normalLen = 1.0)
+        public static List<ModelCurveArrArray> DrawFaceEadges(Document doc, Face face, bool drawNormal = false, double normalLen = 1.0)
         {
             var ret = new List<ModelCurveArrArray>();
             // Each edge loop of the face, the outer loop and any holes, becomes one array in the

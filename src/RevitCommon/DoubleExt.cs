@@ -54,13 +54,13 @@ namespace RevitCommon
 			return UnitUtils.Convert(value, DisplayUnitType.DUT_METERS, DisplayUnitType.DUT_DECIMAL_FEET);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static double RadToDeg(this double value)
+		public static double RadToDeg(double value)
 		{
 			// Degrees = radians * 180 / pi, e.g. 1.5707963267948966 gives 90.
 			return value * 180.0 / 3.141592653589793;
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static double DegToRad(this double value)
+		public static double DegToRad(double value)
 		{
 			return value * 3.141592653589793 / 180.0;
 		}

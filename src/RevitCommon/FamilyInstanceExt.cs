@@ -418,7 +418,7 @@ namespace RevitCommon
         /// <param name="fi">待测试的族实例。</param>
         /// <returns>如果为三通，则返回 <c>true</c>，否则为 <c>false</c>。</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsMepTee(this FamilyInstance fi)
+        public static bool IsMepTee(FamilyInstance fi)
         {
             var pt = fi.GetMepPartType();
             switch (pt)
@@ -440,7 +440,7 @@ namespace RevitCommon
         /// <param name="fi">待测试的族实例。</param>
         /// <returns>如果为弯头，则返回 <c>true</c>，否则为 <c>false</c>。</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsMepElbow(this FamilyInstance fi)
+        public static bool IsMepElbow(FamilyInstance fi)
         {
             var pt = fi.GetMepPartType();
             switch (pt)
@@ -463,7 +463,7 @@ namespace RevitCommon
         /// <param name="fi">待测试的族实例。</param>
         /// <returns>如果为支管，则返回 <c>true</c>，否则为 <c>false</c>。</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsMepTap(this FamilyInstance fi)
+        public static bool IsMepTap(FamilyInstance fi)
         {
             var pt = fi.GetMepPartType();
             return pt == PartType.TapAdjustable || pt == PartType.TapPerpendicular;
@@ -489,7 +489,7 @@ namespace RevitCommon
         /// <param name="fi">待测试的族实例。</param>
         /// <returns>如果为四通，则返回 <c>true</c>，否则为 <c>false</c>。</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsMepCross(this FamilyInstance fi)
+        public static bool IsMepCross(FamilyInstance fi)
         {
             var pt = fi.GetMepPartType();
             switch (pt)
@@ -523,7 +523,7 @@ namespace RevitCommon
         /// <param name="fi">三通管件。</param>
         /// <returns>可能的连接件。</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static Connector GetTeeBranchConnector(this FamilyInstance fi)
+        public static Connector GetTeeBranchConnector(FamilyInstance fi)
         {
             fi.AssertValidElement(nameof(fi));
 
@@ -645,7 +645,7 @@ namespace RevitCommon
         /// <param name="fi">族实例。</param>
         /// <returns>族类型枚举值。</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static PartType GetMepPartType(this FamilyInstance fi)
+        public static PartType GetMepPartType(FamilyInstance fi)
         {
             // The part type comes from the symbol, so every instance of one type classifies the
             // same way.
@@ -658,7 +658,7 @@ namespace RevitCommon
         /// <param name="fi">族实例。</param>
         /// <returns>族第一个主连接件。</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static Connector GetPrimaryConnector(this FamilyInstance fi)
+        public static Connector GetPrimaryConnector(FamilyInstance fi)
         {
             return ConnectorUtil.GetPrimaryConnector(fi);
         }
@@ -669,7 +669,7 @@ namespace RevitCommon
         /// <param name="fi">族实例。</param>
         /// <returns>族实例的第二连接件。</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static Connector GetSecondaryConnector(this FamilyInstance fi)
+        public static Connector GetSecondaryConnector(FamilyInstance fi)
         {
             return ConnectorUtil.GetSecondaryConnector(fi);
         }
@@ -682,7 +682,7 @@ namespace RevitCommon
         /// <returns>连接件集合。</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static IEnumerable<Connector> GetConnectors(
-            this FamilyInstance fi,
+            FamilyInstance fi,
             ConnectorType ct = ConnectorType.AllModes)
         {
             return ConnectorUtil.GetMepConnectors(fi, ct, false);
@@ -729,7 +729,7 @@ namespace RevitCommon
         /// <returns>连接件。</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static Connector GetConnectorByVector(
-            this FamilyInstance fi,
+            FamilyInstance fi,
             XYZ vec,
             ConnectorType ct = ConnectorType.AllModes)
         {

@@ -17,7 +17,7 @@ namespace RevitCommon
         /// Only duct and pipe fittings count; this tests the insulation-type parameter rather than
         /// looking up insulation elements.
         /// </summary>
-        public static bool HasInsulation(this FamilyInstance instance)
+        public static bool HasInsulation(FamilyInstance instance)
         {
             BuiltInCategory categoryId = (BuiltInCategory)instance.Category.Id.IntegerValue;
             switch (categoryId)
@@ -51,7 +51,7 @@ namespace RevitCommon
         /// <summary>
         /// Only the first insulation id is used; an invalid or missing id gives null.
         /// </summary>
-        public static InsulationLiningBase GetInsulation(this FamilyInstance instance)
+        public static InsulationLiningBase GetInsulation(FamilyInstance instance)
         {
             var categoryId = (BuiltInCategory)instance.Category.Id.IntegerValue;
             switch (categoryId)
@@ -72,7 +72,7 @@ namespace RevitCommon
         /// Deletes only the first insulation found; this has to run inside an open transaction, as
         /// must every method that deletes or creates.
         /// </summary>
-        public static void RemoveInsulation(this FamilyInstance instance)
+        public static void RemoveInsulation(FamilyInstance instance)
         {
             var insu = instance.GetInsulation();
             if (insu == null) return;
@@ -127,7 +127,7 @@ namespace RevitCommon
         /// <summary>
         /// Only duct fittings can carry lining, so every other category returns false.
         /// </summary>
-        public static bool HasLining(this FamilyInstance instance)
+        public static bool HasLining(FamilyInstance instance)
         {
             var categoryId = (BuiltInCategory)instance.Category.Id.IntegerValue;
             switch (categoryId)
@@ -154,7 +154,7 @@ namespace RevitCommon
                     return null;
             }
         }
-        public static DuctLining GetLining(this FamilyInstance instance)
+        public static DuctLining GetLining(FamilyInstance instance)
         {
             var categoryId = (BuiltInCategory)instance.Category.Id.IntegerValue;
             switch (categoryId)
@@ -171,7 +171,7 @@ namespace RevitCommon
         /// <summary>
         /// Deletes only the first lining found.
         /// </summary>
-        public static void RemoveLining(this FamilyInstance instance)
+        public static void RemoveLining(FamilyInstance instance)
         {
             if (instance == null)
                 throw new ArgumentNullException(nameof(instance));

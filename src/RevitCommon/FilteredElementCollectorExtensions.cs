@@ -10,7 +10,7 @@ namespace RevitCommon
     {
         /// <summary> 由指定的类别编号筛选元素。 </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static FilteredElementCollector OfCategories(this FilteredElementCollector collector, ICollection<ElementId> categories)
+        public static FilteredElementCollector OfCategories(FilteredElementCollector collector, ICollection<ElementId> categories)
         {
             collector.AssertNotNull(nameof(collector));
             // An empty category list is rejected up front; ElementMulticategoryFilter does not
@@ -22,7 +22,7 @@ namespace RevitCommon
 
         /// <summary> 由指定的类别枚举筛选元素。 </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static FilteredElementCollector OfCategories(this FilteredElementCollector collector, ICollection<BuiltInCategory> categories)
+        public static FilteredElementCollector OfCategories(FilteredElementCollector collector, ICollection<BuiltInCategory> categories)
         {
             collector.AssertNotNull(nameof(collector));
             categories.AssertNotNullOrEmpty(nameof(categories));

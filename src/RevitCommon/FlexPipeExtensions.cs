@@ -32,14 +32,14 @@ namespace RevitCommon
 
         /// <summary> 获取外部直径。 </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static double GetOutsideDiameter(this FlexPipe flexPipe)
+        public static double GetOutsideDiameter(FlexPipe flexPipe)
         {
             return FlexPipeUtils.GetOutsideDiameter(flexPipe);
         }
 
         /// <summary> 获取内部直径。 </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static double GetInsideDiameter(this FlexPipe flexPipe)
+        public static double GetInsideDiameter(FlexPipe flexPipe)
         {
             return FlexPipeUtils.GetInsideDiameter(flexPipe);
         }
@@ -57,7 +57,7 @@ namespace RevitCommon
         /// Thickness of the pipe's insulation as reported by FlexPipeUtils.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static double GetInsulationThickness(this FlexPipe flexPipe)
+        public static double GetInsulationThickness(FlexPipe flexPipe)
         {
             return FlexPipeUtils.GetInsulationThickness(flexPipe);
         }

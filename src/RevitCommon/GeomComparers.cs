@@ -205,7 +205,7 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int GetHashCode(Connector x)
         {
-            return ToStringUtil.HashString(x.Origin).GetHashCode();
+            return ToStringUtils.HashString(x.Origin).GetHashCode();
         }
 
         #endregion

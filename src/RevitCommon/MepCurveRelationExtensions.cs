@@ -29,7 +29,7 @@ namespace RevitCommon
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		[System.Obsolete("迁移")]
-		public static bool IsCollinearTo(this Autodesk.Revit.DB.MEPCurve x, Autodesk.Revit.DB.MEPCurve y, double outerTolerance = 0d, RevitCommon.SizeType st = RevitCommon.SizeType.Outside)
+		public static bool IsCollinearTo(Autodesk.Revit.DB.MEPCurve x, Autodesk.Revit.DB.MEPCurve y, double outerTolerance = 0d, RevitCommon.SizeType st = RevitCommon.SizeType.Outside)
 		{
 			return MepCurveRelationUtils.IsCollinearTo(x, y, outerTolerance, st);
 		}
@@ -39,7 +39,7 @@ namespace RevitCommon
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		[System.Obsolete("迁移")]
-		public static bool IsCoplanarParallelTo(this Autodesk.Revit.DB.MEPCurve x, Autodesk.Revit.DB.MEPCurve y, out Autodesk.Revit.DB.XYZ nml, double outerTolerance = 0d, RevitCommon.SizeType st = RevitCommon.SizeType.Outside)
+		public static bool IsCoplanarParallelTo(Autodesk.Revit.DB.MEPCurve x, Autodesk.Revit.DB.MEPCurve y, out Autodesk.Revit.DB.XYZ nml, double outerTolerance = 0d, RevitCommon.SizeType st = RevitCommon.SizeType.Outside)
 		{
 			return MepCurveRelationUtils.IsCoplanarParallelTo(x, y, out nml, outerTolerance, st);
 		}
@@ -49,7 +49,7 @@ namespace RevitCommon
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		[System.Obsolete("迁移")]
-		public static bool IsCoplanarUnparallelTo(this Autodesk.Revit.DB.MEPCurve x, Autodesk.Revit.DB.MEPCurve y, out Autodesk.Revit.DB.XYZ nml, double outerTolerance = 0d, RevitCommon.SizeType st = RevitCommon.SizeType.Outside)
+		public static bool IsCoplanarUnparallelTo(Autodesk.Revit.DB.MEPCurve x, Autodesk.Revit.DB.MEPCurve y, out Autodesk.Revit.DB.XYZ nml, double outerTolerance = 0d, RevitCommon.SizeType st = RevitCommon.SizeType.Outside)
 		{
 			// Forwards to IsCoplanarUnparallel, whose name lacks the trailing To of this wrapper.
 			return MepCurveRelationUtils.IsCoplanarUnparallel(x, y, out nml, outerTolerance, st);
@@ -81,7 +81,7 @@ namespace RevitCommon
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		[System.Obsolete("迁移")]
-		public static bool IsLCoplanar(this Autodesk.Revit.DB.MEPCurve x, Autodesk.Revit.DB.MEPCurve y, out Autodesk.Revit.DB.XYZ normal, double outerTolerance = 0d, RevitCommon.SizeType st = RevitCommon.SizeType.Outside)
+		public static bool IsLCoplanar(Autodesk.Revit.DB.MEPCurve x, Autodesk.Revit.DB.MEPCurve y, out Autodesk.Revit.DB.XYZ normal, double outerTolerance = 0d, RevitCommon.SizeType st = RevitCommon.SizeType.Outside)
 		{
 			return MepCurveRelationUtils.IsLCoplanar(x, y, out normal, outerTolerance, st);
 		}
@@ -102,7 +102,7 @@ namespace RevitCommon
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		[System.Obsolete("迁移")]
-		public static bool IsTCoplanar(this Autodesk.Revit.DB.MEPCurve x, Autodesk.Revit.DB.MEPCurve y, out Autodesk.Revit.DB.XYZ normal, double outerTolerance = 0d, RevitCommon.SizeType st = RevitCommon.SizeType.Outside)
+		public static bool IsTCoplanar(Autodesk.Revit.DB.MEPCurve x, Autodesk.Revit.DB.MEPCurve y, out Autodesk.Revit.DB.XYZ normal, double outerTolerance = 0d, RevitCommon.SizeType st = RevitCommon.SizeType.Outside)
 		{
 			return MepCurveRelationUtils.IsTCoplanar(x, y, out normal, outerTolerance, st);
 		}
@@ -123,7 +123,7 @@ namespace RevitCommon
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		[System.Obsolete("迁移")]
-		public static bool IsCrossedBy(this Autodesk.Revit.DB.MEPCurve x, Autodesk.Revit.DB.MEPCurve y, out Autodesk.Revit.DB.XYZ normal, double outerTolerance = 0d, RevitCommon.SizeType st = RevitCommon.SizeType.Outside)
+		public static bool IsCrossedBy(Autodesk.Revit.DB.MEPCurve x, Autodesk.Revit.DB.MEPCurve y, out Autodesk.Revit.DB.XYZ normal, double outerTolerance = 0d, RevitCommon.SizeType st = RevitCommon.SizeType.Outside)
 		{
 			return MepCurveRelationUtils.IsCrossedBy(x, y, out normal, outerTolerance, st);
 		}

@@ -52,7 +52,7 @@ namespace RevitCommon
 		public static void CopyLining(this Autodesk.Revit.DB.Element e, Autodesk.Revit.DB.Element refer)
 		{
 			// Uses the duct helper, so the copy applies to duct lining only.
-			RevitCommon.Mep.DuctUtil.CopyDuctLining(e, refer);
+			Mep.DuctUtil.CopyDuctLining(e, refer);
 		}
 
 		/// <summary>

@@ -357,12 +357,23 @@ namespace RevitCommon
     }
 
     /// <summary>
-    /// Declares only a serialization constructor, so no parameterless constructor is generated for
-    /// this type.
+    /// Declares no parameterless constructor: every throw names the read-only document, which is
+    /// carried on the Document property as in NotCurrentDocumentException.
     /// </summary>
     [Serializable]
     public sealed class DocReadOnlyException : NaiveException
     {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public DocReadOnlyException(Document doc)
+        {
+            this.Document = doc;
+        }
+
+        /// <summary>
+        /// Not carried through serialization, so it is null after deserialization.
+        /// </summary>
+        public Document Document { get; set; }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         private DocReadOnlyException(
             SerializationInfo info,

@@ -14,7 +14,7 @@ namespace RevitCommon {
             return ParameterUtils.AsColor(param);
         }
 
-        public static Element AsElement(this Parameter param) {
+        public static Element AsElement(Parameter param) {
             return ParameterUtils.AsElement(param);
         }
 

@@ -5,13 +5,13 @@ namespace RevitCommon
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public static Autodesk.Revit.DB.Plumbing.PipeInsulation GetPipeInsulation(this Autodesk.Revit.DB.Plumbing.Pipe pipe)
 		{
-			return RevitCommon.Mep.PipeUtil.GetPipeInsulation(pipe);
+			return Mep.PipeUtil.GetPipeInsulation(pipe);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public static Autodesk.Revit.DB.Plumbing.PipeInsulation GetPipeInsulation(this Autodesk.Revit.DB.FamilyInstance fitting)
 		{
-			return RevitCommon.Mep.PipeUtil.GetPipeInsulation(fitting);
+			return Mep.PipeUtil.GetPipeInsulation(fitting);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

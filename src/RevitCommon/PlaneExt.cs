@@ -18,7 +18,7 @@ namespace RevitCommon
         /// <param name="point">Specified point.</param>
         /// <returns>Distance</returns>
         [MethodImpl( MethodImplOptions.NoInlining )]
-        public static double DistanceTo(this Plane plane, XYZ point)
+        public static double DistanceTo(Plane plane, XYZ point)
         {
             // Signed distance: positive on the side the normal points to, negative on the other
             // side. It equals the true distance only when Normal is unit length, which Revit plane
@@ -115,7 +115,7 @@ namespace RevitCommon
         /// <param name="vector">Vector.</param>
         /// <returns>Angle.</returns>
         [MethodImpl( MethodImplOptions.NoInlining )]
-        public static double AngleToVector(this Plane pln, XYZ vector)
+        public static double AngleToVector(Plane pln, XYZ vector)
         {
             // Argument order is reversed for XyzUtils: vector first, plane second.
             return XyzUtils.AngleFromPlane(vector, pln);
@@ -130,7 +130,7 @@ namespace RevitCommon
         /// <param name="point">Point.</param>
         /// <returns>Shortest vector from point to plane.</returns>
         [MethodImpl( MethodImplOptions.NoInlining )]
-        public static XYZ ShortestVectorTo(this Plane plane, XYZ point)
+        public static XYZ ShortestVectorTo(Plane plane, XYZ point)
         {
             /* 查看Util方法ShortestVectorToPlane(XYZ point, Plane plane)
              * 实际上函数返回的是一个指向平面开外侧方向的垂直于平面的方向。
@@ -189,7 +189,7 @@ namespace RevitCommon
         /// <param name="y">Plane.</param>
         /// <returns>Intersection line. If 2 planes are parallel, returns null.</returns>
         [MethodImpl( MethodImplOptions.NoInlining )]
-        public static Line Intersect(this Plane x, Plane y)
+        public static Line Intersect(Plane x, Plane y)
         {
             // Null checks come before IsValidObject, which would otherwise throw on a null
             // reference.
@@ -294,7 +294,7 @@ namespace RevitCommon
         /// <param name="pln">Plane.</param>
         /// <returns>A new instance of the plane, but its Normal and Origin's opposite.</returns>
         [MethodImpl( MethodImplOptions.NoInlining )]
-        public static Plane Invert(this Plane pln)
+        public static Plane Invert(Plane pln)
         {
             // The origin stays put; only the normal flips, so the plane covers the same points but
             // its sides swap.

@@ -21,7 +21,7 @@ namespace RevitCommon
         /// <param name="solid">The solid to be queried.</param>
         /// <returns>True if the solid has integrity (It has edges), false otherwise.</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsValid(this Solid solid)
+        public static bool IsValid(Solid solid)
         {
             solid.AssertNotNull("solid");
             // Validity is judged by the solid having edges, as stated above.
@@ -65,7 +65,7 @@ namespace RevitCommon
         /// <param name="num"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static Pair<XYZ, XYZ> ClosestFarthestPoints(this Solid solid, XYZ dir, int num = 100)
+        public static Pair<XYZ, XYZ> ClosestFarthestPoints(Solid solid, XYZ dir, int num = 100)
         {
             return SolidUtilities.ClosestFarthestPoints(solid, dir, num);
         }

@@ -37,7 +37,7 @@ namespace RevitCommon
         /// <param name="allowActiveDoc">允许返回当前激活文档的UIView</param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static UIView GetUiView(this View view, Boolean allowActiveView, Boolean allowActiveDoc)
+        public static UIView GetUiView(View view, Boolean allowActiveView, Boolean allowActiveDoc)
         {
             // The two flags decide whether the active view or the active document's view may be
             // returned.
@@ -49,7 +49,7 @@ namespace RevitCommon
         /// </summary>
         /// <param name="view"></param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void CancelIsolate(this View view)
+        public static void CancelIsolate(View view)
         {
             ViewUtil.CancelIsolate(view);
         }
@@ -160,7 +160,7 @@ namespace RevitCommon
         /// <param name="point">视图中的屏幕坐标</param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static XYZ ScreenToWorld(this View view,System.Drawing.Point point)
+        public static XYZ ScreenToWorld(View view,System.Drawing.Point point)
         {
             // The point is in the view's screen coordinates; the result is in model coordinates.
             return ViewUtil.ScreenToWorld(view, point);
@@ -199,7 +199,7 @@ namespace RevitCommon
         /// <param name="v">指定视图</param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static IEnumerable<Element> GetLocationElems(this View v)
+        public static IEnumerable<Element> GetLocationElems(View v)
         {
             // Only elements whose location is a point or a curve are returned.
             return ViewUtil.GetLocationElems(v);
@@ -302,7 +302,7 @@ namespace RevitCommon
         /// </summary>
         /// <param name="view3d"></param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void CancelSection(this View3D view3d)
+        public static void CancelSection(View3D view3d)
         {
             // Turns off the section box of the 3D view.
             ViewUtil.CancelSection(view3d);

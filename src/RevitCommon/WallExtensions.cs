@@ -13,7 +13,7 @@ namespace RevitCommon
     {
         /// <summary>获取叠合墙的构件墙列表。</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static IList<Wall> GetStackedWallMembers([NotNull] this Wall stackedWall)
+        public static IList<Wall> GetStackedWallMembers([NotNull] Wall stackedWall)
         {
             // Thin wrapper; behaviour, including how non-stacked walls are handled, comes from
             // WallUtils.GetStackedWallMembers.

@@ -14,6 +14,7 @@ using Binding = System.Windows.Data.Binding;
 using KeyEventArgs = System.Windows.Forms.KeyEventArgs;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using TextBox = System.Windows.Controls.TextBox;
+using TriggerCollection = System.Windows.Interactivity.TriggerCollection;
 
 // ReSharper disable once CheckNamespace
 namespace UiCommon

@@ -3,6 +3,6 @@ namespace Autodesk.Revit.UI
 {
     public enum PostableCommand
     {
-        TileWindows = 33051
+        TileWindows
     }
 }

@@ -297,7 +297,7 @@ namespace Common.Collections
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static HashSet<TSource> ToHashSet<TSource>(this IEnumerable<TSource> source)
+        public static HashSet<TSource> ToHashSet<TSource>(IEnumerable<TSource> source)
         {
             return new HashSet<TSource>(source);
         }

@@ -12,6 +12,7 @@ namespace MainUi.AlignMepCurve
   using Common.Collections;
   using RevitCommon;
   using Wintellect.PowerCollections;
+  using DoubleExtensions = Common.DoubleExtensions;
 
   /// <summary>
   /// Aligns vertical MEP curves by setting their top end, bottom end or both to offsets from

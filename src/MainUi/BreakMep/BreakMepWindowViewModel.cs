@@ -11,6 +11,7 @@ using RevitCommon;
 using UiCommon;
 using Line = Autodesk.Revit.DB.Line;
 using Plane = Autodesk.Revit.DB.Plane;
+using MepCurveUtils = RevitCommon.MepCurveUtils;
 
 namespace MainUi.BreakMep
 {

@@ -20,6 +20,7 @@ namespace MainUi.ConnectMepCurve
 
     using MessageToken = UiCommon.MessageToken;
     using Workspace = RevitCommon.Workspace;
+    using DoubleExtensions = RevitCommon.DoubleExtensions;
     using WindowsForm = System.Windows.Forms;
 
     /// <summary>

@@ -25,6 +25,7 @@ using MEPCurveExt = RevitCommon.MEPCurveExt;
 using MepFamilyUtils = RevitCommon.MepFamilyUtils;
 using UiDocumentExt = RevitCommon.UiDocumentExt;
 using XyzExtensions = RevitCommon.XyzExtensions;
+using SizeType = RevitCommon.SizeType;
 
 namespace MainUi.CreateVertical {
     public sealed class CreateVerticalViewModel : NaiveVmBase {

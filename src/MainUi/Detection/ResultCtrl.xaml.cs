@@ -304,7 +304,7 @@ namespace MainUi.Detection
                 // 隐藏宿主
                 if (ViewModel.HideHost)
                 {
-                    return restItem.ItemType != ResultItemType.Host;
+                    return restItem.ItemType != ItemType.Host;
                 }
 
                 return true;

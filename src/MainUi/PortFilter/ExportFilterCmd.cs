@@ -6,6 +6,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Common;
 using RevitCommon;
+using FileUtils = Common.FileUtils;
 
 namespace MainUi.PortFilter
 {

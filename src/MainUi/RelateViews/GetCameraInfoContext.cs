@@ -75,7 +75,7 @@ namespace MainUi.RelateViews
         }
 
         /// <inheritdoc />
-        public RenderNodeAction OnViewBegin(ViewNode node)
+        public RenderNodeAction OnViewBegin(Autodesk.Revit.DB.ViewNode node)
         {
             // Keeps the first valid camera; it is replaced only when none is held or the held one
             // is no longer a valid Revit object.

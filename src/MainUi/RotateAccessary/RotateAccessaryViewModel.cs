@@ -13,6 +13,7 @@ using Common;
 using RevitCommon;
 using UiCommon;
 using WinForms = System.Windows.Forms;
+using DoubleExtensions = RevitCommon.DoubleExtensions;
 
 #endregion
 

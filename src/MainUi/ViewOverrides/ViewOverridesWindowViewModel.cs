@@ -15,6 +15,7 @@ using MvvmDialogs.FrameworkDialogs.OpenFile;
 using MvvmDialogs.FrameworkDialogs.SaveFile;
 using RevitCommon;
 using UiCommon;
+using FileUtils = Common.FileUtils;
 
 namespace MainUi.ViewOverrides
 {

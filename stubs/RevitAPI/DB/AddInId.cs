@@ -10,11 +10,6 @@ namespace Autodesk.Revit.DB
             Guid = val;
         }
 
-        public Guid GetGUID()
-        {
-            return Guid;
-        }
-
         internal Guid Guid { get; }
     }
 }

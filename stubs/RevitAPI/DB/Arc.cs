@@ -68,7 +68,7 @@ namespace Autodesk.Revit.DB
 
         public override bool IsCyclic => true;
 
-        public override double Period => 2 * Math.PI;
+        internal override double Period => 2 * Math.PI;
 
         public override double Length => Radius * (T1 - T0);
 

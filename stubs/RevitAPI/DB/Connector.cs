@@ -248,6 +248,8 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        public MEPConnectorInfo GetMEPConnectorInfo() => new MEPConnectorInfo(Id == 0, Id == 1);
+        // What the family says of its connector (the first is the primary, the second the secondary); a curve's
+        // connector has no family and so none.
+        public MEPConnectorInfo GetMEPConnectorInfo() => curve != null || ConnectorType == ConnectorType.Curve ? null : new MEPConnectorInfo(Id == 0, Id == 1);
     }
 }

@@ -33,7 +33,7 @@ namespace Autodesk.Revit.DB
 
         public virtual bool IsCyclic => false;
 
-        public virtual double Period => throw new Autodesk.Revit.Exceptions.InvalidOperationException("The curve is not cyclic.");
+        internal virtual double Period => throw new Autodesk.Revit.Exceptions.InvalidOperationException("The curve is not cyclic.");
 
         public Reference Reference { get; internal set; }
 
@@ -121,49 +121,6 @@ namespace Autodesk.Revit.DB
             var b = d1.CrossProduct(d2);
             result.BasisZ = b.IsZeroLength() ? XYZ.Zero : b.Normalize();
             return result;
-        }
-
-        public bool IsInside(double parameter) => IsInside(parameter, out _);
-
-        public bool IsInside(double parameter, out int end)
-        {
-            end = -1;
-            if (!Bound)
-            {
-                return true;
-            }
-            var eps = 1e-9 * Math.Max(1.0, Math.Abs(T1 - T0));
-            if (IsCyclic)
-            {
-                parameter = WrapParameter(parameter);
-            }
-            if (Math.Abs(parameter - T0) <= eps)
-            {
-                end = 0;
-            }
-            else if (Math.Abs(parameter - T1) <= eps)
-            {
-                end = 1;
-            }
-            return parameter >= T0 - eps && parameter <= T1 + eps;
-        }
-
-        internal double WrapParameter(double t)
-        {
-            if (!IsCyclic)
-            {
-                return t;
-            }
-            var p = Period;
-            while (t < T0 - 1e-12)
-            {
-                t += p;
-            }
-            while (t > T0 + p + 1e-12)
-            {
-                t -= p;
-            }
-            return t;
         }
 
         public void MakeBound(double startParameter, double endParameter)
@@ -352,8 +309,6 @@ namespace Autodesk.Revit.DB
         }
 
         internal virtual int TessellationCount(double a, double b) => 64;
-
-        public Reference GetEndPointReference(int index) => Reference;
 
         public override string ToString() => GetType().FullName;
     }

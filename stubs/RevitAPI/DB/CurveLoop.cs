@@ -26,8 +26,6 @@ namespace Autodesk.Revit.DB
             return loop;
         }
 
-        public int NumberOfCurves() => curves.Count;
-
         public void Append(Curve curve)
         {
             if (curve == null)
@@ -54,22 +52,11 @@ namespace Autodesk.Revit.DB
             return curves[curves.Count - 1].GetEndPoint(1).DistanceTo(curves[0].GetEndPoint(0)) > VertexTolerance;
         }
 
-        public double GetExactLength() => curves.Sum(c => c.Length);
-
         public void Transform(Transform transform)
         {
             for (var i = 0; i < curves.Count; i++)
             {
                 curves[i] = curves[i].CreateTransformed(transform);
-            }
-        }
-
-        public void Flip()
-        {
-            curves.Reverse();
-            for (var i = 0; i < curves.Count; i++)
-            {
-                curves[i] = curves[i].CreateReversed();
             }
         }
 
@@ -103,7 +90,7 @@ namespace Autodesk.Revit.DB
             return new XYZ(x, y, z);
         }
 
-        public bool HasPlane()
+        internal bool HasPlane()
         {
             var points = ToPolygon();
             var n = Newell(points);
@@ -130,8 +117,6 @@ namespace Autodesk.Revit.DB
             var points = ToPolygon();
             return Plane.CreateByNormalAndOrigin(Newell(points).Normalize(), points[0]);
         }
-
-        public bool IsCounterclockwise(XYZ normal) => Newell(ToPolygon()).DotProduct(normal) > 0;
 
         public IEnumerator<Curve> GetEnumerator() => curves.GetEnumerator();
 

@@ -240,6 +240,9 @@ namespace Autodesk.Revit.DB
             var family = new Family { Name = name };
             AddElement(family);
             family.Category = GetCategory(category);
+            // A family file gives no MEP part type here: the family is a normal one.
+            family.AddParameter(BuiltInParameter.FAMILY_CONTENT_PART_TYPE, StorageType.Integer, (int)PartType.Normal, true);
+            family.AddParameter(BuiltInParameter.PART_TYPE, StorageType.Integer, (int)PartType.Normal, true);
             return family;
         }
 
@@ -276,6 +279,10 @@ namespace Autodesk.Revit.DB
             {
                 throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(elementIds));
             }
+            if (elementIds.Any(id => id == null || !elements.ContainsKey(id.IntegerValue)))
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentException("One or more of the elements do not exist in the document.");
+            }
             var deleted = new List<ElementId>();
             foreach (ElementId id in elementIds.ToList())
             {
@@ -297,7 +304,10 @@ namespace Autodesk.Revit.DB
             {
                 DeleteWithDependents(dependent, deleted);
             }
-            foreach (Element other in elements.Values.Where(e => e.OwnerViewId == id).ToList())
+            // What the element owns goes with it: a view's own elements, a host's hosted instances, a level's
+            // elements and a stacked wall's members.
+            foreach (Element other in elements.Values.Where(e => e.OwnerViewId == id || e.LevelId == id
+                || (e is FamilyInstance instance && instance.HostId == id) || (e is Wall wall && wall.StackedWallOwnerId == id)).ToList())
             {
                 DeleteWithDependents(other.Id, deleted);
             }

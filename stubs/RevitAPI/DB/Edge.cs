@@ -35,8 +35,6 @@ namespace Autodesk.Revit.DB
             return forward || backward;
         }
 
-        public double ApproximateLength => points.Zip(points.Skip(1), (a, b) => a.DistanceTo(b)).Sum();
-
         public Curve AsCurve()
         {
             if (points.Count > 2)

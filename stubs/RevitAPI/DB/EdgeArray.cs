@@ -15,12 +15,9 @@ namespace Autodesk.Revit.DB
         public Edge this[int index]
         {
             get => items[index];
-            set => items[index] = value;
         }
 
         public void Append(Edge item) => items.Add(item);
-
-        public void Clear() => items.Clear();
 
         public IEnumerator ForwardIterator() => items.GetEnumerator();
 

@@ -1,7 +1,9 @@
 // Stand-in for the host's Autodesk.Revit.DB.Element (RevitAPI): an element of the in-memory Document.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace Autodesk.Revit.DB
 {
@@ -51,9 +53,11 @@ namespace Autodesk.Revit.DB
 
         public ElementId LevelId { get; internal set; }
 
-        public ElementId OwnerViewId { get; internal set; }
+        /// <summary>The view that owns the element when it is view specific, else the invalid id.</summary>
+        internal ElementId OwnerViewId { get; set; }
 
-        public ElementId GroupId { get; internal set; }
+        /// <summary>The group that the element is a member of, else the invalid id.</summary>
+        internal ElementId GroupId { get; set; }
 
         public bool Pinned { get; set; }
 
@@ -99,11 +103,6 @@ namespace Autodesk.Revit.DB
             }
             return parameters.FirstOrDefault(p => ReferenceEquals(p.Definition, definition))
                 ?? parameters.FirstOrDefault(p => p.Definition.Name == definition.Name && p.Definition.GetType() == definition.GetType());
-        }
-
-        public Parameter LookupParameter(string name)
-        {
-            return parameters.FirstOrDefault(p => p.Definition.Name == name);
         }
 
         public IList<Parameter> GetParameters(string name)
@@ -377,6 +376,19 @@ namespace Autodesk.Revit.DB
         internal virtual Element Duplicate()
         {
             var copy = (Element)MemberwiseClone();
+            // The copy gets collections of its own (lists, sets and maps that its class holds).
+            for (Type type = GetType(); type != typeof(object); type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    object value = field.GetValue(this);
+                    if (value != null && value.GetType().IsGenericType && (value is IList || value is IDictionary
+                        || value.GetType().GetGenericTypeDefinition() == typeof(HashSet<>)))
+                    {
+                        field.SetValue(copy, Activator.CreateInstance(value.GetType(), value));
+                    }
+                }
+            }
             copy.Id = ElementId.InvalidElementId;
             copy.UniqueId = string.Empty;
             copy.Document = null;

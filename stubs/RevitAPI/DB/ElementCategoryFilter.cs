@@ -27,7 +27,7 @@ namespace Autodesk.Revit.DB
             CategoryId = categoryId ?? throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(categoryId));
         }
 
-        public ElementId CategoryId { get; }
+        internal ElementId CategoryId { get; }
 
         internal override bool Matches(Element element)
         {
@@ -67,11 +67,6 @@ namespace Autodesk.Revit.DB
                 throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(categoryIds));
             }
             this.categoryIds = new HashSet<int>(categoryIds.Select(c => c.IntegerValue));
-        }
-
-        public ICollection<ElementId> GetCategoryIds()
-        {
-            return categoryIds.Select(i => new ElementId(i)).ToList();
         }
 
         internal override bool Matches(Element element)

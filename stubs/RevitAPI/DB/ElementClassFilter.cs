@@ -27,7 +27,7 @@ namespace Autodesk.Revit.DB
             ElementClass = type;
         }
 
-        public Type ElementClass { get; }
+        internal Type ElementClass { get; }
 
         internal override bool Matches(Element element)
         {

@@ -87,11 +87,6 @@ namespace Autodesk.Revit.DB
             this.element = element ?? throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(element));
         }
 
-        public ElementId GetElementId()
-        {
-            return element.Id;
-        }
-
         internal override bool Matches(Element other)
         {
             if (other.Id == element.Id && other.Document == element.Document)

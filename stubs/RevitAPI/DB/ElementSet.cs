@@ -33,11 +33,6 @@ namespace Autodesk.Revit.DB
             return element != null && items.Exists(e => e.Id == element.Id && e.Document == element.Document);
         }
 
-        public int Erase(Element element)
-        {
-            return items.RemoveAll(e => element != null && e.Id == element.Id && e.Document == element.Document);
-        }
-
         public void Clear()
         {
             items.Clear();

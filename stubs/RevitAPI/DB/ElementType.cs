@@ -5,6 +5,7 @@ namespace Autodesk.Revit.DB
     {
         internal ElementType()
         {
+            AddTypeParameters();
         }
 
         /// <summary>The name of the type's family; system types keep their own family name.</summary>
@@ -14,5 +15,16 @@ namespace Autodesk.Revit.DB
         }
 
         internal string SystemFamilyName { get; set; }
+
+        private void AddTypeParameters()
+        {
+            AddParameter(BuiltInParameter.ALL_MODEL_FAMILY_NAME, StorageType.String, () => FamilyName, null);
+        }
+
+        internal override void OnDuplicated(Element original)
+        {
+            base.OnDuplicated(original);
+            AddTypeParameters();
+        }
     }
 }

@@ -49,7 +49,7 @@ namespace Autodesk.Revit.DB
 
         public override bool IsCyclic => true;
 
-        public override double Period => 2 * Math.PI;
+        internal override double Period => 2 * Math.PI;
 
         internal override XYZ RawPoint(double t) => Center + XDirection * (RadiusX * Math.Cos(t)) + YDirection * (RadiusY * Math.Sin(t));
 

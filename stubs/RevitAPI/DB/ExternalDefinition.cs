@@ -16,7 +16,7 @@ namespace Autodesk.Revit.DB
 
         public Guid GUID { get; }
 
-        public DefinitionGroup OwnerGroup { get; }
+        internal DefinitionGroup OwnerGroup { get; }
 
         public bool Visible { get; internal set; }
 

@@ -29,8 +29,6 @@ namespace Autodesk.Revit.DB
         public Surface GetSurface() =>
             this is PlanarFace pf ? Plane.CreateByOriginAndBasis(pf.Origin, pf.XVector, pf.YVector) : null;
 
-        public ElementId MaterialElementId { get; internal set; } = ElementId.InvalidElementId;
-
         public bool HasRegions => false;
 
         public bool IsTwoSided => false;
@@ -167,9 +165,7 @@ namespace Autodesk.Revit.DB
             return new BoundingBoxUV(uvs.Min(u => u.U), uvs.Min(u => u.V), uvs.Max(u => u.U), uvs.Max(u => u.V));
         }
 
-        public Mesh Triangulate() => Triangulate(0.5);
-
-        public Mesh Triangulate(double levelOfDetail)
+        public Mesh Triangulate()
         {
             var mesh = new Mesh();
             foreach (var poly in Polys)
@@ -222,7 +218,7 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>The polygons to test one by one: a plane face is one (possibly holed) region.</summary>
-        private IEnumerable<(XYZ origin, XYZ normal, List<XYZ> poly)> Pieces()
+        internal IEnumerable<(XYZ origin, XYZ normal, List<XYZ> poly)> Pieces()
         {
             if (this is PlanarFace pf)
             {
@@ -239,7 +235,7 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        private bool PieceContains(List<XYZ> poly, XYZ point) => poly == null ? ContainsPoint(point) : ContainsInPlane(point, poly);
+        internal bool PieceContains(List<XYZ> poly, XYZ point) => poly == null ? ContainsPoint(point) : ContainsInPlane(point, poly);
 
         public IntersectionResult Project(XYZ point)
         {
@@ -266,6 +262,47 @@ namespace Autodesk.Revit.DB
         {
             results = new IntersectionResultArray();
             var hits = new List<IntersectionResult>();
+            if (this is PlanarFace pf && curve is Line line && InPlane(pf, line))
+            {
+                // A line in the face's plane: Subset where it runs over the face, with its crossings of the boundary.
+                var ts = new List<double>();
+                var a = line.RawPoint(line.Bound ? line.T0 : -1e6);
+                var b = line.RawPoint(line.Bound ? line.T1 : 1e6);
+                foreach (var poly in Polys)
+                {
+                    for (var i = 0; i < poly.Count; i++)
+                    {
+                        CurveIntersector.SegmentClosest(a, b, poly[i], poly[(i + 1) % poly.Count], out var u, out var v);
+                        var p = a + (b - a) * u;
+                        if (p.DistanceTo(poly[i] + (poly[(i + 1) % poly.Count] - poly[i]) * v) < 1e-9)
+                        {
+                            ts.Add(u);
+                        }
+                    }
+                }
+                ts.Add(0);
+                ts.Add(1);
+                ts = ts.Distinct().OrderBy(t => t).ToList();
+                var inside = false;
+                for (var i = 0; i + 1 < ts.Count; i++)
+                {
+                    inside |= ts[i + 1] - ts[i] > 1e-12 && ContainsPoint(a + (b - a) * ((ts[i] + ts[i + 1]) / 2));
+                }
+                if (!inside)
+                {
+                    return SetComparisonResult.Disjoint;
+                }
+                foreach (var u in ts.Where(t => t > 0 && t < 1 || line.Bound))
+                {
+                    var p = a + (b - a) * u;
+                    if (ContainsPoint(p) && !hits.Any(h => h.XYZPoint.DistanceTo(p) < 1e-6))
+                    {
+                        hits.Add(new IntersectionResult { XYZPoint = p, Parameter = line.Project(p).Parameter, UVPoint = UVOf(p) });
+                        results.Append(hits[hits.Count - 1]);
+                    }
+                }
+                return SetComparisonResult.Subset;
+            }
             foreach (var (p, t) in CurveHits(curve))
             {
                 if (hits.Any(h => h.XYZPoint.DistanceTo(p) < 1e-6))
@@ -281,8 +318,15 @@ namespace Autodesk.Revit.DB
             return hits.Count > 0 ? SetComparisonResult.Overlap : SetComparisonResult.Disjoint;
         }
 
+        private static bool InPlane(PlanarFace face, Line line)
+        {
+            var n = face.FaceNormal;
+            var o = face.Polys.Count > 0 ? face.Polys[0][0] : face.Origin;
+            return Math.Abs(line.Direction.DotProduct(n)) < 1e-9 && Math.Abs((line.RawPoint(0) - o).DotProduct(n)) < 1e-9;
+        }
+
         /// <summary>Points (and raw curve parameters) where a curve crosses the face's polygons.</summary>
-        internal IEnumerable<(XYZ point, double param)> CurveHits(Curve curve)
+        internal virtual IEnumerable<(XYZ point, double param)> CurveHits(Curve curve)
         {
             foreach (var (a, ta, b, tb) in CurvePieces(curve))
             {

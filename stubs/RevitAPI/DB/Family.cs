@@ -10,11 +10,6 @@ namespace Autodesk.Revit.DB
         {
         }
 
-        public Category FamilyCategory
-        {
-            get { return Category; }
-        }
-
         public ISet<ElementId> GetFamilySymbolIds()
         {
             if (Document == null)

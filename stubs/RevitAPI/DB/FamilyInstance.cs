@@ -40,11 +40,6 @@ namespace Autodesk.Revit.DB
             get { return placement.BasisY; }
         }
 
-        public XYZ HandOrientation
-        {
-            get { return placement.BasisX; }
-        }
-
         public Autodesk.Revit.DB.Structure.StructuralType StructuralType { get; internal set; }
 
         private MEPModel mepModel;

@@ -9,7 +9,7 @@ namespace Autodesk.Revit.DB
             FamilyId = familyId ?? throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(familyId));
         }
 
-        public ElementId FamilyId { get; }
+        internal ElementId FamilyId { get; }
 
         internal override bool Matches(Element element)
         {

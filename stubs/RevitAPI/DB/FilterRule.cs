@@ -20,11 +20,6 @@ namespace Autodesk.Revit.DB
 
         internal FilterableValueProvider ValueProvider { get; }
 
-        public FilterableValueProvider GetValueProvider()
-        {
-            return ValueProvider;
-        }
-
         public ElementId GetRuleParameter()
         {
             return ValueProvider is ParameterValueProvider p ? p.Parameter : ElementId.InvalidElementId;

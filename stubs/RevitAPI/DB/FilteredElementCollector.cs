@@ -78,16 +78,6 @@ namespace Autodesk.Revit.DB
             return WherePasses(new ElementIsElementTypeFilter(true));
         }
 
-        public FilteredElementCollector OwnedByView(ElementId viewId)
-        {
-            return Add(e => e.OwnerViewId == viewId);
-        }
-
-        public FilteredElementCollector Excluding(ICollection<ElementId> idsToExclude)
-        {
-            return WherePasses(new ExclusionFilter(idsToExclude));
-        }
-
         public FilteredElementCollector UnionWith(FilteredElementCollector other)
         {
             if (other == null)
@@ -115,16 +105,6 @@ namespace Autodesk.Revit.DB
         public Element FirstElement()
         {
             return Collect().FirstOrDefault();
-        }
-
-        public ElementId FirstElementId()
-        {
-            return FirstElement()?.Id ?? ElementId.InvalidElementId;
-        }
-
-        public int GetElementCount()
-        {
-            return Collect().Count();
         }
 
         public IEnumerator<Element> GetEnumerator()

@@ -91,6 +91,51 @@ namespace Autodesk.Revit.DB
             return solid;
         }
 
+        /// <summary>
+        /// The convex pieces between successive placements of one convex ring (null for anything else), which let
+        /// the Boolean utilities cut a bent solid piece by piece.
+        /// </summary>
+        private static List<Solid> Pieces(List<Ring> rings, IList<Transform> frames, int segments, XYZ normal)
+        {
+            if (rings.Count != 1)
+            {
+                return null;
+            }
+            var ring = rings[0].Points;
+            var n = ring.Count;
+            for (var i = 0; i < n; i++)
+            {
+                var turn = (ring[(i + 1) % n] - ring[i]).CrossProduct(ring[(i + 2) % n] - ring[(i + 1) % n]);
+                if (turn.DotProduct(normal) < -1e-12)
+                {
+                    return null;
+                }
+            }
+            var pieces = new List<Solid>();
+            for (var k = 0; k < segments; k++)
+            {
+                var f0 = frames[k];
+                var f1 = frames[(k + 1) % frames.Count];
+                var faces = new List<Face>
+                {
+                    PlanarFace.FromLoops(new List<List<XYZ>> { PolyMath.Reverse(PolyMath.Transform(ring, f0)) }),
+                    PlanarFace.FromLoops(new List<List<XYZ>> { PolyMath.Transform(ring, f1) }),
+                };
+                for (var i = 0; i < n; i++)
+                {
+                    var a = ring[i];
+                    var b = ring[(i + 1) % n];
+                    var q = Quad(f0.OfPoint(a), f0.OfPoint(b), f1.OfPoint(b), f1.OfPoint(a));
+                    if (q.Count >= 3 && PolyMath.Area(q) > 1e-12)
+                    {
+                        faces.Add(PlanarFace.FromLoops(new List<List<XYZ>> { q }));
+                    }
+                }
+                pieces.Add(Finish(faces));
+            }
+            return pieces;
+        }
+
         public static Solid CreateExtrusionGeometry(IList<CurveLoop> profileLoops, XYZ extrusionDir, double extrusionDist)
         {
             if (profileLoops == null || profileLoops.Count == 0)
@@ -141,7 +186,7 @@ namespace Autodesk.Revit.DB
                     }
                     else if (source is Arc arc && Math.Abs(Math.Abs(arc.Normal.DotProduct(axis)) - 1) < 1e-9)
                     {
-                        faces.Add(new CylindricalFace(arc.Center, axis, arc.XDirection * arc.Radius, arc.YDirection * arc.Radius, quads));
+                        faces.Add(CylindricalFace.Create(arc.Center, axis, arc.Radius, quads));
                     }
                     else
                     {
@@ -215,7 +260,12 @@ namespace Autodesk.Revit.DB
                 faces.Add(PlanarFace.FromLoops(rings.Select(r => PolyMath.Reverse(PolyMath.Transform(r.Points, rot[0]))).ToList()));
                 faces.Add(PlanarFace.FromLoops(rings.Select(r => PolyMath.Transform(r.Points, rot[steps])).ToList()));
             }
-            return Finish(faces);
+            var solid = Finish(faces);
+            if (!solid.IsConvex())
+            {
+                solid.Parts = Pieces(rings, rot, steps, m);
+            }
+            return solid;
         }
 
         private static Face RevolvedFace(Curve source, List<List<XYZ>> quads, XYZ o, XYZ z, XYZ bx, XYZ by)
@@ -230,7 +280,7 @@ namespace Autodesk.Revit.DB
             double ra = (a - z * ha).GetLength(), rb = (b - z * hb).GetLength();
             if (Math.Abs(ra - rb) < 1e-9)
             {
-                return new CylindricalFace(o, z, bx * ra, by * ra, quads);
+                return CylindricalFace.Create(o, z, ra, quads);
             }
             if (Math.Abs(ha - hb) < 1e-9)
             {
@@ -323,7 +373,12 @@ namespace Autodesk.Revit.DB
                 faces.Add(PlanarFace.FromLoops(baseRings.Select(r => PolyMath.Reverse(PolyMath.Transform(r.Points, frames[0]))).ToList()));
                 faces.Add(PlanarFace.FromLoops(baseRings.Select(r => PolyMath.Transform(r.Points, frames[count - 1])).ToList()));
             }
-            return Finish(faces);
+            var swept = Finish(faces);
+            if (!swept.IsConvex())
+            {
+                swept.Parts = Pieces(baseRings, frames, segs, tangents[att]);
+            }
+            return swept;
         }
 
         /// <summary>Carries a frame along the path: the least rotation from one tangent to the next, then the move.</summary>

@@ -10,9 +10,5 @@ namespace Autodesk.Revit.DB
         public double Parameter { get; internal set; }
 
         public double Distance { get; internal set; }
-
-        public Edge EdgeObject { get; internal set; }
-
-        public double EdgeParameter { get; internal set; }
     }
 }

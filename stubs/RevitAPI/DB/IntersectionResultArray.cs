@@ -15,12 +15,9 @@ namespace Autodesk.Revit.DB
         public IntersectionResult this[int index]
         {
             get => items[index];
-            set => items[index] = value;
         }
 
         public void Append(IntersectionResult item) => items.Add(item);
-
-        public void Clear() => items.Clear();
 
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }

@@ -35,11 +35,6 @@ namespace Autodesk.Revit.DB
             return level;
         }
 
-        public double ProjectElevation
-        {
-            get { return elevation; }
-        }
-
         internal override void ApplyTransform(Transform transform)
         {
             elevation = transform.OfPoint(new XYZ(0, 0, elevation)).Z;

@@ -18,11 +18,6 @@ namespace Autodesk.Revit.DB
             get { return items.Count == 0; }
         }
 
-        public ModelCurve get_Item(int index)
-        {
-            return items[index];
-        }
-
         public void Append(ModelCurve item)
         {
             items.Add(item);
@@ -46,11 +41,6 @@ namespace Autodesk.Revit.DB
         public bool IsEmpty
         {
             get { return items.Count == 0; }
-        }
-
-        public ModelCurveArray get_Item(int index)
-        {
-            return items[index];
         }
 
         public void Append(ModelCurveArray item)

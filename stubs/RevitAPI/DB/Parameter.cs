@@ -49,18 +49,6 @@ namespace Autodesk.Revit.DB
             get { return Definition is ExternalDefinition; }
         }
 
-        public Guid GUID
-        {
-            get
-            {
-                if (Definition is ExternalDefinition external)
-                {
-                    return external.GUID;
-                }
-                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The parameter is not a shared parameter.");
-            }
-        }
-
         public ElementId Id
         {
             get

@@ -33,7 +33,7 @@ namespace Autodesk.Revit.DB
             return categories.ToList();
         }
 
-        public void SetCategories(ICollection<ElementId> categories)
+        internal void SetCategories(ICollection<ElementId> categories)
         {
             this.categories = (categories ?? throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(categories))).ToList();
             NotifyModified();
@@ -44,7 +44,7 @@ namespace Autodesk.Revit.DB
             return elementFilter;
         }
 
-        public bool SetElementFilter(ElementFilter elementFilter)
+        internal bool SetElementFilter(ElementFilter elementFilter)
         {
             if (!(elementFilter is ElementLogicalFilter) && !(elementFilter is ElementParameterFilter))
             {

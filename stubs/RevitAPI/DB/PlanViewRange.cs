@@ -65,15 +65,5 @@ namespace Autodesk.Revit.DB
         {
             return offsets.TryGetValue(planViewPlane, out double offset) ? offset : 0.0;
         }
-
-        public void SetLevelId(PlanViewPlane planViewPlane, ElementId levelId)
-        {
-            levels[planViewPlane] = levelId;
-        }
-
-        public void SetOffset(PlanViewPlane planViewPlane, double offset)
-        {
-            offsets[planViewPlane] = offset;
-        }
     }
 }

@@ -15,10 +15,14 @@ namespace Autodesk.Revit.DB
 
         public static List<XYZ> Transform(IList<XYZ> poly, Transform t) => poly.Select(t.OfPoint).ToList();
 
+        /// <summary>The polygon run the other way, from the same first vertex.</summary>
         public static List<XYZ> Reverse(IList<XYZ> poly)
         {
-            var list = poly.ToList();
-            list.Reverse();
+            var list = new List<XYZ>();
+            for (var i = 0; i < poly.Count; i++)
+            {
+                list.Add(poly[(poly.Count - i) % poly.Count]);
+            }
             return list;
         }
 

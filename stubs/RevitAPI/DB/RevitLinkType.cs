@@ -12,6 +12,21 @@ namespace Autodesk.Revit.DB
             SystemFamilyName = "Linked Revit Model";
         }
 
+        /// <summary>Links a document into another: a loaded link type named after the linked file.</summary>
+        internal static RevitLinkType Create(Document document, Document linked)
+        {
+            if (document == null || linked == null)
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentNullException(document == null ? nameof(document) : nameof(linked));
+            }
+            var type = new RevitLinkType(linked.PathName) { LinkedDocument = linked };
+            type.Name = string.IsNullOrEmpty(linked.PathName) ? linked.Title : System.IO.Path.GetFileName(linked.PathName);
+            linked.IsLinked = true;
+            document.AddElement(type);
+            type.Category = document.GetCategory(BuiltInCategory.OST_RvtLinks);
+            return type;
+        }
+
         /// <summary>The linked document while it is loaded, else null.</summary>
         internal Document LinkedDocument { get; set; }
 

@@ -14,6 +14,9 @@ namespace Autodesk.Revit.DB
             FaceList = faces.ToList();
         }
 
+        /// <summary>Convex pieces whose union is this solid, where it is known (bent sweeps and revolutions).</summary>
+        internal List<Solid> Parts { get; set; }
+
         internal IEnumerable<List<XYZ>> AllPolys => FaceList.SelectMany(f => f.Polys);
 
         public FaceArray Faces
@@ -184,7 +187,7 @@ namespace Autodesk.Revit.DB
             {
                 faces = faces.Select(f => f.WithPolys(f.Polys.Select(PolyMath.Reverse).ToList())).ToList();
             }
-            return new Solid(faces);
+            return new Solid(faces) { Parts = Parts?.Select(p => p.Transformed(transform)).ToList() };
         }
 
         /// <summary>The part of this solid on the side where (p - origin).n &lt;= 0, closed by a cap on the plane.</summary>

@@ -10,8 +10,6 @@ namespace Autodesk.Revit.DB
 
         public int SegmentCount => Segments.Count;
 
-        public Curve GetCurveSegment(int index) => Segments[index];
-
         public IEnumerator<Curve> GetEnumerator() => Segments.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

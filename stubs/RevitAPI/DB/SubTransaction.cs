@@ -66,11 +66,6 @@ namespace Autodesk.Revit.DB
             return status != TransactionStatus.Uninitialized;
         }
 
-        public bool HasEnded()
-        {
-            return status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
-        }
-
         private void EnsureOpen()
         {
             if (status != TransactionStatus.Started)

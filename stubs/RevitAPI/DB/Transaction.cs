@@ -101,11 +101,6 @@ namespace Autodesk.Revit.DB
             return status != TransactionStatus.Uninitialized;
         }
 
-        public bool HasEnded()
-        {
-            return status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
-        }
-
         public FailureHandlingOptions GetFailureHandlingOptions()
         {
             return failureHandlingOptions;

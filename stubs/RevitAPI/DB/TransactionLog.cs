@@ -1,5 +1,6 @@
 // Part of the stand-in for the host's transactions (RevitAPI): what an open transaction, sub-transaction or
-// transaction group changed in the document, so that a roll-back can undo it. Not a host type.
+// transaction group changed in the document, and the state it started from, so that a roll-back can undo it.
+// Not a host type.
 using System;
 using System.Collections.Generic;
 
@@ -11,10 +12,13 @@ namespace Autodesk.Revit.DB
         private readonly HashSet<ElementId> modified = new HashSet<ElementId>();
         private readonly List<Action> undos = new List<Action>();
 
+        private readonly TransactionSnapshot snapshot;
+
         internal TransactionLog(Document document, TransactionLog parent)
         {
             Document = document;
             Parent = parent;
+            snapshot = TransactionSnapshot.Take(document);
         }
 
         internal Document Document { get; }
@@ -103,7 +107,7 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        /// <summary>Undoes the additions and deletions, the last first.</summary>
+        /// <summary>Undoes the additions and deletions, the last first, and puts the elements' state back.</summary>
         internal void Undo()
         {
             for (int i = undos.Count - 1; i >= 0; i--)
@@ -122,6 +126,7 @@ namespace Autodesk.Revit.DB
                     Document.Restore(changes[i].Value);
                 }
             }
+            snapshot.Restore();
             changes.Clear();
             modified.Clear();
         }

@@ -70,7 +70,7 @@ namespace Autodesk.Revit.DB
 
         public bool IsIdentity => IsTranslation && Origin.IsAlmostEqualTo(XYZ.Zero);
 
-        public bool IsTranslation =>
+        internal bool IsTranslation =>
             BasisX.IsAlmostEqualTo(XYZ.BasisX) && BasisY.IsAlmostEqualTo(XYZ.BasisY) && BasisZ.IsAlmostEqualTo(XYZ.BasisZ);
 
         public Transform Inverse

@@ -11,16 +11,6 @@ namespace Autodesk.Revit.DB
             Guid = guid;
         }
 
-        public AddInId GetAddInId()
-        {
-            return AddInId;
-        }
-
-        public Guid GetGUID()
-        {
-            return Guid;
-        }
-
         internal AddInId AddInId { get; }
 
         internal Guid Guid { get; }

@@ -19,7 +19,8 @@ namespace Autodesk.Revit.DB
             ViewTemplateId = ElementId.InvalidElementId;
             DetailLevel = ViewDetailLevel.Coarse;
             DisplayStyle = DisplayStyle.HLR;
-            CropBox = new BoundingBoxXYZ { Min = new XYZ(-100, -100, -100), Max = new XYZ(100, 100, 100) };
+            // The stand-in's default crop region (until one is set): 100 feet every way about the view's origin.
+            cropBox = new BoundingBoxXYZ { Min = new XYZ(-100, -100, -100), Max = new XYZ(100, 100, 100) };
         }
 
         /// <summary>A view's name is unique among the document's views.</summary>
@@ -80,7 +81,27 @@ namespace Autodesk.Revit.DB
 
         public bool CropBoxActive { get; set; }
 
-        public BoundingBoxXYZ CropBox { get; set; }
+        private BoundingBoxXYZ cropBox;
+
+        /// <summary>The crop region in the view's own coordinates: its transform is the view's frame (origin,
+        /// right, up, toward the viewer).</summary>
+        public BoundingBoxXYZ CropBox
+        {
+            get
+            {
+                Transform frame = Transform.Identity;
+                frame.Origin = Origin;
+                frame.BasisX = RightDirection;
+                frame.BasisY = UpDirection;
+                frame.BasisZ = ViewDirection;
+                return new BoundingBoxXYZ { Min = cropBox.Min, Max = cropBox.Max, Transform = frame };
+            }
+            set
+            {
+                cropBox = new BoundingBoxXYZ { Min = value.Min, Max = value.Max };
+                NotifyModified();
+            }
+        }
 
         public ICollection<ElementId> GetFilters()
         {

@@ -60,7 +60,7 @@ namespace Autodesk.Revit.DB
             return new ViewOrientation3D(orientation.EyePosition, orientation.UpDirection, orientation.ForwardDirection);
         }
 
-        public void SetOrientation(ViewOrientation3D newViewOrientation3D)
+        private void SetOrientation(ViewOrientation3D newViewOrientation3D)
         {
             CheckUnlocked();
             orientation = newViewOrientation3D ?? throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(newViewOrientation3D));

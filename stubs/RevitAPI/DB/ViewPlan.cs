@@ -39,11 +39,5 @@ namespace Autodesk.Revit.DB
         {
             return new PlanViewRange(viewRange);
         }
-
-        public void SetViewRange(PlanViewRange newViewRange)
-        {
-            viewRange = new PlanViewRange(newViewRange ?? throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(newViewRange)));
-            NotifyModified();
-        }
     }
 }
