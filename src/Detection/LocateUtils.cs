@@ -164,8 +164,8 @@ namespace Detection
 
             switch (resultItem.ItemType)
             {
-                case ItemType.MySelf:
-                case ItemType.Other:
+                case ItemType.Host:
+                case ItemType.Pipe:
                 {
                     // MySelf and Other items are highlighted only when the element is linked; host
                     // elements return null here. This presumably leaves host elements to selection

@@ -112,7 +112,7 @@ namespace Detection
             get
             {
                 // Only Context rows show the record name; element rows leave the column blank.
-                return ItemType != ItemType.Context ? null : Record.Name;
+                return ItemType != ItemType.Host ? null : Record.Name;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
             set

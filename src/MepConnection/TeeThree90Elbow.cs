@@ -47,7 +47,7 @@ namespace MepConnection
                 {
                     tempTrans.Start();
 
-                    var temp伪直通中线 = CopyMepCurve(slaElem,
+                    var temp伪直通中线 = MepCurveExt.CopyMepCurve(slaElem,
                         slaElem.Midpoint(),
                         slaElem.Midpoint() - temp中线加长方向 * TEMP_LINE_LENGTH);
 
@@ -67,7 +67,7 @@ namespace MepConnection
                 // SHORT_LENGTH.
                 短段总长度 = temp直通长度 + temp斜角长度 + SHORT_LENGTH;
                 temp短段新线 = CalcShortLine(masElem1, slaElem, temp中线加长方向, 短段总长度);
-                temp支线元素 = CopyMepCurve(slaElem, temp短段新线);
+                temp支线元素 = MepCurveExt.CopyMepCurve(slaElem, temp短段新线);
                 var TEMP_Id = temp支线元素.Id;
 
                 try

@@ -87,7 +87,7 @@ namespace MepConnection
                 var msIntersection = slaPlane.Intersect(masElem1.GetLine().GetUnbound(), 0.0017453292519943279);
                 var anotherPoint = Line.CreateUnbound(msIntersection, ClimbConnZ)
                     .GetOverlappedPoints(slaElem.GetLine(), 0.0001745329251994328).First;
-                var tempShortLine = CopyMepCurve(slaElem, msIntersection, anotherPoint);
+                var tempShortLine = MepCurveExt.CopyMepCurve(slaElem, msIntersection, anotherPoint);
 
                 var dirSShort = tempShortLine.GetDirectionVector().Normalize();
 

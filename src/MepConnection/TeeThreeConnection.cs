@@ -75,7 +75,7 @@ namespace MepConnection
                     }
                     else
                     {
-                        this.ClimbAngle = Constants.DEGREES_90_AS_RADIANS;
+                        this.ClimbAngle = Constants.RightAngle;
                         this.ClimbConnZ = this.SlaveConnZ.RotateTo(pair.First - pair.Second, angle).Normalize();
                     }
                 }
@@ -85,7 +85,7 @@ namespace MepConnection
                     // non-round branch falls back to the plain tee.
                     if (curve3.IsRound())
                     {
-                        this.ClimbAngle = Constants.DEGREES_90_AS_RADIANS;
+                        this.ClimbAngle = Constants.RightAngle;
                         this.ClimbConnZ = this.SlaveConnZ.RotateTo(pair.First - pair.Second, angle).Normalize();
                     }
                     else

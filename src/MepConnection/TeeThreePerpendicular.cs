@@ -47,9 +47,9 @@ namespace MepConnection
                 // start there and run away from each connector end.
                 var ms = line1.GetOverlappedPoints(line3, ConnectionBase.ANGLE_TOLERANCE);
                 var ss = line2.GetOverlappedPoints(line3, ConnectionBase.ANGLE_TOLERANCE);
-                var ls1 = Line.CreateBound(ms.First, ms.First - this.MasterConnZ1 * ConnectionBase.TEMP_LINE_LENGTH);
-                var ls2 = Line.CreateBound(ss.First, ss.First - this.MasterConnZ2 * ConnectionBase.TEMP_LINE_LENGTH);
-                var ls3 = Line.CreateBound(ms.Second, ms.Second - this.SlaveConnZ * ConnectionBase.TEMP_LINE_LENGTH);
+                var ls1 = Line.CreateBound(ms.First, ms.First - this.MasterConnZ1 * TEMP_LINE_LENGTH);
+                var ls2 = Line.CreateBound(ss.First, ss.First - this.MasterConnZ2 * TEMP_LINE_LENGTH);
+                var ls3 = Line.CreateBound(ms.Second, ms.Second - this.SlaveConnZ * TEMP_LINE_LENGTH);
 
                 // Temporary copies ("till" curves) are placed so the tee is first created on short
                 // clean stubs rather than on the real runs. They are deleted in every path.

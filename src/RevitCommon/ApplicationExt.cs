@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Autodesk.Revit.ApplicationServices;
 using Common;
+using Common.Collections;
 using NLog;
 using System.Xml;
 

@@ -82,7 +82,7 @@ namespace RevitCommon
             uniqueId.AssertNotNullOrEmpty( "uniqueId" );
             // The unique id is stored before the lookup, so UniqueId returns the requested value
             // even when no element with that id is found.
-            m_uniqueId.SetValue( uniqueId );
+            Getter.SetValue( ref m_uniqueId, uniqueId );
             // With a link instance id, the element is looked up by uniqueId inside the linked
             // document, not in doc. If the link element is missing, is not a RevitLinkInstance or
             // has no loaded document, each null-conditional step passes null on, and Elem ends up
@@ -134,7 +134,7 @@ namespace RevitCommon
             elemId.AssertNotNull( "elemId" );
             // Only the id is known here. Elem stays null, so every member that reads Elem returns
             // null or its default, and members that dereference Elem directly will throw.
-            m_elemId.SetValue( elemId );
+            Getter.SetValue( ref m_elemId, elemId );
             m_linkInstanceWrap = null;
             m_elem             = null;
         }
@@ -150,7 +150,7 @@ namespace RevitCommon
         {
             doc.AssertNotNull( "doc" );
             elemId.AssertNotNull( "elemId" );
-            m_elemId.SetValue( elemId );
+            Getter.SetValue( ref m_elemId, elemId );
             m_linkInstanceWrap = null;
             // The id is cached from the argument, not from the element, so Id is set even when
             // doc.GetElement finds nothing.
@@ -168,7 +168,7 @@ namespace RevitCommon
         {
             doc.AssertNotNull( "doc" );
             uniqueId.AssertNotNullOrEmpty( "uniqueId" );
-            m_uniqueId.SetValue( uniqueId );
+            Getter.SetValue( ref m_uniqueId, uniqueId );
             m_linkInstanceWrap = null;
             m_elem             = doc.GetElement( uniqueId );
         }
@@ -191,8 +191,8 @@ namespace RevitCommon
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                if ( !m_elemId.HasValue() )
-                    m_elemId.SetValue( Elem?.Id );
+                if ( !Getter.HasValue( m_elemId ) )
+                    Getter.SetValue( ref m_elemId, Elem?.Id );
                 return m_elemId.Value;
             }
         }
@@ -202,8 +202,8 @@ namespace RevitCommon
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                if ( !m_elemIdValue.HasValue() )
-                    m_elemIdValue.SetValue( Id.GetIdValue() );
+                if ( !Getter.HasValue( m_elemIdValue ) )
+                    Getter.SetValue( ref m_elemIdValue, Id.GetIdValue() );
                 return m_elemIdValue.Value;
             }
         }
@@ -213,8 +213,8 @@ namespace RevitCommon
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                if ( !m_idValuePair.HasValue() )
-                    m_idValuePair.SetValue( CalcIdValuePair() );
+                if ( !Getter.HasValue( m_idValuePair ) )
+                    Getter.SetValue( ref m_idValuePair, CalcIdValuePair() );
                 return m_idValuePair.Value;
             }
         }
@@ -227,8 +227,8 @@ namespace RevitCommon
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                if ( !m_uniqueId.HasValue() )
-                    m_uniqueId.SetValue( Elem?.UniqueId );
+                if ( !Getter.HasValue( m_uniqueId ) )
+                    Getter.SetValue( ref m_uniqueId, Elem?.UniqueId );
                 return m_uniqueId.Value;
             }
         }
@@ -238,8 +238,8 @@ namespace RevitCommon
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                if ( !m_name.HasValue() )
-                    m_name.SetValue( Elem?.Name );
+                if ( !Getter.HasValue( m_name ) )
+                    Getter.SetValue( ref m_name, Elem?.Name );
                 return m_name.Value;
             }
         }
@@ -249,8 +249,8 @@ namespace RevitCommon
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                if ( !m_category.HasValue() )
-                    m_category.SetValue( Elem?.Category );
+                if ( !Getter.HasValue( m_category ) )
+                    Getter.SetValue( ref m_category, Elem?.Category );
                 return m_category.Value;
             }
         }
@@ -260,8 +260,8 @@ namespace RevitCommon
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                if ( !m_builtInCategory.HasValue() )
-                    m_builtInCategory.SetValue( (BuiltInCategory) ( Category == null ? -1 : Category.Id.IntegerValue ) );
+                if ( !Getter.HasValue( m_builtInCategory ) )
+                    Getter.SetValue( ref m_builtInCategory, (BuiltInCategory) ( Category == null ? -1 : Category.Id.IntegerValue ) );
                 return m_builtInCategory.Value;
             }
         }
@@ -271,12 +271,12 @@ namespace RevitCommon
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                if ( !m_hostDocument.HasValue() )
+                if ( !Getter.HasValue( m_hostDocument ) )
                 {
                     // The host is the document that holds the link instance, not the document that
                     // owns the element.
                     var document = IsLinked ? LinkInstanceWrap.Document : Elem?.Document;
-                    m_hostDocument.SetValue( document );
+                    Getter.SetValue( ref m_hostDocument, document );
                 }
                 return m_hostDocument.Value;
             }
@@ -287,13 +287,13 @@ namespace RevitCommon
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                if ( !m_hostDocGuid.HasValue() )
+                if ( !Getter.HasValue( m_hostDocGuid ) )
                 {
                     // The guid is cached only on success. A failed lookup throws every time it is
                     // asked, and an unregistered document is looked up again on the next call.
                     if ( !DocInfoManager.TryGetGuid( HostDocument, out var guid ) )
                         throw new DocumentHasNoGuidException( HostDocument );
-                    m_hostDocGuid.SetValue( guid );
+                    Getter.SetValue( ref m_hostDocGuid, guid );
                 }
                 return m_hostDocGuid.Value;
             }
@@ -313,8 +313,8 @@ namespace RevitCommon
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                if ( !m_categoryName.HasValue() )
-                    m_categoryName.SetValue( Category?.Name );
+                if ( !Getter.HasValue( m_categoryName ) )
+                    Getter.SetValue( ref m_categoryName, Category?.Name );
                 return m_categoryName.Value;
             }
         }
@@ -322,12 +322,12 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public BoundingBoxXYZ GetBoundingBox( bool realTime = false, View view = null )
         {
-            if ( realTime || !m_boundingBox.HasValue() )
+            if ( realTime || !Getter.HasValue( m_boundingBox ) )
             {
                 var boundingBox = Elem?.get_BoundingBox( view );
                 if ( boundingBox != null && IsLinked )
                     boundingBox.Transform = boundingBox.Transform.Multiply( LinkInstanceWrap.GetTransform( realTime ) );
-                m_boundingBox.SetValue( boundingBox );
+                Getter.SetValue( ref m_boundingBox, boundingBox );
             }
             return m_boundingBox.Value;
         }
@@ -335,7 +335,7 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Outline GetOutline( bool realTime = false )
         {
-            if ( realTime || !m_outline.HasValue() )
+            if ( realTime || !Getter.HasValue( m_outline ) )
             {
                 Outline  outline = null;
                 var box = GetBoundingBox( realTime );
@@ -343,7 +343,7 @@ namespace RevitCommon
                 {
                     outline = box.ToOutline();
                 }
-                m_outline.SetValue( outline );
+                Getter.SetValue( ref m_outline, outline );
             }
             return m_outline.Value;
         }
@@ -351,12 +351,12 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IList<Solid> GetSolids( bool realTime = false )
         {
-            if ( realTime || !m_solids.HasValue() )
+            if ( realTime || !Getter.HasValue( m_solids ) )
             {
                 var solids = ( Elem?.GetSolids( out _ ) );
                 if ( IsLinked && solids != null )
                     solids = solids.ApplyTransform( LinkInstanceWrap.GetTransform( realTime ) );
-                m_solids.SetValue( solids );
+                Getter.SetValue( ref m_solids, solids );
             }
             return m_solids.Value;
         }
@@ -364,7 +364,7 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Solid GetUnionSolid( bool realTime = false )
         {
-            if ( realTime || !m_unionSolid.HasValue() )
+            if ( realTime || !Getter.HasValue( m_unionSolid ) )
             {
                 // This always re-reads the solids, whatever realTime is, and it also overwrites
                 // the m_solids cache through GetSolids.
@@ -372,7 +372,7 @@ namespace RevitCommon
                 Solid outline = null;
                 if ( solids != null )
                     outline = solids.UnionSolids();
-                m_unionSolid.SetValue( outline );
+                Getter.SetValue( ref m_unionSolid, outline );
             }
             return m_unionSolid.Value;
         }
@@ -380,12 +380,12 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IList<Solid> GetOriginalSolids( bool realTime = false )
         {
-            if ( realTime || !m_originalSolids.HasValue() )
+            if ( realTime || !Getter.HasValue( m_originalSolids ) )
             {
                 var solids = ( Elem?.GetOriginalSolids() );
                 if ( IsLinked && solids != null )
                     solids = solids.ApplyTransform( LinkInstanceWrap.GetTransform( realTime ) );
-                m_originalSolids.SetValue( solids );
+                Getter.SetValue( ref m_originalSolids, solids );
             }
             return m_originalSolids.Value;
         }
@@ -393,13 +393,13 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Solid GetUnionOriginalSolid( bool realTime = false )
         {
-            if ( realTime || !m_unionOriginalSolid.HasValue() )
+            if ( realTime || !Getter.HasValue( m_unionOriginalSolid ) )
             {
                 // This always re-reads the original solids and refreshes their cache, as the union
                 // solid does.
                 var solids = GetOriginalSolids( true );
                 var solid  = solids.UnionSolids();
-                m_unionOriginalSolid.SetValue( solid );
+                Getter.SetValue( ref m_unionOriginalSolid, solid );
             }
             return m_unionOriginalSolid.Value;
         }
@@ -407,10 +407,10 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ElementId GetTypeId( bool realTime = false )
         {
-            if ( realTime || !m_typeId.HasValue() )
+            if ( realTime || !Getter.HasValue( m_typeId ) )
             {
                 var id = Elem?.GetTypeId();
-                m_typeId.SetValue( id );
+                Getter.SetValue( ref m_typeId, id );
             }
             return m_typeId.Value;
         }
@@ -418,14 +418,14 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ElementType GetElementType( bool realTime = false )
         {
-            if ( realTime || !m_elementType.HasValue() )
+            if ( realTime || !Getter.HasValue( m_elementType ) )
             {
                 // realTime is passed on, so a refreshed type also refreshes the cached type id.
                 var typeId = GetTypeId( realTime );
                 ElementType elemType = null;
                 if ( typeId != null )
                     elemType = Document?.GetElement( typeId ) as ElementType;
-                m_elementType.SetValue( elemType );
+                Getter.SetValue( ref m_elementType, elemType );
             }
             return m_elementType.Value;
         }
@@ -435,10 +435,10 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Family GetFamily( bool realTime = false )
         {
-            if ( realTime || !m_family.HasValue() )
+            if ( realTime || !Getter.HasValue( m_family ) )
             {
                 var family = Elem.GetFamily();
-                m_family.SetValue( family );
+                Getter.SetValue( ref m_family, family );
             }
             return m_family.Value;
         }
@@ -448,10 +448,10 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetFamilyName( bool realTime = false )
         {
-            if ( realTime || !m_familyName.HasValue() )
+            if ( realTime || !Getter.HasValue( m_familyName ) )
             {
                 var elemType = GetElementType( realTime );
-                m_familyName.SetValue( elemType?.FamilyName );
+                Getter.SetValue( ref m_familyName, elemType?.FamilyName );
             }
             return m_familyName.Value;
         }
@@ -466,12 +466,12 @@ namespace RevitCommon
             // differ for a FamilySymbol.
             if ( realTime )
             {
-                m_symbolName.SetValue( Elem is FamilySymbol symbol ? symbol.Name : GetElementType( true )?.Name );
+                Getter.SetValue( ref m_symbolName, Elem is FamilySymbol symbol ? symbol.Name : GetElementType( true )?.Name );
             }
-            if ( !m_symbolName.HasValue() )
+            if ( !Getter.HasValue( m_symbolName ) )
             {
                 var elemType = GetElementType( false );
-                m_symbolName.SetValue( elemType?.Name );
+                Getter.SetValue( ref m_symbolName, elemType?.Name );
             }
             return m_symbolName.Value;
         }
@@ -546,10 +546,10 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ElementId GetLevelId( bool realTime = false )
         {
-            if ( realTime || !m_levelIdGetter.HasValue() )
+            if ( realTime || !Getter.HasValue( m_levelIdGetter ) )
             {
                 var id = Elem.GetLevelId();
-                m_levelIdGetter.SetValue( id );
+                Getter.SetValue( ref m_levelIdGetter, id );
             }
             return m_levelIdGetter.Value;
         }
@@ -559,9 +559,9 @@ namespace RevitCommon
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                if ( !m_levelNameGetter.HasValue() )
+                if ( !Getter.HasValue( m_levelNameGetter ) )
                 {
-                    m_levelNameGetter.SetValue( _GetLevelName() );
+                    Getter.SetValue( ref m_levelNameGetter, _GetLevelName() );
                 }
                 return m_levelNameGetter.Value;
             }
@@ -573,12 +573,12 @@ namespace RevitCommon
             if ( realTime )
             {
                 string name = _GetLevelName();
-                m_levelNameGetter.SetValue( name );
+                Getter.SetValue( ref m_levelNameGetter, name );
                 return name;
             }
-            if ( !m_levelNameGetter.HasValue() )
+            if ( !Getter.HasValue( m_levelNameGetter ) )
             {
-                m_levelNameGetter.SetValue( _GetLevelName() );
+                Getter.SetValue( ref m_levelNameGetter, _GetLevelName() );
             }
             return m_levelNameGetter.Value;
         }
@@ -624,10 +624,10 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public double GetOffset( bool realTime = false )
         {
-            if ( realTime || !m_offsetGetter.HasValue() )
+            if ( realTime || !Getter.HasValue( m_offsetGetter ) )
             {
                 var offset   = _GetOffset();
-                m_offsetGetter.SetValue( offset );
+                Getter.SetValue( ref m_offsetGetter, offset );
             }
 
             return m_offsetGetter.Value;
@@ -672,13 +672,13 @@ namespace RevitCommon
             if ( realTime )
             {
                 var value = MepElementUtil.GetInsulation( Elem );
-                m_insulationGetter.SetValue( value );
+                Getter.SetValue( ref m_insulationGetter, value );
                 return value;
             }
             else
             {
-                if ( !m_insulationGetter.HasValue() )
-                    m_insulationGetter.SetValue( MepElementUtil.GetInsulation( Elem ) );
+                if ( !Getter.HasValue( m_insulationGetter ) )
+                    Getter.SetValue( ref m_insulationGetter, MepElementUtil.GetInsulation( Elem ) );
                 return m_insulationGetter.Value;
             }
         }
@@ -686,14 +686,14 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Curve GetCurve( bool realTime = false )
         {
-            if ( realTime || !m_curveGetter.HasValue() )
+            if ( realTime || !Getter.HasValue( m_curveGetter ) )
             {
                 // When the element has no curve, the analytical curve is tried next. For linked
                 // elements the result is moved into host coordinates.
                 var curve = Elem.GetCurve() ?? Elem.GetAnalyCurve();
                 if ( curve != null && IsLinked )
                     curve = curve.CreateTransformed( LinkInstanceWrap.GetTransform( realTime ) );
-                m_curveGetter.SetValue( curve );
+                Getter.SetValue( ref m_curveGetter, curve );
             }
             return m_curveGetter.Value;
         }
@@ -701,12 +701,12 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Line GetLine( bool realTime = false )
         {
-            if ( realTime || !m_lineGetter.HasValue() )
+            if ( realTime || !Getter.HasValue( m_lineGetter ) )
             {
                 var line = Elem.GetLine();
                 if ( line != null && IsLinked )
                     line = line.CreateTransformed( LinkInstanceWrap.GetTransform( realTime ) ) as Line;
-                m_lineGetter.SetValue( line );
+                Getter.SetValue( ref m_lineGetter, line );
             }
             return m_lineGetter.Value;
         }
@@ -797,7 +797,7 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Solid GetInsulationSolid( bool realTime = false )
         {
-            if ( realTime || !m_insulationSolidGetter.HasValue() )
+            if ( realTime || !Getter.HasValue( m_insulationSolidGetter ) )
             {
                 // MEP main elements and fittings take their solid from their attached insulation.
                 // Insulation elements use their own solids. Everything else caches null. None of
@@ -807,17 +807,17 @@ namespace RevitCommon
                     var insulation = MepElementExt.GetInsulation( Elem );
                     var solids     = insulation?.GetSolids( out _ );
                     Solid solid    = solids == null || !solids.Any() ? null : solids.UnionSolids();
-                    m_insulationSolidGetter.SetValue( solid );
+                    Getter.SetValue( ref m_insulationSolidGetter, solid );
                 }
                 else if ( Elem is DuctInsulation || Elem is PipeInsulation )
                 {
                     var solids  = Elem.GetSolids( out _ );
                     var unionSolid = solids.UnionSolids();
-                    m_insulationSolidGetter.SetValue( unionSolid );
+                    Getter.SetValue( ref m_insulationSolidGetter, unionSolid );
                 }
                 else
                 {
-                    m_insulationSolidGetter.SetValue( null );
+                    Getter.SetValue( ref m_insulationSolidGetter, null );
                 }
             }
             return m_insulationSolidGetter.Value;
@@ -826,11 +826,11 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override string ToString()
         {
-            if ( !m_tipGetter.HasValue() )
+            if ( !Getter.HasValue( m_tipGetter ) )
             {
                 // The text is built once and never refreshed. Later changes to the family name or
                 // the element are not reflected.
-                m_tipGetter.SetValue( Elem != null
+                Getter.SetValue( ref m_tipGetter, Elem != null
                     ? StringExt.LineConcat( StringExt.LineConcat( Elem.ToString2(),
                         FamilyName ?? string.Empty ),
                         IsLinked

@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI.Selection;
 using Common;
+using Common.Collections;
 using JetBrains.Annotations;
 using System.Runtime.CompilerServices;
 

@@ -3,6 +3,7 @@ using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Common;
+using Common.Collections;
 
 namespace RevitCommon
 {

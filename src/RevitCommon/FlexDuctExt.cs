@@ -3,6 +3,7 @@ using Autodesk.Revit.DB.Mechanical;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using Common.Collections;
 
 namespace RevitCommon
 {

@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Common;
+using Common.Collections;
 
 namespace RevitCommon
 {

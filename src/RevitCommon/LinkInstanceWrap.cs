@@ -51,11 +51,11 @@ namespace RevitCommon
             {
                 // Realtime always refetches and overwrites the cache, so later cached reads see
                 // the fresh value too.
-                _ReadType.SetValue(RevitLinkInstance.GetLinkDocument());
+                Getter.SetValue(ref _ReadType, RevitLinkInstance.GetLinkDocument());
             }
-            else if (!_ReadType.HasValue())
+            else if (!Getter.HasValue(_ReadType))
             {
-                _ReadType.SetValue(RevitLinkInstance.GetLinkDocument());
+                Getter.SetValue(ref _ReadType, RevitLinkInstance.GetLinkDocument());
             }
             return _ReadType.Value;
         }
@@ -104,11 +104,11 @@ namespace RevitCommon
         {
             get
             {
-                if (!_Transform.HasValue())
+                if (!Getter.HasValue(_Transform))
                 {
                     // Cached on first access; if the link instance is moved, this property keeps
                     // the old transform until GetTransform(true) is called.
-                    _Transform.SetValue(RevitLinkInstance.GetTransform());
+                    Getter.SetValue(ref _Transform, RevitLinkInstance.GetTransform());
                 }
                 return _Transform.Value;
             }
@@ -121,9 +121,9 @@ namespace RevitCommon
         /// <returns></returns>
         public Transform GetTransform(bool realTime)
         {
-            if (realTime || !_Transform.HasValue())
+            if (realTime || !Getter.HasValue(_Transform))
             {
-                _Transform.SetValue(RevitLinkInstance.GetTransform());
+                Getter.SetValue(ref _Transform, RevitLinkInstance.GetTransform());
             }
             return _Transform.Value;
         }
@@ -135,11 +135,11 @@ namespace RevitCommon
         {
             get
             {
-                if (!_TotalTransform.HasValue())
+                if (!Getter.HasValue(_TotalTransform))
                 {
                     // TotalTransform is cached separately from Transform, so refreshing one leaves
                     // the other as it was.
-                    _TotalTransform.SetValue(RevitLinkInstance.GetTotalTransform());
+                    Getter.SetValue(ref _TotalTransform, RevitLinkInstance.GetTotalTransform());
                 }
                 return _TotalTransform.Value;
             }
@@ -152,9 +152,9 @@ namespace RevitCommon
         /// <returns></returns>
         public Transform GetTotalTransform(bool realTime)
         {
-            if (realTime || !_TotalTransform.HasValue())
+            if (realTime || !Getter.HasValue(_TotalTransform))
             {
-                _TotalTransform.SetValue(RevitLinkInstance.GetTotalTransform());
+                Getter.SetValue(ref _TotalTransform, RevitLinkInstance.GetTotalTransform());
             }
             return _TotalTransform.Value;
         }

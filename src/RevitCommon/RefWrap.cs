@@ -69,9 +69,9 @@ namespace RevitCommon
 		{
 			// Passing realTime re-reads the reference and overwrites the cached value; otherwise
 			// the first result is kept.
-			if (realTime || !elemRefType.HasValue())
+			if (realTime || !Getter.HasValue(elemRefType))
 			{
-				elemRefType.SetValue(this.Reference.ElementReferenceType);
+				Getter.SetValue(ref elemRefType, this.Reference.ElementReferenceType);
 			}
 			return this.elemRefType.GetValue();
 		}
@@ -95,9 +95,9 @@ namespace RevitCommon
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public XYZ GetGlobalPoint(bool realTime = false)
 		{
-			if (realTime || !this.globalPnt.HasValue())
+			if (realTime || !Getter.HasValue(this.globalPnt))
 			{
-				this.globalPnt.SetValue(this.Reference.GlobalPoint);
+				Getter.SetValue(ref this.globalPnt, this.Reference.GlobalPoint);
 			}
 			return this.globalPnt.GetValue();
 		}
@@ -122,7 +122,7 @@ namespace RevitCommon
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public ElemWrap GetElemWrap(bool realTime = false)
 		{
-			if (realTime || !this.elemWrap.HasValue())
+			if (realTime || !Getter.HasValue(this.elemWrap))
 			{
 				ElemWrap value = null;
 				// The result stays null when the reference has no valid element id, or when the
@@ -156,7 +156,7 @@ namespace RevitCommon
 				}
 				// A null result is cached too, so a failed lookup is not retried unless realTime
 				// is passed.
-				this.elemWrap.SetValue(value);
+				Getter.SetValue(ref this.elemWrap, value);
 			}
 
 			return this.elemWrap.GetValue();
@@ -197,7 +197,7 @@ namespace RevitCommon
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public ReadOnlyCollection<GeometryObject> GetGeometryObjects(bool realTime = false)
 		{
-			if (realTime || !this.geomBjtList.HasValue())
+			if (realTime || !Getter.HasValue(this.geomBjtList))
 			{
 				List<GeometryObject> outPut = new List<GeometryObject>();
 				// realTime is passed down so that one refresh rebuilds every cached input used
@@ -336,7 +336,7 @@ namespace RevitCommon
 
 				// The empty list is cached as well, so a pick with no geometry is not searched
 				// again until realTime is passed.
-				this.geomBjtList.SetValue(outPut.AsReadOnly());
+				Getter.SetValue(ref this.geomBjtList, outPut.AsReadOnly());
 			}
 
 			return this.geomBjtList.GetValue();

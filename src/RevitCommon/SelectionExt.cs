@@ -12,7 +12,7 @@ namespace RevitCommon
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public static bool IsEmpty(this Autodesk.Revit.UI.Selection.Selection selection)
 		{
-			return selection.GetElementIds().IsEmpty();
+			return Common.Collections.EnumerableExt.IsEmpty(selection.GetElementIds());
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using Common;
+using Common.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;

@@ -5,6 +5,7 @@ using System.Xml.Serialization;
 using Autodesk.Revit.UI;
 using Autodesk.Windows;
 using Common;
+using Common.Collections;
 
 namespace RevitCommon.Ribbon
 {
