@@ -27,7 +27,7 @@ namespace Common
         /// </summary>
         /// <param name="ex">异常</param>
         /// <param name="tip">提示文本</param>
-        public static void Diagnostic(Exception ex, string tip = null)
+        public static void Diagnostic(this Exception ex, string tip = null)
         {
             // Unlike the string overload, this always logs, even for a null exception, which
             // produces a "{Exception == null}" block.

@@ -198,7 +198,7 @@ namespace Detection
         public virtual IList<IResultRecord> Detect( IResult result )
         {
             var rule_type = Rule.RuleType;
-            string result_type = rule_type.ToDescription();
+            string result_type = EnumExt.GetDescription(rule_type);
 
             Logger.Info( "开始{0}分析，项目名称：“{1}”。", result_type, Doc.Title );
 
@@ -236,7 +236,7 @@ namespace Detection
             // Null element and instance sets mean everything in range is checked.
             var ri_list = Detect( GranuleRecords, null, null, result );
             watch.Stop();
-            Logger.Info( "所有规则条目检查完成，用时 {0} 秒。", watch.PreciseSeconds() );
+            Logger.Info( "所有规则条目检查完成，用时 {0} 秒。", watch.Elapsed.PreciseSeconds() );
             return ri_list;
         }
 
@@ -316,7 +316,7 @@ namespace Detection
                     stopwatch.Stop();
                 }
 
-                Logger.Info( "规则条目 {0} 检查完成，用时 {1} 秒。", granule_count, stopwatch.PreciseSeconds() );
+                Logger.Info( "规则条目 {0} 检查完成，用时 {1} 秒。", granule_count, stopwatch.Elapsed.PreciseSeconds() );
             }
 
             detect_check_timer.Stop();

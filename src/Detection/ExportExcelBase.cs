@@ -153,7 +153,7 @@ namespace Detection
 
             // ColumnCount must already be set by the derived class, since the title is merged from
             // column 1 to ColumnCount.
-            Sheet.Cells[Row, 1].Value = ExportData.Name + " " + ExportData.Result.DetectType.ToDescription() + "分析报告";
+            Sheet.Cells[Row, 1].Value = ExportData.Name + " " + EnumExt.GetDescription(ExportData.Result.DetectType) + "分析报告";
 
             var range = Sheet.Cells[Row, 1, Row, ColumnCount];
             range.Merge = true;

@@ -104,7 +104,7 @@ namespace Detection
 
 
             //1段报告类别
-            var detectTypeName = ExportData.Result.DetectType.ToDescription() + "分析报告";
+            var detectTypeName = EnumExt.GetDescription(ExportData.Result.DetectType) + "分析报告";
             // The title reads as the check type's description followed by the fixed suffix for an
             // analysis report.
             Document.InsertParagraph(detectTypeName).FontSize(18).SpacingAfter(50).Alignment = Alignment.center;//设置字体居中

@@ -9,14 +9,13 @@ namespace Detection
     public static class MepCurve
     {
         /// <summary>
-        /// Ducts are split by section: round ducts get their own type, while rectangular and oval
-        /// ducts both map to RectDuct.
+        /// Ducts of every section map to Duct; GetOpeningSpecies tells round ducts apart.
         /// </summary>
         public static OpeningPipeType GetOpeningPipeType(this MEPCurve elem)
         {
-            if (elem is Duct duct)
+            if (elem is Duct)
             {
-                return duct.IsRound() ? OpeningPipeType.RoundDuct : OpeningPipeType.RectDuct;
+                return OpeningPipeType.Duct;
             }
 
             if (elem is Pipe)

@@ -780,8 +780,8 @@ namespace Detection
         OpeningPipeType type = OpeningConfig.GetOpeningPipeType(pipeWrap.BuiltInCategory);
         switch (type)
         {
-          case OpeningPipeType.DuctElbow:
-          case OpeningPipeType.DuctTee:
+          case OpeningPipeType.Duct:
+          case OpeningPipeType.CableTray:
             abbreviation = MepElementUtil.GetSystemAbbreviation(pipeWrap.Elem);
             // A duct without a system abbreviation falls back to the system type name; a null
             // result leaves the parameter unchanged.
@@ -791,8 +791,8 @@ namespace Detection
               abbreviation = e?.Name;
             }
             break;
-          case OpeningPipeType.PipeElbow:
-          case OpeningPipeType.PipeTee:
+          case OpeningPipeType.Pipe:
+          case OpeningPipeType.Conduit:
             // Pipes use the symbol name of the element instead of a system abbreviation.
             abbreviation = pipeWrap.SymbolName;
             break;

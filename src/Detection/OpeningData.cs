@@ -146,7 +146,7 @@ namespace Detection
 		public Level GetLevel( Document doc )
 		{
 			// An invalid or unset level id yields null rather than a lookup.
-			if( !LevelId.IsValid() )
+			if( !ElementIdUtils.IsValid( LevelId ) )
 				return null;
 			
 			return doc.GetElement( LevelId ) as Level;

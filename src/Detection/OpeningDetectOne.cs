@@ -143,7 +143,7 @@ namespace Detection
         private void AdjustOpenSize(MEPCurve targetPipe)
         {
             var openingPipeType = targetPipe.GetOpeningPipeType();
-            var stepSize = SizeStepConfig.GetStepSize(openingPipeType);
+            var stepSize = SizeStepConfig.GetStepSize(targetPipe.GetOpeningSpecies());
 
             switch (openingPipeType)
             {

@@ -77,7 +77,7 @@ namespace Detection
 
             // A document with no Guid cannot have a cache, so null is returned instead of throwing
             // as the other lookups do.
-            var hasGuid = doc.TryGetGuid(out var docGuid);
+            var hasGuid = DocInfoManager.TryGetGuid(doc, out var docGuid);
             if (!hasGuid)
             {
                 return null;
@@ -98,7 +98,7 @@ namespace Detection
         {
             doc.AssertNotNull(nameof(doc));
 
-            var hasGuid = doc.TryGetGuid(out var docGuid);
+            var hasGuid = DocInfoManager.TryGetGuid(doc, out var docGuid);
             if (!hasGuid)
             {
                 // Unlike GetCache, a missing Guid here is an error, because a new cache could
@@ -147,7 +147,7 @@ namespace Detection
         {
             doc.AssertNotNull(nameof(doc));
 
-            var hasGuid = doc.TryGetGuid(out var docGuid);
+            var hasGuid = DocInfoManager.TryGetGuid(doc, out var docGuid);
             if (!hasGuid)
             {
                 throw new DocumentHasNoGuidException("文档没有 Guid");

@@ -322,7 +322,7 @@ namespace Detection
 
             // Last resort: a dedicated view under the export capture name, meant to show all
             // elements.
-            return document.GetOrCreateAllVisibleView3d(AppContext.Global.ExportCaptureViewName);
+            return ViewUtils.GetOrCreateAllVisibleView3d(document, AppContext.Global.ExportCaptureViewName);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -24,7 +24,7 @@ namespace Detection
         {
             csg = new List<Solid>();
             csg.AddRange(solids);
-            ColliderType = ColliderType.Solids;
+            ColliderType = ColliderType.Solid;
         }
 
         public override double GetCircumdiameter()
@@ -77,7 +77,6 @@ namespace Detection
             switch (collider.ColliderType)
             {
                 case ColliderType.Rectangular:
-                case ColliderType.Regular:
                 case ColliderType.Oval:
                 case ColliderType.Round:
                     {

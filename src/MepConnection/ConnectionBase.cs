@@ -140,6 +140,15 @@ namespace MepConnection
         }
 
         /// <summary>
+        /// 将一个管线图元ID转换成实际对象（总是从文档重新取出）。
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected void TryGetMepCurve<T>(ElementId eid, out T obj) where T : MEPCurve
+        {
+            obj = (T)this.GetMepCurve(eid);
+        }
+
+        /// <summary>
         /// 根据ID获取对应图元。
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]

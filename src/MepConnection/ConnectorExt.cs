@@ -11,5 +11,13 @@ namespace MepConnection
         {
             MepCurveUtils.ReconnectCurve(oldCurveConn, newElem);
         }
+
+        /// <summary>
+        /// Forwards to MepAdjacentInfo.GetConnected.
+        /// </summary>
+        public static Connector GetConnected(this Connector conn)
+        {
+            return MepAdjacentInfo.GetConnected(conn);
+        }
     }
 }

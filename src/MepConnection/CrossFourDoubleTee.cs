@@ -70,8 +70,8 @@ namespace MepConnection
 
                     // The bridge dimension that meets the master takes the master's width, and the
                     // one that meets the slave takes the slave's width.
-                    var masterWidth = master01.GetSectionSize(slaveWidthDir, mainBranchDir).Item1;
-                    var slaveWidth = slave01.GetSectionSize(masterWidthDir, mainBranchDir).Item1;
+                    var masterWidth = master01.GetSectionSize(slaveWidthDir, mainBranchDir, SizeType.Nominal).Item1;
+                    var slaveWidth = slave01.GetSectionSize(masterWidthDir, mainBranchDir, SizeType.Nominal).Item1;
 
                     // Which of the bridge's own width or height lies along the master's width
                     // direction decides which value goes to which setter.
@@ -402,8 +402,8 @@ namespace MepConnection
                     var masterWidthDir = master.GetSelfDirection(RevitOrient.Front);
                     var slaveWidthDir = slave.GetSelfDirection(RevitOrient.Front);
 
-                    var masterWidth = master.GetSectionSize(slaveWidthDir, mainBranchDir).Item1;
-                    var slaveWidth = slave.GetSectionSize(masterWidthDir, mainBranchDir).Item1;
+                    var masterWidth = master.GetSectionSize(slaveWidthDir, mainBranchDir, SizeType.Nominal).Item1;
+                    var slaveWidth = slave.GetSectionSize(masterWidthDir, mainBranchDir, SizeType.Nominal).Item1;
 
                     var sizeS = mainBranch.GetWidthOrHeight(masterWidthDir);
                     if (sizeS == WidthOrHeight.Height)

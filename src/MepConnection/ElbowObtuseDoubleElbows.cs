@@ -21,7 +21,7 @@ namespace MepConnection
         {
             // Directions within 0.1° of each other have no cross product to build the bend plane
             // from, so they are rejected up front.
-            if (masConnZ.IsParallelTo(slaConnZ, 0.1.ToRadian()))
+            if (masConnZ.IsParallelTo(slaConnZ, 0.1.DegToRad()))
             {
                 throw new ParallelException("要连接的两个连接件方向平行，不能生成双弯头L型连接");
             }
@@ -65,7 +65,7 @@ namespace MepConnection
             var perpendicular = MasterConnZ.CrossProduct(SlaveConnZ).Normalize();
             // Rotating MasterConnZ by -45° about the normal gives the direction of the short
             // middle link between the two 45° elbows.
-            var masterConnZMirror = Transform.CreateRotation(perpendicular, -45.0.ToRadian()).OfVector(MasterConnZ);
+            var masterConnZMirror = Transform.CreateRotation(perpendicular, -45.0.DegToRad()).OfVector(MasterConnZ);
             var masterConnZReverse = MasterConnZ.CrossProduct(perpendicular).Normalize();
 
             XYZ extoveSum1 = default(XYZ);

@@ -93,13 +93,13 @@ namespace MepConnection
                 dirSlaveRaw = slaveCutted.GetDirectionVector().Normalize();
 
                 // The 0.01° tolerance lets nearly parallel lines still yield closest points.
-                var pair = masterCutted.GetLine().GetOverlappedPoints(slaveCutted.GetLine(), 0.01.ToRadian());
+                var pair = masterCutted.GetLine().GetOverlappedPoints(slaveCutted.GetLine(), 0.01.DegToRad());
                 var p1 = pair.First;
 
                 // A line from the master's closest point along the climb direction; where it meets
                 // the slave line marks the far end of the riser.
                 var connMaster = Line.CreateUnbound(p1, ClimbConnZ);
-                var pair1 = connMaster.GetOverlappedPoints(slaveCutted.GetLine(), 0.01.ToRadian());
+                var pair1 = connMaster.GetOverlappedPoints(slaveCutted.GetLine(), 0.01.DegToRad());
                 var p2 = pair1.First;
 
                 // The riser runs from the slave line back to the master and is copied from the

@@ -14,7 +14,7 @@ namespace MepConnection
             // of the Revit API.
             TwoElbowShortLength = DoubleExtensions.UnitMmToFt(100d);
             CommitInvalid = false;
-            AngleTolerance = 0.1.ToRadian();
+            AngleTolerance = 0.1.DegToRad();
         }
 
         public static bool IfDouble45Elbow { get; set; } = false;

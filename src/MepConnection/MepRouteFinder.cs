@@ -154,7 +154,7 @@ namespace MepConnection
 
                                         MepNetworkRoute combineRoute = shorterRoute.CombineEndToEnd(route);
                                         toReturn.Add(combineRoute);
-                                        checkedIds.AddRange(combineRoute.IdSequenceWithoutEnds);
+                                        checkedIds.UnionWith(combineRoute.IdSequenceWithoutEnds);
                                     }
                                     else
                                     {
@@ -165,7 +165,7 @@ namespace MepConnection
                             else
                             {
                                 toReturn.Add(route);
-                                checkedIds.AddRange(route.IdSequenceWithoutEnds);
+                                checkedIds.UnionWith(route.IdSequenceWithoutEnds);
                             }
                         }
                     }
@@ -270,7 +270,7 @@ namespace MepConnection
 
                         // The same suppressEx flag is passed down as the isElecPath argument of
                         // GetAdjacents.
-                        toReturn.AddRange(SearchNetwork_Dfs(nextAdjacentInfo, visited, isElecPath));
+                        toReturn.UnionWith(SearchNetwork_Dfs(nextAdjacentInfo, visited, isElecPath));
                     }
                 }
 

@@ -16,7 +16,9 @@ namespace MepConnection
 
         Horizontal,
 
-        FootPoint
+        FootPoint,
+
+        Surface
     }
 
     /// <summary>

@@ -35,7 +35,7 @@ namespace RevitCommon
             return ant;
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static double ToAcute2(double radian)
+        public static double ToAcute2(this double radian)
         {
             var ant = AngleUtils.ToAcute0(radian);
             // The mirror case of ToAcute1: a result near 0 becomes π/2, so the result lies in (0,
@@ -72,7 +72,7 @@ namespace RevitCommon
         /// <param name="radian">弧度</param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static double ToHalfCircular(double radian)
+        public static double ToHalfCircular(this double radian)
         {
             var result = radian;
             // The loops step by π one at a time, so very large values take many iterations. NaN

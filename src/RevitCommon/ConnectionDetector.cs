@@ -98,7 +98,7 @@ namespace RevitCommon
         private bool DfsDetect_1(Element elem1, Element elem2, HashSet<ElementId> visited,
             Queue<Element> route = null, bool adjacentMepCurve = false, int depth = 1)
         {
-            IList<Element> elems = elem1.GetAdjacent(ConnectorType.Physical);
+            IList<Element> elems = elem1.GetAdjacent(ConnectorType.Physical).Select(x => x.Item1).ToList();
             ElementId id = elem2.Id;
             foreach (var elem in elems)
             {
@@ -189,7 +189,7 @@ namespace RevitCommon
                         continue;
                     }
                 }
-                var adjacencies = elem.GetAdjacent(ConnectorType.Physical);
+                var adjacencies = elem.GetAdjacent(ConnectorType.Physical).Select(x => x.Item1);
                 foreach (var neigbhor in adjacencies)
                 {
                     if (!IsValid(neigbhor))

@@ -866,7 +866,7 @@ namespace RevitCommon
             Line lineY = y.GetLine();
             if (!lineX.IsParallelTo(lineY))
             {
-                throw new Exception.NotParallelException();
+                throw new NotParallelException();
             }
             else
             {

@@ -9,7 +9,7 @@ using Common.Collections;
 using JetBrains.Annotations;
 using System.Runtime.CompilerServices;
 
-using static RevitCommon.NaiveArgumentHelperExtensions;
+using static RevitCommon.NaiveArgumentHelper;
 
 namespace RevitCommon
 {

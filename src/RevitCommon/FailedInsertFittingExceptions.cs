@@ -11,6 +11,7 @@ namespace RevitCommon
         public FailedInsertMepFittingException(string msg = "") : base(msg)
         {
         }
+        public FailedInsertMepFittingException(System.Exception innerEx) : base(innerEx.Message, innerEx) { }
     }
 
     /// <summary>

@@ -130,13 +130,13 @@ namespace RevitCommon
             // then re-attached to the copy's opposite end.
             var adjacent = MepElementUtil.GetAdjacentAt(elem, newOpposite);
             var connectorsToDisconnect = effectiveGoodAdjs.Select(t => t.Item1).ToList();
-            connectorsToDisconnect.Add(adjacent.Item1);
+            connectorsToDisconnect.Add(adjacent.Item2);
             DisconnectConnectors(connectorsToDisconnect);
             var connectorsOnDel = effectiveBadAdjacents.Select(t => t.Item1).ToList();
             DisconnectConnectors(connectorsOnDel);
             // Moving the original's end connector and the copy's start connector to the break
             // point is what shortens both curves so they meet there.
-            adjacent.Item1.Origin = ptProj;
+            adjacent.Item2.Origin = ptProj;
             startingConnector.Origin = ptProj;
             if (adjacent.Item3 != null)
             {
@@ -145,7 +145,7 @@ namespace RevitCommon
                 // looked up again on the neighbour by the direction opposite the copy's end.
                 if (!gonnabedisconnected.IsValidObject)
                 {
-                    var adjacentElem = doc.GetElement(adjacent.Item2) as MEPCurve;
+                    var adjacentElem = adjacent.Item1 as MEPCurve;
                     gonnabedisconnected = adjacentElem.GetConnectorByVector(-oppositeConnector.BasisZ(), ConnectorType.End);
                 }
                 oppositeConnector.ConnectTo(gonnabedisconnected);
@@ -157,7 +157,7 @@ namespace RevitCommon
             {
                 var oxyz = item.Item1;
                 var odd = MepElementUtil.GetAdjacentAt(newElem, oxyz);
-                var cons = GetConnectorsOnAdjacent(doc.GetElement(odd.Item2), oxyz);
+                var cons = GetConnectorsOnAdjacent(odd.Item1, oxyz);
                 doc.Delete(item.Item2.Id);
                 if (item.Item4 != null)
                 {

@@ -12,5 +12,13 @@ namespace RevitCommon
         {
             WindowUtils.SetOwnerToRevit(window);
         }
+
+        /// <summary>
+        /// Same as SetOwnerToRevit, under the name the command classes call.
+        /// </summary>
+        public static void SetWpfOwner(this Window window)
+        {
+            SetOwnerToRevit(window);
+        }
     }
 }

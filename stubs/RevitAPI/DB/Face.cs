@@ -237,7 +237,7 @@ namespace Autodesk.Revit.DB
 
         internal bool PieceContains(List<XYZ> poly, XYZ point) => poly == null ? ContainsPoint(point) : ContainsInPlane(point, poly);
 
-        public IntersectionResult Project(XYZ point)
+        internal IntersectionResult Project(XYZ point)
         {
             IntersectionResult best = null;
             foreach (var (o, n, poly) in Pieces())
