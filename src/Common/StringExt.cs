@@ -38,6 +38,15 @@ namespace Common
         }
 
         /// <summary>
+        /// 按序号判断是否包含子串，ignoreCase 为 true 时不区分大小写。
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static bool Contains(this string str, string value, bool ignoreCase)
+        {
+            return str.IndexOf(value, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal) >= 0;
+        }
+
+        /// <summary>
         /// 名称和值，形如 "name: value"。
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]

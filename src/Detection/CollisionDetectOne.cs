@@ -47,7 +47,7 @@ namespace Detection
         protected override ElementFilter GetBaseFilter()
         {
             // Coarse filter: keeps only elements whose geometry intersects the main element.
-            return new ElementIntersectsElementFilter(EntityElem.Element);
+            return new ElementIntersectsElementFilter(EntityElem.Elem);
         }
 
         protected override bool FilterByOutline(ElemWrap other)
@@ -58,7 +58,7 @@ namespace Detection
                 // With no box filter, every other element is rejected.
                 return false;
             }
-            return boxFilter.PassesFilter(other.Element);
+            return boxFilter.PassesFilter(other.Elem);
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace Detection
 
                 if (ColliderCache == null)
                 {
-                    tmpCollider = RevitCommon.ElementExt.GetCollider(Elem.Element, this.RuleInsulation());
+                    tmpCollider = RevitCommon.ElementExt.GetCollider(Elem.Elem, this.RuleInsulation());
                 }
                 else
                 {
@@ -84,7 +84,7 @@ namespace Detection
                     {
                         if (!this.ColliderCache.TryGetCollider(colliderInfo, out tmpCollider))
                         {
-                            tmpCollider = RevitCommon.ElementExt.GetCollider(Elem.Element, this.RuleInsulation());
+                            tmpCollider = RevitCommon.ElementExt.GetCollider(Elem.Elem, this.RuleInsulation());
                             this.ColliderCache.AddCollider(Elem.IdValue, colliderInfo, tmpCollider);
                         }
                     }

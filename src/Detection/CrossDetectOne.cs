@@ -46,16 +46,16 @@ namespace Detection
         /// </summary>
         protected override bool IsSpatialRelationMatch(ElemWrap other)
         {
-            if (!ElementPredicates.IsRegularMep(Elem.Element))
+            if (!ElementPredicates.IsRegularMep(Elem.Elem))
             {
                 return false;
             }
 
-            var line = RevitCommon.ElementExt.GetLine(Elem.Element);
+            var line = RevitCommon.ElementExt.GetLine(Elem.Elem);
 
-            if (ElementPredicates.IsRegularMep(other.Element))
+            if (ElementPredicates.IsRegularMep(other.Elem))
             {
-                var otherline = RevitCommon.ElementExt.GetLine(other.Element);
+                var otherline = RevitCommon.ElementExt.GetLine(other.Elem);
 
                 var relation = new LineRelation(line, otherline);
 
@@ -68,7 +68,7 @@ namespace Detection
                 return relation.IsCrossOverlapped;
             }
 
-            if (ElementPredicates.IsCategoryWall(other.Element))
+            if (ElementPredicates.IsCategoryWall(other.Elem))
             {
                 // A vertical pipe (within 0.1 degree) runs along a wall rather than across it.
                 if (line.Direction.IsVertical(RevitCommon.DoubleExt.DegToRad(0.1), null))
@@ -76,7 +76,7 @@ namespace Detection
                     return false;
                 }
 
-                var otherline = RevitCommon.ElementExt.GetLine(other.Element);
+                var otherline = RevitCommon.ElementExt.GetLine(other.Elem);
 
                 if (otherline == null)
                 {
@@ -94,9 +94,9 @@ namespace Detection
                return degree.GreaterThan(5, 1e-9);
             }
 
-            if (ElementPredicates.IsBeam(other.Element))
+            if (ElementPredicates.IsBeam(other.Elem))
             {
-                var otherline = RevitCommon.ElementExt.GetLine(other.Element);
+                var otherline = RevitCommon.ElementExt.GetLine(other.Elem);
 
                 if (otherline == null)
                 {
@@ -113,16 +113,16 @@ namespace Detection
                 return relation.IsCrossOverlapped;
             }
 
-            if (ElementPredicates.IsFloor(other.Element) || 
-                ElementPredicates.IsCeiling(other.Element) ||
-                ElementPredicates.IsRoof(other.Element))
+            if (ElementPredicates.IsFloor(other.Elem) || 
+                ElementPredicates.IsCeiling(other.Elem) ||
+                ElementPredicates.IsRoof(other.Elem))
             {
                 // Floors, ceilings and roofs are crossed only by vertical runs, and columns only
                 // by non-vertical ones.
                 return line.Direction.IsVertical(RevitCommon.DoubleExt.DegToRad(0.1), null);
             }
 
-            if (ElementPredicates.IsColumn(other.Element))
+            if (ElementPredicates.IsColumn(other.Elem))
             {
                 return !line.Direction.IsVertical(RevitCommon.DoubleExt.DegToRad(0.1), null);
             }

@@ -36,11 +36,11 @@ namespace Detection
 
         protected override ElementFilter GetBaseFilter()
         {
-            if (!ElementPredicates.IsRegularMep(Elem.Element))
+            if (!ElementPredicates.IsRegularMep(Elem.Elem))
             {
                 throw new System.ArgumentException("不支持的类型。");
             }
-            var mep = Elem.Element as MEPCurve;
+            var mep = Elem.Elem as MEPCurve;
 
             // The coarse solid is the rectangular shell grown by Distance, using the outer size
             // when insulation applies.
@@ -56,7 +56,7 @@ namespace Detection
             {
                 return false;
             }
-            return boxFilter.PassesFilter(elem.Element);
+            return boxFilter.PassesFilter(elem.Elem);
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace Detection
         {
             if (ColliderCache == null)
             {
-                return RevitCommon.ElementExt.GetCollider(Elem.Element, this.Distance, this.RuleInsulation());
+                return RevitCommon.ElementExt.GetCollider(Elem.Elem, this.Distance, this.RuleInsulation());
             }
 
             ICollider thisCollider = null;
@@ -78,7 +78,7 @@ namespace Detection
             {
                 if (!this.ColliderCache.TryGetCollider(colliderInfo, out thisCollider))
                 {
-                    thisCollider = RevitCommon.ElementExt.GetCollider(Elem.Element, this.Distance, this.RuleInsulation());
+                    thisCollider = RevitCommon.ElementExt.GetCollider(Elem.Elem, this.Distance, this.RuleInsulation());
                     this.ColliderCache.AddCollider(Elem.IdValue, colliderInfo, thisCollider);
                 }
             }
@@ -116,7 +116,7 @@ namespace Detection
                 return false;
             }
             var solidFilter = new ElementIntersectsSolidFilter(thisSolid);
-            return solidFilter.PassesFilter(other.Element);
+            return solidFilter.PassesFilter(other.Elem);
         }
 
         /// <summary>
@@ -130,7 +130,7 @@ namespace Detection
                 MaxDepth = 2
 	        };
 
-            var elementsBetween = connectionDetector.GetElementsBetween(this.Elem.Element, other);
+            var elementsBetween = connectionDetector.GetElementsBetween(this.Elem.Elem, other);
 
             if (elementsBetween == null)
             {

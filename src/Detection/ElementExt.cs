@@ -4,6 +4,7 @@ namespace Detection
     using Autodesk.Revit.DB.Electrical;
     using Autodesk.Revit.DB.Mechanical;
     using Autodesk.Revit.DB.Plumbing;
+    using Common;
     using RevitCommon;
 
     public static class ElementExt

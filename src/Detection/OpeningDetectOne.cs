@@ -26,8 +26,8 @@ namespace Detection
         public OpeningDetectOne(ElemWrap elem, IDetect detect, IRuleRecord ruleRecord)
             : base(elem, detect)
         {
-            if (!elem.Element.IsOpeningHost()) { throw new ArgumentException("构件匹配规则条目。"); }
-            OpeningHost = elem.Element;
+            if (!elem.Elem.IsOpeningHost()) { throw new ArgumentException("构件匹配规则条目。"); }
+            OpeningHost = elem.Elem;
             SetRuleRecord(ruleRecord);
         }
 
@@ -86,7 +86,7 @@ namespace Detection
 
             if (other.Id == Elem.Id) { return false; }
             if (!FilterByOutline(other)) { return false; }
-            if (!(other.Element is MEPCurve targetPipe)) { return false; }
+            if (!(other.Elem is MEPCurve targetPipe)) { return false; }
 
             #endregion
 
@@ -100,7 +100,7 @@ namespace Detection
             {
                 var casingCollider = GetThisCollider();
                 if (casingCollider == null) { return false; }
-                var pipeCollider = other.Element.GetLineCollider();
+                var pipeCollider = other.Elem.GetLineCollider();
                 if (pipeCollider == null) { return false; }
 
                 var checkResult = casingCollider.Check(pipeCollider);
@@ -111,7 +111,7 @@ namespace Detection
 
             #region 检测、计算开洞数据
 
-            var thisElem = Elem.Element;
+            var thisElem = Elem.Elem;
             if (thisElem is Wall wall)
             {
                 if (!CheckWall(wall, targetPipe)) { return false; }
@@ -596,7 +596,7 @@ namespace Detection
             // Without a rule record, every element that can receive an opening is accepted.
             if (RuleRecord == null)
             {
-                return elem.Element.IsOpeningPipe();
+                return elem.Elem.IsOpeningPipe();
             }
             return base.FilterByRule(elem);
         }
@@ -606,13 +606,13 @@ namespace Detection
 
         protected override Autodesk.Revit.DB.ElementFilter GetBaseFilter()
         {
-            return new Autodesk.Revit.DB.ElementIntersectsElementFilter(EntityElem.Element);
+            return new Autodesk.Revit.DB.ElementIntersectsElementFilter(EntityElem.Elem);
         }
         protected override bool FilterByOutline(ElemWrap other)
         {
             var filter = GetBoxFilter();
             if (filter == null) { return false; }
-            return filter.PassesFilter(other.Element);
+            return filter.PassesFilter(other.Elem);
         }
         protected override ICollider GetThisCollider()
         {
@@ -623,7 +623,7 @@ namespace Detection
                 ICollider collider = null;
                 if (ColliderCache == null)
                 {
-                    collider = Elem.Element.GetSolidsCollider();
+                    collider = Elem.Elem.GetSolidsCollider();
                 }
                 else
                 {
@@ -632,7 +632,7 @@ namespace Detection
                     {
                         if (ColliderCache.TryGetCollider(colliderInfo, out collider) == false)
                         {
-                            collider = Elem.Element.GetSolidsCollider();
+                            collider = Elem.Elem.GetSolidsCollider();
                             ColliderCache.AddCollider(Elem.IdValue, colliderInfo, collider);
                         }
                     }

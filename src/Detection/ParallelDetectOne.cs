@@ -63,17 +63,17 @@ namespace Detection
         /// </summary>
         protected override bool IsSpatialRelationMatch(ElemWrap other)
         {
-            if (!Elem.Element.IsRegularMep())
+            if (!Elem.Elem.IsRegularMep())
             {
                 return false;
             }
 
-            var thisLine = Elem.Element.GetLine();
+            var thisLine = Elem.Elem.GetLine();
 
-            var isRegularMep = other.Element.IsRegularMep();
+            var isRegularMep = other.Elem.IsRegularMep();
             if (isRegularMep)
             {
-                var otherLine = other.Element.GetLine();
+                var otherLine = other.Elem.GetLine();
                 var angle = thisLine.AngleTo(otherLine);
                 var angle2 = angle.RadToDeg();
                 // The 5 degree limit is strict here (exactly 5 is not parallel), unlike the wall
@@ -81,7 +81,7 @@ namespace Detection
                 return angle2.LessThan(5);
             }
 
-            var isWall = other.Element.IsCategoryWall();
+            var isWall = other.Elem.IsCategoryWall();
             if (isWall)
             {
                 if (thisLine.Direction.IsVertical())
@@ -90,7 +90,7 @@ namespace Detection
                     return true;
                 }
 
-                var otherLine = other.Element.GetLine();
+                var otherLine = other.Elem.GetLine();
                 if (otherLine == null)
                 {
                     return false;
@@ -107,10 +107,10 @@ namespace Detection
                 return angle2.LessThan(5) || angle2.AlmostEquals(5);
             }
 
-            var isBeam = other.Element.IsBeam();
+            var isBeam = other.Elem.IsBeam();
             if (isBeam)
             {
-                var otherLine = other.Element.GetLine();
+                var otherLine = other.Elem.GetLine();
                 if (otherLine == null)
                 {
                     return false;
@@ -121,9 +121,9 @@ namespace Detection
                 return angle2.LessThan(5);
             }
 
-            var isFloor = other.Element.IsFloor();
-            var isCeiling = other.Element.IsCeiling();
-            var isRoof = other.Element.IsRoof();
+            var isFloor = other.Elem.IsFloor();
+            var isCeiling = other.Elem.IsCeiling();
+            var isRoof = other.Elem.IsRoof();
             // Slabs, ceilings and roofs are treated as horizontal, so any run that is not vertical
             // counts as parallel to them.
             if (isFloor || isCeiling || isRoof)
@@ -132,7 +132,7 @@ namespace Detection
                 return !thisLine.Direction.IsVertical();
             }
 
-            var isColumn = other.Element.IsColumn();
+            var isColumn = other.Elem.IsColumn();
             // A column only pairs with a vertical run; any other category is never parallel.
             return isColumn && thisLine.Direction.IsVertical();
         }

@@ -32,7 +32,7 @@ namespace Mep
                 // Insulation wraps both sides, so twice its thickness is added. For example, a
                 // width of 1.0 with insulation 0.1 gives 1.2.
                 case SizeType.Insulation:
-                    return width + 2 * elem.GetInsulationThickness();
+                    return width + 2 * MepElementUtil.GetInsulationThickness(elem);
                 // Outside and nominal are the same for a duct because the width parameter already
                 // holds the outer face.
                 case SizeType.Outside:
@@ -61,7 +61,7 @@ namespace Mep
             {
                 // Adds twice the insulation thickness, on the same rule as the width.
                 case SizeType.Insulation:
-                    return height + 2 * elem.GetInsulationThickness();
+                    return height + 2 * MepElementUtil.GetInsulationThickness(elem);
                 case SizeType.Outside:
                 case SizeType.Nominal:
                     return height;
@@ -89,7 +89,7 @@ namespace Mep
             {
                 // For example, a diameter of 0.5 with insulation 0.05 gives 0.6.
                 case SizeType.Insulation:
-                    return diameter + elem.GetInsulationThickness() * 2;
+                    return diameter + MepElementUtil.GetInsulationThickness(elem) * 2;
                 case SizeType.Outside:
                 case SizeType.Nominal:
                     return diameter;
@@ -106,7 +106,7 @@ namespace Mep
         {
             elem.AssertNotNull("elem");
             // Unlike the getters, this checks IsDuct rather than the Duct or FlexDuct types.
-            if (!elem.IsDuct()) throw ExceptionHelper.ArgumentWrongType("elem");
+            if (!(elem is Duct)) throw ExceptionHelper.ArgumentWrongType("elem");
             if (elem.IsRound()) throw new InvalidOperationException("圆管不能设置宽度");
             // Zero and negative widths are rejected before any transaction opens.
             if (!width.IsPositive()) throw ExceptionHelper.ArgumentMustBePositive("width", width.ToString("F4"));
@@ -136,7 +136,7 @@ namespace Mep
         public static void SetDuctHeight(MEPCurve elem, double height)
         {
             elem.AssertNotNull("elem");
-            if (!elem.IsDuct()) throw ExceptionHelper.ArgumentWrongType("elem");
+            if (!(elem is Duct)) throw ExceptionHelper.ArgumentWrongType("elem");
             if (elem.IsRound()) throw new InvalidOperationException("圆管不能设置高度");
             if (!height.IsPositive()) throw ExceptionHelper.ArgumentMustBePositive("height", height.ToString("F4"));
             using (var trans = new SubTransaction(elem.Document))
@@ -160,7 +160,7 @@ namespace Mep
         public static void SetDuctDiameter(MEPCurve elem, double diameter)
         {
             elem.AssertNotNull("elem");
-            if (!elem.IsDuct()) throw ExceptionHelper.ArgumentWrongType("elem");
+            if (!(elem is Duct)) throw ExceptionHelper.ArgumentWrongType("elem");
             if (!elem.IsRound())
                 throw new InvalidOperationException("非圆管不能设置直径");
             if (!diameter.IsPositive()) throw ExceptionHelper.ArgumentMustBePositive("diameter", diameter.ToString("F4"));
@@ -355,7 +355,7 @@ namespace Mep
             try
             {
                 // Returns null rather than throwing for elements that cannot take lining.
-                if (elem.CanDuctLining())
+                if (MepElementUtil.CanDuctLining(elem))
                 {
                     var ids = InsulationLiningBase.GetLiningIds(elem.Document, elem.Id);
                     // A direct cast, so a non-lining element at the first id would throw
@@ -414,7 +414,7 @@ namespace Mep
             // check below.
             if (!thickness.GreaterThan(0))
                 throw ExceptionHelper.ArgumentMustBePositive("thickness", thickness.ToString());
-            if (!elem.CanDuctLining())
+            if (!MepElementUtil.CanDuctLining(elem))
                 throw new ArgumentOutOfRangeException("elem", elem.GetBuiltInCategory().ToString());
 
             if (!InsulationLiningBase.IsValidThickness(thickness))

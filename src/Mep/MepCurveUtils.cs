@@ -70,7 +70,7 @@ namespace Mep {
             var throughUp = front.CrossProduct(nml).Normalize();
             // The size returned is the one measured along throughFront, the projection of nml onto
             // the cross-section.
-            return e.GetSectionSize(throughFront, throughUp, st).First.Second;
+            return e.GetSectionSize(throughFront, throughUp, st).Item2;
         }
 
         /// <summary>

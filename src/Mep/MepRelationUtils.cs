@@ -201,7 +201,7 @@ namespace Mep
 
             // This is the shortest offset between the two parallel centre lines. Crossed with the
             // axis direction, it gives the normal of the plane that holds both lines.
-            var vec = xl.ShortestVectorTo(yl);
+            var vec = xl.Origin.ShortestVectorTo(yl);
 
             if (xIsRound && yIsRound)
             {
@@ -575,7 +575,7 @@ namespace Mep
                     // For parallel round curves, the normal comes from the axis direction crossed
                     // with the offset between the lines, measured from the midpoint of the first
                     // line.
-                    var middlePoint = l1.GetMiddlePoint();
+                    var middlePoint = l1.Evaluate(0.5, true);
                     var vec = middlePoint.ShortestVectorTo(l2);
                     return l1.Direction.CrossProduct(vec).Normalize();
                 }
@@ -591,7 +591,7 @@ namespace Mep
 
             if (nl1.IsParallelTo(nl2))
             {
-                var projTarget = r.MiddlePoint();
+                var projTarget = r.Midpoint();
                 // The offset runs from the line to the other curve's midpoint, so its negation
                 // points from the non-round curve toward the other curve. GetSideVector then maps
                 // it onto one of the non-round curve's own sides, so the normal follows that
@@ -667,7 +667,7 @@ namespace Mep
             projNml.AssertNotZeroVector("e");
 
             // The projection plane passes through the curve's midpoint with the given normal.
-            using (var pln = PlaneRevit.CreateByNormalAndOrigin(projNml, e.MiddlePoint()))
+            using (var pln = PlaneRevit.CreateByNormalAndOrigin(projNml, e.Midpoint()))
             {
                 return GetProjSideLines(e, pln, st);
             }
@@ -699,7 +699,7 @@ namespace Mep
             e.AssertRegularMep();
             projNml.AssertNotZeroVector("e");
 
-            using (var projPln = PlaneRevit.CreateByNormalAndOrigin(projNml, e.MiddlePoint()))
+            using (var projPln = PlaneRevit.CreateByNormalAndOrigin(projNml, e.Midpoint()))
             {
                 return GetProjCornerPoints(e, projPln, st);
             }
@@ -723,7 +723,7 @@ namespace Mep
 
                 // d is half the width across left. A 400 wide section puts corners 200 on each
                 // side of the axis.
-                double d = dim.First.Second / 2;
+                double d = dim.Item2 / 2;
 
                 var dic = new Dictionary<ProjCornerPoint, XYZ>();
 

@@ -35,7 +35,7 @@ namespace Mep
 
             Line line = elem.GetLine();
 
-            refPoint = refPoint ?? line.GetMiddlePoint();
+            refPoint = refPoint ?? line.Evaluate(0.5, true);
             double horizDim, vertDim;
 
             if (elem.IsRound())

@@ -310,7 +310,7 @@ namespace Mep
                 throw new InvalidOperationException("dir is parallel to e.");
             }
 
-            XYZ point = e.MiddlePoint();
+            XYZ point = e.Midpoint();
             XYZ axis = e.GetDirectionVector().Normalize();
             XYZ selfTop = e.GetSelfDirection(RevitOrient.Top);
             XYZ selfLeft = e.GetSelfDirection(RevitOrient.Left);
@@ -333,11 +333,11 @@ namespace Mep
             }
             else
             {
-                // pair.First holds the section size along selfLeft, then along selfTop. Halving
+                // pair.Item1 and Item2 hold the section size along selfLeft, then along selfTop. Halving
                 // each gives the corner offsets.
                 var pair = e.GetSectionSize(selfLeft, selfTop, SizeType.Outside);
-                double xradius = pair.First.First / 2;
-                double yradius = pair.First.Second / 2;
+                double xradius = pair.Item1 / 2;
+                double yradius = pair.Item2 / 2;
                 leftTop = selfLeft * xradius + selfTop * yradius;
                 rightTop = -selfLeft * xradius + selfTop * yradius;
                 leftBottom = selfLeft * xradius - selfTop * yradius;
@@ -347,26 +347,26 @@ namespace Mep
             // Each side owns the sector between two neighbouring corners, measured about the axis.
             // The start corner is included when the angle is not negative, and the end corner is
             // excluded by needing a positive angle, so no direction fits two sides.
-            if (leftTop.AngleTo(dir, axis).IsNegative() == false &&
-                dir.AngleTo(rightTop, axis).IsPositive())
+            if (XyzUtils.AngleTo(leftTop, dir, axis).IsNegative() == false &&
+                XyzUtils.AngleTo(dir, rightTop, axis).IsPositive())
             {
                 return RevitOrient.Top;
             }
 
-            if (rightTop.AngleTo(dir, axis).IsNegative() == false &&
-                dir.AngleTo(rightBottom, axis).IsPositive())
+            if (XyzUtils.AngleTo(rightTop, dir, axis).IsNegative() == false &&
+                XyzUtils.AngleTo(dir, rightBottom, axis).IsPositive())
             {
                 return RevitOrient.Right;
             }
 
-            if (rightBottom.AngleTo(dir, axis).IsNegative() == false &&
-                dir.AngleTo(leftBottom, axis).IsPositive())
+            if (XyzUtils.AngleTo(rightBottom, dir, axis).IsNegative() == false &&
+                XyzUtils.AngleTo(dir, leftBottom, axis).IsPositive())
             {
                 return RevitOrient.Bottom;
             }
 
-            if (leftBottom.AngleTo(dir, axis).IsNegative() == false &&
-                dir.AngleTo(leftTop, axis).IsPositive())
+            if (XyzUtils.AngleTo(leftBottom, dir, axis).IsNegative() == false &&
+                XyzUtils.AngleTo(dir, leftTop, axis).IsPositive())
             {
                 return RevitOrient.Left;
             }
@@ -403,7 +403,7 @@ namespace Mep
                 throw new InvalidOperationException("dir is parallel to e.");
             }
 
-            XYZ point = e.MiddlePoint();
+            XYZ point = e.Midpoint();
             XYZ axis = e.GetDirectionVector().Normalize();
             XYZ selfTop = e.GetSelfDirection(RevitOrient.Top);
             XYZ selfLeft = e.GetSelfDirection(RevitOrient.Left);
@@ -442,7 +442,7 @@ namespace Mep
             double range = e.GetSelfRoughness(SizeType.Outside, true);
             // The ray runs from the midpoint for the outside roughness length along dir, so it can
             // reach the outer faces.
-            Line line = Line.CreateBound(e.MiddlePoint(), e.MiddlePoint() + dir * range);
+            Line line = Line.CreateBound(e.Midpoint(), e.Midpoint() + dir * range);
             //找到交点及相交面
             var tmp = e.MepCurveIntersectLine(line);
             // Both sequences are materialized from the same result, so each hit point matches the
@@ -503,10 +503,10 @@ namespace Mep
                     case RevitOrient.Left:                        
                         // For a horizontal-type run, left and right come from the survey front
                         // crossed with down or up.
-                        vec = elem.GetSurveyFront().CrossProduct(-XYZ.BasisZ).Normalize();
+                        vec = elem.SurveyFront().CrossProduct(-XYZ.BasisZ).Normalize();
                         break;
                     case RevitOrient.Right:
-                        vec = elem.GetSurveyFront().CrossProduct(XYZ.BasisZ).Normalize();
+                        vec = elem.SurveyFront().CrossProduct(XYZ.BasisZ).Normalize();
                         break;
                 }
             }
@@ -522,7 +522,7 @@ namespace Mep
         public static XYZ GetSurveyDirection(MEPCurve elem, RevitOrient inputSideOrient)
         {
             elem.AssertRegularMep();
-            XYZ front = elem.GetSurveyFront();
+            XYZ front = elem.SurveyFront();
 
             if (inputSideOrient == RevitOrient.Front)
             {

@@ -31,7 +31,7 @@ namespace Mep
                 // Insulation is measured from the outside diameter. For example, an outer diameter
                 // of 0.2 with insulation 0.05 gives 0.3.
                 case SizeType.Insulation:
-                    return GetPipeOutsideDiameter(pipe) + 2 * pipe.GetInsulationThickness();
+                    return GetPipeOutsideDiameter(pipe) + 2 * MepElementUtil.GetInsulationThickness(pipe);
                 case SizeType.Outside:
                     return GetPipeOutsideDiameter(pipe);
                 // Nominal is the diameter parameter, which can differ from the outer diameter.
@@ -59,7 +59,7 @@ namespace Mep
                 // For openings, insulation is added to the nominal diameter instead of the outer
                 // one. For example, nominal 0.2 with insulation 0.05 gives 0.3.
                 case SizeType.Insulation:
-                    return pipe.Diameter + 2 * pipe.GetInsulationThickness();
+                    return pipe.Diameter + 2 * MepElementUtil.GetInsulationThickness(pipe);
                 case SizeType.Outside:
                     return GetPipeOutsideDiameter(pipe);
                 case SizeType.Nominal:

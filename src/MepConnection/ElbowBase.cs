@@ -39,6 +39,21 @@ namespace MepConnection
     protected XYZ SlaveConnZ { get; set; }
 
     /// <summary>
+    /// 使用主管线、支管线以及各自朝向连接处的连接件方向初始化弯头
+    /// </summary>
+    protected ElbowBase(MEPCurve master, MEPCurve slave, XYZ masConnZ, XYZ slaConnZ)
+      : base(master, slave)
+    {
+      masConnZ.AssertNotZeroVector(nameof(masConnZ));
+      slaConnZ.AssertNotZeroVector(nameof(slaConnZ));
+      MasterId = master.Id;
+      SlaveId = slave.Id;
+      MasterConnZ = masConnZ.Normalize();
+      SlaveConnZ = slaConnZ.Normalize();
+      TWO_ELBOW_SHORT_LENGTH = MepConnectionConfig.TwoElbowShortLength;
+    }
+
+    /// <summary>
     /// 获取到此工具创建弯头需要的两个方向向量
     /// </summary>
     /// <param name="elem1"></param>

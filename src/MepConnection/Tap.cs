@@ -183,6 +183,17 @@ namespace MepConnection
         public XYZ SlaveConnZ { get; protected set; }
 
         /// <summary>
+        /// The first curve is the main run and the second the branch; SlaveConnZ points from the
+        /// branch toward the main.
+        /// </summary>
+        protected TapTwoBase(MEPCurve master, MEPCurve slave) : base(master, slave)
+        {
+            MasterId = master.Id;
+            SlaveId = slave.Id;
+            SlaveConnZ = GetSlaveConnZ(master, slave);
+        }
+
+        /// <summary>
         /// Measures how far a 90° takeoff places the branch connector from the main run's
         /// centreline, by building one on throwaway copies.
         /// </summary>

@@ -14,6 +14,16 @@ namespace MepConnection
 		public XYZ MasterConnZ { get; protected set; }
 
 		public XYZ SlaveConnZ { get; protected set; }
+
+		/// <summary>
+		/// The first curve is the master; a derived class may reassign the ids and directions.
+		/// </summary>
+		protected UnionBase(MEPCurve master, MEPCurve slave)
+			: base(master, slave)
+		{
+			MasterId = master.Id;
+			SlaveId = slave.Id;
+		}
 	}
 
 	/// <summary>

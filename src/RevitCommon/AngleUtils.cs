@@ -12,7 +12,7 @@ namespace RevitCommon
         /// <param name="radian">弧度</param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static double ToAcute0(double radian)
+        public static double ToAcute0(this double radian)
         {
             var result = AngleUtils.ToHalfCircular(radian);
             // Folds onto the range 0 to π/2. Example: 2π/3 becomes 2π/3, then becomes π/3.

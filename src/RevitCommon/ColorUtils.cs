@@ -62,7 +62,7 @@ namespace RevitCommon
         /// A Color can be non-null yet hold no value, so both checks are needed before its channels
         /// are used.
         /// </summary>
-        public static bool IsValid([CanBeNull] Color color)
+        public static bool IsValid([CanBeNull] this Color color)
         {
             return color != null && color.IsValid;
         }

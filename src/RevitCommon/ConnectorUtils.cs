@@ -724,7 +724,7 @@ namespace RevitCommon
         /// <param name="connectorType"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static IList<Connector> GetMepConnectors(Element elem, ConnectorType connectorType)
+        public static IList<Connector> GetMepConnectors(this Element elem, ConnectorType connectorType)
         {
             elem.AssertNotNull("elem");
 

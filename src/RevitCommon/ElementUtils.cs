@@ -31,7 +31,7 @@ namespace RevitCommon
         /// <param name="elem"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsValid(Element elem)
+        public static bool IsValid(this Element elem)
         {
             return elem != null && elem.IsValidObject;
         }

@@ -17,7 +17,7 @@ public static class ErrorUtil
     /// <param name="tip"></param>
     [DebuggerStepThrough()]
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static void ShowExceptionMessage(Exception ex, string tip = null)
+    public static void ShowExceptionMessage(this Exception ex, string tip = null)
     {
     }
 

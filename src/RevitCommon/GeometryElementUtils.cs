@@ -22,7 +22,7 @@ namespace RevitCommon
     /// https://www.revitapidocs.com/2017/7c720c00-06a4-8eba-54ff-eec4a305bd22.htm
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static IList<Solid> GetSolids(GeometryElement geoElem, out GeometrySource source)
+    public static IList<Solid> GetSolids(this GeometryElement geoElem, out GeometrySource source)
     {
       geoElem.AssertNotNull(nameof(geoElem));
 
@@ -74,7 +74,7 @@ namespace RevitCommon
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static GeometrySource GetGeometrySource(GeometryElement geoElem)
+    public static GeometrySource GetGeometrySource(this GeometryElement geoElem)
     {
       geoElem.AssertNotNull(nameof(geoElem));
 

@@ -256,7 +256,7 @@ namespace RevitCommon
         /// <param name="solids"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static Solid UnionSolids(ICollection<Solid> solids)
+        public static Solid UnionSolids(this ICollection<Solid> solids)
         {
             solids.AssertNotNull(nameof(solids));
 
@@ -306,7 +306,7 @@ namespace RevitCommon
         /// <param name="transform"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static IList<Solid> ApplyTransform(IEnumerable<Solid> solidList, Transform transform)
+        public static IList<Solid> ApplyTransform(this IEnumerable<Solid> solidList, Transform transform)
         {
             solidList.AssertNotNull(nameof(solidList));
             transform.AssertNotNull(nameof(transform));

@@ -50,7 +50,7 @@ namespace RevitCommon
         /// <summary>
         /// 两点是否几乎相同
         /// </summary>
-        public static bool AlmostEqual(XYZ xyz1, XYZ xyz2, double distTolerance)
+        public static bool AlmostEqual(this XYZ xyz1, XYZ xyz2, double distTolerance)
         {
             xyz1.AssertNotNull(nameof(xyz1));
             xyz2.AssertNotNull(nameof(xyz2));

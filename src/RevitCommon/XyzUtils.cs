@@ -112,7 +112,7 @@ namespace RevitCommon
     /// <param name="tolerance">两个XYZ可判为相等的容差值。</param>
     /// <returns>如果两个XYZ相等，则返回true；否则返回false。</returns>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static bool EqualsTo(XYZ point, XYZ other, double tolerance = 0.0025602645572916664)
+    public static bool EqualsTo(this XYZ point, XYZ other, double tolerance = 0.0025602645572916664)
     {
       point.AssertNotNull("point");
       other.AssertNotNull("other");
@@ -223,7 +223,7 @@ namespace RevitCommon
     /// 计算两个向量间的无向夹角
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static double LineAngleTo(XYZ vector, XYZ other)
+    public static double LineAngleTo(this XYZ vector, XYZ other)
     {
       var l1 = Line.CreateBound(XYZ.Zero, vector);
       var l2 = Line.CreateBound(XYZ.Zero, other);

@@ -33,7 +33,7 @@ namespace RevitCommon
     /// 判断该向量是否与另一个向量垂直。
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static bool IsPerpendicular(XYZ vector, XYZ other, double angleTolerance)
+    public static bool IsPerpendicular(this XYZ vector, XYZ other, double angleTolerance)
     {
       vector.AssertNotZeroVector(nameof(vector));
       other.AssertNotZeroVector(nameof(other));

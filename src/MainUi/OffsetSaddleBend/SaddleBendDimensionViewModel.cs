@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using Common;
 using UiCommon;
 using MepConnection;
 using RevitCommon;

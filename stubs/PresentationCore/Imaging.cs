@@ -1,0 +1,31 @@
+// Stand-in for WPF's System.Windows.Media.ImageSource and Imaging.BitmapImage (PresentationCore) at run
+// time under Mono: an image is kept as the address it was made from; nothing is decoded or drawn.
+using System;
+
+namespace System.Windows.Media
+{
+    public abstract class ImageSource
+    {
+    }
+}
+
+namespace System.Windows.Media.Imaging
+{
+    public abstract class BitmapSource : ImageSource
+    {
+    }
+
+    public class BitmapImage : BitmapSource
+    {
+        public BitmapImage()
+        {
+        }
+
+        public BitmapImage(Uri uriSource)
+        {
+            UriSource = uriSource;
+        }
+
+        public Uri UriSource { get; set; }
+    }
+}
