@@ -53,7 +53,7 @@ namespace Common
         /// <param name="ex"></param>
         /// <param name="tip"></param>
         /// <returns></returns>
-        public static string GetExceptionMessage(this Exception ex, string tip = null)
+        public static string GetExceptionMessage(Exception ex, string tip = null)
         {
             var sb = new StringBuilder();
 

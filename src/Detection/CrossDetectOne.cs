@@ -71,7 +71,7 @@ namespace Detection
             if (ElementPredicates.IsCategoryWall(other.Elem))
             {
                 // A vertical pipe (within 0.1 degree) runs along a wall rather than across it.
-                if (line.Direction.IsVertical(RevitCommon.DoubleExt.DegToRad(0.1), null))
+                if (line.Direction.IsVertical(RevitCommon.DoubleExt.DegToRad(0.1)))
                 {
                     return false;
                 }
@@ -94,7 +94,7 @@ namespace Detection
                return degree.GreaterThan(5, 1e-9);
             }
 
-            if (ElementPredicates.IsBeam(other.Elem))
+            if (ElementPredicates.IsStructuralFraming(other.Elem))
             {
                 var otherline = RevitCommon.ElementExt.GetLine(other.Elem);
 
@@ -119,12 +119,12 @@ namespace Detection
             {
                 // Floors, ceilings and roofs are crossed only by vertical runs, and columns only
                 // by non-vertical ones.
-                return line.Direction.IsVertical(RevitCommon.DoubleExt.DegToRad(0.1), null);
+                return line.Direction.IsVertical(RevitCommon.DoubleExt.DegToRad(0.1));
             }
 
             if (ElementPredicates.IsColumn(other.Elem))
             {
-                return !line.Direction.IsVertical(RevitCommon.DoubleExt.DegToRad(0.1), null);
+                return !line.Direction.IsVertical(RevitCommon.DoubleExt.DegToRad(0.1));
             }
 
             return false;

@@ -239,7 +239,7 @@ namespace Detection
 
         private bool IsOpenFloorType(Element elem)
         {
-            return elem.IsFloor() || elem.IsRoof() || elem.IsCeiling() || elem.IsBeam() || elem.IsColumn();
+            return elem.IsFloor() || elem.IsRoof() || elem.IsCeiling() || elem.IsStructuralFraming() || elem.IsColumn();
         }
 
         private bool CheckCommonWall(Wall wall, MEPCurve pipe)

@@ -107,7 +107,7 @@ namespace Detection
                 return angle2.LessThan(5) || angle2.AlmostEquals(5);
             }
 
-            var isBeam = other.Elem.IsBeam();
+            var isBeam = other.Elem.IsStructuralFraming();
             if (isBeam)
             {
                 var otherLine = other.Elem.GetLine();

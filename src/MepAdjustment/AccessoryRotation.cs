@@ -54,7 +54,7 @@ namespace MepAdjustment {
             }
             // The target angle is normalized on construction, so TargetAngle holds the reduced
             // value and not the raw argument.
-            TargetAngle = targetAngle.ToCircular1();
+            TargetAngle = AngleUtils.ToCircular1(targetAngle);
             m_doc = conn.Owner.Document;
             m_AccessoryElemId = conn.Owner.Id;
             AccessoryElem = GetAccessoryFromConnElem(m_doc, m_AccessoryElemId);
@@ -121,7 +121,7 @@ namespace MepAdjustment {
                 }
                 throw ExceptionHelper.ArgumentWrongType("elem", elem.GetType().Name, typeof(FamilyInstance));
             }
-            throw new NotHaveElementException(doc, elemId);
+            throw new NotHaveElementException();
         }
 
         /// <summary>

@@ -25,7 +25,9 @@ namespace MepAdjustment
         {
             // Normalizing makes the dot products below true distances along the direction, so the
             // fixed 1e-09 tolerance means the same thing whatever length the caller passes.
-            this.direction = direction.NotNull("direction").AssertNotZeroVector("direction").Normalize();
+            direction.AssertNotNull("direction");
+            direction.AssertNotZeroVector("direction");
+            this.direction = direction.Normalize();
         }
 
         /// <summary>

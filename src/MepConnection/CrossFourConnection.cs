@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Common;
@@ -32,6 +33,28 @@ namespace MepConnection
         public XYZ SlaveConnZ1 { get; private set; }
 
         public XYZ SlaveConnZ2 { get; private set; }
+
+        /// <summary>
+        /// The two parallel pairs are sorted out by GetCrossMaster, the rougher pair as mains;
+        /// each connector direction points from its curve toward the crossing.
+        /// </summary>
+        public CrossFourConnection(MEPCurve elem1, MEPCurve elem2, MEPCurve elem3, MEPCurve elem4) : base(elem1, elem2, elem3, elem4)
+        {
+            var ids = GetCrossMaster(elem1, elem2, elem3, elem4, ANGLE_TOLERANCE);
+            var elems = new[] { elem1, elem2, elem3, elem4 };
+            var m1 = elems.First(a => a.Id == ids.First.First);
+            var m2 = elems.First(a => a.Id == ids.First.Second);
+            var s1 = elems.First(a => a.Id == ids.Second.First);
+            var s2 = elems.First(a => a.Id == ids.Second.Second);
+            MasterId1 = m1.Id;
+            MasterId2 = m2.Id;
+            SlaveId1 = s1.Id;
+            SlaveId2 = s2.Id;
+            MasterConnZ1 = GetSlaveConnZ(s1, m1);
+            MasterConnZ2 = GetSlaveConnZ(s1, m2);
+            SlaveConnZ1 = GetSlaveConnZ(m1, s1);
+            SlaveConnZ2 = GetSlaveConnZ(m1, s2);
+        }
 
         /// <summary>
         /// Tries a double-tee layout first and falls back to a single cross fitting; each attempt

@@ -138,6 +138,26 @@ namespace MepConnection
         public XYZ BreakPoint { get; private set; }
 
         /// <summary>
+        /// The main and the two branches are sorted out by GetCrossMaster; the main is broken
+        /// only when the two branches are parallel, at the point where they meet it.
+        /// </summary>
+        public CrossThree(MEPCurve elem1, MEPCurve elem2, MEPCurve elem3) : base(elem1, elem2, elem3)
+        {
+            var ids = GetCrossMaster(elem1, elem2, elem3);
+            MasterId = ids.First;
+            SlaveId1 = ids.Second;
+            SlaveId2 = ids.Third;
+            var elems = new[] { elem1, elem2, elem3 };
+            var master = elems.First(a => a.Id == MasterId);
+            var slave1 = elems.First(a => a.Id == SlaveId1);
+            var slave2 = elems.First(a => a.Id == SlaveId2);
+            if (slave1.IsCenterParallelTo(slave2, ANGLE_TOLERANCE))
+            {
+                BreakPoint = master.GetLine().GetOverlappedPoints(slave1.GetLine()).First;
+            }
+        }
+
+        /// <summary>
         /// 执行连接
         /// </summary>
         public override IEnumerable<Element> Execute()
@@ -275,6 +295,16 @@ namespace MepConnection
         public ElementId SlaveId { get; private set; }
 
         /// <summary>
+        /// The rougher curve is the master, sorted out by GetCrossMaster.
+        /// </summary>
+        public CrossTwo(MEPCurve elem1, MEPCurve elem2) : base(elem1, elem2)
+        {
+            var ids = GetCrossMaster(elem1, elem2);
+            MasterId = ids.First;
+            SlaveId = ids.Second;
+        }
+
+        /// <summary>
         /// 执行连接
         /// </summary>
         public override IEnumerable<Element> Execute()
@@ -372,6 +402,12 @@ namespace MepConnection
         /// 从管
         /// </summary>
         public ElementId SlaveId { get; private set; }
+
+        public CrossTwoDoubleTapTee(MEPCurve master, MEPCurve slave) : base(master, slave)
+        {
+            MasterId = master.Id;
+            SlaveId = slave.Id;
+        }
 
         /// <summary>
         /// 执行连接
@@ -492,6 +528,18 @@ namespace MepConnection
         /// 干管在从管2上方是为正，反之为负
         /// </summary>
         public XYZ SlaveConnZ2 { get; private set; }
+
+        /// <summary>
+        /// The first curve is the main; each slave connector direction points toward the main.
+        /// </summary>
+        public TapDoubleSides(MEPCurve master, MEPCurve slave1, MEPCurve slave2) : base(master, slave1, slave2)
+        {
+            MasterId = master.Id;
+            SlaveId1 = slave1.Id;
+            SlaveId2 = slave2.Id;
+            SlaveConnZ1 = GetSlaveConnZ(master, slave1);
+            SlaveConnZ2 = GetSlaveConnZ(master, slave2);
+        }
 
         /// <summary>
         /// 执行连接

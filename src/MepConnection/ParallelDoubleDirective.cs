@@ -16,6 +16,39 @@ namespace MepConnection
         public XYZ Short1ConnZ { get; }
         public double ClimbAngle { get; }
         public XYZ ClimbConnZ { get; }
+
+        /// <summary>
+        /// MasterConnZ and SlaveConnZ are the facing end connectors. ClimbConnZ runs from the
+        /// slave end toward the master at the climb angle (90° unless both are round); it is zero
+        /// when the runs are collinear. Short1ConnZ is the side part of an offset that has both a
+        /// top and a side part, otherwise zero.
+        /// </summary>
+        protected ParallelBase(MEPCurve master, MEPCurve slave, double angle) : base(master, slave)
+        {
+            MasterId = master.Id;
+            SlaveId = slave.Id;
+            var connPair = master.GetParallelConnectorPair(slave, ANGLE_TOLERANCE);
+            MasterConnZ = connPair.First.BasisZ();
+            SlaveConnZ = connPair.Second.BasisZ();
+
+            var slaveMid = slave.Midpoint();
+            var offset = slaveMid.UnboundProject(master.GetLine()) - slaveMid;
+            Short1ConnZ = XYZ.Zero;
+            ClimbConnZ = XYZ.Zero;
+            if (offset.GetLength() > SHORT_LENGTH)
+            {
+                ClimbAngle = master.IsRound() && slave.IsRound() ? angle : Math.PI / 2;
+                ClimbConnZ = SlaveConnZ.RotateTo(offset, ClimbAngle).Normalize();
+
+                var top = master.GetSelfDirection(RevitOrient.Top);
+                var side = offset - top * offset.DotProduct(top);
+                if (side.GetLength() > SHORT_LENGTH && (offset - side).GetLength() > SHORT_LENGTH)
+                {
+                    Short1Angle = Math.PI / 2;
+                    Short1ConnZ = -side.Normalize();
+                }
+            }
+        }
     }
     public sealed class ParallelDoubleElbow : ParallelBase
     {

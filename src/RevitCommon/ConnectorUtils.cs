@@ -851,7 +851,7 @@ namespace RevitCommon
             point.AssertNotNull("point");
             // MinBy may return several connectors with equal distance; the first is taken, and
             // null comes back when the element has no connectors of that type.
-            var ret = (from conn in GetMepConnectors(elem, connectorType) select conn).MinBy(a => a.Origin.DistanceTo(point)).FirstOrDefault();
+            var ret = (from conn in GetMepConnectors(elem, connectorType) select conn).OrderBy(a => a.Origin.DistanceTo(point)).FirstOrDefault();
             return ret;
         }
 
@@ -870,7 +870,7 @@ namespace RevitCommon
 
             // The connector whose Z axis makes the smallest angle with the vector is picked, so
             // the vector should point out of the face being looked for.
-            var ret = (from conn in GetMepConnectors(elem, connType) select conn).MinBy(a => a.BasisZ().AngleTo(vector)).FirstOrDefault();
+            var ret = (from conn in GetMepConnectors(elem, connType) select conn).OrderBy(a => a.BasisZ().AngleTo(vector)).FirstOrDefault();
             return ret;
         }
 

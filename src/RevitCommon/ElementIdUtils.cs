@@ -21,7 +21,7 @@ namespace RevitCommon
         /// <param name="id"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static bool IsInvalid(ElementId id)
+        public static bool IsInvalid(this ElementId id)
         {
             // A null id counts as invalid alongside InvalidElementId, so callers need no separate
             // null check before using IsValid.
@@ -61,7 +61,7 @@ namespace RevitCommon
         /// <param name="id"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsValid(ElementId id)
+        public static bool IsValid(this ElementId id)
         {
             return !IsInvalid(id);
         }

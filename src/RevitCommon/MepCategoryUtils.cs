@@ -332,7 +332,7 @@ namespace RevitCommon
       /// <param name="test">要判断的枚举值类型</param>
       /// <returns>是否存在的判断</returns>
       [System.Diagnostics.DebuggerStepThrough]
-      public static bool IsSet(MepCategory val, MepCategory test)
+      public static bool IsSet(this MepCategory val, MepCategory test)
       {
          // Requires every bit of test to be present, unlike the overlap test in ToString. If test
          // is zero this is always true.
@@ -374,7 +374,7 @@ namespace RevitCommon
       /// <param name="ctgr">类别枚举值</param>
       /// <returns>管道类型列表</returns>
       [System.Diagnostics.DebuggerStepThrough]
-      public static IEnumerable<System.Type> ToTypes(MepCategory ctgr)
+      public static IEnumerable<System.Type> ToTypes(this MepCategory ctgr)
       {
          var result = new List<System.Type>();
          // Every declared enum value is tested, including combined ones, and IsSet needs all of a

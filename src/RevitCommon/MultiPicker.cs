@@ -65,7 +65,7 @@ namespace RevitCommon
             }
             catch (StackOverflowException e)
             {
-                PickerWriteLine(GetExceptionMessage(e));
+                PickerWriteLine(e.GetExceptionMessage());
                 return false;
             }
             finally

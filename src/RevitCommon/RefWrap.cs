@@ -73,7 +73,7 @@ namespace RevitCommon
 			{
 				Getter.SetValue(ref elemRefType, this.Reference.ElementReferenceType);
 			}
-			return this.elemRefType.GetValue();
+			return Getter.GetValue(this.elemRefType);
 		}
 		private Getter<ElementReferenceType> elemRefType;
 
@@ -99,7 +99,7 @@ namespace RevitCommon
 			{
 				Getter.SetValue(ref this.globalPnt, this.Reference.GlobalPoint);
 			}
-			return this.globalPnt.GetValue();
+			return Getter.GetValue(this.globalPnt);
 		}
 
 		private Getter<XYZ> globalPnt;
@@ -159,7 +159,7 @@ namespace RevitCommon
 				Getter.SetValue(ref this.elemWrap, value);
 			}
 
-			return this.elemWrap.GetValue();
+			return Getter.GetValue(this.elemWrap);
 		}
 		private Getter<ElemWrap> elemWrap;
 
@@ -339,7 +339,7 @@ namespace RevitCommon
 				Getter.SetValue(ref this.geomBjtList, outPut.AsReadOnly());
 			}
 
-			return this.geomBjtList.GetValue();
+			return Getter.GetValue(this.geomBjtList);
 		}
 		private Getter<ReadOnlyCollection<GeometryObject>> geomBjtList;	
 		/// <summary>

@@ -418,7 +418,7 @@ namespace RevitCommon
     /// <param name="angleTolerance">判断角度阈值。</param>
     /// <returns>如果两个矢量平行，则返回true；否则返回false。</returns>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static bool IsParallel(XYZ x, XYZ y,
+    public static bool IsParallel(this XYZ x, XYZ y,
       double angleTolerance = 0.0017453292519943279)
     {
       x.AssertNotZeroVector("x");

@@ -477,7 +477,7 @@ namespace UiCommon
                     // A document that is already modifiable already has an open transaction, so a
                     // new one could not start here.
                     if (doc.IsModifiable)
-                        throw new DocModifiableException(doc);
+                        throw new DocModifiableException();
 
                     try
                     {

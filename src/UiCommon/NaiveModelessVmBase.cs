@@ -703,7 +703,7 @@ namespace UiCommon
                     // A modifiable document means a transaction is already open, and starting
                     // another one here would fail.
                     if (doc.IsModifiable)
-                    {throw new DocModifiableException(doc);}
+                    {throw new DocModifiableException();}
 
                     try
                     {

@@ -640,7 +640,7 @@ namespace UiCommon
                     if (doc.IsReadOnly) throw new DocReadOnlyException(doc);
                     // A document that is already modifiable has a transaction or edit open, so
                     // starting another one here is refused.
-                    if (doc.IsModifiable) throw new DocModifiableException(doc);
+                    if (doc.IsModifiable) throw new DocModifiableException();
 
                     try
                     {

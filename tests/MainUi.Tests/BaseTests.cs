@@ -53,3 +53,43 @@ namespace MainUi.Tests
         }
     }
 }
+
+namespace MainUi.Tests
+{
+    using System.IO;
+    using Common.Expressions;
+    using Common.Expressions.Nodes;
+
+    /// <summary>The expression parser of Common.Expressions: precedence, variables, casts and its errors.</summary>
+    public class ExpressionParserTests
+    {
+        private static object Eval(string text, params object[] variables)
+        {
+            using (var parser = new Parser(new Tokenizer(new StringReader(text))))
+            {
+                return parser.ParseExpression().Evaluate(variables);
+            }
+        }
+
+        [Fact]
+        public void ArithmeticFollowsPrecedence()
+        {
+            Assert.Equal(14, Eval("2 + 3 * 4"));
+            Assert.Equal(20, Eval("(2 + 3) * 4"));
+            Assert.Equal(1, Eval("7 % 3"));
+        }
+
+        [Fact]
+        public void VariablesComparisonsAndConditional()
+        {
+            Assert.Equal(true, Eval("{0} > 2 && {1} == \"DN100\"", 3, "DN100"));
+            Assert.Equal("big", Eval("{0} >= 100 ? \"big\" : \"small\"", 150));
+        }
+
+        [Fact]
+        public void TrailingInputIsRejected()
+        {
+            Assert.Throws<ParseException>(() => Eval("1 2"));
+        }
+    }
+}

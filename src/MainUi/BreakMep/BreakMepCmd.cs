@@ -50,7 +50,7 @@ namespace MainUi.BreakMep
                 WindowEntry.CommandType = this.GetType();
 
                 // Placed next to the active view's on-screen area.
-                var uiView = Aid.View.GetUiView();
+                var uiView = Aid.View.GetUiView(false, false);
                 WindowEntry.SetStartLocation(uiView);
 
                 // Modeless Show, so the command returns while the window stays open.

@@ -227,7 +227,7 @@ namespace MainUi.BreakMep
                         var sketchPlane = PlaneRevit.CreateByNormalAndOrigin(cmdAid.View.ViewDirection, cmdAid.View.Origin);
                         cmdAid.View.SketchPlane = SketchPlane.Create(cmdAid.Doc, sketchPlane);
 
-                        var picker = new MepRayHitPicker(cmdAid.UiDoc, typeof(MEPCurve))
+                        var picker = new MepRayHitPicker(cmdAid.UiDoc, new[] { typeof(MEPCurve) })
                         {
                             Prompt = TipForFirstPoint()
                         };
@@ -353,7 +353,7 @@ namespace MainUi.BreakMep
                         var sketchPlane = PlaneRevit.CreateByNormalAndOrigin(cmdAid.View.ViewDirection, cmdAid.View.Origin);
                         cmdAid.View.SketchPlane = SketchPlane.Create(cmdAid.Doc, sketchPlane);
 
-                        var picker = new MepRayHitPicker(cmdAid.UiDoc, typeof(MEPCurve))
+                        var picker = new MepRayHitPicker(cmdAid.UiDoc, new[] { typeof(MEPCurve) })
                         {
                             Prompt = TipForSecondPoint(),
                         };

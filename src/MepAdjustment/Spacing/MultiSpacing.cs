@@ -91,8 +91,8 @@ namespace MepAdjustment.Spacing
             _spacingDistance = spacing;
             // Insulated size is used for the size tie-break only when insulation is counted.
             var sizeType = insulation == InsulationUsage.WithInsulation
-               ? SizeType.SizeWithInsulation
-               : SizeType.ActualSize;
+               ? SizeType.Insulation
+               : SizeType.Outside;
             // Sorted along the normal by midpoint, then larger size first, then by id so the order
             // is deterministic when position and size tie; this order decides group leaders and
             // placement sequence.

@@ -65,11 +65,11 @@ namespace RevitCommon.Ribbon
             // 如果未指定，则使用应用程序的入口程序
             if (AssemblyName.IsNullOrEmpty())
             {
-                return Path.Combine(FileUtils.GetAppDirWithRevitVersion(), AppInfo.MainAppAssembly);
+                return Path.Combine(Common.FileUtils.GetAppDirWithRevitVersion(), AppInfo.MainAppAssembly);
             }
             else
             {
-                return Path.Combine(FileUtils.GetAppDirWithRevitVersion(), AssemblyName);
+                return Path.Combine(Common.FileUtils.GetAppDirWithRevitVersion(), AssemblyName);
             }
         }
 

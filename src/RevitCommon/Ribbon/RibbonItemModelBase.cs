@@ -243,7 +243,7 @@ namespace RevitCommon.Ribbon
             {
                 // Video paths are resolved against the application directory for the running Revit
                 // version, not the pack resource prefix used for images.
-                string fullPath = System.IO.Path.Combine(FileUtils.GetAppDirWithRevitVersion(), ToolTipImage);
+                string fullPath = System.IO.Path.Combine(Common.FileUtils.GetAppDirWithRevitVersion(), ToolTipImage);
                 ribbonTootip.ExpandedVideo = new Uri(fullPath);
             }
         }
