@@ -22,6 +22,16 @@ namespace Common
         }
 
         /// <summary>
+        /// 枚举值的说明，同 GetDescription。
+        /// </summary>
+        public static string ToDescription(this Enum value)
+        {
+            string name = value.ToString();
+            FieldInfo field = value.GetType().GetField(name, BindingFlags.Public | BindingFlags.Static);
+            return field?.GetCustomAttribute<DescriptionAttribute>()?.Description ?? name;
+        }
+
+        /// <summary>
         /// 枚举 T 的每个值一项，按声明顺序，显示文字为其说明（见 GetDescription），都未选中。
         /// </summary>
         public static List<CheckListItemData<T>> GetCheckListItemData<T>() where T : struct

@@ -9,7 +9,7 @@ namespace Common
     /// <summary>
     /// 以句柄表示的 Win32 窗口。
     /// </summary>
-    public class NativeWindow
+    public class NativeWindow : System.Windows.Forms.IWin32Window
     {
         private const uint GW_HWNDNEXT = 2;
         private const uint GW_CHILD = 5;
@@ -79,6 +79,20 @@ namespace Common
         public bool SetForeground()
         {
             return PInvoke.SetForegroundWindow(Handle);
+        }
+
+        /// <summary>从最大化或最小化还原。</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool Restore()
+        {
+            return PInvoke.ShowWindow(Handle, WindowShowStyle.Restore);
+        }
+
+        /// <summary>移动窗口并改变其大小，Z 序不变。</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool SetWindowPos(int x, int y, int width, int height)
+        {
+            return PInvoke.SetWindowPos(Handle, IntPtr.Zero, x, y, width, height, SetWindowPosFlags.IgnoreZOrder);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

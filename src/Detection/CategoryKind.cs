@@ -84,11 +84,11 @@ namespace Detection
         {
             get
             {
-                if (!m_categoriesGetter.HasValue)
+                if (!Getter.HasValue(m_categoriesGetter))
                 {
                     // Holds only the category itself, while IsMatch also accepts the extended
                     // categories.
-                    m_categoriesGetter.SetValue(new HashSet<BuiltInCategory> { Category });
+                    Getter.SetValue(ref m_categoriesGetter, new HashSet<BuiltInCategory> { Category });
                 }
                 return m_categoriesGetter.Value;
             }

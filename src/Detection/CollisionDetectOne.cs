@@ -52,13 +52,13 @@ namespace Detection
 
         protected override bool FilterByOutline(ElemWrap other)
         {
-            var boxFilter = GetBoxFilter();
+            var boxFilter = GetThisOutline();
             if (boxFilter == null)
             {
                 // With no box filter, every other element is rejected.
                 return false;
             }
-            return boxFilter.PassesFilter(other.Elem);
+            return other.GetOutline() is Outline box && boxFilter.Intersects(box, 0);
         }
 
         /// <summary>
@@ -67,13 +67,13 @@ namespace Detection
         /// </summary>
         protected override ICollider GetThisCollider()
         {
-            if (!thisColliderGetter.HasValue())
+            if (!Getter.HasValue(thisColliderGetter))
             {
                 ICollider tmpCollider = null;
 
                 if (ColliderCache == null)
                 {
-                    tmpCollider = RevitCommon.ElementExt.GetCollider(Elem.Elem, this.RuleInsulation());
+                    tmpCollider = Elem.Elem.GetCollider(this.RuleInsulation());
                 }
                 else
                 {
@@ -84,12 +84,12 @@ namespace Detection
                     {
                         if (!this.ColliderCache.TryGetCollider(colliderInfo, out tmpCollider))
                         {
-                            tmpCollider = RevitCommon.ElementExt.GetCollider(Elem.Elem, this.RuleInsulation());
-                            this.ColliderCache.AddCollider(Elem.IdValue, colliderInfo, tmpCollider);
+                            tmpCollider = Elem.Elem.GetCollider(this.RuleInsulation());
+                            this.ColliderCache.AddCollider(colliderInfo, tmpCollider);
                         }
                     }
                 }
-                thisColliderGetter.SetValue(tmpCollider);
+                Getter.SetValue(ref thisColliderGetter, tmpCollider);
             }
 
             return this.thisColliderGetter.Value;
@@ -101,7 +101,7 @@ namespace Detection
             // Insulation counts only when the rule asks for it and the element actually has
             // insulation, so uninsulated elements share cache entries.
             result.Insulation = this.RuleInsulation() && Elem.Insulation != null;
-            result.ColliderType = Elem.ColliderType;
+            result.ColliderType = ColliderType;
             return result;
         }
 

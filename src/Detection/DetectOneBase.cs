@@ -111,11 +111,11 @@ namespace Detection
             {
                 // The lookup runs once per instance; a null result is cached too, so an element
                 // without insulation is not looked up again.
-                if (!_insulationElemGetter.HasValue())
+                if (!Getter.HasValue(_insulationElemGetter))
                 {
                     var insulation = Elem.Elem.GetInsulation();
                     var value = insulation == null ? null : ElemWrap.Create(insulation, Elem.LinkInstanceWrap);
-                    _insulationElemGetter.SetValue(value);
+                    Getter.SetValue(ref _insulationElemGetter, value);
                 }
                 return _insulationElemGetter.Value;
             }
@@ -211,16 +211,16 @@ namespace Detection
         {
             // A failed outline is cached as null, so the error is recorded only on the first call;
             // later calls return null without setting it again.
-            if (!_outlineGetter.HasValue())
+            if (!Getter.HasValue(_outlineGetter))
             {
                 var value = EntityElem.GetOutline();
                 if (value == null)
                 {
-                    _outlineGetter.SetValue(null);
+                    Getter.SetValue(ref _outlineGetter, null);
                     SetError("获取构件一的 Outline 失败。");
                     return null;
                 }
-                _outlineGetter.SetValue(value);
+                Getter.SetValue(ref _outlineGetter, value);
             }
             return _outlineGetter.Value;
         }
@@ -630,9 +630,9 @@ namespace Detection
         {
             get
             {
-                if (!_colliderType.HasValue())
+                if (!Getter.HasValue(_colliderType))
                 {
-                    _colliderType.SetValue(Elem.Elem.GetColliderType());
+                    Getter.SetValue(ref _colliderType, Elem.Elem.GetColliderType());
                 }
                 return _colliderType.Value;
             }

@@ -99,7 +99,7 @@ namespace Detection
 
         protected override ICollider GetThisCollider()
         {
-            if (!thisColliderGetter.HasValue())
+            if (!Getter.HasValue(thisColliderGetter))
             {
                 ICollider collider = null;
 
@@ -124,7 +124,7 @@ namespace Detection
 
                 // The result is stored even when null, so building the collider is never retried
                 // for this element.
-                thisColliderGetter.SetValue(collider);
+                Getter.SetValue(ref thisColliderGetter, collider);
             }
 
             return thisColliderGetter.Value;

@@ -132,9 +132,9 @@ namespace Detection
             // rule-item loop.
             if (!IsRuleValid( Rule ) && !AutoDetecting)
             {
-                Workspace.MainDispatcher.Invoke( () =>
+                Workspace.MainDispatcher.Invoke( new Action( () =>
                     UiUtil.ShowMessageBox( "使用规则存在无效的过滤器或类别，分析时会忽略无效的项。",
-                        "信息", MessageBoxButton.OK, MessageBoxImage.Information ) );
+                        "信息", MessageBoxButton.OK, MessageBoxImage.Information ) ), null );
             }
         }
 
@@ -301,9 +301,9 @@ namespace Detection
                     if (AutoDetecting)
                         continue;
 
-                    var answer = Workspace.MainDispatcher.Invoke( () =>
+                    var answer = (MessageBoxResult)Workspace.MainDispatcher.Invoke( new Func<MessageBoxResult>( () =>
                         UiUtil.ShowMessageBox( $"分析时发生异常：{message} 要继续吗？", "错误",
-                            MessageBoxButton.YesNo, MessageBoxImage.Question ) );
+                            MessageBoxButton.YesNo, MessageBoxImage.Question ) ), null );
                     if (answer == MessageBoxResult.No)
                     {
                         detect_check_timer.Stop();
@@ -603,9 +603,9 @@ namespace Detection
                         if (AutoDetecting)
                             continue;
 
-                        var answer = Workspace.MainDispatcher.Invoke( () =>
+                        var answer = (MessageBoxResult)Workspace.MainDispatcher.Invoke( new Func<MessageBoxResult>( () =>
                             UiUtil.ShowMessageBox( $"分析时发生异常：{message} 要继续吗？", "错误",
-                                MessageBoxButton.YesNo, MessageBoxImage.Question ) );
+                                MessageBoxButton.YesNo, MessageBoxImage.Question ) ), null );
                         // If the user answers No with a cancellation source present, it is
                         // cancelled and the loop ends at the next token check. Without one,
                         // ExitHandlingException unwinds to the rule-item loop, which returns the
@@ -1130,18 +1130,18 @@ namespace Detection
             if (ViewExportContext != null)
                 return ViewExportContext;
 
-            if (!context_provider.HasValue())
+            if (!Getter.HasValue(context_provider))
             {
                 switch (View)
                 {
                     case View3D view3D:
                         var context = null as ViewExportContext;
-                        Workspace.MainDispatcher.Invoke( () =>
+                        Workspace.MainDispatcher.Invoke( new Action( () =>
                         {
                             context = view3D.GetExportContext();
-                        } );
+                        } ), null );
 
-                        context_provider.SetValue( context );
+                        Getter.SetValue( ref context_provider, context );
                         break;
 
                     default:

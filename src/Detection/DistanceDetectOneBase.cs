@@ -51,12 +51,12 @@ namespace Detection
 
         protected override bool FilterByOutline(ElemWrap elem)
         {
-            var boxFilter = GetExpandedBoxFilter(Distance);
+            var boxFilter = GetThisOutline();
             if (boxFilter == null)
             {
                 return false;
             }
-            return boxFilter.PassesFilter(elem.Elem);
+            return elem.GetOutline() is Outline box && boxFilter.Intersects(box, Distance);
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace Detection
         {
             if (ColliderCache == null)
             {
-                return RevitCommon.ElementExt.GetCollider(Elem.Elem, this.Distance, this.RuleInsulation());
+                return Elem.Elem.GetCollider(this.Distance, this.RuleInsulation());
             }
 
             ICollider thisCollider = null;
@@ -78,8 +78,8 @@ namespace Detection
             {
                 if (!this.ColliderCache.TryGetCollider(colliderInfo, out thisCollider))
                 {
-                    thisCollider = RevitCommon.ElementExt.GetCollider(Elem.Elem, this.Distance, this.RuleInsulation());
-                    this.ColliderCache.AddCollider(Elem.IdValue, colliderInfo, thisCollider);
+                    thisCollider = Elem.Elem.GetCollider(this.Distance, this.RuleInsulation());
+                    this.ColliderCache.AddCollider(colliderInfo, thisCollider);
                 }
             }
             
@@ -93,7 +93,7 @@ namespace Detection
             // mixed.
             result.Expand = this.Distance;
             result.Insulation = this.RuleInsulation() && Elem.Insulation != null;
-            result.ColliderType = Elem.ColliderType;
+            result.ColliderType = ColliderType;
             return result;
         }
 

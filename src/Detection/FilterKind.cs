@@ -131,7 +131,7 @@ namespace Detection {
             get {
                 // The lookup runs once; whatever GetFilter returns is cached, and a later change
                 // to the filter registry is not picked up by this instance.
-                if (!m_FilterModelGetter.HasValue()) {
+                if (!Getter.HasValue(m_FilterModelGetter)) {
                     Getter.SetValue(ref m_FilterModelGetter, GetFilter());
                 }
                 return m_FilterModelGetter.Value;

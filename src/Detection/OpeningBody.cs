@@ -259,22 +259,22 @@ namespace Detection
       {
         // The result, null included, is cached after the first lookup; a Getter that has been
         // given a value is not looked up again.
-        if (!hostInstanceId.HasValue())
+        if (!Getter.HasValue(hostInstanceId))
         {
           if (HostInstanceUniqueId.IsNullOrEmpty())
           {
-            hostInstanceId.SetValue(null);
+            Getter.SetValue(ref hostInstanceId, null);
           }
           else
           {
             Element e = Doc.GetElement(HostInstanceUniqueId);
-            hostInstanceId.SetValue(e?.Id);
+            Getter.SetValue(ref hostInstanceId, e?.Id);
           }
         }
         return hostInstanceId.Value;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { hostInstanceId.SetValue(value); }
+      set { Getter.SetValue(ref hostInstanceId, value); }
     }
 
     /// <summary>
@@ -295,11 +295,11 @@ namespace Detection
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        if (!hostId.HasValue())
+        if (!Getter.HasValue(hostId))
         {
           if (HostUniqueId.IsNullOrEmpty())
           {
-            hostId.SetValue(null);
+            Getter.SetValue(ref hostId, null);
           }
           else
           {
@@ -319,13 +319,13 @@ namespace Detection
               Document linkDoc = li?.GetLinkDocument();
               e = linkDoc?.GetElement(HostUniqueId);
             }
-            hostId.SetValue(e?.Id);
+            Getter.SetValue(ref hostId, e?.Id);
           }
         }
         return hostId.Value;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { hostId.SetValue(value); }
+      set { Getter.SetValue(ref hostId, value); }
     }
 
     /// <summary>
@@ -343,7 +343,7 @@ namespace Detection
     [MethodImpl(MethodImplOptions.NoInlining)]
     public ElemWrap GetHostElem()
     {
-      if (!hostElem.HasValue())
+      if (!Getter.HasValue(hostElem))
       {
         ElemWrap e;
         if (HostInstanceUniqueId.IsNullOrEmpty())
@@ -359,7 +359,7 @@ namespace Detection
           Element element = linkDoc?.GetElement(HostUniqueId);
           e = ElemWrap.Create(element, li);
         }
-        hostElem.SetValue(e);
+        Getter.SetValue(ref hostElem, e);
       }
       return hostElem.Value;
     }
@@ -376,22 +376,22 @@ namespace Detection
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        if (!pipeInstanceId.HasValue())
+        if (!Getter.HasValue(pipeInstanceId))
         {
           if (PipeInstanceUniqueId.IsNullOrEmpty())
           {
-            pipeInstanceId.SetValue(null);
+            Getter.SetValue(ref pipeInstanceId, null);
           }
           else
           {
             Element e = Doc.GetElement(PipeInstanceUniqueId);
-            pipeInstanceId.SetValue(e?.Id);
+            Getter.SetValue(ref pipeInstanceId, e?.Id);
           }
         }
         return pipeInstanceId.Value;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { pipeInstanceId.SetValue(value); }
+      set { Getter.SetValue(ref pipeInstanceId, value); }
     }
 
     /// <summary>
@@ -412,11 +412,11 @@ namespace Detection
       [MethodImpl(MethodImplOptions.NoInlining)]
       get
       {
-        if (!pipeId.HasValue())
+        if (!Getter.HasValue(pipeId))
         {
           if (PipeUniqueId.IsNullOrEmpty())
           {
-            pipeId.SetValue(null);
+            Getter.SetValue(ref pipeId, null);
           }
           else
           {
@@ -433,13 +433,13 @@ namespace Detection
               Document linkDoc = li?.GetLinkDocument();
               e = linkDoc?.GetElement(PipeUniqueId);
             }
-            pipeId.SetValue(e?.Id);
+            Getter.SetValue(ref pipeId, e?.Id);
           }
         }
         return pipeId.Value;
       }
       [MethodImpl(MethodImplOptions.NoInlining)]
-      set { pipeId.SetValue(value); }
+      set { Getter.SetValue(ref pipeId, value); }
     }
 
     /// <summary>
@@ -457,7 +457,7 @@ namespace Detection
     [MethodImpl(MethodImplOptions.NoInlining)]
     public ElemWrap GetPipeElem()
     {
-      if (!pipeElem.HasValue())
+      if (!Getter.HasValue(pipeElem))
       {
         ElemWrap e;
         if (PipeInstanceUniqueId.IsNullOrEmpty())
@@ -471,7 +471,7 @@ namespace Detection
           Element element = linkDoc?.GetElement(PipeUniqueId);
           e = ElemWrap.Create(element, li);
         }
-        pipeElem.SetValue(e);
+        Getter.SetValue(ref pipeElem, e);
       }
       return pipeElem.Value;
     }

@@ -73,7 +73,7 @@ namespace Detection
                     // While a temporary opening is being edited, a pipe that already has an
                     // opening in this host is skipped, so that the edited opening is not detected
                     // twice.
-                    var findedOpening = openingCache.FindByHostPipe(Elem.Id, other.Id);
+                    var findedOpening = openingCache.FindByHostAndPipe(Elem, other);
                     if (findedOpening != null)
                     {
                         return false;
@@ -276,7 +276,7 @@ namespace Detection
             OpeningData = new OpeningData();
             OpeningData.Insulation = RuleInsulation();
             OpeningData.Position = midPoint;
-            OpeningData.Angle = 0;
+            OpeningData.TopDirection = XYZ.BasisZ;
             OpeningData.Direction = wall.Orientation;
             OpeningData.Length = wall.Width;
             // The span of the two hit points along the wall and along Z is added to the section
@@ -345,14 +345,14 @@ namespace Detection
 
             // The infinite cylinder through the wall's axis arc gives the point where the pipe
             // meets the wall's centre surface, used later as the opening position.
-            var lineCircleRelation = wallCylinder.Intersect(pipeLine, out IList<XYZ> intersections);
+            var lineCircleRelation = wallCylinder.Intersect(pipeLine, 0, out IList<XYZ> intersections);
 
             if (intersections.IsEmpty()) { return false; }
             // A tangent pipe only touches the centre surface and does not pass through the wall.
             if (lineCircleRelation == LineCircleRelation.Tangent) { return false; }
 
             var wallCylinders = GetWallCylinderSolids(wall);
-            if (wallCylinders.IsNull()) { return false; }
+            if (wallCylinders.IsAnyNull()) { return false; }
 
             var retType = wallCylinders.First.Intersect(pipeLine, out IntersectionResultArray results1);
             if (retType != SetComparisonResult.Overlap) { return false; }
@@ -395,7 +395,7 @@ namespace Detection
             OpeningData = new OpeningData();
             OpeningData.Insulation = RuleInsulation();
             OpeningData.Direction = dirWallArcCenter2Intersection;
-            OpeningData.Angle = 0;
+            OpeningData.TopDirection = XYZ.BasisZ;
             OpeningData.Width = sectionSize.First + offsetX;
             OpeningData.Height = sectionSize.Second + offsetZ;
             OpeningData.Diameter = Math.Max(OpeningData.Width, OpeningData.Height);
@@ -475,9 +475,8 @@ namespace Detection
             OpeningData.Length = inPos.DistanceTo(outPos) + outPoint * Math.Cos(angleTo);
             OpeningData.Length = RoundUpToMillimeter(OpeningData.Length);
 
-            // The pipe's self-rotation angle is negated when the pipe points downward, so the same
-            // pipe gives the same opening orientation whichever end it was drawn from.
-            OpeningData.Angle = pipeLine.Direction.Z.IsNegative() ? -pipe.GetSelfRotateAngle() : pipe.GetSelfRotateAngle();
+            // The opening turns with the pipe: its top follows the pipe's own top direction.
+            OpeningData.TopDirection = pipe.GetSelfDirection(RevitOrient.Top);
 
             return true;
         }
@@ -512,11 +511,19 @@ namespace Detection
                 // clearance; other pipes use the outer or insulated size.
                 if (IsCasing(pipe))
                 {
-                    return pipe.GetSectionSize(widthDirection, heightDirection, SizeType.Nominal).First;
+                    return ToWidthHeight(pipe.GetSectionSize(widthDirection, heightDirection, SizeType.Nominal));
                 }
-                return pipe.GetSectionSize(widthDirection, heightDirection, RuleInsulation() ? SizeType.Insulation : SizeType.Outside).First;
+                return ToWidthHeight(pipe.GetSectionSize(widthDirection, heightDirection, RuleInsulation() ? SizeType.Insulation : SizeType.Outside));
             }
-            return pipe.GetSectionSize(widthDirection, heightDirection, RuleInsulation() ? SizeType.Insulation : SizeType.Nominal).First;
+            return ToWidthHeight(pipe.GetSectionSize(widthDirection, heightDirection, RuleInsulation() ? SizeType.Insulation : SizeType.Nominal));
+        }
+
+        /// <summary>
+        /// Width (along the first direction) and height (along the second) of a section size.
+        /// </summary>
+        private static Pair<double, double> ToWidthHeight(Tuple<double, double, double, double, double> size)
+        {
+            return new Pair<double, double>(size.Item1, size.Item3);
         }
 
         #endregion
@@ -610,15 +617,15 @@ namespace Detection
         }
         protected override bool FilterByOutline(ElemWrap other)
         {
-            var filter = GetBoxFilter();
+            var filter = GetThisOutline();
             if (filter == null) { return false; }
-            return filter.PassesFilter(other.Elem);
+            return other.GetOutline() is Autodesk.Revit.DB.Outline box && filter.Intersects(box, 0);
         }
         protected override ICollider GetThisCollider()
         {
             // The collider is built once and memoized; when a cache is present it is shared by
             // element id and collider info.
-            if (thisColliderGetter.HasValue() == false)
+            if (Getter.HasValue(thisColliderGetter) == false)
             {
                 ICollider collider = null;
                 if (ColliderCache == null)
@@ -628,12 +635,12 @@ namespace Detection
                 else
                 {
                     var colliderInfo = GetThisColliderInfo();
-                    if (colliderInfo.ColliderType != RevitCommon.ColliderType.None)
+                    if (colliderInfo.ColliderType != ColliderType.None)
                     {
                         if (ColliderCache.TryGetCollider(colliderInfo, out collider) == false)
                         {
                             collider = Elem.Elem.GetSolidsCollider();
-                            ColliderCache.AddCollider(Elem.IdValue, colliderInfo, collider);
+                            ColliderCache.AddCollider(colliderInfo, collider);
                         }
                     }
                 }
@@ -645,7 +652,7 @@ namespace Detection
         protected override ColliderInfo GetThisColliderInfo()
         {
             var thisColliderInfo = base.GetThisColliderInfo();
-            thisColliderInfo.ColliderType = RevitCommon.ColliderType.Solids;
+            thisColliderInfo.ColliderType = ColliderType.Solid;
             return thisColliderInfo;
         }
         #endregion

@@ -43,10 +43,10 @@ namespace Detection
                 return null;
             }
             // 读取规则。可强制更新
-            if (refresh || !m_ruleGetter.HasValue)
+            if (refresh || !Getter.HasValue(m_ruleGetter))
             {
                 var rule = RuleManager.GetRule(RuleName);
-                m_ruleGetter.SetValue(rule);
+                Getter.SetValue(ref m_ruleGetter, rule);
             }
             return m_ruleGetter.Value;
         }

@@ -13,26 +13,30 @@ namespace Detection
         {
             // Unlike the other helpers this one tolerates a null item and returns null instead of
             // throwing.
-            return resultItem?.Record.GetDoc();
+            return resultItem?.Record.Result?.GetDocument();
         }
 
         public static UIDocument GetUiDoc(this IResultItem resultItem, ref Document doc)
         {
             resultItem.AssertNotNull(nameof(resultItem));
-            return resultItem.Record.GetUiDoc(ref doc);
+            doc = doc ?? GetDoc(resultItem);
+            return doc?.GetUiDocument();
         }
 
         public static View GetView(this IResultItem resultItem, ref Document doc)
         {
             resultItem.AssertNotNull(nameof(resultItem));
-            return resultItem.Record.GetView(ref doc);
+            doc = doc ?? GetDoc(resultItem);
+            return resultItem.Record.Result?.DetectInfo.GetView();
         }
 
         public static View GetActiveGraphicalView(this IResultItem resultItem, ref UIDocument uiDoc)
         {
             resultItem.AssertNotNull(nameof(resultItem));
 
-            var view = resultItem.Record.GetActiveGraphicalView(ref uiDoc);
+            Document doc = null;
+            uiDoc = uiDoc ?? GetUiDoc(resultItem, ref doc);
+            var view = uiDoc?.ActiveGraphicalView;
             return view;
         }
 
@@ -40,7 +44,8 @@ namespace Detection
         {
             resultItem.AssertNotNull(nameof(resultItem));
 
-            var ptHostView = resultItem.Record.GetActiveView(ref doc);
+            doc = doc ?? GetDoc(resultItem);
+            var ptHostView = doc?.ActiveView;
             return ptHostView;
         }
 
@@ -48,7 +53,9 @@ namespace Detection
         {
             resultItem.AssertNotNull(nameof(resultItem));
 
-            var ptView3d = resultItem.Record.GetActiveView3d(ref uiDoc);
+            Document doc = null;
+            uiDoc = uiDoc ?? GetUiDoc(resultItem, ref doc);
+            var ptView3d = uiDoc?.ActiveView as View3D;
             return ptView3d;
         }
 
@@ -56,7 +63,7 @@ namespace Detection
         {
             resultItem.AssertNotNull(nameof(resultItem));
 
-            var view = resultItem.Record.GetVisibleView(ref uiDoc, allowCancelIsolating);
+            var view = ResultRecordUtils.GetVisibleView(resultItem.Record, allowCancelIsolating);
             return view;
         }
 
@@ -65,8 +72,8 @@ namespace Detection
         {
             resultItem.AssertNotNull(nameof(resultItem));
 
-            var view = resultItem.Record.GetVisibleView3d(
-                ref uiDoc, allowCancelIsolating, allowCancelSectioning, detectingView3d);
+            var view = ResultRecordUtils.GetVisibleView3d(
+                resultItem.Record, allowCancelIsolating, allowCancelSectioning, detectingView3d);
             return view;
         }
 
@@ -84,21 +91,21 @@ namespace Detection
             resultItem.AssertNotNull(nameof(resultItem));
             // fromRecord chooses between all elements of the record (e.g. the pipe and the wall it
             // meets) and only this item's own element.
-            return fromRecord ? resultItem.Record.GetElemIds() : new List<ElementId> { resultItem.Elem.Id };
+            return fromRecord ? resultItem.Record.GetElemWraps().Select(a => a.Id).ToList() : new List<ElementId> { resultItem.ElemWrap.Id };
         }
 
         public static IList<Element> GetElems(this IResultItem resultItem, bool fromRecord)
         {
             resultItem.AssertNotNull(nameof(resultItem));
-            return fromRecord ? resultItem.Record.GetElems() : new List<Element> { resultItem.Elem.Element };
+            return fromRecord ? resultItem.Record.GetElemWraps().Select(a => a.Elem).ToList() : new List<Element> { resultItem.ElemWrap.Elem };
         }
 
         public static BoundingBoxXYZ GetBoundingBox(this IResultItem resultItem, bool fromRecord = true, View view = null)
         {
             resultItem.AssertNotNull(nameof(resultItem));
             return fromRecord
-                ? resultItem.Record.GetBoundingBox(view)
-                : resultItem.Elem.Element.get_BoundingBox(view);
+                ? resultItem.Record.GetUnionBoundingBox(view)
+                : resultItem.ElemWrap.GetBoundingBox(false, view);
         }
 
         public static void ShowSelecting(this IResultItem resultItem, View view, bool fromRecord)
@@ -131,7 +138,7 @@ namespace Detection
                 return;
             }
 
-            var uiView = view.GetUiView();
+            var uiView = view.GetUiView(true, true);
             if (uiView == null)
             {
                 return;
@@ -142,12 +149,14 @@ namespace Detection
             // stays visible.
             if (view is View3D)
             {
-                uiView.ZoomToFit(box, isExporting ? 0.9 : 3);
+                box.Scale(isExporting ? 0.9 : 3);
             }
             else
             {
-                uiView.ZoomToFit(box, isExporting ? 1.2 : 4);
+                box.Scale(isExporting ? 1.2 : 4);
             }
+
+            uiView.ZoomAndCenterRectangle(box.Min, box.Max);
 
             Workspace.UiDoc.UpdateAllOpenViews();
         }
@@ -163,7 +172,7 @@ namespace Detection
             }
 
             var elemIds = GetElemIds(resultItem, fromRecord);
-            ResultRecordExtensions.ShowIsolating(elemIds, view);
+            LocateUtils.ShowIsolating(elemIds, view);
         }
 
         public static void ShowSectioning(this IResultItem resultItem, View3D view3d, bool fromRecord)
@@ -179,7 +188,7 @@ namespace Detection
             // The box is taken in the 3D view itself, so the section box matches what that view
             // shows.
             var box = resultItem.GetBoundingBox(fromRecord, view3d);
-            ResultRecordExtensions.ShowSectioning(box, view3d);
+            LocateUtils.ShowSectioning(box, view3d);
         }
     }
 }

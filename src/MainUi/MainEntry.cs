@@ -139,6 +139,7 @@ namespace MainUi
         private static void CreateRibbonInterface()
         {
             RibbonManager.ShowDefaultRibbon(Aid.UiCtrlApp);
+            RibbonManager.ShowDebugRibbon(Aid.UiCtrlApp);
         }
 
 

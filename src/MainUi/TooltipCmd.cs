@@ -66,7 +66,7 @@ namespace MainUi
             var p = Cursor.Position;
             // The cursor point is projected into model space of the active view.
             var wpos = view.ScreenToWorld(p);
-            var view3d = doc.GetDefaultView3d();
+            var view3d = ViewUtils.GetDefaultView3d(doc);
             var t = view.ViewDirection;
             // Starts the ray 1000 units toward the viewer so elements in front of the cut plane
             // are still hit, then casts back along the view direction.

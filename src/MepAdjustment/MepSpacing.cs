@@ -10,6 +10,8 @@ namespace MepAdjustment
         Exterior,
 
         SameAs,
+
+        Interior,
     }
 
     public enum SpacingOrient

@@ -295,13 +295,12 @@ namespace MepConnection
         public ElementId SlaveId { get; private set; }
 
         /// <summary>
-        /// The rougher curve is the master, sorted out by GetCrossMaster.
+        /// The first curve is the master (callers pass the rougher one first).
         /// </summary>
-        public CrossTwo(MEPCurve elem1, MEPCurve elem2) : base(elem1, elem2)
+        public CrossTwo(MEPCurve master, MEPCurve slave) : base(master, slave)
         {
-            var ids = GetCrossMaster(elem1, elem2);
-            MasterId = ids.First;
-            SlaveId = ids.Second;
+            MasterId = master.Id;
+            SlaveId = slave.Id;
         }
 
         /// <summary>

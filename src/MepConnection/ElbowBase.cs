@@ -46,6 +46,9 @@ namespace MepConnection
     {
       masConnZ.AssertNotZeroVector(nameof(masConnZ));
       slaConnZ.AssertNotZeroVector(nameof(slaConnZ));
+      // 要连接的两端必须是空闲的
+      master.GetConnectorByVector(masConnZ, ConnectorType.End).AssertNotConnected(nameof(master));
+      slave.GetConnectorByVector(slaConnZ, ConnectorType.End).AssertNotConnected(nameof(slave));
       MasterId = master.Id;
       SlaveId = slave.Id;
       MasterConnZ = masConnZ.Normalize();

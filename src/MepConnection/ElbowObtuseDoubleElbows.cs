@@ -32,7 +32,7 @@ namespace MepConnection
             var lst = new List<MEPCurve> {master, slave}
                 .OrderBy(x => x.GetDirectionVector().MinAngleToSurveyAxis(), DoubleComparer.AngleComparer * 0.1)
                 .ThenBy(x => x.GetDirectionVector().AngleTo(XYZ.BasisZ), DoubleComparer.AngleComparer * 0.1)
-                .ThenByDescending(x => x.GetSelfRoughness(), DoubleComparer.DefaultRough)
+                .ThenByDescending(x => x.GetSelfRoughness(SizeType.Outside), DoubleComparer.DefaultRough)
                 .ThenBy(x => x.Id.IntegerValue)
                 .ToList();
 

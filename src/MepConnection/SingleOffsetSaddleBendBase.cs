@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+using Common;
 using RevitCommon;
 using System.Runtime.CompilerServices;
 
@@ -51,6 +53,45 @@ namespace MepConnection
 
         #endregion
 
+        /// <summary>
+        /// Shared checks: start must be an inner point of the curve, sideVec nonzero and not along
+        /// the run, offset positive and angle nonzero.
+        /// </summary>
+        protected SingleOffsetSaddleBendBase(MEPCurve elem, XYZ start, double sideOffset, double angle, XYZ sideVec)
+            : base(elem)
+        {
+            start.AssertNotNull(nameof(start));
+            using (var line = elem.GetLine())
+            {
+                if (!line.Contains(start) || line.IsEndPoint(start))
+                {
+                    throw new PointNotInCurveExcepion();
+                }
+            }
+
+            sideVec.AssertNotZeroVector(nameof(sideVec));
+
+            MainElem = elem;
+            ElemSelfFront = MainElem.GetSelfDirection(RevitOrient.Front);
+            if (sideVec.IsParallelTo(ElemSelfFront))
+            {
+                throw new ParallelException("偏移方向与管线方向平行");
+            }
+
+            if (!sideOffset.IsPositive())
+            {
+                throw ExceptionHelper.ArgumentOutOfRange(nameof(sideOffset), sideOffset);
+            }
+
+            if (angle.IsAlmostZero())
+            {
+                throw ExceptionHelper.ArgumentOutOfRange(nameof(angle), angle);
+            }
+
+            BendVector = GetBendVector(sideVec);
+            CenterOffset = Math.Abs(sideOffset);
+            AngleRad = AngleUtils.ToAcute2(angle);
+        }
         
         /// <summary>
         /// 设计偏移方向，用于确定偏移的方向 和 行进方向.

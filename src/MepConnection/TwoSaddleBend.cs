@@ -119,6 +119,43 @@ namespace MepConnection
             }
         }
         /// <summary>
+        /// Saddle bend from Start on startElem to End on endElem, two parallel curves of one run;
+        /// each raised point is offset along BendVector at its own height and angle.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public TwoSaddleBend(MEPCurve startElem, MEPCurve endElem, XYZ start, XYZ end, XYZ sideVec,
+            double offset1, double offset2, double angle1, double angle2) : base(startElem, endElem)
+        {
+            start.AssertNotNull(nameof(start));
+            end.AssertNotNull(nameof(end));
+            sideVec.AssertNotZeroVector(nameof(sideVec));
+            if (!startElem.IsCenterParallelTo(endElem)) throw new NotParallelException();
+            using (var line = startElem.GetLine())
+            {
+                if (!line.Contains(start) || line.IsEndPoint(start)) throw new PointNotInCurveExcepion();
+            }
+            using (var line = endElem.GetLine())
+            {
+                if (!line.Contains(end) || line.IsEndPoint(end)) throw new PointNotInCurveExcepion();
+            }
+            if (start.IsAlmostEqualTo(end)) throw new InvalidOperationException(START_EQUAL_END);
+
+            StartElem = startElem;
+            EndElem = endElem;
+            Start = start;
+            End = end;
+            var front = startElem.GetSelfDirection(RevitOrient.Front);
+            ProcessDirection = front.DotProduct(end - start) < 0 ? -front : front;
+            BendVector = startElem.IsRound() ? startElem.GetRoundSideVector(sideVec) : startElem.GetSideVector(sideVec);
+            AngleRad1 = AngleUtils.ToAcute2(angle1);
+            AngleRad2 = AngleUtils.ToAcute2(angle2);
+            StartOffset = Start + ProcessDirection * (offset1 * Math.Cos(AngleRad1) / Math.Sin(AngleRad1)) + BendVector * offset1;
+            EndOffset = End - ProcessDirection * (offset2 * Math.Cos(AngleRad2) / Math.Sin(AngleRad2)) + BendVector * offset2;
+            // Raised points that cross each other leave no room for the middle piece.
+            if ((EndOffset - StartOffset).IsOppositeDirection(ProcessDirection)) throw new InvalidOperationException(SADDLE_BEND_DIM_ERROR);
+        }
+
+        /// <summary>
         /// 缺失的MEPCurve。起点
         /// </summary>
         public MEPCurve StartElem { get; private set; }

@@ -148,7 +148,7 @@ namespace RevitCommon
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static bool IsObtuseAngle(double radian, double angleTolerance = 0.0017453292519943279)
+        public static bool IsObtuseAngle(this double radian, double angleTolerance = 0.0017453292519943279)
         {
             double absValue = Math.Abs(radian);
             // The value must lie strictly between π/2 and π, both with tolerance, so right and

@@ -11,7 +11,7 @@ namespace RevitCommon
         #region Lengths
         public static XYZ Lengths(this BoundingBoxXYZ bbox)
         {
-            return BoundingBoxXyzUtils.Lengths(bbox);
+            return BoundingBoxXyzUtils.GetSize(bbox);
         }
         #endregion Lengths
 
@@ -99,14 +99,14 @@ namespace RevitCommon
         #region CornerPoints
         public static Dictionary<BoxPosition, XYZ> CornerPoints(this BoundingBoxXYZ box)
         {
-            return BoundingBoxXyzUtils.CornerPoints(box);
+            return BoundingBoxXyzUtils.GetCornerPoints(box);
         }
         #endregion // CornerPoints
 
         #region Center
         public static XYZ Center(this BoundingBoxXYZ bbox)
         {
-            return BoundingBoxXyzUtils.Center(bbox);
+            return BoundingBoxXyzUtils.GetCenter(bbox);
         }
         #endregion // Center
 
@@ -171,9 +171,7 @@ namespace RevitCommon
         public static Outline ToOutline(BoundingBoxXYZ bbox)
         {
             // The corners here are transformed, so the outline bounds the box in model space.
-            var points = bbox.CornerPoints().Values;
-            var minMax = points.MinMaxBy(PointDirectionComparer.Default);
-            return new Outline(minMax.First, minMax.Second);
+            return BoundingBoxXyzUtils.ToOutline(bbox);
         }
         #endregion ToOutline
 
@@ -190,7 +188,7 @@ namespace RevitCommon
         #region Intersects
         public static bool? Intersects(this BoundingBoxXYZ bbox, BoundingBoxXYZ other)
         {
-            return BoundingBoxXyzUtils.Intersects(bbox, other);
+            return BoundingBoxXyzUtils.Intersects(bbox, other, 0.00052338353);
         }
 
         #endregion Intersects
@@ -198,7 +196,8 @@ namespace RevitCommon
         #region MinLength
         public static double MinLength(this BoundingBoxXYZ bb)
         {
-            return BoundingBoxXyzUtils.MinLength(bb);
+            var size = BoundingBoxXyzUtils.GetSize(bb);
+            return System.Math.Min(size.X, System.Math.Min(size.Y, size.Z));
         }
         #endregion MinLength
 

@@ -871,7 +871,7 @@ namespace RevitCommon
             else
             {
                 // The overlap check runs both ways because one line may contain the other.
-                if (lineX.IsOver(lineY, true) || lineY.IsOver(lineX, true))
+                if (lineX.IsOver(lineY) || lineY.IsOver(lineX))
                 {
                     throw new System.InvalidOperationException(
                         "两个管线交叠，不能求出一对平行相对的连接件");

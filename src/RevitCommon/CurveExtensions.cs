@@ -95,5 +95,19 @@ namespace RevitCommon
             // end parameter.
             return CurveUtils.GetParamPoints(curve, num);
         }
+
+        /// <summary>
+        /// 获取包含曲线的平面的法向。
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static XYZ GetNormal(this Curve curve)
+        {
+            // Arcs and ellipses carry their own plane; a straight curve takes the vertical plane
+            // through it, or the XZ-like plane when it is vertical, as CreateSketchPlaneContainsLine does.
+            if (curve is Arc arc) return arc.Normal;
+            if (curve is Ellipse ellipse) return ellipse.Normal;
+            var dir = (curve.GetEndPoint(1) - curve.GetEndPoint(0)).Normalize();
+            return dir.CrossProduct(dir.IsVertical() ? XYZ.BasisX : XYZ.BasisZ).Normalize();
+        }
     }
 }

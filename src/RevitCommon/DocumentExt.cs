@@ -71,7 +71,8 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static T TryGetElement<T>(this Document doc, ElementId id) where T : Element
         {
-            return DocumentUtils.TryGetElement<T>(doc, id);
+            var elem = doc.GetElement(id) as T;
+            return elem != null && elem.IsValidObject ? elem : null;
         }
 
         /// <summary>
@@ -83,7 +84,9 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static T GetElement<T>(this Document doc, ElementId id) where T : Element
         {
-            return DocumentUtils.GetElement<T>(doc, id);
+            var elem = doc.GetElement(id) as T;
+            elem.AssertValidElement(nameof(id));
+            return elem;
         }
 
         /// <summary>
@@ -1210,7 +1213,7 @@ namespace RevitCommon
         /// <param name="doc">项目文档。</param>
         /// <param name="create">指定当文档没有对应的 Guid 编码时，是否创建一个链接。</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static Guid GetGuid(this Document doc, bool create)
+        public static Guid GetGuid(this Document doc, bool create = false)
         {
             doc.AssertNotNullAndValid(nameof(doc));
 

@@ -748,7 +748,7 @@ namespace RevitCommon
             int hashCode = IdValue;
             if ( IsLinked )
             {
-                hashCode = hashCode.Combine( LinkInstanceWrap.IdValue );
+                hashCode = Hash.Combine( hashCode, LinkInstanceWrap.IdValue );
             }
             return hashCode;
         }

@@ -256,7 +256,8 @@ namespace RevitCommon
 		/// <summary>Return the family instances hosted by this element.</summary>
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
 		[System.Diagnostics.DebuggerStepThrough]
-		public static IEnumerable<FamilyInstance> GetHosted(this HostObject ho) => ElementUtils.GetHosted(ho);
+		public static IEnumerable<FamilyInstance> GetHosted(this HostObject ho) =>
+			new FilteredElementCollector(ho.Document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(fi => fi.Host?.Id == ho.Id);
 
 		/// <summary>
 		/// 获取图元的来源几何数据。

@@ -135,7 +135,7 @@ namespace RevitCommon
                     throw new ArgumentException("配件与参照管段类型不符。");
                 }
 
-                ins = ductOther.GetDuctInsulation();
+                ins = Mep.DuctExt.GetDuctInsulation(ductOther);
             }
             else if (builtIn == BuiltInCategory.OST_PipeFitting)
             {
@@ -299,7 +299,7 @@ namespace RevitCommon
                     throw new ArgumentException("配件与参照管段类型不符。");
                 }
 
-                ins = ductOther.GetLining();
+                ins = Mep.DuctExt.GetLining(ductOther);
             }
             else
             {

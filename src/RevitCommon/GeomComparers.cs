@@ -199,7 +199,7 @@ namespace RevitCommon
         {
             // Two null connectors are never equal, unlike SamePointComparer where two nulls match.
             // Origins match within the fixed tolerance passed to EqualsTo rather than exactly.
-            return x != null && y != null && XyzExtensions.EqualsTo(x.Origin, y.Origin, 0.0025602645572916664);
+            return x != null && y != null && XyzUtils.EqualsTo(x.Origin, y.Origin, 0.0025602645572916664);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -311,7 +311,7 @@ namespace RevitCommon
             if (Direction == null) throw new ArgumentNullException("Direction");
             // Both rectangles are reduced to the same feature point chosen by RectPosition, and
             // those two points are then ordered along Direction.
-            return x.GetFeaturePoint(RectPosition).PointCompareTo(y.GetFeaturePoint(RectPosition), Direction);
+            return x.GetFeaturePoint((RectPosition)RectPosition).PointCompareTo(y.GetFeaturePoint((RectPosition)RectPosition), Direction);
         }
         #endregion
     }

@@ -89,7 +89,7 @@ namespace RevitCommon
       catch (Exception ex)
       {
         // Any failure while enumerating is logged and reported as None, not rethrown.
-        ex.Diagnostic();
+        DiagnosticUtils.Diagnostic(ex);
         return GeometrySource.None;
       };
     }

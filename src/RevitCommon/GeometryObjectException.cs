@@ -19,6 +19,18 @@ namespace RevitCommon
         /// </summary>
         private Getter<ReadOnlyCollection<GeometryObject>> _objs;
 
+        public GeometryObjectException(params GeometryObject[] objs) : base(objs)
+        {
+        }
+
+        public GeometryObjectException(string msg, params GeometryObject[] objs) : base(msg, objs)
+        {
+        }
+
+        public GeometryObjectException(string msg, Exception innerException, params GeometryObject[] objs) : base(msg, innerException, objs)
+        {
+        }
+
         protected GeometryObjectException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
         }

@@ -72,7 +72,7 @@ namespace RevitCommon {
                 // Any exception thrown during comparison ends up here, including the
                 // NotImplementedException for unsupported face or curve kinds. The caller cannot
                 // tell "not found" from "failed".
-                e.Diagnostic("计算几何对象相等性时引发异常，将返回 null");
+                DiagnosticUtils.Diagnostic(e, "计算几何对象相等性时引发异常，将返回 null");
                 return null;
             }
         }

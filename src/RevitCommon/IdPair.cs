@@ -26,6 +26,24 @@ namespace RevitCommon
     {
     }
 
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IdPair(ElementId id1, ElementId id2)
+      : this(id1.GetIdValue(), id2.GetIdValue())
+    {
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IdPair(Element elem1, Element elem2)
+      : this(elem1.Id, elem2.Id)
+    {
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public IdPair(ElemWrap elemWrap1, ElemWrap elemWrap2)
+      : this(elemWrap1.IdValue, elemWrap2.IdValue)
+    {
+    }
+
     /// <summary>
     /// 获取该实例的哈希值。
     /// </summary>

@@ -17,6 +17,11 @@ namespace RevitCommon
         /// </summary>
         private readonly BuiltInCategory _category;
 
+        public InvalidCategoryException(BuiltInCategory category) : base(category.ToString())
+        {
+            _category = category;
+        }
+
         /// <summary>
         /// 族类别。
         /// </summary>

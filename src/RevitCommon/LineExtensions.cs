@@ -197,6 +197,32 @@ namespace RevitCommon {
             => XyzPointUtils.ProjectToUnboundLine(pnt, line);
 
         /// <summary>
+        /// 点是否在有界线段上（includeEnds 为 false 时不含两端点）
+        /// </summary>
+        /// <param name="line">有界线</param>
+        /// <param name="pnt">目标点</param>
+        /// <param name="includeEnds">端点是否算在线段上</param>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static bool BoundContains(this Autodesk.Revit.DB.Line line, Autodesk.Revit.DB.XYZ pnt, bool includeEnds = true)
+        {
+            var p0 = line.GetEndPoint(0);
+            var p1 = line.GetEndPoint(1);
+            if (p0.IsAlmostEqualTo(pnt) || p1.IsAlmostEqualTo(pnt))
+                return includeEnds;
+            // The point must lie on the unbound line and strictly between the two ends.
+            var v = p1 - p0;
+            var t = (pnt - p0).DotProduct(v) / v.DotProduct(v);
+            return t > 0 && t < 1 && (p0 + v * t).IsAlmostEqualTo(pnt);
+        }
+
+        /// <summary>
+        /// 点是否在有界线段上（含两端点）
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static bool InsideContains(this Autodesk.Revit.DB.Line line, Autodesk.Revit.DB.XYZ pnt)
+            => BoundContains(line, pnt, true);
+
+        /// <summary>
         /// 该点到直线的最短向量
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -214,7 +214,7 @@ namespace RevitCommon
         /// </summary>
         /// <param name="obj"></param>
         /// <returns></returns>
-        public static explicit operator LinkInstanceWrap(RevitLinkInstance obj)
+        public static implicit operator LinkInstanceWrap(RevitLinkInstance obj)
         {
             if (obj != null)
             {

@@ -11,7 +11,7 @@ namespace RevitCommon
 			// Validation runs before FamilyName is read, so an invalid type fails here rather than
 			// inside the name lookup.
 			mepType.AssertNotNullAndValid(nameof(mepType));
-			var f = mepType.FamilyName.FromString();
+			var f = MepFamilyUtils.FromString(mepType.FamilyName);
 			return f.IsRound();
 		}
 	}

@@ -387,7 +387,7 @@ namespace RevitCommon
         /// <param name="fml"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsRound(MepFamily fml)
+        public static bool IsRound(this MepFamily fml)
         {
             // Oval counts as not round. Pipes and conduits count as round, cable trays do not.
             switch (fml)

@@ -255,7 +255,7 @@ namespace RevitCommon
             {
                 // Item1 is the size along the left direction and Item2 along the top; halving
                 // gives the corner offsets, for example 400 by 200 gives corners at ±200 and ±100.
-                var tuple = e.GetSectionSize(l, w);
+                var tuple = e.GetSectionSize(l, w, SizeType.Outside);
                 var lLength = tuple.Item1 / 2;
                 var wLength = tuple.Item2 / 2;
 

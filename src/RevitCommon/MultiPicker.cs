@@ -65,7 +65,7 @@ namespace RevitCommon
             }
             catch (StackOverflowException e)
             {
-                PickerWriteLine(e.GetExceptionMessage());
+                PickerWriteLine(GetExceptionMessage(e));
                 return false;
             }
             finally

@@ -398,6 +398,11 @@ namespace RevitCommon
     [Serializable]
     public sealed class ZeroVectorException : NaiveException
     {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public ZeroVectorException() { }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public ZeroVectorException(string message) : base(message) { }
     }
 
     [Serializable]
@@ -410,7 +415,14 @@ namespace RevitCommon
     /// NaiveException does not catch it.
     /// </summary>
     [Serializable]
-    public sealed class NotBoundLineException : GeometryObjectException { }
+    public sealed class NotBoundLineException : GeometryObjectException
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public NotBoundLineException() { }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public NotBoundLineException(string message) : base(message) { }
+    }
 
     [Serializable]
     public sealed class NotRegularMepException : NaiveException
@@ -432,10 +444,17 @@ namespace RevitCommon
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ParallelException(string message) : base(message) { }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public ParallelException(Exception innerException, string message) : base(message, innerException) { }
     }
 
     [Serializable]
-    public sealed class ConcentricException : NaiveException { }
+    public sealed class ConcentricException : NaiveException
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public ConcentricException(Exception innerException, string message) : base(message, innerException) { }
+    }
 
     [Serializable]
     public sealed class NotParallelException : NaiveException { }
@@ -484,7 +503,14 @@ namespace RevitCommon
     /// Raised for connector misuse that is not a connection state.
     /// </summary>
     [Serializable]
-    public sealed class CannotModifyConnectorException : NaiveException { }
+    public sealed class CannotModifyConnectorException : NaiveException
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public CannotModifyConnectorException() { }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public CannotModifyConnectorException(Exception innerException) : base(innerException.Message, innerException) { }
+    }
 
     /// <summary>
     /// Raised when a connector is already connected; see AssertNotConnected.
@@ -511,11 +537,19 @@ namespace RevitCommon
     /// Raised for UI-level failures. These come before any document edit is attempted.
     /// </summary>
     [Serializable]
-    public sealed class CannotGetUiViewException : NaiveException { }
+    public sealed class CannotGetUiViewException : NaiveException
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public CannotGetUiViewException(string message) : base(message) { }
+    }
 
     /// <summary>
     /// Raised for UI-level failures. These come before any document edit is attempted.
     /// </summary>
     [Serializable]
-    public sealed class CannotPickException : NaiveException { }
+    public sealed class CannotPickException : NaiveException
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public CannotPickException(Exception innerException) : base(innerException.Message, innerException) { }
+    }
 }

@@ -33,7 +33,7 @@ namespace RevitCommon
             Common.ArgumentHelperExtensions.AssertNotNull(filter, nameof(filter));
             Common.ArgumentHelperExtensions.AssertNotNull(path, nameof(path));
 
-            var model = FilterIO.GetFilterModel(filter);
+            var model = ParameterFilterElementModel.FromParameterFilterElement(filter);
             FilterIO.SaveFilterModelXml(model, path);
         }
     }

@@ -177,6 +177,10 @@ namespace RevitCommon
             : this("拾取结果为空")
         { }
 
+        public PickedDataEmptyException(string message)
+            : base(message)
+        { }
+
         private PickedDataEmptyException(SerializationInfo info, StreamingContext context)
             : base(info, context)
         { }

@@ -13,6 +13,10 @@ namespace RevitCommon
         Redoing,
         PickingAborted,
         OperationAborted,
-        MultiPickingPaused
+        MultiPickingPaused,
+        // Other names of Finished, as the callers name a picking that ended with a result.
+        Succeeded = Finished,
+        Success = Finished,
+        Done = Finished
     }
 }

@@ -48,7 +48,7 @@ namespace RevitCommon
         {
             // Uses the signed distance, so a point on either side off the plane fails equally; the
             // tolerance is whatever IsAlmostZero applies.
-            return point.DistanceTo( plane ).IsAlmostZero();
+            return plane.DistanceTo( point ).IsAlmostZero();
         }
         #endregion
 
@@ -99,7 +99,7 @@ namespace RevitCommon
         public static Line Project(this Plane p, Line l)
         {
             // Argument order is reversed for LineUtils: line first, plane second.
-            return LineUtils.LineProjectToPlane(l, p);
+            return LineUtils.LineProjectOnPlane(l, p);
         }
         #endregion
 
@@ -284,7 +284,7 @@ namespace RevitCommon
         public static bool IsParallelTo(this Plane p, Line l)
         {
             // Argument order is reversed for LineUtils: line first, plane second.
-            return LineUtils.IsParallel(l, p);
+            return LineUtils.IsParallel(l, p, 0.0017453292519943279);
         }
 
         #region Plane and plane Inversion

@@ -247,7 +247,7 @@ namespace RevitCommon
 								{
 									nonIdentityTransform = famInst.GetTransform();
 								}
-								pickedGeoObj = GeometryObjectUtils.FindInHost(snapSolids, pickedGeoObj, nonIdentityTransform);
+								pickedGeoObj = GeometryObjectUtils.FindInHost(snapSolids, pickedGeoObj, nonIdentityTransform, 1e-6);
 								if (pickedGeoObj != null)
 								{
 									outPut.Add(pickedGeoObj);
@@ -312,7 +312,7 @@ namespace RevitCommon
 									// link space to host space.
 									RLT_X_IFT = FIT.Multiply(RLT_X_IFT);
 								}
-								pickedGeoObj = GeometryObjectUtils.FindInHost(snapSolids, pickedGeoObj, RLT_X_IFT);
+								pickedGeoObj = GeometryObjectUtils.FindInHost(snapSolids, pickedGeoObj, RLT_X_IFT, 1e-6);
 								if (pickedGeoObj != null)
 								{
 									outPut.Add(pickedGeoObj);

@@ -153,6 +153,15 @@ namespace RevitCommon
             return DateTime.UtcNow;
         }
 
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern bool PostMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+        /// <summary>向窗口投递 Esc 按键。</summary>
+        private void PostMessageEsc()
+        {
+            PostMessage(Handle, WindowMessage.WM_KEYDOWN, new IntPtr(0x1B), IntPtr.Zero);
+        }
+
 
         public static short MAX_REDO_UNDO_WAIT
         {

@@ -150,7 +150,7 @@ namespace RevitCommon
         /// </summary>
         public override CurveLoop GetCurveLoop()
         {
-            return CreationUtils.CreateCircleLoop(Center, Radius, NormalDirection);
+            return CreationUtils.CreateCircleLoop(Center, Radius, NormalDirection, 0);
         }
 
         public override CurveLoop GetRegularCurveLoop(double expand = 0)

@@ -295,6 +295,21 @@ namespace RevitCommon
 
         #region 私有辅助函数
         [MethodImpl( MethodImplOptions.NoInlining )]
+        private static bool TryGetGeometryElement(Element elem, ViewDetailLevel detailLvl, out GeometryElement geoElem)
+        {
+            // An element without geometry gives false, so callers fall back to their next source.
+            geoElem = getGeometry(elem, detailLvl);
+            return geoElem != null;
+        }
+
+        [MethodImpl( MethodImplOptions.NoInlining )]
+        private static bool TryGetGeometryInstance(FamilyInstance elem, out GeometryInstance geoInst)
+        {
+            geoInst = getGeometryInstance(elem);
+            return geoInst != null;
+        }
+
+        [MethodImpl( MethodImplOptions.NoInlining )]
         private static Solid getFromGeometry(Element elem)
         {
             GeometryElement geoElem = null;

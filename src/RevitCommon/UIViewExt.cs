@@ -96,5 +96,24 @@ namespace RevitCommon
         return new Pair<XYZ, XYZ>( xyz1, xyz2 );
       }
     }
+
+    /// <summary>
+    /// 视图窗口在视图平面上的“正方形”边界的左下角和右上角点：中心同窗口中心，边长为窗口较小维度的尺寸。
+    /// </summary>
+    [MethodImpl( MethodImplOptions.NoInlining )]
+    internal static Pair<XYZ, XYZ> SquareCorners( UIView uiv, View v )
+    {
+      ArgumentHelperExtensions.AssertNotNullAndValid( uiv, "uiv" );
+      ArgumentHelperExtensions.AssertNotNullAndValid( v, "v" );
+
+      var upD = v.UpDirection;
+      var rightD = v.RightDirection;
+      var corners = SortedCorners( uiv );
+      var center = uiv.Center();
+      // Half extents along the view's right and up directions; the smaller one is the half side.
+      var dist = System.Math.Min( corners.First.DistanceOnVector( corners.Second, rightD ),
+                                  corners.First.DistanceOnVector( corners.Second, upD ) ) / 2;
+      return new Pair<XYZ, XYZ>( center - upD * dist - rightD * dist, center + upD * dist + rightD * dist );
+    }
   }
 }

@@ -24,6 +24,24 @@ namespace RevitCommon
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        public UnorderedIdPair(ElementId id1, ElementId id2)
+            : this(id1.GetIdValue(), id2.GetIdValue())
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        public UnorderedIdPair(Element elem1, Element elem2)
+            : this(elem1.Id, elem2.Id)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        public UnorderedIdPair(ElemWrap elemWrap1, ElemWrap elemWrap2)
+            : this(elemWrap1.IdValue, elemWrap2.IdValue)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static UnorderedIdPair Create(int idValue1, int idValue2)
         {
             // The overloads for ElementId, Element and ElemWrap rely on constructors declared in

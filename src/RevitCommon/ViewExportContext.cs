@@ -27,7 +27,7 @@ namespace RevitCommon
             _elemWraps = new HashSet<ElemWrap>();
             _linkElemWraps = new Dictionary<LinkInstanceWrap, ISet<ElemWrap>>();
 
-            this._mainDocument = mainDocument.AssertNotNull(nameof(mainDocument));
+            this._mainDocument = mainDocument ?? throw new System.ArgumentNullException(nameof(mainDocument));
         }
 
         private Stack<LinkInstanceWrap> LinkInstanceStack

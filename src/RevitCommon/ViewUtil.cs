@@ -397,7 +397,7 @@ namespace RevitCommon
             IEnumerable<View> views)
         {
             uiDoc.AssertValidUiDocument();
-            Common.ArgumentHelperExtensions.AssertNotNullOrEmpty((IEnumerable)views, "views");
+            Common.ArgumentHelperExtensions.AssertNotNullOrEmpty(views, "views");
 
             IList<UIView> viewsInDoc = null;
             List<UIView> ret = new List<UIView>();
@@ -647,7 +647,7 @@ namespace RevitCommon
         public static bool IsAllVisible(View view, IEnumerable<ElementId> ids)
         {
             view.AssertNotNullAndValid("view");
-            Common.ArgumentHelperExtensions.AssertNotNullOrEmpty((IEnumerable)ids, "ids");
+            Common.ArgumentHelperExtensions.AssertNotNullOrEmpty(ids, "ids");
 
             // 确保所有元素ID都有效
             foreach (ElementId id in ids)
@@ -703,7 +703,7 @@ namespace RevitCommon
         internal static bool IsAllVisible(View view, IEnumerable<Element> elems)
         {
             view.AssertNotNullAndValid("view");
-            Common.ArgumentHelperExtensions.AssertNotNullOrEmpty((IEnumerable)elems, "elems");
+            Common.ArgumentHelperExtensions.AssertNotNullOrEmpty(elems, "elems");
 
             // 确保所有元素都有效
             foreach (Element e in elems)
@@ -882,20 +882,20 @@ namespace RevitCommon
             {
                 foreach (Element e in elemsInView)
                 {
-                    XYZ center = e.LocationCenter();
+                    XYZ center = e.LocationCenterFast();
 
                     if (center != null)
                     {
                         if (ret == null)
                         {
-                            ret = e.LocationCenter();
+                            ret = e.LocationCenterFast();
                         }
                         else
                         {
                             // This is a running pairwise average, not a true mean: each new center
                             // weighs half, so later elements weigh more. For example, centers at
                             // 0, 0 and 4 give 2, not 1.33.
-                            ret = (ret + e.LocationCenter()) / 2.0;
+                            ret = (ret + e.LocationCenterFast()) / 2.0;
                         }
                     }
                 }

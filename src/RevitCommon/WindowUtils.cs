@@ -90,18 +90,18 @@ namespace RevitCommon
             // Searches only the untitled windows exactly two levels below the main window. Below
             // each of those, any depth is searched, and the first match is returned. Titled
             // windows at the first two levels are never looked into.
-            var underRevit = RevitWindow.AllChildWindows;
+            var underRevit = RevitWindow.GetChildWindows(true, null);
             foreach (var cntLoc in underRevit)
             {
                 if (string.IsNullOrEmpty(cntLoc.Title))
                 {
-                    var under = cntLoc.AllChildWindows;
+                    var under = cntLoc.GetChildWindows(true, null);
 
                     foreach (var sublevel in under)
                     {
                         if (string.IsNullOrEmpty(sublevel.Title))
                         {
-                            var btn = sublevel.FilterDescendantWindows(true, predicate);
+                            var btn = sublevel.GetChildWindows(true, predicate);
                             var b = btn.FirstOrDefault();
                             if (b != null) return b;
                         }
@@ -140,7 +140,7 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static NativeWindow GetRevit2016RibbonWrap()
         {
-            var underRevit = RevitWindow.AllChildWindows;
+            var underRevit = RevitWindow.GetChildWindows(true, null);
             foreach (var item in underRevit)
             {
                 // Looks only in untitled children whose class names contain both "Afx" and
@@ -148,7 +148,7 @@ namespace RevitCommon
                 if (string.IsNullOrWhiteSpace(item.Title) && item.ClassName.Contains("Afx")
                     && item.ClassName.Contains("ControlBar"))
                 {
-                    var under = item.AllChildWindows;
+                    var under = item.GetChildWindows(true, null);
 
                     foreach (var next in under)
                     {
@@ -171,7 +171,7 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static NativeWindow GetRevitRibbonWrapRecursive(NativeWindow nativeWindow)
         {
-            var under = nativeWindow.AllChildWindows;
+            var under = nativeWindow.GetChildWindows(true, null);
             foreach (var child in under)
             {
                 // Untitled children are skipped whole, so a ribbon host under an untitled window
@@ -298,9 +298,9 @@ namespace RevitCommon
 
             NativeWindow target = null;
 
-            foreach (var child in rootWnd.AllChildWindows)
+            foreach (var child in rootWnd.GetChildWindows(true, null))
             {
-                var parent = child.Parent;
+                var parent = new NativeWindow(GetParent(child.Handle));
 
                 // Only an AfxFrameOrView child whose parent title contains every string counts.
                 // Any other child is searched depth-first, so the first match in tree order wins.
@@ -318,6 +318,9 @@ namespace RevitCommon
 
             return target;
         }
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern IntPtr GetParent(IntPtr hWnd);
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsModal(this Window window)

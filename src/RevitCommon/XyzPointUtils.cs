@@ -106,19 +106,19 @@ namespace RevitCommon
 
             // X decides first; Y is consulted only when X is equal within tolerance, then Z. For
             // example, (1,5,0) sorts before (2,0,0).
-            int xComparison = DoubleExtensions.Compare(point1.X, point2.X, tolerance);
+            int xComparison = Common.DoubleExtensions.Compare(point1.X, point2.X, tolerance);
             if (xComparison != 0)
             {
                 return xComparison;
             }
 
-            int yComparison = DoubleExtensions.Compare(point1.Y, point2.Y, tolerance);
+            int yComparison = Common.DoubleExtensions.Compare(point1.Y, point2.Y, tolerance);
             if (yComparison != 0)
             {
                 return yComparison;
             }
 
-            return DoubleExtensions.Compare(point1.Z, point2.Z, tolerance);
+            return Common.DoubleExtensions.Compare(point1.Z, point2.Z, tolerance);
         }
 
         /// <summary>

@@ -235,7 +235,7 @@ namespace RevitCommon
 
       // The order is by angle to direction: a smaller angle sorts first, and magnitude is never
       // compared.
-      return DoubleExtensions.Compare(angle, angle2, 0.000000001);
+      return Common.DoubleExtensions.Compare(angle, angle2, 0.000000001);
     }
 
     /// <summary>
@@ -252,7 +252,7 @@ namespace RevitCommon
 
       // Ties within 1e-9 on the Y angle are broken by the Z angle and then by the X angle, giving
       // a fixed ordering by direction.
-      var cmp = DoubleExtensions.Compare(angle, angle2, 0.000000001);
+      var cmp = Common.DoubleExtensions.Compare(angle, angle2, 0.000000001);
       if (cmp != 0)
       {
         return cmp;
@@ -261,7 +261,7 @@ namespace RevitCommon
       angle = vector.AngleTo(XYZ.BasisZ);
       angle2 = other.AngleTo(XYZ.BasisZ);
 
-      cmp = DoubleExtensions.Compare(angle, angle2, 0.000000001);
+      cmp = Common.DoubleExtensions.Compare(angle, angle2, 0.000000001);
       if (cmp != 0)
       {
         return cmp;
@@ -270,7 +270,7 @@ namespace RevitCommon
       angle = vector.AngleTo(XYZ.BasisX);
       angle2 = other.AngleTo(XYZ.BasisX);
 
-      return DoubleExtensions.Compare(angle, angle2, 0.000000001);
+      return Common.DoubleExtensions.Compare(angle, angle2, 0.000000001);
     }
 
     /// <summary>

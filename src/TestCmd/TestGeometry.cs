@@ -17,7 +17,7 @@ namespace TestCmd
         protected override Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
             var elem = Aid.UiDoc.SelectOneElem();
-            var wrap = elem.Create();
+            var wrap = ElemWrap.Create(elem);
 
             // Both loops use this count, so the two timings stay comparable.
             var loopCount = 100_000_000;

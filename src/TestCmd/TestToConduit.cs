@@ -25,7 +25,7 @@ namespace TestCmd
                 {
                     Filter = SelectionFilter.RegularMep
                 };
-                if (picker.Execute() == Result.Succeeded)
+                if (picker.Execute() == PickerResult.Succeeded)
                 {
                     var eles              = picker.PickedData.HostElements.OfType<MEPCurve>().ToArray();
                     // The first conduit type found is used for all new conduits; First throws if

@@ -26,7 +26,7 @@ namespace TestCmd
                 {
                     Filter = SelectionFilter.RegularMep
                 };
-                if (picker.Execute() == Result.Succeeded)
+                if (picker.Execute() == PickerResult.Succeeded)
                 {
                     var eles            = picker.PickedData.HostElements.OfType<MEPCurve>().ToArray();
                     var ductTypeExam    = new FilteredElementCollector(Aid.Doc).WhereElementIsElementType().Where(a => a is DuctType).First() as DuctType;

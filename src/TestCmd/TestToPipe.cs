@@ -25,7 +25,7 @@ namespace TestCmd
                 {
                     Filter = SelectionFilter.RegularMep
                 };
-                if (picker.Execute() == Result.Succeeded)
+                if (picker.Execute() == PickerResult.Succeeded)
                 {
                     var eles            = picker.PickedData.HostElements.OfType<MEPCurve>().ToArray();
                     var pipeTypeExam    = new FilteredElementCollector(Aid.Doc).WhereElementIsElementType().Where(a => a is PipeType).First() as PipeType;

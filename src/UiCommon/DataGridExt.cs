@@ -119,7 +119,7 @@ namespace UiCommon
 		/// <param name="canUserSort">是否允许排序.</param>
 		/// <returns>列对象.</returns>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static DataGridTextColumn AddTextColumn ( this DataGrid grid, string name, int width, string bindingPath, bool isReadOnly, bool canUserSort )
+		public static DataGridTextColumn AddTextColumn ( this DataGrid grid, string name, int width, string bindingPath, bool isReadOnly = true, bool canUserSort = true )
 		{
 			name.AssertNotNullOrEmpty ( "name" );
 			bindingPath.AssertNotNullOrEmpty ( "bindingPath" );
@@ -148,7 +148,7 @@ namespace UiCommon
 		/// <param name="canUserSort">是否允许排序.</param>
 		/// <returns>列对象.</returns>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static DataGridTemplateColumn AddImageColumn ( this DataGrid grid, string name, int width, string bindingPath, bool isReadOnly, bool canUserSort )
+		public static DataGridTemplateColumn AddImageColumn ( this DataGrid grid, string name, int width, string bindingPath, bool isReadOnly = true, bool canUserSort = true )
 		{
 			name.AssertNotNullOrEmpty ( "name" );
 			bindingPath.AssertNotNullOrEmpty ( "bindingPath" );
@@ -179,7 +179,7 @@ namespace UiCommon
 		/// <param name="canUserSort">是否允许排序.</param>
 		/// <returns>列对象.</returns>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static DataGridTextColumn AddNumberColumn ( this DataGrid grid, string name, int digits, int width, string bindingPath, bool isReadOnly, bool canUserSort )
+		public static DataGridTextColumn AddNumberColumn ( this DataGrid grid, string name, int digits, int width, string bindingPath, bool isReadOnly = true, bool canUserSort = true )
 		{
 			name.AssertNotNullOrEmpty ( "name" );
 			bindingPath.AssertNotNullOrEmpty ( "bindingPath" );
@@ -216,7 +216,7 @@ namespace UiCommon
 		/// <param name="canUserSort">是否允许排序.</param>
 		/// <returns>列对象.</returns>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static DataGridTextColumn AddLessThanNumberColumn ( this DataGrid grid, string name, int digits, int width, string bindingPath, bool isReadOnly, bool canUserSort )
+		public static DataGridTextColumn AddLessThanNumberColumn ( this DataGrid grid, string name, int digits, int width, string bindingPath, bool isReadOnly = true, bool canUserSort = true )
 		{
 			name.AssertNotNullOrEmpty ( "name" );
 			bindingPath.AssertNotNullOrEmpty ( "bindingPath" );
@@ -242,6 +242,24 @@ namespace UiCommon
 			column.Width = new DataGridLength ( width, DataGridLengthUnitType.Star );
 			grid.Columns.Add ( column );
 			return column;
+		}
+
+		/// <summary>
+		/// 设置文本列单元格的水平对齐.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static void SetHorizontalAlignment ( this DataGridTextColumn column, HorizontalAlignment alignment )
+		{
+			column.ElementStyle = new Style ( typeof ( TextBlock ), column.ElementStyle ) { Setters = { new Setter ( FrameworkElement.HorizontalAlignmentProperty, alignment ) } };
+		}
+
+		/// <summary>
+		/// 设置文本列单元格的垂直对齐.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static void SetVerticalAlignment ( this DataGridTextColumn column, VerticalAlignment alignment )
+		{
+			column.ElementStyle = new Style ( typeof ( TextBlock ), column.ElementStyle ) { Setters = { new Setter ( FrameworkElement.VerticalAlignmentProperty, alignment ) } };
 		}
 	}
 }

@@ -64,7 +64,7 @@ namespace UiCommon
         /// </summary>
         /// <param name="parent">控件的父容器对象</param>
         /// <typeparam name="T">控件的类型</typeparam>
-        public static T GetVisualChild<T>(Visual parent) where T : Visual
+        public static T GetVisualChild<T>(this Visual parent) where T : Visual
         {
             T child = default(T);
             //计算其孩子的数目

@@ -105,9 +105,9 @@ namespace UiCommon
                 }
             }
 
-            // The Exception behavior does not throw; it returns UnsetValue so the binding uses its
+            // ReturnUnsetValue does not throw; it returns UnsetValue so the binding uses its
             // own fallback.
-            if (this.FallbackBehavior == FallbackBehavior.Exception)
+            if (this.FallbackBehavior == FallbackBehavior.ReturnUnsetValue)
                 return DependencyProperty.UnsetValue;
 
             // Unmatched values pass through unchanged, with no brush wrapping.
@@ -136,7 +136,7 @@ namespace UiCommon
                     return mapping.From;
             }
 
-            if (this.FallbackBehavior == FallbackBehavior.Exception)
+            if (this.FallbackBehavior == FallbackBehavior.ReturnUnsetValue)
                 return DependencyProperty.UnsetValue;
 
             if (this.FallbackBehavior == FallbackBehavior.ReturnOriginalValue)

@@ -196,7 +196,7 @@ namespace UiCommon
                 // Keeps the invariant CurrentCommitIndex <= CommittedCount. Anyone who raises both
                 // values must raise CommittedCount first, or this throws.
                 if (value > this.CommittedCount)
-                {throw new InvalidOperationException("{0} 的写入值大于 {1}".DefaultFormat("CurrentCommitIndex", this.CommittedCount));}
+                {throw new InvalidOperationException(string.Format("{0} 的写入值大于 {1}", "CurrentCommitIndex", this.CommittedCount));}
 
                 Set(() => this.CurrentCommitIndex, ref this._CurrentCommitIndex, value);
             }
@@ -744,7 +744,7 @@ namespace UiCommon
         {
             this.Repick = false;
             this.LoopNext = false;
-            Common.DiagnosticUtils.Diagnostic(this.CLASS_NAME + " Repick 复位, LoopNext 复位, " + "开始异步等待{0}毫秒".DefaultFormat(RevitCommon.RevitNativeWindow.MAX_REDO_UNDO_WAIT));
+            Common.DiagnosticUtils.Diagnostic(this.CLASS_NAME + " Repick 复位, LoopNext 复位, " + string.Format("开始异步等待{0}毫秒", RevitCommon.RevitNativeWindow.MAX_REDO_UNDO_WAIT));
             
             await Task.Delay((int)RevitNativeWindow.MAX_REDO_UNDO_WAIT);
             Common.DiagnosticUtils.Diagnostic(this.CLASS_NAME + " 异步等待结束");

@@ -479,9 +479,9 @@ namespace UiCommon
         [CLSCompliant(false)]
         protected virtual void Hook_MouseDownExt(object sender, MouseEventExtArgs e)
         {
-            if (IsModal && Workspace.RevitWindow.IsInsideWindow(e.X, e.Y))
+            if (IsModal && WindowUtils.IsInsideWindow(Workspace.RevitWindow.Handle, e.X, e.Y))
             {
-                _ = this.ToNativeWindow().IsInsideWindow(e.X, e.Y);
+                _ = WindowUtils.IsInsideWindow(this.ToNativeWindow().Handle, e.X, e.Y);
             }
         }
 

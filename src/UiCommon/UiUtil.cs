@@ -197,8 +197,8 @@ namespace UiCommon
                 Common.ExceptionHelper.ArgumentWrongType("viewModel");
             }
 
-            string temp       = typeFullName.TrimEnd("ViewModel");
-            string moduleName = type.Module.Name.TrimEnd(".dll", true, null);
+            string temp       = System.Text.RegularExpressions.Regex.Replace(typeFullName, "ViewModel$", "");
+            string moduleName = System.Text.RegularExpressions.Regex.Replace(type.Module.Name, @"\.dll$", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 
             string viewTypeName = temp + ", " + moduleName;
             // Type.GetType returns null when no view type has the derived name.

@@ -32,7 +32,7 @@ namespace UiCommon
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void SetStartLocation(this Window w,
+        public static void SetStartLocation(Window w,
              UIView uiv)
         {
             if (w == null)

@@ -43,7 +43,7 @@ namespace UiCommon
             PInvoke.SetWindowLong(hwnd, GWL_STYLE, windowLong);
             // SWP_FRAMECHANGED makes the frame redraw with the new style. NOMOVE and NOSIZE keep
             // the position and size, so the zero coordinates are ignored.
-            PInvoke.SetWindowPos(hwnd, IntPtr.Zero, 0, 0, 0, 0, SWP_NOMOVE | SWP_NOSIZE | SWP_FRAMECHANGED);
+            PInvoke.SetWindowPos(hwnd, IntPtr.Zero, 0, 0, 0, 0, (uint)(SWP_NOMOVE | SWP_NOSIZE | SWP_FRAMECHANGED));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -66,7 +66,7 @@ namespace UiCommon
                 windowLong |= WS_MINIMIZEBOX;
 
             PInvoke.SetWindowLong(hwnd, GWL_STYLE, windowLong);
-            PInvoke.SetWindowPos(hwnd, IntPtr.Zero, 0, 0, 0, 0, SWP_NOMOVE | SWP_NOSIZE | SWP_FRAMECHANGED);
+            PInvoke.SetWindowPos(hwnd, IntPtr.Zero, 0, 0, 0, 0, (uint)(SWP_NOMOVE | SWP_NOSIZE | SWP_FRAMECHANGED));
         }
 
         /// <summary>

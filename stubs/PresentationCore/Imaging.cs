@@ -27,5 +27,14 @@ namespace System.Windows.Media.Imaging
         }
 
         public Uri UriSource { get; set; }
+
+        /// <summary>Marks the start of setting the image's address (ISupportInitialize); nothing is loaded.</summary>
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit()
+        {
+        }
     }
 }

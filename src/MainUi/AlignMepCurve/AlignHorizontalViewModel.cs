@@ -280,7 +280,7 @@ namespace MainUi.AlignMepCurve {
                 // In Auto mode the level and offset are taken from a reference curve chosen from
                 // the selection. This overwrites any values entered in the window before they are
                 // used below.
-                MEPCurve referCurve = curves.GetHorizontalReferElement(this.Alignment,
+                MEPCurve referCurve = AlignMepUiUtil.GetHorizontalReferElement(curves, this.Alignment,
                                                                        this.SelectedInsulationUsage);
                 ElemWrap elemWrap = new ElemWrap(referCurve);
                 this.SelectedReferLevel = referCurve.ReferenceLevel;

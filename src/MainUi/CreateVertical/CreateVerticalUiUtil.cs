@@ -193,7 +193,7 @@ namespace MainUi.CreateVertical
 
       // Of the reference's top and front vectors, the one close to a cardinal direction on the Z
       // plane is chosen, within a 0.1 degree tolerance.
-      var refDir = refTop.GetCardanVector(refFront, XYZ.BasisZ, 0.1.ToRadian());
+      var refDir = refTop.GetCardanVector(refFront, XYZ.BasisZ, 0.1.DegToRad());
 
       // The result is measured on the horizontal plane, from viewUp to the reference direction.
       return viewUp.AngleOnPlaneTo(refDir, XYZ.BasisZ);
@@ -337,7 +337,7 @@ namespace MainUi.CreateVertical
       // A centreline running along the view direction projects to a single point on the view
       // plane, so the hit point is tested against the 3D line directly.
       if (hitMepCenterLine.Direction
-        .IsParallelTo(vPlan.ViewDirection, 0.1.ToRadian()))
+        .IsParallelTo(vPlan.ViewDirection, 0.1.DegToRad()))
       {
         return hitMepCenterLine.UnboundContains(hitResult.HitPoint);
       }

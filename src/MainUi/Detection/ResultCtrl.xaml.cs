@@ -141,7 +141,7 @@ namespace MainUi.Detection
 
         private void AddIndexColumn(string header, int width = 40)
         {
-            var column = dgRecords.AddTextColumn(header, width, nameof(IResultItem.Index));
+            var column = dgRecords.AddTextColumn(header, width, $"{nameof(IResultItem.Record)}.{nameof(IResultRecord.Index)}");
             column.SetVerticalAlignment(VerticalAlignment.Center);
         }
 
@@ -166,7 +166,7 @@ namespace MainUi.Detection
 
         private void AddDistanceColumn(string header, int width = 100)
         {
-            var column = dgRecords.AddLessThanNumberColumn(header, 0, width, nameof(IResultItem.Distance));
+            var column = dgRecords.AddLessThanNumberColumn(header, 0, width, nameof(CrossResultItem.Distance));
             column.SetHorizontalAlignment(HorizontalAlignment.Center);
             column.SetVerticalAlignment(VerticalAlignment.Center);
         }

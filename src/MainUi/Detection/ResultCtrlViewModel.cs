@@ -181,7 +181,7 @@ namespace MainUi.Detection
         private bool IsHoseVisible(IResultItem resultItem)
         {
             if(resultItem is null) return true;
-            if(resultItem.ItemType != ItemType.Hose) return true;
+            if(resultItem.ItemType != ItemType.Host) return true;
 
             return !HideHost;
         }

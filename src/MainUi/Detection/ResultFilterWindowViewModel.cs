@@ -8,8 +8,8 @@ namespace MainUi.Detection
     /// </summary>
     public class ResultFilterWindowViewModel
     {
-        public ResultGroupFilter LevelFilter { get; set; } = new ResultGroupFilter();
+        public ResultGroupFilter LevelFilter { get; set; } = new ResultGroupFilter("root");
 
-        public ResultGroupFilter NormalFilter { get; set; } = new ResultGroupFilter();
+        public ResultGroupFilter NormalFilter { get; set; } = new ResultGroupFilter("root");
     }
 }

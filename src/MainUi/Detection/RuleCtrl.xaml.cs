@@ -298,7 +298,7 @@ namespace MainUi.Detection
             var rows = this.RuleCtrlViewModel.RuleRecords.Count;
             for (var i = 0; i < rows; i++)
             {
-                IRuleRecord record = this.RuleCtrlViewModel.RuleRecords[i];
+                IRuleRecord record = (IRuleRecord)this.RuleCtrlViewModel.RuleRecords[i];
                 if (record.UniqueId == item.UniqueId)
                 {
                     return i;

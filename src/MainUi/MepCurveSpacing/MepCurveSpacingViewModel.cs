@@ -108,11 +108,11 @@ namespace MainUi.MepCurveSpacing
                 Set(() => DuctChecked, ref _ductChecked, value);
                 if (value)
                 {
-                    MepCategories.AddFlag(MepCategory.Duct);
+                    MepCategories |= MepCategory.Duct;
                 }
                 else
                 {
-                    MepCategories.RemoveFlag(MepCategory.Duct);
+                    MepCategories &= ~MepCategory.Duct;
                 }
 
                 // Runs on every assignment, even an unchanged one, so the running multi-pick
@@ -132,11 +132,11 @@ namespace MainUi.MepCurveSpacing
                 Set(() => PipeChecked, ref _pipeChecked, value);
                 if (value)
                 {
-                    MepCategories.AddFlag(MepCategory.Pipe);
+                    MepCategories |= MepCategory.Pipe;
                 }
                 else
                 {
-                    MepCategories.RemoveFlag(MepCategory.Pipe);
+                    MepCategories &= ~MepCategory.Pipe;
                 }
                 CategoriesChangedCmd.Execute(null);
             }
@@ -153,11 +153,11 @@ namespace MainUi.MepCurveSpacing
                 Set(() => CableTrayChecked, ref _cableTrayChecked, value);
                 if (value)
                 {
-                    MepCategories.AddFlag(MepCategory.CableTray);
+                    MepCategories |= MepCategory.CableTray;
                 }
                 else
                 {
-                    MepCategories.RemoveFlag(MepCategory.CableTray);
+                    MepCategories &= ~MepCategory.CableTray;
                 }
                 CategoriesChangedCmd.Execute(null);
             }
@@ -175,11 +175,11 @@ namespace MainUi.MepCurveSpacing
 
                 if (value)
                 {
-                    MepCategories.AddFlag(MepCategory.Conduit);
+                    MepCategories |= MepCategory.Conduit;
                 }
                 else
                 {
-                    MepCategories.RemoveFlag(MepCategory.Conduit);
+                    MepCategories &= ~MepCategory.Conduit;
                 }
 
                 CategoriesChangedCmd.Execute(null);
@@ -1156,9 +1156,9 @@ namespace MainUi.MepCurveSpacing
                 if (refWrap == null)
                 {
                     var sizeType = InsulationUsage == InsulationUsage.WithInsulation
-                                       ? SizeType.WithInsulation
-                                       : SizeType.WithoutInsulation;
-                    var refMep = _pickedMeps.GetMostParalCount(sizeType);
+                                       ? SizeType.Insulation
+                                       : SizeType.Outside;
+                    var refMep = OsbUtils.GetMostParalCount(_pickedMeps, sizeType);
                     refWrap = new ElemWrap(refMep);
                     // Kept null so that GetTargetOrigin and the next loop treat this as an element
                     // reference, not a geometry reference.

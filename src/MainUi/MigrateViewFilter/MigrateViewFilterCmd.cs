@@ -148,7 +148,7 @@ namespace MainUi.MigrateViewFilter
 
                 // Clears every check mark after the tree is built, so each run starts with nothing
                 // checked.
-                vm.ViewRootNode.SetIsChecked(false);
+                vm.ViewRootNode.SetIsChecked(false, true, false);
                 win.ShowDialog();
 
                 #endregion

@@ -38,10 +38,10 @@ namespace MainUi.OffsetSaddleBend
 
             // Mode and the other enum settings are stored as strings. ToEnum falls back to the
             // given default when the stored value cannot be used.
-            Mode = Workspace.GuiConfig.OsbDimMode.ToEnum(MepConnection.DimensionMode.NetDistance);
-            InsulationUsage = Workspace.GuiConfig.OsbInsulationUsage.ToEnum(RevitCommon.InsulationUsage.WithInsulation);
+            Mode = Workspace.GuiConfig.OsbDimMode.ToEnum<MepConnection.DimensionMode>(MepConnection.DimensionMode.NetDistance);
+            InsulationUsage = Workspace.GuiConfig.OsbInsulationUsage.ToEnum<RevitCommon.InsulationUsage>(RevitCommon.InsulationUsage.WithInsulation);
             IfPickLink = Workspace.GuiConfig.OsbIfPickLink;
-            NetDistMode = Workspace.GuiConfig.OsbNetDistMode.ToEnum(MepConnection.NetDistDimMode.FootPoint);
+            NetDistMode = Workspace.GuiConfig.OsbNetDistMode.ToEnum<MepConnection.NetDistDimMode>(MepConnection.NetDistDimMode.FootPoint);
         }
 
         protected override void Reset()

@@ -249,7 +249,7 @@ namespace MainUi.OffsetSaddleBend
                 // Pinned elements are never offered. The category filter limits candidates to the
                 // user's chosen main categories.
                 predicate1.Predicates.Add(ele => !ele.Pinned);
-                predicate1.Predicates.Add(CategorySettingWindow.GetPredicate(MainCategories));
+                predicate1.Predicates.Add(CategorySettingWindow.GetPredicate(MainCategories, false));
                 var predicate = new MultiPicker(uiApp.ActiveUIDocument) {Filter = predicate1, Prompt = PICK_MULTI_PROMPT};
                 switch (predicate.Execute())
                 {
@@ -314,7 +314,7 @@ namespace MainUi.OffsetSaddleBend
             var viewDirection = activeGraphicalView.ViewDirection;
             var list = BatchElems.Select(a => a.Id).ToList();
             predicate2.Predicates.Add(a => !a.Pinned);
-            predicate2.Predicates.Add(CategorySettingWindow.GetPredicate(MainCategories));
+            predicate2.Predicates.Add(CategorySettingWindow.GetPredicate(MainCategories, false));
             // Runs nearly parallel to the view direction appear end-on in the view and give no
             // usable pick position along their length, so they are excluded. The tolerance is 0.1
             // degree in radians (0.1 × π / 180 ≈ 0.0017453).

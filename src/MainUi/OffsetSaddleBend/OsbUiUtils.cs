@@ -58,9 +58,9 @@ namespace MainUi.OffsetSaddleBend
 			List<MepNetworkRoute> groupedMainMepsList = new MepRouteFinder { AllowTurnAround = false }.BfsRegroup(mainElems, false);
 
 			// A dimension mode other than NetDistance or Length yields an empty list.
-			if (dimInfo.DimMode == DimensionMode.NetDistance)
+			if (dimInfo.DimMode == MepConnection.DimensionMode.NetDistance)
 				saddleBendList.AddRange(RouteNetDistSBUtils.GenNetDistSaddleBends(groupedMainMepsList, obstWraps, distance, height, angle, dimInfo.NetDistMode, uiSideOrient, sizeType));
-			else if (dimInfo.DimMode == DimensionMode.Length)
+			else if (dimInfo.DimMode == MepConnection.DimensionMode.Length)
 				saddleBendList.AddRange(RouteLengthSBUtils.GenLengthSaddleBends(groupedMainMepsList, obstWraps, distance, height, angle, uiSideOrient, sizeType));
 
 			return saddleBendList;
@@ -88,7 +88,7 @@ namespace MainUi.OffsetSaddleBend
 
 			// The end direction is taken from one reference curve, so it applies to every picked
 			// element.
-			var mEp = mainElems.GetMostParalCount(sizeType);
+			var mEp = OsbUtils.GetMostParalCount(mainElems, sizeType);
 
 			var filter = new SelectionFilter();
 			// The pick is limited to that reference curve, so the user cannot click another
@@ -164,9 +164,9 @@ namespace MainUi.OffsetSaddleBend
 			}
 
 			var offsetList = new List<SingleOffset>();
-			if (dimInfo.DimMode == DimensionMode.NetDistance)
+			if (dimInfo.DimMode == MepConnection.DimensionMode.NetDistance)
 				offsetList.AddRange(SingleOffsetUtils.GenNetDistOffsets(mainElems, obstWraps, distance, height, angle, dimInfo.NetDistMode, uiSideOrient, endDirection, sizeType));
-			else if (dimInfo.DimMode == DimensionMode.Length)
+			else if (dimInfo.DimMode == MepConnection.DimensionMode.Length)
 				offsetList.AddRange(SingleOffsetUtils.GenLengthOffsets(mainElems, obstWraps, distance, height, angle, uiSideOrient, endDirection, sizeType));
 
 			return offsetList;

@@ -462,7 +462,7 @@ namespace MainUi.Opening
                                 {
                                     RemindWindow remindWindow = new(
                                         "请继续在链接文件中选取需要参与分析的图元。");
-                                    _ = Workspace.RevitWindow.SetWpfOwner(remindWindow);
+                                    Workspace.RevitWindow.SetWpfOwner(remindWindow);
                                     bool? dr = remindWindow.ShowDialog();
                                     if (dr == true)
                                         _firstCheckedLink = !remindWindow.NotPromptNext;
@@ -598,7 +598,7 @@ namespace MainUi.Opening
             OpeningResult result = new(aid.Doc, rule);
             agent.Rules.Add(new Pair<IRule, IResult>(rule, result));
 
-            _ = ProgressManager.Create("正在分析", true, false);
+            ProgressManager.Create("正在分析", true, false);
             // The analysis task is started without being awaited; ProgressManager.Show is called
             // right after it, and AnalyzeWorkAsync closes the progress in its finally block
             // whether detection succeeds, fails or is cancelled.

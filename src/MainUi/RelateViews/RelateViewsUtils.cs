@@ -247,7 +247,7 @@ namespace MainUi.RelateViews
                 {
                     typeof(HostObject),
                     typeof(FamilyInstance),
-                    typeof(Opening),
+                    typeof(Autodesk.Revit.DB.Opening),
                     typeof(Autodesk.Revit.DB.Structure.Truss),
                     typeof(Autodesk.Revit.DB.Architecture.Railing),
                     typeof(Autodesk.Revit.DB.Structure.Rebar),

@@ -6,7 +6,7 @@ using System.Windows.Threading;
 
 namespace MainUi.Theme
 {
-    public class SoldarixIconButtonStyle : ResourceDictionary
+    public partial class SoldarixIconButtonStyle : ResourceDictionary
     {
         public SoldarixIconButtonStyle()
         {

@@ -4,9 +4,9 @@ using System.Windows.Controls;
 namespace MainUi.Theme
 {
     /// <summary>
-    /// This is a plain class, not a ResourceDictionary, and holds only a constructor.
+    /// Code-behind of a XAML resource dictionary (its base class comes from the XAML), with no logic of its own.
     /// </summary>
-    public class SoldarixWPickReferButtonStyle
+    public partial class SoldarixWPickReferButtonStyle
     {
         public SoldarixWPickReferButtonStyle()
         {

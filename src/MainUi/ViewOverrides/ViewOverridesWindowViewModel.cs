@@ -393,7 +393,7 @@ namespace MainUi.ViewOverrides
             }
             var filterNames = filterOverrideModels.Select(filterOverrideModel => filterOverrideModel.ParameterFilterElement.Name).ToList();
             //检查视图中是否已经存在同名的过滤器，存在则弹出提示
-            bool hasAnyFilter = selectedViews.Any(view => view.ViewHasAnyFilter(filterNames));
+            bool hasAnyFilter = selectedViews.Any(view => ViewOverrideUtils.ViewHasAnyFilter(view, filterNames));
             bool isOverwrite = false;
             if (hasAnyFilter)
             {
@@ -428,7 +428,7 @@ namespace MainUi.ViewOverrides
                         if (currentView == null || currentView.Id != view.Id)
                         {
                             //ParameterFilterElement应用步骤
-                            view.ApplyFilterOverrideModels(filterOverrideModels, isOverwrite);
+                            ViewOverrideUtils.ApplyFilterOverrideModels(view, filterOverrideModels, isOverwrite);
                         }
                     }
                 }

@@ -30,7 +30,7 @@ namespace RevitCommon.RevitUI
         {
             rittonItem.AssertNotNull("rittonItem");
 
-            var ribbonControl = RevitRibbonControl.RibbonControl;
+            var ribbonControl = UIFramework.RevitRibbonControl.RibbonControl;
             foreach (var tab in ribbonControl.Tabs)
             {
                 foreach (var panel in tab.Panels)

@@ -141,7 +141,7 @@ namespace RevitCommon.Ribbon
         protected override string GetToolTipTitle()
         {
             // Blanks are removed from the title. Some Revit tabs use a fixed-width display mode.
-            return Text.RemoveBlank();
+            return System.Text.RegularExpressions.Regex.Replace(Text, @"\s", string.Empty);
         }
 
         #endregion

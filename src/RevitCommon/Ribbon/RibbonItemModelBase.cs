@@ -166,7 +166,7 @@ namespace RevitCommon.Ribbon
             // never overwritten.
             if (ToolTip.IsNullOrEmpty())
             {
-                ToolTip = Name.RemoveBlank();
+                ToolTip = System.Text.RegularExpressions.Regex.Replace(Name, @"\s", string.Empty);
             }
         }
 

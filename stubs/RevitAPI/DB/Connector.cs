@@ -88,7 +88,9 @@ namespace Autodesk.Revit.DB
                 var param = end == 0 ? 0.0 : 1.0;
                 var tangent = line.ComputeDerivatives(param, true).BasisX.Normalize();
                 var z = end == 0 ? tangent.Negate() : tangent;
-                var y = curve.UpOf(tangent);
+                // As the host has it, a curve's connector has BasisY pointing away from the section's top
+                // (the top of a plain horizontal duct is -BasisY).
+                var y = curve.UpOf(tangent).Negate();
                 var x = y.CrossProduct(z).Normalize();
                 return new Transform(Transform.Identity) { Origin = Origin, BasisX = x, BasisY = y, BasisZ = z };
             }

@@ -331,7 +331,7 @@ namespace Autodesk.Revit.DB
             SetLine(Line.CreateBound(start, finish));
         }
 
-        /// <summary>The up direction of the section (a connector's BasisY) for a direction of the line.</summary>
+        /// <summary>The up direction of the section (the opposite of a connector's BasisY) for a direction of the line.</summary>
         internal XYZ UpOf(XYZ tangent)
         {
             var u = up ?? (Math.Abs(tangent.Z) > 1 - 1e-9 ? XYZ.BasisY : XYZ.BasisZ);

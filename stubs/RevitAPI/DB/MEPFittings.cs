@@ -35,6 +35,19 @@ namespace Autodesk.Revit.DB
 
         internal static FamilyInstance Transition(Document document, Connector c1, Connector c2)
         {
+            // Two facing ends of one size at one point need no fitting: the host joins them and gives null.
+            Check(c1);
+            Check(c2);
+            var f1 = c1.CoordinateSystem;
+            var f2 = c2.CoordinateSystem;
+            if (c1.Shape == c2.Shape && f1.Origin.IsAlmostEqualTo(f2.Origin) && (f1.BasisZ + f2.BasisZ).GetLength() < 1e-6
+                && (c1.Shape == ConnectorProfileType.Round
+                    ? Math.Abs(c1.Radius - c2.Radius) < 1e-9
+                    : Math.Abs(c1.Width - c2.Width) < 1e-9 && Math.Abs(c1.Height - c2.Height) < 1e-9))
+            {
+                c1.ConnectTo(c2);
+                return null;
+            }
             return Make(document, PartType.Transition, "transition", null, c1, c2);
         }
 

@@ -89,7 +89,14 @@ namespace Autodesk.Revit.DB
             {
                 return;
             }
-            List<object> items = collection.Cast<object>().ToList();
+            // A dictionary is read through its IDictionary enumerator, whose items are DictionaryEntry (a
+            // generic dictionary's own enumerator gives KeyValuePair items).
+            var items = new List<object>();
+            IEnumerator reader = collection is IDictionary map ? map.GetEnumerator() : collection.GetEnumerator();
+            while (reader.MoveNext())
+            {
+                items.Add(reader.Current);
+            }
             if (collection is IDictionary dictionary)
             {
                 var pairs = items.Cast<DictionaryEntry>().ToList();

@@ -29,6 +29,7 @@ namespace Autodesk.Revit.DB.Plumbing
             AddSizeParameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, () => Diameter, v => Diameter = v);
             AddSizeParameter(BuiltInParameter.RBS_PIPE_OUTER_DIAMETER, () => Diameter, null);
             AddSizeParameter(BuiltInParameter.RBS_PIPE_INNER_DIAM_PARAM, () => Diameter, null);
+            AddSizeParameter(BuiltInParameter.RBS_PIPE_INNER_DIAMETER, () => Diameter, null);
         }
     }
 }
