@@ -291,14 +291,14 @@ namespace MepConnection
 
                 return footPoint;
             }
-            else if (mode == NetDistDimMode.Surface || mode == NetDistDimMode.Horizontal)
+            else if (mode == NetDistDimMode.Closest || mode == NetDistDimMode.Horizontal)
             {
                 // 垂线与打弯路径
                 XYZ verticalProc = procDir.RotateTo(-bendSideVec, Math.PI / 2 - angle).Normalize();
                 // 从第一点距离定位：
                 XYZ closestPoint = points.ClosestFarthestPoints(verticalProc).First;
                 XYZ pp = null;
-                if (mode == NetDistDimMode.Surface)
+                if (mode == NetDistDimMode.Closest)
                 {
                     // Surface mode measures the clear distance normal to the sloped leg, plus half
                     // the height to reach the centre line.

@@ -16,9 +16,7 @@ namespace MepConnection
 
         Horizontal,
 
-        FootPoint,
-
-        Surface
+        FootPoint
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ namespace RevitCommon {
     /// Default mask for neighbour lookups. GetAdjacent rejects any mask with flags outside it.
     /// </summary>
     private const ConnectorType MepCurveAndFitting =
-      ConnectorType.End | ConnectorType.Curve | ConnectorType.MasterSurface;
+      ConnectorType.End | ConnectorType.Curve | ConnectorType.MasterSurface | ConnectorType.Logical;
 
 
     [MethodImpl(MethodImplOptions.NoInlining)]

@@ -36,7 +36,7 @@ namespace RevitCommon
             {
                 throw new ArgumentException("dirX 和 normalDir 不能为零向量。");
             }
-            if (!sizeX.GreaterThan(0) || !sizeX.GreaterThan(0))
+            if (!sizeX.GreaterThan(0) || !sizeY.GreaterThan(0))
             {
                 throw new ArgumentOutOfRangeException("sizeX 和 sizeY 尺寸不是正数。");
             }

@@ -44,17 +44,17 @@ namespace UiCommon
         {
             // Calls are marshalled to the window's dispatcher so worker threads can report
             // progress while the modal dialog runs.
-            ProgressWindow?.Dispatcher?.Invoke(() => ProgressWindow.SetRange(minimum, maximum));
+            ProgressWindow?.Dispatcher?.Invoke(new Action(() => ProgressWindow.SetRange(minimum, maximum)), null);
         }
 
         public static void SetValue(double value)
         {
-            ProgressWindow?.Dispatcher?.Invoke(() => ProgressWindow.SetValue(value));
+            ProgressWindow?.Dispatcher?.Invoke(new Action(() => ProgressWindow.SetValue(value)), null);
         }
 
         public static void SetSpeed(string text)
         {
-            ProgressWindow?.Dispatcher?.Invoke(() => ProgressWindow.SetSpeed(text));
+            ProgressWindow?.Dispatcher?.Invoke(new Action(() => ProgressWindow.SetSpeed(text)), null);
         }
 
         public static void Create(string title, bool canCancel, bool IsIndeterminate)
@@ -83,7 +83,7 @@ namespace UiCommon
             CancellationTokenSource = null;
             // Closing goes through the dispatcher because Close may be called from a worker
             // thread.
-            ProgressWindow?.Dispatcher?.Invoke(ProgressWindow.Close);
+            ProgressWindow?.Dispatcher?.Invoke(new Action(ProgressWindow.Close), null);
             ProgressWindow = null;
         }
     }

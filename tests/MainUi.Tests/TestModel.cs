@@ -29,6 +29,18 @@ namespace MainUi.Tests
             TrayType = Add(new CableTrayType { Name = "槽式电缆桥架" });
             ConduitType = Add(new ConduitType { Name = "线管" });
             WallType = Add(new WallType { Name = "基本墙", Width = Mm(200) });
+            foreach (var type in new MEPCurveType[] { PipeType, DuctType, TrayType, ConduitType })
+            {
+                var fittings = type is PipeType ? BuiltInCategory.OST_PipeFitting
+                    : type is DuctType ? BuiltInCategory.OST_DuctFitting
+                    : type is CableTrayType ? BuiltInCategory.OST_CableTrayFitting : BuiltInCategory.OST_ConduitFitting;
+                type.Elbow = Fitting(type.Name + "弯头", fittings, PartType.Elbow);
+                type.Tee = Fitting(type.Name + "三通", fittings, PartType.Tee);
+                type.Cross = Fitting(type.Name + "四通", fittings, PartType.Cross);
+                type.Transition = Fitting(type.Name + "过渡件", fittings, PartType.Transition);
+                type.Union = Fitting(type.Name + "活接头", fittings, PartType.Union);
+                type.Tap = Fitting(type.Name + "接头", fittings, PartType.TapAdjustable);
+            }
             UiDoc = new UIDocument(Doc);
             UiApp.ActiveUIDocument = UiDoc;
             View = View3D.CreateIsometric(Doc, Doc.GetDefaultElementTypeId(ElementTypeGroup.ViewType3D));
@@ -71,6 +83,19 @@ namespace MainUi.Tests
         {
             Doc.AddElement(element);
             return element;
+        }
+
+        /// <summary>A loaded fitting family of one part type with its one type, as a project's routing preferences name it.</summary>
+        private FamilySymbol Fitting(string name, BuiltInCategory category, PartType partType)
+        {
+            var family = Add(new Family { Name = name });
+            family.Category = Doc.GetCategory(category);
+            family.AddParameter(BuiltInParameter.FAMILY_CONTENT_PART_TYPE, StorageType.Integer, (int)partType, true);
+            family.AddParameter(BuiltInParameter.PART_TYPE, StorageType.Integer, (int)partType, true);
+            var symbol = new FamilySymbol { Name = "标准", FamilyId = family.Id };
+            Add(symbol);
+            symbol.Category = family.Category;
+            return symbol;
         }
 
         /// <summary>Runs an action inside a committed transaction, as the host's undo step.</summary>

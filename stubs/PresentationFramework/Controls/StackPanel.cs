@@ -1,0 +1,7 @@
+// Runtime stand-in of WPF's System.Windows.Controls.StackPanel (PresentationFramework) under Mono, not used at compile time: a panel; no layout.
+namespace System.Windows.Controls
+{
+    public class StackPanel : Panel
+    {
+    }
+}

@@ -1,0 +1,456 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using AppContext;
+using AppContext.Protector;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Electrical;
+using Autodesk.Revit.DB.Plumbing;
+using Autodesk.Revit.UI;
+using Autodesk.Windows;
+using RevitCommon;
+using RevitCommon.Ribbon;
+using Xunit;
+using static MainUi.Tests.TestModel;
+
+namespace MainUi.Tests
+{
+    /// <summary>The ribbon models: the buttons the program looks up, and what CreateRibbon builds from a Ribbon.xml.</summary>
+    [Collection("Session")]
+    public class RibbonTests
+    {
+        [Fact]
+        public void NamedButtonsAreFoundAndNameTheirRibbonItems()
+        {
+            _ = StartedAddIn.Session;
+
+            Assert.Equal("MainUi.Detection.ResultCmd", RibbonManager.ResultPaneButton.ClassName);
+            Assert.Equal("MainUi.Opening.OpeningLinkageCmd", RibbonManager.OpeningLinkageButton.ClassName);
+            Assert.Equal("MainUi.Protector.RegisterCmd", RibbonManager.UserAuthButton.ClassName);
+            Assert.Null(RibbonManager.DefaultRibbonModel.FindRittonItem("没有的按钮"));
+            // A model's Id is the host's id of its ribbon item: the program runs a button by that id.
+            foreach (var button in new PushButtonModel[] { RibbonManager.ResultPaneButton, RibbonManager.OpeningLinkageButton, RibbonManager.UserAuthButton })
+            {
+                Assert.Equal(button.Id, button.RibbonButton_.Id);
+            }
+        }
+
+        [Fact]
+        public void CreateRibbonFillsDefaultsPutsSlideOutItemsLastAndShowsByDocumentKind()
+        {
+            var tab = "测试" + Guid.NewGuid().ToString("N");
+            var path = Path.Combine(Path.GetTempPath(), tab + ".xml");
+            File.WriteAllText(path, $@"<Ribbon><RibbonTabs><RibbonTab Name=""{tab}""><RibbonPanels><RibbonPanel Name=""面板"">
+  <RibbonItems>
+    <PushButton Name=""宽高 转换""><ClassName>MainUi.SwapWidthHeight.SwapWidthHeightCmd</ClassName></PushButton>
+    <CheckedButton Name=""联动""><Text>开启</Text><UncheckedText>关闭</UncheckedText><ClassName>MainUi.Opening.OpeningLinkageCmd</ClassName></CheckedButton>
+    <CheckedButton Name=""旋转""><ClassName>MainUi.CreateVertical.AutoRotateCmd</ClassName></CheckedButton>
+  </RibbonItems>
+  <SlideOutRibbonItems>
+    <PushButton Name=""关于"" ShowMode=""Project Family""><ToolTip>关于程序</ToolTip><ClassName>MainUi.Help.AboutCmd</ClassName></PushButton>
+  </SlideOutRibbonItems>
+</RibbonPanel></RibbonPanels></RibbonTab></RibbonTabs></Ribbon>");
+            try
+            {
+                var model = RibbonModel.Load(path);
+                model.SelfModify();
+                model.CreateRibbon(StartedAddIn.Session.CtrlApp);
+
+                var panel = StartedAddIn.Session.CtrlApp.CreatedPanels.Single(p => p.TabName == tab);
+                var items = panel.GetItems().Cast<PushButton>().ToList();
+                Assert.Equal(new[] { "宽高 转换", "联动", "旋转", "关于" }, items.Select(i => i.Name));
+                Assert.Equal(3, panel.SlideOutIndex);
+                Assert.Equal("宽高 转换", items[0].ItemText);
+                Assert.Equal("宽高转换", items[0].ToolTip);
+                Assert.Equal("关于程序", items[3].ToolTip);
+                Assert.Equal(Path.Combine(Path.GetDirectoryName(typeof(MainEntry).Assembly.Location), "MainUi.dll"), items[0].AssemblyName);
+
+                var linkage = (CheckedButtonModel)model.FindRittonItem("联动");
+                var rotate = (CheckedButtonModel)model.FindRittonItem("旋转");
+                Assert.Equal("开启", items[1].ItemText);
+                linkage.SetChecked(false);
+                rotate.SetChecked(false);
+                Assert.Equal("关闭", items[1].ItemText);
+                Assert.Equal("旋转", items[2].ItemText);
+                linkage.SetChecked(true);
+                Assert.Equal("开启", items[1].ItemText);
+                Assert.Same(model.FindRibbonPanel("面板"), model.FindRittonItem("关于").PanelModel.TryGetTarget(out var owner) ? owner : null);
+
+                // In the family editor only what shows there stays visible; back in a project all shows again.
+                model.RefreshShow(true);
+                Assert.False(model.FindRibbonTab(tab).RibbonTab_.IsVisible);
+                Assert.False(panel.Visible);
+                Assert.Equal(new[] { false, false, false, true }, items.Select(i => i.Visible));
+                model.RefreshShow(false);
+                Assert.True(model.FindRibbonTab(tab).RibbonTab_.IsVisible);
+                Assert.True(panel.Visible);
+                Assert.All(items, i => Assert.True(i.Visible));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+
+    /// <summary>CommandBase: the licence gate, then Execute, and the results it turns exceptions into.</summary>
+    [Collection("Session")]
+    public class CommandBaseTests
+    {
+        private class Plain : CommandBase
+        {
+            public bool Ran { get; private set; }
+
+            protected override Result Execute(ExternalCommandData cmd, ref string msg, ElementSet elems)
+            {
+                Ran = Aid.Doc != null;
+                return Result.Succeeded;
+            }
+        }
+
+        private class Cancelling : CommandBase
+        {
+            protected override Result Execute(ExternalCommandData cmd, ref string msg, ElementSet elems)
+            {
+                throw new Autodesk.Revit.Exceptions.OperationCanceledException("用户取消了选择");
+            }
+        }
+
+        private class Throwing : CommandBase
+        {
+            protected override Result Execute(ExternalCommandData cmd, ref string msg, ElementSet elems)
+            {
+                throw new InvalidOperationException("没有可连接的管线");
+            }
+        }
+
+        private class Refusing : Plain
+        {
+            protected override bool CanExecute(ref string msg)
+            {
+                msg = "当前视图不可用";
+                return false;
+            }
+        }
+
+        [Auth(AuthType.Registered)]
+        private class Licensed : Plain
+        {
+        }
+
+        private static Result Run(CommandBase command, TestModel model, out string message)
+        {
+            message = string.Empty;
+            return ((IExternalCommand)command).Execute(model.CommandData, ref message, new ElementSet());
+        }
+
+        [Fact]
+        public void RunsExecuteOfACommandWithoutAuth()
+        {
+            var model = new TestModel();
+            var command = new Plain();
+
+            Assert.Equal(Result.Succeeded, Run(command, model, out _));
+            Assert.True(command.Ran);
+            Assert.Same(model.UiApp, Workspace.UiApp);
+        }
+
+        [Fact]
+        public void CancelRefusalAndErrorsBecomeResults()
+        {
+            var model = new TestModel();
+
+            Assert.Equal(Result.Cancelled, Run(new Cancelling(), model, out var message));
+            Assert.Equal("用户取消了选择", message);
+            Assert.Equal(Result.Failed, Run(new Throwing(), model, out message));
+            Assert.Equal("没有可连接的管线", message);
+            var refusing = new Refusing();
+            Assert.Equal(Result.Failed, Run(refusing, model, out message));
+            Assert.Equal("当前视图不可用", message);
+            Assert.False(refusing.Ran);
+        }
+
+        [Fact]
+        public void RegisteredCommandWithoutValidKeyOpensTheRegisterButtonInstead()
+        {
+            _ = StartedAddIn.Session;
+            var model = new TestModel();
+            var executed = new List<string>();
+            EventHandler<Autodesk.Internal.Windows.RibbonItemExecutedEventArgs> record = (s, e) => executed.Add(e.Item.Id);
+            ComponentManager.ItemExecuted += record;
+            try
+            {
+                var command = new Licensed();
+                Assert.Equal(Result.Succeeded, Run(command, model, out _));
+                Assert.False(command.Ran);
+            }
+            finally
+            {
+                ComponentManager.ItemExecuted -= record;
+            }
+
+            Assert.Contains(RibbonManager.UserAuthButton.Id, executed);
+        }
+    }
+
+    /// <summary>View filters and view overrides saved to files and brought into another model.</summary>
+    public class ViewFilterTests
+    {
+        private static ParameterFilterElement BigPipesFilter(TestModel model, string name)
+        {
+            ParameterFilterElement filter = null;
+            model.InTransaction(() =>
+            {
+                var rule = new FilterDoubleRule(new ParameterValueProvider(new ElementId(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM)),
+                    new FilterNumericGreater(), Mm(150), 1e-6);
+                filter = ParameterFilterElement.Create(model.Doc, name, new List<ElementId> { new ElementId(BuiltInCategory.OST_PipeCurves) },
+                    new LogicalAndFilter(new List<ElementFilter> { new ElementParameterFilter(rule) }));
+            });
+            return filter;
+        }
+
+        /// <summary>The export runs inside a command, which has set the workspace's application.</summary>
+        private static string TempFile(string name)
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return Path.Combine(dir, name);
+        }
+
+        [Fact]
+        public void ExportedFilterIsRecreatedInAnotherModelUnderTheFileName()
+        {
+            var source = new TestModel();
+            Workspace.UiApp = source.UiApp;
+            var path = TempFile("大口径给水.xml");
+            FilterIO.SaveFilterModelXml(ParameterFilterElementModel.FromParameterFilterElement(BigPipesFilter(source, "大管")), path);
+
+            var target = new TestModel();
+            var big = target.Pipe(P(0, 0, 3000), P(5000, 0, 3000), 200);
+            var small = target.Pipe(P(0, 1000, 3000), P(5000, 1000, 3000), 100);
+            var loaded = FilterIO.ReadFilterModelXml(path);
+            ParameterFilterElement created = null;
+            target.InTransaction(() => created = FilterIO.CreateFilterFromModel(loaded, target.Doc));
+
+            Assert.Equal("大口径给水", created.Name);
+            Assert.Equal(new[] { new ElementId(BuiltInCategory.OST_PipeCurves) }, created.GetCategories());
+            var passed = new FilteredElementCollector(target.Doc).OfClass(typeof(Pipe)).WherePasses(created.GetElementFilter()).ToElementIds();
+            Assert.Equal(new[] { big.Id }, passed);
+            Assert.True(loaded.IsMatch(big));
+            Assert.False(loaded.IsMatch(small));
+        }
+
+        [Fact]
+        public void OrOfIdAndInverseRulesSurvivesTheFile()
+        {
+            var model = new TestModel();
+            Level upper = null;
+            Pipe upperSmall = null, lowerBig = null, lowerSmall = null;
+            ParameterFilterElement filter = null;
+            model.InTransaction(() =>
+            {
+                upper = Level.Create(model.Doc, Mm(4000));
+                upperSmall = model.Pipe(P(0, 0, 5000), P(5000, 0, 5000), 100);
+                upperSmall.ReferenceLevel = upper;
+                lowerBig = model.Pipe(P(0, 1000, 3000), P(5000, 1000, 3000), 200);
+                lowerSmall = model.Pipe(P(0, 2000, 3000), P(5000, 2000, 3000), 100);
+                var onUpper = new FilterElementIdRule(new ParameterValueProvider(new ElementId(BuiltInParameter.RBS_START_LEVEL_PARAM)),
+                    new FilterNumericEquals(), upper.Id);
+                var notSmall = new FilterInverseRule(new FilterDoubleRule(new ParameterValueProvider(new ElementId(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM)),
+                    new FilterNumericLess(), Mm(150), 1e-6));
+                filter = ParameterFilterElement.Create(model.Doc, "上层或大管", new List<ElementId> { new ElementId(BuiltInCategory.OST_PipeCurves) },
+                    new LogicalOrFilter(new List<ElementFilter> { new ElementParameterFilter(onUpper), new ElementParameterFilter(notSmall) }));
+            });
+            Workspace.UiApp = model.UiApp;
+            var path = TempFile("上层或大管.xml");
+            FilterIO.SaveFilterModelXml(ParameterFilterElementModel.FromParameterFilterElement(filter), path);
+
+            var loaded = FilterIO.ReadFilterModelXml(path);
+            Assert.True(loaded.IsMatch(upperSmall));
+            Assert.True(loaded.IsMatch(lowerBig));
+            Assert.False(loaded.IsMatch(lowerSmall));
+        }
+
+        [Fact]
+        public void ViewOverridesRoundTripEncryptedIntoAnotherView()
+        {
+            var source = new TestModel();
+            var filter = BigPipesFilter(source, "大管");
+            source.InTransaction(() =>
+            {
+                source.View.SetFilterOverrides(filter.Id, new OverrideGraphicSettings()
+                    .SetProjectionLineColor(new Color(255, 0, 0)).SetProjectionLineWeight(5).SetSurfaceTransparency(40).SetHalftone(true));
+                source.View.SetFilterVisibility(filter.Id, false);
+            });
+            var path = TempFile("视图替换.xml");
+            ViewOverrideUtils.GetViewOverridesModel(source.View).SaveAsCrypto(path);
+            Assert.DoesNotContain("大管", File.ReadAllText(path));
+
+            var target = new TestModel();
+            var loaded = ViewOverridesModel.LoadCrypto(path);
+            target.InTransaction(() =>
+            {
+                ViewOverrideUtils.ImportParameterFilters(target.Doc, loaded);
+                ViewOverrideUtils.ApplyViewOverridesModel(target.View, loaded, true);
+            });
+
+            var imported = target.All<ParameterFilterElement>().Single();
+            Assert.Equal("大管", imported.Name);
+            Assert.Equal(new[] { imported.Id }, target.View.GetFilters());
+            var settings = target.View.GetFilterOverrides(imported.Id);
+            Assert.Equal(255, settings.ProjectionLineColor.Red);
+            Assert.Equal(0, settings.ProjectionLineColor.Green);
+            Assert.Equal(5, settings.ProjectionLineWeight);
+            Assert.Equal(40, settings.Transparency);
+            Assert.True(settings.Halftone);
+            Assert.False(settings.CutLineColor.IsValid);
+            Assert.False(target.View.GetFilterVisibility(imported.Id));
+        }
+
+        [Fact]
+        public void ExistingFilterOfTheSameNameIsKeptUnlessOverwritten()
+        {
+            var source = new TestModel();
+            var filter = BigPipesFilter(source, "大管");
+            source.InTransaction(() => source.View.SetFilterOverrides(filter.Id, new OverrideGraphicSettings().SetHalftone(true)));
+            var overrides = ViewOverrideUtils.GetViewOverridesModel(source.View);
+
+            var target = new TestModel();
+            var existing = BigPipesFilter(target, "大管".ToUpperInvariant());
+            target.InTransaction(() => target.View.SetFilterOverrides(existing.Id, new OverrideGraphicSettings().SetProjectionLineWeight(3)));
+            target.InTransaction(() =>
+            {
+                ViewOverrideUtils.ImportParameterFilters(target.Doc, overrides);
+                ViewOverrideUtils.ApplyViewOverridesModel(target.View, overrides, false);
+            });
+            Assert.Single(target.All<ParameterFilterElement>());
+            Assert.Equal(true, overrides.FilterOverrides.Single().Tag);
+            Assert.False(target.View.GetFilterOverrides(existing.Id).Halftone);
+
+            target.InTransaction(() => ViewOverrideUtils.ApplyViewOverridesModel(target.View, overrides, true));
+            Assert.Equal(new[] { existing.Id }, target.View.GetFilters());
+            Assert.True(target.View.GetFilterOverrides(existing.Id).Halftone);
+            Assert.Equal(OverrideGraphicSettings.InvalidPenNumber, target.View.GetFilterOverrides(existing.Id).ProjectionLineWeight);
+        }
+    }
+
+    /// <summary>The geometry and MEP helpers of RevitCommon that the MEP jobs rest on.</summary>
+    public class GeometryHelperTests
+    {
+        [Fact]
+        public void VectorParallelPerpendicularAndSignedAngle()
+        {
+            var tilted = new XYZ(1, Math.Tan(0.05 * Math.PI / 180), 0);
+            var skew = new XYZ(1, Math.Tan(1.0 * Math.PI / 180), 0);
+            Assert.True(XyzUtils.IsParallel(XYZ.BasisX, -XYZ.BasisX));
+            Assert.True(XyzUtils.IsParallel(XYZ.BasisX, tilted));
+            Assert.False(XyzUtils.IsParallel(XYZ.BasisX, skew));
+            Assert.True(XyzUtils.IsPerpendicular(XYZ.BasisX, new XYZ(0, 1, 1)));
+            Assert.False(XyzUtils.IsPerpendicular(XYZ.BasisX, skew));
+            Assert.True(XyzUtils.IsOppositeDirection(XYZ.BasisX, -tilted));
+            Assert.False(XyzUtils.IsSameDirection(XYZ.BasisX, -tilted));
+
+            Assert.Equal(Math.PI / 2, XyzUtils.AngleTo(XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ), 9);
+            Assert.Equal(-Math.PI / 2, XyzUtils.AngleTo(XYZ.BasisX, XYZ.BasisY, -XYZ.BasisZ), 9);
+            Assert.Equal(-Math.PI / 4, XyzUtils.AngleTo(XYZ.BasisX, new XYZ(1, -1, 5), XYZ.BasisZ), 9);
+            Assert.Equal(Math.PI, XyzUtils.AngleTo(XYZ.BasisX, -XYZ.BasisX, XYZ.BasisZ), 9);
+            Assert.Throws<InvalidOperationException>(() => XyzUtils.AngleTo(XYZ.BasisZ, XYZ.BasisY, XYZ.BasisZ));
+        }
+
+        [Fact]
+        public void LineContactsClosestPointsAndExtension()
+        {
+            var main = Line.CreateBound(P(0, 0, 0), P(4000, 0, 0));
+            Assert.True(LineUtils.IsL(main, Line.CreateBound(P(4000, 0, 0), P(4000, 3000, 0))));
+            Assert.True(LineUtils.IsT(main, Line.CreateBound(P(2000, 0, 0), P(2000, 3000, 0))));
+            Assert.False(LineUtils.IsT(main, Line.CreateBound(P(2000, -1000, 0), P(2000, 3000, 0))));
+            Assert.True(LineUtils.IsCross(main, Line.CreateBound(P(2000, -1000, 0), P(2000, 3000, 0))));
+            Assert.False(LineUtils.IsL(main, Line.CreateBound(P(0, 500, 0), P(4000, 500, 0))));
+
+            var ends = LineUtils.GetCloseEndPointPair(main, Line.CreateBound(P(9000, 0, 0), P(5000, 1000, 0)));
+            Assert.True(ends.First.IsAlmostEqualTo(P(4000, 0, 0)));
+            Assert.True(ends.Second.IsAlmostEqualTo(P(5000, 1000, 0)));
+            Assert.Equal(Mm(1000), LineUtils.Distance(main, Line.CreateBound(P(2000, -1000, 1000), P(2000, 1000, 1000))), 9);
+            Assert.Equal(Mm(Math.Sqrt(1000 * 1000 + 500 * 500)), LineUtils.Distance(main, Line.CreateBound(P(5000, 500, 0), P(6000, 500, 0))), 9);
+            Assert.Equal(Mm(500), LineUtils.ParallelDistance(main, Line.CreateBound(P(5000, 500, 0), P(6000, 500, 0))), 9);
+
+            var extended = LineUtils.Extend(main, Mm(100), Mm(-1000));
+            Assert.True(extended.GetEndPoint(0).IsAlmostEqualTo(P(-100, 0, 0)));
+            Assert.True(extended.GetEndPoint(1).IsAlmostEqualTo(P(3000, 0, 0)));
+            Assert.Throws<InvalidOperationException>(() => LineUtils.Extend(main, Mm(-1000), Mm(-3000)));
+        }
+
+        [Fact]
+        public void RectSectionTakesTheRectangleSizesAndRejectsAnEmptyOne()
+        {
+            // A duct running along X: 800 wide across it (Y), 400 high.
+            var rectangle = new Rectangle3D(P(1000, 2000, 3000), XYZ.BasisY, XYZ.BasisX, Mm(800), Mm(400));
+            var section = SectionUtils.CreateRectSection(rectangle);
+            Assert.Equal(Mm(800), section.Width, 9);
+            Assert.Equal(Mm(400), section.Height, 9);
+
+            var corners = section.GetCurveLoop().Select(c => c.GetEndPoint(0)).ToList();
+            Assert.Equal(4, corners.Count);
+            foreach (var corner in corners)
+            {
+                Assert.Equal(Mm(1000), corner.X, 9);
+                Assert.Equal(Mm(400), Math.Abs(corner.Y - Mm(2000)), 9);
+                Assert.Equal(Mm(200), Math.Abs(corner.Z - Mm(3000)), 9);
+            }
+
+            Assert.Throws<ArgumentOutOfRangeException>(() => new Rectangle3D(XYZ.Zero, XYZ.BasisY, XYZ.BasisX, Mm(800), 0));
+            Assert.Throws<ArgumentException>(() => new Rectangle3D(XYZ.Zero, XYZ.BasisY, new XYZ(0, 1, 1), Mm(800), Mm(400)));
+        }
+
+        [Fact]
+        public void ConnectedNeighbourIsFoundAtTheJoint()
+        {
+            var model = new TestModel();
+            Pipe first = null, second = null;
+            model.InTransaction(() =>
+            {
+                first = model.Pipe(P(0, 0, 3000), P(2000, 0, 3000));
+                second = model.Pipe(P(2000, 0, 3000), P(2000, 2000, 3000));
+                ConnectorUtils.GetConnectorAt(first, P(2000, 0, 3000), ConnectorType.End, 1e-6)
+                    .ConnectTo(ConnectorUtils.GetConnectorAt(second, P(2000, 0, 3000), ConnectorType.End, 1e-6));
+            });
+
+            var adjacent = MepElementUtil.GetAdjacentAt(first, P(2000, 0, 3000));
+            Assert.Equal(second.Id, adjacent.Item1.Id);
+            Assert.Equal(first.Id, adjacent.Item2.Owner.Id);
+            Assert.Equal(second.Id, adjacent.Item3.Owner.Id);
+            Assert.Null(MepElementUtil.GetAdjacentAt(first, P(0, 0, 3000)));
+            Assert.Equal(second.Id, ConnectorUtils.GetConnectedConnectors(adjacent.Item2, ConnectorType.Physical).Single().Owner.Id);
+            Assert.True(ConnectorUtils.GetUnusedConnectors(first, ConnectorType.End).Single().Origin.IsAlmostEqualTo(P(0, 0, 3000)));
+            Assert.True(ConnectorUtils.GetConnectorCloseTo(first, P(1500, 300, 3000), ConnectorType.End).Origin.IsAlmostEqualTo(P(2000, 0, 3000)));
+        }
+
+        [Fact]
+        public void BreakingATraySplitsItAndKeepsItsNeighbourConnected()
+        {
+            var model = new TestModel();
+            CableTray tray = null, next = null;
+            MEPCurve piece = null;
+            model.InTransaction(() =>
+            {
+                tray = model.Tray(P(0, 0, 3000), P(3000, 0, 3000));
+                next = model.Tray(P(3000, 0, 3000), P(6000, 0, 3000));
+                ConnectorUtils.GetConnectorAt(tray, P(3000, 0, 3000), ConnectorType.End, 1e-6)
+                    .ConnectTo(ConnectorUtils.GetConnectorAt(next, P(3000, 0, 3000), ConnectorType.End, 1e-6));
+            });
+
+            model.InTransaction(() => piece = MepCurveUtils.BreakCurve(tray, P(1000, 200, 3000)));
+
+            Assert.True(((LocationCurve)tray.Location).Curve.GetEndPoint(0).IsAlmostEqualTo(P(0, 0, 3000)));
+            Assert.True(((LocationCurve)tray.Location).Curve.GetEndPoint(1).IsAlmostEqualTo(P(1000, 0, 3000)));
+            Assert.True(((LocationCurve)piece.Location).Curve.GetEndPoint(0).IsAlmostEqualTo(P(1000, 0, 3000)));
+            Assert.True(((LocationCurve)piece.Location).Curve.GetEndPoint(1).IsAlmostEqualTo(P(3000, 0, 3000)));
+            Assert.Equal(next.Id, MepElementUtil.GetAdjacentAt(piece, P(3000, 0, 3000)).Item1.Id);
+            Assert.Null(MepElementUtil.GetAdjacentAt(tray, P(1000, 0, 3000)));
+            Assert.Equal(3, model.All<CableTray>().Length);
+
+            Assert.Throws<ArgumentException>(() => MepCurveUtils.BreakCurve(tray, P(2000, 0, 3000)));
+        }
+    }
+}
