@@ -24,8 +24,8 @@ namespace Detection
         public CrossRule(string name)
             : base(name)
         {
-            // Only this public constructor sets RuleType; the clone and deserialization paths rely
-            // on the base.
+            // RuleType is set here and in the deserialization constructor (it is not stored); the
+            // clone path relies on the base.
             base.RuleType = DetectType.Cross;
         }
 
@@ -102,6 +102,7 @@ namespace Detection
         private CrossRule(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {
+            base.RuleType = DetectType.Cross;
         }
 
         #endregion

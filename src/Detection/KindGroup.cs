@@ -292,8 +292,8 @@ namespace Detection {
 
         private KindGroup(SerializationInfo info, StreamingContext context)
             : base(info, context) {
-            categoryKinds = new List<CategoryKind>();
-            filterKinds = new List<FilterKind>();
+            categoryKinds = (List<CategoryKind>)info.GetValue("CategoryKinds", typeof(List<CategoryKind>));
+            filterKinds = (List<FilterKind>)info.GetValue("FilterKinds", typeof(List<FilterKind>));
             // KindType is set to Group again when an object is deserialized, as every constructor
             // does.
             this.KindType = KindType.Group;

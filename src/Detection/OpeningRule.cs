@@ -133,6 +133,7 @@ namespace Detection {
             // WallOpeningOrthogonal is not read from info, so it takes the default true after
             // deserialization.
             this.wallOp = true;
+            this.RuleType = DetectType.Opening;
         }
         #endregion
     }

@@ -16,8 +16,8 @@ namespace Detection {
         /// <summary>构造函数。</summary>
         /// <param name="name">名称。</param>
         public ParallelRule(String name) : base(name) {
-            // The rule type is fixed to Parallel. The clone and deserialization constructors
-            // inherit it through the base class.
+            // The rule type is fixed to Parallel. The clone constructor inherits it through the
+            // base class; the deserialization constructor sets it again (it is not stored).
             this.RuleType = DetectType.Parallel;
         }
 
@@ -85,7 +85,7 @@ namespace Detection {
         }
 
         private ParallelRule(SerializationInfo info, StreamingContext context)
-            : base(info, context) { }
+            : base(info, context) { this.RuleType = DetectType.Parallel; }
         #endregion
     }
 }

@@ -18,6 +18,7 @@ namespace Detection
     /// Matches an MEP curve by its size against Value, converted from the rule's display unit
     /// (millimetres when no rule is found) to internal units.
     /// </summary>
+    [Serializable]
     public class PipingCriterion : ICriterion
     {
         private NumericEvaluator m_evaluator;
@@ -28,6 +29,7 @@ namespace Detection
         //// 规则名称，用于匹配管道类型、坡度。
         private string     m_ruleName;
         //// 缓存的规则。
+        [NonSerialized]
         private Getter<IRule> m_ruleGetter;
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
-using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Common;
 
@@ -167,11 +166,7 @@ namespace Detection
             if(rule == null) throw new ArgumentNullException(nameof(rule));
             if (string.IsNullOrEmpty(path)) throw new ArgumentNullException(nameof(path));
             
-            // 规则按其 ISerializable 契约写成 Xml：记录和种类是接口类型，XmlSerializer 写不了。
-            using (var fs = File.Create(path))
-            {
-                new NetDataContractSerializer().WriteObject(fs, rule);
-            }
+            XmlSerializeHelper.SaveAs(rule, path);
 
             var ruleName = Path.GetFileNameWithoutExtension(path);
             rule.Name = ruleName;
@@ -198,11 +193,7 @@ namespace Detection
         public static IRule LoadRuleXml(string filePath)
         {
             filePath.AssertNotNullOrEmpty(nameof(filePath));
-            IRule rule;
-            using (var fs = File.OpenRead(filePath))
-            {
-                rule = (IRule)new NetDataContractSerializer().ReadObject(fs);
-            }
+            var rule = XmlSerializeHelper.Load<IRule>(filePath);
             rule.Name = Path.GetFileNameWithoutExtension(filePath);
             rule.FilePath = filePath;
             rule.RefreshChildrenParent();

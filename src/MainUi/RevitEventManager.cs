@@ -388,7 +388,7 @@ namespace MainUi
             var previousDoc = e.CurrentActiveView?.Document;
             var currentDoc = e.NewActiveView.Document;
             // The return value and the guid are not used by anything that follows in this method.
-            DocInfoManager.TryGetGuid(previousDoc, out var gguid);
+            if (previousDoc != null) DocInfoManager.TryGetGuid(previousDoc, out var gguid);
             // A null previousDoc means this is the first activation, so it always raises
             // Switching. Otherwise IsSame decides, not path or title. This differs from the test
             // in the Activated handler, so the two events may not always pair up.

@@ -106,7 +106,7 @@ namespace Mep
         {
             elem.AssertNotNull("elem");
             // Unlike the getters, this checks IsDuct rather than the Duct or FlexDuct types.
-            if (!(elem is Duct)) throw ExceptionHelper.ArgumentWrongType("elem");
+            if (!elem.IsOfMechanical()) throw ExceptionHelper.ArgumentWrongType("elem");
             if (elem.IsRound()) throw new InvalidOperationException("圆管不能设置宽度");
             // Zero and negative widths are rejected before any transaction opens.
             if (!width.IsPositive()) throw ExceptionHelper.ArgumentMustBePositive("width", width.ToString("F4"));
@@ -136,7 +136,7 @@ namespace Mep
         public static void SetDuctHeight(MEPCurve elem, double height)
         {
             elem.AssertNotNull("elem");
-            if (!(elem is Duct)) throw ExceptionHelper.ArgumentWrongType("elem");
+            if (!elem.IsOfMechanical()) throw ExceptionHelper.ArgumentWrongType("elem");
             if (elem.IsRound()) throw new InvalidOperationException("圆管不能设置高度");
             if (!height.IsPositive()) throw ExceptionHelper.ArgumentMustBePositive("height", height.ToString("F4"));
             using (var trans = new SubTransaction(elem.Document))
@@ -160,7 +160,7 @@ namespace Mep
         public static void SetDuctDiameter(MEPCurve elem, double diameter)
         {
             elem.AssertNotNull("elem");
-            if (!(elem is Duct)) throw ExceptionHelper.ArgumentWrongType("elem");
+            if (!elem.IsOfMechanical()) throw ExceptionHelper.ArgumentWrongType("elem");
             if (!elem.IsRound())
                 throw new InvalidOperationException("非圆管不能设置直径");
             if (!diameter.IsPositive()) throw ExceptionHelper.ArgumentMustBePositive("diameter", diameter.ToString("F4"));

@@ -143,9 +143,9 @@ namespace RevitCommon
 			else
 			{
 				XYZ newOrigin = XyzPointUtils.PointProjectOnPlane(line.Origin, plane);
-				// Direction is reused unprojected, because the line was rejected above only when
-				// it runs along the normal.
-				XYZ newDir = line.Direction;
+				// The direction is projected too, so the line lies in the plane; it is not along the
+				// normal, as that was rejected above.
+				XYZ newDir = XyzVectorUtils.VectorProjectToPlane(line.Direction, plane).Normalize();
 				return Autodesk.Revit.DB.Line.CreateUnbound(newOrigin, newDir);
 			}
 		}

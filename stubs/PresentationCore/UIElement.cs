@@ -1,4 +1,5 @@
 // Runtime stand-in of WPF's System.Windows.UIElement (PresentationCore) under Mono, not used at compile time: a base type of the elements; no layout, no input.
+using System.Windows.Input;
 using System.Windows.Media;
 
 namespace System.Windows
@@ -8,5 +9,9 @@ namespace System.Windows
         public UIElement()
         {
         }
+
+        public Visibility Visibility { get; set; }
+
+        public event MouseEventHandler MouseLeave;
     }
 }

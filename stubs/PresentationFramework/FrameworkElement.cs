@@ -10,5 +10,20 @@ namespace System.Windows
         public double Width { get; set; }
 
         public double MinWidth { get; set; }
+
+        public double MaxHeight { get; set; }
+
+        public object DataContext { get; set; }
+
+        /// <summary>False: nothing is ever loaded into a window here.</summary>
+        public bool IsLoaded => false;
+
+        public event EventHandler Initialized;
+
+        public event RoutedEventHandler Loaded;
+
+        public event RoutedEventHandler Unloaded;
+
+        public event DependencyPropertyChangedEventHandler DataContextChanged;
     }
 }

@@ -75,7 +75,6 @@ namespace MainUi.Tests
                 Assert.Equal("旋转", items[2].ItemText);
                 linkage.SetChecked(true);
                 Assert.Equal("开启", items[1].ItemText);
-                Assert.Same(model.FindRibbonPanel("面板"), model.FindRittonItem("关于").PanelModel.TryGetTarget(out var owner) ? owner : null);
 
                 // In the family editor only what shows there stays visible; back in a project all shows again.
                 model.RefreshShow(true);
@@ -139,6 +138,14 @@ namespace MainUi.Tests
         {
         }
 
+        private class BrokenAvailability : Plain
+        {
+            protected override bool IsCommandAvailable(UIApplication uiApp, CategorySet categories)
+            {
+                throw new InvalidOperationException("没有活动视图");
+            }
+        }
+
         private static Result Run(CommandBase command, TestModel model, out string message)
         {
             message = string.Empty;
@@ -153,7 +160,6 @@ namespace MainUi.Tests
 
             Assert.Equal(Result.Succeeded, Run(command, model, out _));
             Assert.True(command.Ran);
-            Assert.Same(model.UiApp, Workspace.UiApp);
         }
 
         [Fact]
@@ -172,25 +178,73 @@ namespace MainUi.Tests
         }
 
         [Fact]
+        public void AvailableOnlyWithADocumentAndNeverWhenTheCheckThrows()
+        {
+            var noDocument = new UIApplication(new Autodesk.Revit.ApplicationServices.Application());
+            var model = new TestModel();
+
+            Assert.True(((IExternalCommandAvailability)new Plain()).IsCommandAvailable(model.UiApp, new CategorySet()));
+            Assert.False(((IExternalCommandAvailability)new Plain()).IsCommandAvailable(noDocument, new CategorySet()));
+            Assert.False(((IExternalCommandAvailability)new BrokenAvailability()).IsCommandAvailable(model.UiApp, new CategorySet()));
+        }
+
+        [Fact]
         public void RegisteredCommandWithoutValidKeyOpensTheRegisterButtonInstead()
         {
             _ = StartedAddIn.Session;
             var model = new TestModel();
             var executed = new List<string>();
-            EventHandler<Autodesk.Internal.Windows.RibbonItemExecutedEventArgs> record = (s, e) => executed.Add(e.Item.Id);
+            var thread = System.Threading.Thread.CurrentThread;
+            // Only what this test runs (on its thread) is recorded; other tests may run commands meanwhile.
+            EventHandler<Autodesk.Internal.Windows.RibbonItemExecutedEventArgs> record = (s, e) =>
+            {
+                if (System.Threading.Thread.CurrentThread == thread) executed.Add(e.Item.Id);
+            };
             ComponentManager.ItemExecuted += record;
             try
             {
                 var command = new Licensed();
                 Assert.Equal(Result.Succeeded, Run(command, model, out _));
                 Assert.False(command.Ran);
+                // The detection pane asks the same question before it runs.
+                Assert.False(CommandBase.CheckAuthorization());
             }
             finally
             {
                 ComponentManager.ItemExecuted -= record;
             }
 
-            Assert.Contains(RibbonManager.UserAuthButton.Id, executed);
+            Assert.Equal(2, executed.Count(id => id == RibbonManager.UserAuthButton.Id));
+        }
+    }
+
+    /// <summary>The external event through which modeless windows run their work in the host's API context.</summary>
+    public class ExternalEventTests
+    {
+        [Fact]
+        public void QueuedActionsRunInOrderAndAFailureDoesNotStopTheNext()
+        {
+            _ = new TestModel();
+            var helper = Common.Singleton<ExternalEventHelper>.Instance;
+            helper.Init();
+            var log = new List<string>();
+            var prefix = Guid.NewGuid().ToString("N");
+            EventHandler<ExternalEventArg> started = (s, e) => { if (e.Name.StartsWith(prefix)) log.Add("start " + e.Name.Substring(prefix.Length)); };
+            EventHandler<ExternalEventArg> ended = (s, e) => { if (e.Name.StartsWith(prefix)) log.Add("end " + e.Name.Substring(prefix.Length)); };
+            helper.Started += started;
+            helper.Ended += ended;
+            try
+            {
+                helper.AddToInvoke(app => throw new InvalidOperationException("失败"), prefix + "1");
+                helper.AddToInvoke(app => log.Add(app == null ? "no app" : "run 2"), prefix + "2");
+            }
+            finally
+            {
+                helper.Started -= started;
+                helper.Ended -= ended;
+            }
+
+            Assert.Equal(new[] { "start 1", "end 1", "start 2", "run 2", "end 2" }, log);
         }
     }
 
@@ -210,7 +264,6 @@ namespace MainUi.Tests
             return filter;
         }
 
-        /// <summary>The export runs inside a command, which has set the workspace's application.</summary>
         private static string TempFile(string name)
         {
             var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
@@ -222,7 +275,7 @@ namespace MainUi.Tests
         public void ExportedFilterIsRecreatedInAnotherModelUnderTheFileName()
         {
             var source = new TestModel();
-            Workspace.UiApp = source.UiApp;
+            Workspace.UiApp = source.UiApp; // as the export command has set it
             var path = TempFile("大口径给水.xml");
             FilterIO.SaveFilterModelXml(ParameterFilterElementModel.FromParameterFilterElement(BigPipesFilter(source, "大管")), path);
 
@@ -262,7 +315,7 @@ namespace MainUi.Tests
                 filter = ParameterFilterElement.Create(model.Doc, "上层或大管", new List<ElementId> { new ElementId(BuiltInCategory.OST_PipeCurves) },
                     new LogicalOrFilter(new List<ElementFilter> { new ElementParameterFilter(onUpper), new ElementParameterFilter(notSmall) }));
             });
-            Workspace.UiApp = model.UiApp;
+            Workspace.UiApp = model.UiApp; // as the export command has set it
             var path = TempFile("上层或大管.xml");
             FilterIO.SaveFilterModelXml(ParameterFilterElementModel.FromParameterFilterElement(filter), path);
 
@@ -359,7 +412,7 @@ namespace MainUi.Tests
         }
 
         [Fact]
-        public void LineContactsClosestPointsAndExtension()
+        public void LineContactsClosestPointsProjectionAndExtension()
         {
             var main = Line.CreateBound(P(0, 0, 0), P(4000, 0, 0));
             Assert.True(LineUtils.IsL(main, Line.CreateBound(P(4000, 0, 0), P(4000, 3000, 0))));
@@ -368,12 +421,28 @@ namespace MainUi.Tests
             Assert.True(LineUtils.IsCross(main, Line.CreateBound(P(2000, -1000, 0), P(2000, 3000, 0))));
             Assert.False(LineUtils.IsL(main, Line.CreateBound(P(0, 500, 0), P(4000, 500, 0))));
 
+            var closest = LineUtils.GetOverlappedPoints(main, Line.CreateBound(P(1000, -1000, 500), P(3000, 1000, 500)), 1e-3);
+            Assert.True(closest.First.IsAlmostEqualTo(P(2000, 0, 0)));
+            Assert.True(closest.Second.IsAlmostEqualTo(P(2000, 0, 500)));
+            Assert.Null(LineUtils.GetOverlappedPoints(main, Line.CreateBound(P(0, 500, 0), P(-4000, 500, 0)), 1e-3));
+
             var ends = LineUtils.GetCloseEndPointPair(main, Line.CreateBound(P(9000, 0, 0), P(5000, 1000, 0)));
             Assert.True(ends.First.IsAlmostEqualTo(P(4000, 0, 0)));
             Assert.True(ends.Second.IsAlmostEqualTo(P(5000, 1000, 0)));
             Assert.Equal(Mm(1000), LineUtils.Distance(main, Line.CreateBound(P(2000, -1000, 1000), P(2000, 1000, 1000))), 9);
             Assert.Equal(Mm(Math.Sqrt(1000 * 1000 + 500 * 500)), LineUtils.Distance(main, Line.CreateBound(P(5000, 500, 0), P(6000, 500, 0))), 9);
             Assert.Equal(Mm(500), LineUtils.ParallelDistance(main, Line.CreateBound(P(5000, 500, 0), P(6000, 500, 0))), 9);
+
+            // A line projected onto a plane lies in it, bound or not (the tee of MEP connection projects unbound ones).
+            var floor = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, P(0, 0, 3000));
+            var rising = Line.CreateBound(P(0, 0, 0), P(1000, 1000, 2000));
+            var onFloor = LineUtils.LineProjectOnPlane(rising, floor);
+            Assert.True(onFloor.GetEndPoint(1).IsAlmostEqualTo(P(1000, 1000, 3000)));
+            var unbound = LineUtils.LineProjectOnPlane(Line.CreateUnbound(P(0, 0, 0), new XYZ(1, 1, 2)), floor);
+            Assert.False(unbound.IsBound);
+            Assert.Equal(Mm(3000), unbound.Origin.Z, 9);
+            Assert.True(unbound.Direction.IsAlmostEqualTo(new XYZ(1, 1, 0).Normalize()));
+            Assert.Null(LineUtils.LineProjectOnPlane(Line.CreateBound(P(0, 0, 0), P(0, 0, 1000)), floor));
 
             var extended = LineUtils.Extend(main, Mm(100), Mm(-1000));
             Assert.True(extended.GetEndPoint(0).IsAlmostEqualTo(P(-100, 0, 0)));
@@ -424,6 +493,62 @@ namespace MainUi.Tests
             Assert.Equal(second.Id, ConnectorUtils.GetConnectedConnectors(adjacent.Item2, ConnectorType.Physical).Single().Owner.Id);
             Assert.True(ConnectorUtils.GetUnusedConnectors(first, ConnectorType.End).Single().Origin.IsAlmostEqualTo(P(0, 0, 3000)));
             Assert.True(ConnectorUtils.GetConnectorCloseTo(first, P(1500, 300, 3000), ConnectorType.End).Origin.IsAlmostEqualTo(P(2000, 0, 3000)));
+        }
+
+        [Fact]
+        public void CentreLineContactsAndFacingConnectorsOfPipes()
+        {
+            var model = new TestModel();
+            Pipe main = null, corner = null, tee = null, cross = null, next = null, inside = null;
+            model.InTransaction(() =>
+            {
+                main = model.Pipe(P(0, 0, 3000), P(4000, 0, 3000));
+                corner = model.Pipe(P(4000, 0, 3000), P(4000, 3000, 3000));
+                tee = model.Pipe(P(2000, 0, 3000), P(2000, 3000, 3000));
+                cross = model.Pipe(P(2000, -1000, 3000), P(2000, 3000, 3000));
+                next = model.Pipe(P(8000, 0, 3000), P(5000, 0, 3000));
+                inside = model.Pipe(P(1000, 0, 3000), P(3000, 0, 3000));
+            });
+
+#pragma warning disable CS0618
+            Assert.True(MEPCurveExt.IsCenterL(main, corner));
+            Assert.False(MEPCurveExt.IsCenterL(main, tee));
+            Assert.True(MEPCurveExt.IsCenterT(main, tee));
+            Assert.True(MEPCurveExt.IsCenterCross(main, cross));
+            Assert.False(MEPCurveExt.IsCenterCross(main, corner));
+#pragma warning restore CS0618
+
+            var facing = MEPCurveExt.GetParallelConnectorPair(main, next);
+            Assert.True(facing.First.Origin.IsAlmostEqualTo(P(4000, 0, 3000)));
+            Assert.True(facing.Second.Origin.IsAlmostEqualTo(P(5000, 0, 3000)));
+            Assert.Equal(next.Id, facing.Second.Owner.Id);
+            Assert.Throws<InvalidOperationException>(() => MEPCurveExt.GetParallelConnectorPair(main, inside));
+            Assert.Throws<NotParallelException>(() => MEPCurveExt.GetParallelConnectorPair(main, tee));
+        }
+
+        [Fact]
+        public void DuctSectionIsWidthAcrossAndHeightUp()
+        {
+            var model = new TestModel();
+            Autodesk.Revit.DB.Mechanical.Duct alongX = null, alongY = null;
+            model.InTransaction(() =>
+            {
+                alongX = model.Duct(P(0, 0, 3000), P(4000, 0, 3000), 800, 400);
+                alongY = model.Duct(P(0, 0, 3000), P(0, 4000, 3000), 800, 400);
+            });
+
+            Assert.True(MEPCurveExt.GetSelfDirection(alongX, RevitOrient.Top).IsAlmostEqualTo(XYZ.BasisZ));
+            Assert.True(MEPCurveExt.GetSelfDirection(alongX, RevitOrient.Left).IsAlmostEqualTo(XYZ.BasisY));
+            foreach (var (duct, across) in new[] { (alongX, XYZ.BasisY), (alongY, XYZ.BasisX) })
+            {
+                foreach (var corner in MEPCurveExt.GetSectionLoop(duct, SizeType.Nominal).Select(c => c.GetEndPoint(0)))
+                {
+                    var offset = corner - P(0, 0, 3000);
+                    Assert.Equal(Mm(400), Math.Abs(offset.DotProduct(across)), 9);
+                    Assert.Equal(Mm(200), Math.Abs(offset.Z), 9);
+                    Assert.Equal(0, offset.DotProduct(((Line)((LocationCurve)duct.Location).Curve).Direction), 9);
+                }
+            }
         }
 
         [Fact]

@@ -73,7 +73,9 @@ namespace MainUi.Tests
             }
             else
             {
-                Assert.True(started.StartupError.ToString().Contains("PresentationFramework"), started.StartupError.ToString());
+                // It stopped at the pane (WPF), nowhere else.
+                var error = started.StartupError.ToString();
+                Assert.True(error.Contains("DetectPane") || error.Contains("PresentationFramework"), error);
             }
 
             var shipped = RibbonModel.Load(AppPathUtils.GetRibbonConfigFile());

@@ -1,0 +1,12 @@
+// Runtime stand-in of WPF's System.Windows.Data.IValueConverter (PresentationFramework) under Mono, not used at compile time: the converter interface that the project's converters implement; nothing binds.
+using System.Globalization;
+
+namespace System.Windows.Data
+{
+    public interface IValueConverter
+    {
+        object Convert(object value, Type targetType, object parameter, CultureInfo culture);
+
+        object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture);
+    }
+}
