@@ -18,7 +18,7 @@ namespace TestCmd
         private void Button_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             // Nothing is shown unless the DataContext is a NaiveVmBase.
-            if (DataContext is MainUi.ViewModel.NaiveVmBase vm)
+            if (DataContext is UiCommon.NaiveVmBase vm)
             {
                 var sb = new System.Text.StringBuilder();
                 sb.AppendLine("控件属性值：" + mcc.MepCategories.ToString());

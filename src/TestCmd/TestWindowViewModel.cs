@@ -1,7 +1,7 @@
 using System.Windows.Forms;
 using MainUi.ViewModel;
 using UiCommon;
-using NaiveVmBase = MainUi.ViewModel.NaiveVmBase;
+using NaiveVmBase = UiCommon.NaiveVmBase;
 
 namespace TestCmd
 {

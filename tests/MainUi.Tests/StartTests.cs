@@ -80,9 +80,11 @@ namespace MainUi.Tests
 
             var shipped = RibbonModel.Load(AppPathUtils.GetRibbonConfigFile());
             var names = shipped.RibbonTabList.SelectMany(t => t.PanelModelList).SelectMany(p => p.ItemModelList).Select(i => i.Name).ToList();
-            var buttons = started.CtrlApp.CreatedPanels.SelectMany(p => p.GetItems()).OfType<PushButton>().ToList();
+            // The first tabs of the session are the add-in's (other tests add their own later).
+            var tabs = started.CtrlApp.CreatedTabs.Take(shipped.RibbonTabList.Count).ToList();
+            Assert.Equal(shipped.RibbonTabList.Select(t => t.Name), tabs);
+            var buttons = started.CtrlApp.CreatedPanels.Where(p => tabs.Contains(p.TabName)).SelectMany(p => p.GetItems()).OfType<PushButton>().ToList();
             Assert.Equal(names, buttons.Select(b => b.Name));
-            Assert.Equal(shipped.RibbonTabList.Select(t => t.Name), started.CtrlApp.CreatedTabs);
             foreach (var button in buttons)
             {
                 Assert.Equal(mainUi.Location, button.AssemblyName);

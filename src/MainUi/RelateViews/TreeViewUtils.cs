@@ -190,7 +190,11 @@ namespace MainUi.RelateViews
         public const string ALL_VIEW_TYPES = "全部";
 
         /// <summary> 模型管理器UI支持的视图类型。 </summary>
-        public static ViewType[] ALLOWED_VIEW_TYPES;
+        /// <remarks> The view types whose field of view RelateViewsUtils.FovOutline can compute. </remarks>
+        public static ViewType[] ALLOWED_VIEW_TYPES =
+        {
+            ViewType.FloorPlan, ViewType.CeilingPlan, ViewType.EngineeringPlan, ViewType.AreaPlan, ViewType.Elevation, ViewType.ThreeD
+        };
 
         /// <summary>默认构造函数。</summary>
         /// <remarks>仅供无参数构造器的约束，不建议直接使用。</remarks>
