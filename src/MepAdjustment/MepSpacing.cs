@@ -11,7 +11,8 @@ namespace MepAdjustment
 
         SameAs,
 
-        Interior,
+        // Another name of Center, as the riser creation names a spacing measured between centres.
+        Interior = Center,
     }
 
     public enum SpacingOrient

@@ -15,6 +15,8 @@ namespace System.Windows
 
         public object DataContext { get; set; }
 
+        public object Tag { get; set; }
+
         /// <summary>False: nothing is ever loaded into a window here.</summary>
         public bool IsLoaded => false;
 

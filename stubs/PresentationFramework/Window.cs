@@ -13,6 +13,10 @@ namespace System.Windows
 
         public string Title { get; set; }
 
+        public Window Owner { get; set; }
+
+        public bool? DialogResult { get; set; }
+
         public double Left { get; set; }
 
         public double Top { get; set; }

@@ -143,6 +143,9 @@ namespace Autodesk.Revit.UI.Selection
                 }
             }
 
+            // A user's Esc comes some time after the pick began, never at once (callers take a
+            // cancel within their first moments as a pick that failed to start, and retry it).
+            System.Threading.Thread.Sleep(200);
             throw new OperationCanceledException("The user aborted the pick operation.");
         }
 

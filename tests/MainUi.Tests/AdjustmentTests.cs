@@ -1,0 +1,399 @@
+using System;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
+using AppContext;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ExtensibleStorage;
+using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.UI;
+using Facilities.Upgrade;
+using MepAdjustment;
+using MepAdjustment.Spacing;
+using RevitCommon;
+using UiCommon;
+using Xunit;
+using static MainUi.Tests.TestModel;
+
+namespace MainUi.Tests
+{
+    /// <summary>The commands' one-window and transaction rules (UiCommon).</summary>
+    public class UniqueCommandTests
+    {
+        /// <summary>A transaction command as the program writes one, without the licence mark: its body opens its own change.</summary>
+        private sealed class AddLevelCmd : UniqueTransactionCmd
+        {
+            public Func<Document, Result> Body { get; set; }
+
+            public int Runs { get; private set; }
+
+            protected override Result Execute(ExternalCommandData cmd, ref string msg, ElementSet elems)
+            {
+                Runs++;
+                using (var trans = new Transaction(Aid.Doc, "加标高"))
+                {
+                    trans.Start();
+                    var result = Body(Aid.Doc);
+                    if (result == Result.Succeeded)
+                    {
+                        trans.Commit();
+                    }
+                    return result;
+                }
+            }
+        }
+
+        private static Result Run(IExternalCommand cmd, TestModel model, out string msg)
+        {
+            msg = string.Empty;
+            return cmd.Execute(model.CommandData, ref msg, new ElementSet());
+        }
+
+        [Fact]
+        public void TransactionCommandKeepsWhatItsBodyCommits()
+        {
+            var model = new TestModel();
+            var cmd = new AddLevelCmd { Body = doc => { Level.Create(doc, Mm(3000)); return Result.Succeeded; } };
+
+            Assert.Equal(Result.Succeeded, Run(cmd, model, out _));
+
+            Assert.Contains(model.All<Level>(), l => Math.Abs(l.Elevation - Mm(3000)) < 1e-9);
+            Assert.Same(model.UiApp, Workspace.UiApp);
+        }
+
+        [Fact]
+        public void TransactionCommandRefusesAnOpenTransactionAndRollsBackAFailedOrThrowingBody()
+        {
+            var model = new TestModel();
+            var levels = model.All<Level>().Length;
+
+            // A transaction already open: the body does not run.
+            var cmd = new AddLevelCmd { Body = doc => { Level.Create(doc, Mm(3000)); return Result.Succeeded; } };
+            using (var open = new Transaction(model.Doc, "已开启"))
+            {
+                open.Start();
+                Assert.Equal(Result.Failed, Run(cmd, model, out var msg));
+                Assert.Contains("已经开启了事务", msg);
+                Assert.Equal(0, cmd.Runs);
+                open.RollBack();
+            }
+
+            // A body that fails leaves its change uncommitted: the model is as before.
+            cmd.Body = doc => { Level.Create(doc, Mm(3000)); return Result.Failed; };
+            Assert.Equal(Result.Failed, Run(cmd, model, out _));
+            Assert.Equal(levels, model.All<Level>().Length);
+
+            // A body that throws: Failed with the error's text, its change rolled back.
+            cmd.Body = doc => { Level.Create(doc, Mm(3000)); throw new InvalidOperationException("坏了"); };
+            Assert.Equal(Result.Failed, Run(cmd, model, out var thrown));
+            Assert.Equal("坏了", thrown);
+            Assert.Equal(levels, model.All<Level>().Length);
+
+            // The user cancels: Cancelled, no message box.
+            cmd.Body = doc => throw new Autodesk.Revit.Exceptions.OperationCanceledException("取消");
+            Assert.Equal(Result.Cancelled, Run(cmd, model, out _));
+            Assert.Equal(levels, model.All<Level>().Length);
+            Assert.False(model.Doc.IsModifiable);
+        }
+
+        [Fact]
+        public void CommandWhoseWindowIsOpenDoesNotStartAgain()
+        {
+            var model = new TestModel();
+            var cmd = new AddLevelCmd { Body = doc => Result.Succeeded };
+            // A command's window as the host would hold it open (a WPF window cannot be made here).
+            var uniqueWindow = typeof(CommandBase).Assembly.GetType("UiCommon.UniqueWindow");
+            var windowType = typeof(CommandBase).Assembly.GetTypes().First(t => !t.IsAbstract && uniqueWindow.IsAssignableFrom(t));
+            var window = FormatterServices.GetUninitializedObject(windowType);
+            var current = uniqueWindow.GetProperty("Current");
+            var commandType = uniqueWindow.GetProperty("CommandType");
+            try
+            {
+                commandType.SetValue(window, typeof(AddLevelCmd));
+                current.SetValue(null, window);
+                Assert.Equal(Result.Failed, Run(cmd, model, out var msg));
+                Assert.Equal("当前命令窗口正在运行。", msg);
+                Assert.Equal(0, cmd.Runs);
+
+                // Another command's window does not stop it.
+                commandType.SetValue(window, typeof(UniqueCommandTests));
+                Assert.Equal(Result.Succeeded, Run(cmd, model, out _));
+                Assert.Equal(1, cmd.Runs);
+            }
+            finally
+            {
+                current.SetValue(null, null);
+            }
+        }
+    }
+
+    /// <summary>Respacing parallel runs (MepAdjustment.Spacing), as the spacing window's view model calls it.</summary>
+    public class SpacingTests
+    {
+        private static double Y(MEPCurve curve) => ((LocationCurve)curve.Location).Curve.Evaluate(0.5, true).Y * MmPerFoot;
+
+        private static Plane AlongY => Plane.CreateByNormalAndOrigin(XYZ.BasisY, XYZ.Zero);
+
+        [Fact]
+        public void ParallelPipesEndAtTheFirstDistanceThenTheSpacingApart()
+        {
+            var model = new TestModel();
+            Autodesk.Revit.DB.Plumbing.Pipe a = null, b = null, c = null;
+            model.InTransaction(() =>
+            {
+                // Given out of order: the job sorts them along the normal.
+                c = model.Pipe(P(0, 2100, 3000), P(5000, 2100, 3000), 50);
+                a = model.Pipe(P(0, 300, 3000), P(5000, 300, 3000), 50);
+                b = model.Pipe(P(0, 900, 3000), P(5000, 900, 3000), 50);
+            });
+
+            model.InTransaction(() => new MultiSpacing(new MEPCurve[] { c, a, b }, AlongY, Mm(150), Mm(300), InsulationUsage.WithoutInsulation).Execute());
+
+            Assert.Equal(150, Y(a), 3);
+            Assert.Equal(450, Y(b), 3);
+            Assert.Equal(750, Y(c), 3);
+            // Moved across only: length and height kept.
+            Assert.Equal(Mm(5000), a.GetCurve().Length, 6);
+            Assert.Equal(Mm(3000), a.GetCurve().Evaluate(0.5, true).Z, 6);
+        }
+
+        [Fact]
+        public void PipesCountFromTheirAxisDuctsAndTraysFromTheirFaces()
+        {
+            var model = new TestModel();
+            MEPCurve pipe = null, duct = null, tray = null;
+            model.InTransaction(() =>
+            {
+                pipe = model.Pipe(P(0, 1000, 3000), P(5000, 1000, 3000), 100);
+                duct = model.Duct(P(0, 3000, 3000), P(5000, 3000, 3000), 800, 400);
+                tray = model.Tray(P(0, 6000, 3000), P(5000, 6000, 3000));
+                tray.SetWidth(Mm(300));
+            });
+
+            model.InTransaction(() => new MultiSpacing(new[] { tray, duct, pipe }, AlongY, Mm(200), Mm(500), InsulationUsage.WithoutInsulation).Execute());
+
+            // Pipe axis at 200; duct's near face 500 beyond the axis; tray's near face 500 beyond the duct's far face.
+            Assert.Equal(200, Y(pipe), 3);
+            Assert.Equal(200 + 500 + 400, Y(duct), 3);
+            Assert.Equal(1100 + 400 + 500 + 150, Y(tray), 3);
+        }
+
+        [Fact]
+        public void SpacingRefusesNegativeDistancesAndSplitSortsByTheSideHoldingMost()
+        {
+            var model = new TestModel();
+            MEPCurve front = null, back = null, mostlyFront = null, mostlyBack = null;
+            model.InTransaction(() =>
+            {
+                front = model.Duct(P(0, 1000, 3000), P(5000, 1000, 3000), 400, 400);
+                back = model.Duct(P(0, -1000, 3000), P(5000, -1000, 3000), 400, 400);
+                mostlyFront = model.Duct(P(0, 100, 5000), P(5000, 100, 5000), 400, 400);
+                mostlyBack = model.Duct(P(0, -100, 7000), P(5000, -100, 7000), 400, 400);
+            });
+
+            Assert.ThrowsAny<ArgumentException>(() => new MultiSpacing(new[] { front }, AlongY, -Mm(1), Mm(300)));
+            Assert.ThrowsAny<ArgumentException>(() => new MultiSpacing(new[] { front }, AlongY, Mm(1), -Mm(300)));
+
+            var split = MultiSpacing.SpiltElements(new Element[] { front, back, mostlyFront, mostlyBack }, AlongY);
+
+            Assert.Equal(new[] { front.Id, mostlyFront.Id }, split.First.Select(e => e.Id));
+            Assert.Equal(new[] { back.Id, mostlyBack.Id }, split.Second.Select(e => e.Id));
+        }
+
+        [Fact]
+        public void SequenceComparerOrdersByMidpointThenByNearFace()
+        {
+            var model = new TestModel();
+            MEPCurve near = null, far = null, wide = null;
+            model.InTransaction(() =>
+            {
+                far = model.Duct(P(0, 2000, 3000), P(5000, 2000, 3000), 400, 400);
+                near = model.Duct(P(0, 1000, 3000), P(5000, 1000, 3000), 400, 400);
+                // Same axis as `near`, wider: its near face comes first.
+                wide = model.Duct(P(0, 1000, 6000), P(5000, 1000, 6000), 800, 400);
+            });
+            var comparer = new SpacingSequenceComparer(new XYZ(0, 10, 0));
+
+            Assert.Equal(0, comparer.Compare(near, near));
+            Assert.True(comparer.Compare(near, far) < 0);
+            Assert.True(comparer.Compare(far, near) > 0);
+            Assert.True(comparer.Compare(wide, near) < 0);
+            Assert.True(comparer.Compare(near, wide) > 0);
+        }
+    }
+
+    /// <summary>Turning an accessory about its pipe's axis (MepAdjustment.AccessoryRotation), as the rotate window's view model calls it.</summary>
+    public class AccessoryRotationTests
+    {
+        private static FamilyInstance Valve(TestModel model, XYZ at)
+        {
+            var family = model.Add(new Family { Name = "闸阀" });
+            family.Category = model.Doc.GetCategory(BuiltInCategory.OST_PipeAccessory);
+            var symbol = model.Add(new FamilySymbol { Name = "标准", FamilyId = family.Id });
+            symbol.Category = family.Category;
+            FamilyInstance valve = null;
+            model.InTransaction(() => valve = model.Doc.Create.NewFamilyInstance(at, symbol, StructuralType.NonStructural));
+            return valve;
+        }
+
+        private static Connector First(FamilyInstance valve) => AccessoryRotation.OrderConnectors(valve.GetConnectors(ConnectorType.End)).First();
+
+        private static void Rotate(TestModel model, FamilyInstance valve, double degrees, bool clockwise = false)
+        {
+            model.InTransaction(() => new AccessoryRotation(First(valve), degrees * Math.PI / 180, clockwise).Execute());
+        }
+
+        private static double Degrees(FamilyInstance valve, bool clockwise = false) => AccessoryRotation.CalcAngle(First(valve), null, clockwise) * 180 / Math.PI;
+
+        [Fact]
+        public void AccessoryTurnsByTheAskedAngleAboutThePipeAxis()
+        {
+            var model = new TestModel();
+            var valve = Valve(model, P(1000, 2000, 3000));
+            var axis = First(valve).CoordinateSystem.BasisZ;
+
+            Rotate(model, valve, 30);
+
+            var t = valve.GetTransform();
+            Assert.True(t.Origin.IsAlmostEqualTo(P(1000, 2000, 3000)));
+            Assert.True(t.BasisX.IsAlmostEqualTo(XYZ.BasisX));
+            Assert.True(t.BasisZ.IsAlmostEqualTo(new XYZ(0, -Math.Sin(Math.PI / 6), Math.Cos(Math.PI / 6))), t.BasisZ.ToString());
+            Assert.True(First(valve).CoordinateSystem.BasisZ.IsAlmostEqualTo(axis));
+            Assert.Equal(30, Degrees(valve), 6);
+        }
+
+        [Fact]
+        public void TheAngleIsFromTheZeroDirectionNotAddedClockwiseTurnsBackAndVerticalTurnsFromY()
+        {
+            var model = new TestModel();
+            var valve = Valve(model, P(0, 0, 3000));
+
+            Rotate(model, valve, 30);
+            Rotate(model, valve, 30);
+            Assert.Equal(30, Degrees(valve), 6);
+
+            Rotate(model, valve, 45, true);
+            Assert.Equal(-45, Degrees(valve), 6);
+            Assert.Equal(45, Degrees(valve, true), 6);
+            Assert.True(valve.GetTransform().BasisZ.IsAlmostEqualTo(new XYZ(0, Math.Sin(Math.PI / 4), Math.Cos(Math.PI / 4))), valve.GetTransform().BasisZ.ToString());
+
+            // On a riser the zero direction is +Y and the turn is about the vertical axis.
+            var riser = Valve(model, P(0, 0, 0));
+            model.InTransaction(() => ElementTransformUtils.RotateElement(model.Doc, riser.Id, Line.CreateUnbound(XYZ.Zero, XYZ.BasisY), -Math.PI / 2));
+            Rotate(model, riser, 90);
+            Assert.Equal(90, Degrees(riser), 6);
+            var basisY = First(riser).CoordinateSystem.BasisY;
+            Assert.Equal(0, basisY.Z, 6);
+            Assert.Equal(90, XYZ.BasisY.AngleTo(basisY) * 180 / Math.PI, 6);
+            Assert.True(riser.GetTransform().Origin.IsAlmostEqualTo(XYZ.Zero));
+        }
+    }
+
+    /// <summary>Bringing a document's stored data to this version (Facilities.Upgrade), as the document events call it.</summary>
+    public class UpgradeTests
+    {
+        private static readonly Guid Guid040 = new Guid("A548A2C6-8B37-4909-BB77-F91D0F8C6983");
+        private static readonly Guid Guid053 = new Guid("1F8AC8C2-D8ED-4530-89F2-E1EDB3941103");
+
+        private static Schema Old(Guid guid)
+        {
+            RuntimeHelpers.RunClassConstructor(typeof(UpgradeOpening).TypeHandle);
+            return Schema.Lookup(guid);
+        }
+
+        private static FamilyInstance Opening(TestModel model, Entity entity)
+        {
+            FamilyInstance opening = null;
+            model.InTransaction(() =>
+            {
+                opening = model.Doc.Create.NewFamilyInstance(P(1000, 0, 3000), model.PipeType.Union, StructuralType.NonStructural);
+                opening.SetEntity(entity);
+            });
+            return opening;
+        }
+
+        private static string Version(Document doc) => DocInfoManager.TryGetAppVersion(doc, out var v) ? v : null;
+
+        [Fact]
+        public void OpeningsOf040AreStoredByUniqueIdAndTheVersionIsRecorded()
+        {
+            var model = new TestModel();
+            Wall wall = null;
+            Autodesk.Revit.DB.Plumbing.Pipe pipe = null, gone = null;
+            model.InTransaction(() =>
+            {
+                wall = model.Wall(P(1000, -2000, 0), P(1000, 2000, 0));
+                pipe = model.Pipe(P(0, 0, 1500), P(2000, 0, 1500));
+                gone = model.Pipe(P(0, 500, 1500), P(2000, 500, 1500));
+            });
+            var schema = Old(Guid040);
+            Entity Old040(ElementId pipeId)
+            {
+                var e = new Entity(schema);
+                e.Set("HostId", wall.Id);
+                e.Set("PipeId", pipeId);
+                e.Set("Insulation", true);
+                return e;
+            }
+            var opening = Opening(model, Old040(pipe.Id));
+            var orphan = Opening(model, Old040(gone.Id));
+            model.InTransaction(() => model.Doc.Delete(gone.Id));
+
+            UpgradeManager.Upgrade(model.Doc);
+
+            Assert.False(opening.GetEntity(schema).IsValid());
+            var info = UpgradeOpening.GetOpeningStorageInfo(opening);
+            Assert.Equal(wall.UniqueId, info.HostUniqueId);
+            Assert.Equal(pipe.UniqueId, info.PipeUniqueId);
+            Assert.Equal(string.Empty, info.HostInstanceUniqueId);
+            Assert.Equal(string.Empty, info.PipeInstanceUniqueId);
+            Assert.True(info.Insulation);
+            Assert.True(info.Orthogonal);
+            // An opening whose pipe is gone keeps its old data and is no opening of this version.
+            Assert.True(orphan.GetEntity(schema).IsValid());
+            Assert.Null(UpgradeOpening.GetOpeningStorageInfo(orphan));
+            Assert.Equal(new[] { opening.Id }, UpgradeOpening.GetAllOpenings(model.Doc).Select(o => o.Id));
+            Assert.Equal(AppInfo.ProductVersion, Version(model.Doc));
+            Assert.False(model.Doc.IsModifiable);
+        }
+
+        [Fact]
+        public void OpeningsOf053KeepTheirIdsAndACurrentDocumentIsLeftAlone()
+        {
+            var model = new TestModel();
+            model.InTransaction(() => DocInfoManager.SetAppVersion(model.Doc, "0.5.3.0"));
+            var schema = Old(Guid053);
+            Entity Old053(string n)
+            {
+                var e = new Entity(schema);
+                e.Set("HostInstanceUniqueId", "link-" + n);
+                e.Set("HostUniqueId", "wall-" + n);
+                e.Set("PipeInstanceUniqueId", string.Empty);
+                e.Set("PipeUniqueId", "pipe-" + n);
+                e.Set("Insulation", false);
+                return e;
+            }
+            var opening = Opening(model, Old053("1"));
+
+            UpgradeManager.Upgrade(model.Doc);
+
+            Assert.False(opening.GetEntity(schema).IsValid());
+            var info = UpgradeOpening.GetOpeningStorageInfo(opening);
+            Assert.Equal("link-1", info.HostInstanceUniqueId);
+            Assert.Equal("wall-1", info.HostUniqueId);
+            Assert.Equal(string.Empty, info.PipeInstanceUniqueId);
+            Assert.Equal("pipe-1", info.PipeUniqueId);
+            Assert.False(info.Insulation);
+            Assert.True(info.Orthogonal);
+            Assert.Equal(AppInfo.ProductVersion, Version(model.Doc));
+            Assert.True(System.Version.Parse(AppInfo.ProductVersion) >= new System.Version(0, 5, 4, 0));
+
+            // Upgraded once: old data found later is not this upgrade's to convert.
+            var later = Opening(model, Old053("2"));
+            UpgradeManager.Upgrade(model.Doc);
+            Assert.True(later.GetEntity(schema).IsValid());
+            Assert.Null(UpgradeOpening.GetOpeningStorageInfo(later));
+            Assert.Equal(new[] { opening.Id }, UpgradeOpening.GetAllOpenings(model.Doc).Select(o => o.Id));
+        }
+    }
+}

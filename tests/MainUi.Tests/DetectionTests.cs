@@ -1,0 +1,446 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Plumbing;
+using Common;
+using Common.Collections;
+using Detection;
+using DocumentFormat.OpenXml.Packaging;
+using OfficeOpenXml;
+using RevitCommon;
+using Wintellect.PowerCollections;
+using Xunit;
+using static MainUi.Tests.TestModel;
+using W = DocumentFormat.OpenXml.Wordprocessing;
+
+namespace MainUi.Tests
+{
+    /// <summary>
+    /// A model as the detection pane finds it: opened in the session (the workspace's document) and
+    /// carrying its project Guid, under which its results are kept.
+    /// </summary>
+    internal sealed class DetectionModel
+    {
+        public DetectionModel()
+        {
+            Model = new TestModel();
+            Model.InTransaction(() => DocGuid = DocInfoManager.CreateGuid(Model.Doc));
+            Workspace.UiApp = Model.UiApp;
+        }
+
+        public TestModel Model { get; }
+
+        public Document Doc => Model.Doc;
+
+        public Guid DocGuid { get; private set; }
+
+        /// <summary>A rule of the rule manager, named uniquely for this test run.</summary>
+        public static T Managed<T>(T rule) where T : IRule
+        {
+            rule.Name += " " + Guid.NewGuid().ToString("N");
+            RuleManager.RulesModel.AddRule(rule);
+            return rule;
+        }
+
+        /// <summary>Runs the rule over the whole model as the pane's Detect does, into the result that the pane shows.</summary>
+        public IResult Run(IRule rule)
+        {
+            var result = ResultManager.ResultsModel.GetOrCreateResult(DocGuid, rule.Name);
+            var agent = new DetectAgent { Doc = Doc, DetectRange = DetectRange.Document, DetectView = Doc.ActiveView };
+            agent.Rules.Add(new Pair<IRule, IResult>(rule, result));
+            agent.Detect();
+            return result;
+        }
+
+        public static ISet<ElementId> Ids(IResultRecord record) => new HashSet<ElementId> { record.Id1, record.Id2 };
+
+        public static ISet<ElementId> Ids(params Element[] elements) => new HashSet<ElementId>(elements.Select(e => e.Id));
+    }
+
+    /// <summary>Rules as the rule manager saves them and the import command loads them again.</summary>
+    [Collection("Session")]
+    public class DetectionRuleTests
+    {
+        private static CategoryKind Cat(BuiltInCategory category) => new CategoryKind(category);
+
+        [Fact]
+        public void RulesOfEveryTypeComeBackFromTheirRuleFiles()
+        {
+            var pipesAndTrays = new KindGroup(new IKind[] { new FilterKind("管道及管件"), Cat(BuiltInCategory.OST_CableTray) });
+            var collision = new CollisionRule("碰撞");
+            collision.Add(new CollisionRuleRecord { Kind1 = Cat(BuiltInCategory.OST_PipeCurves), Kind2 = Cat(BuiltInCategory.OST_DuctCurves) });
+            collision.Insulation = true;
+            var cross = new CrossRule("交叉");
+            cross.Add(new CrossRuleRecord { Kind1 = pipesAndTrays, Kind2 = Cat(BuiltInCategory.OST_DuctCurves), Distance = 150 });
+            var parallel = new ParallelRule("平行");
+            parallel.Add(new ParallelRuleRecord { Kind1 = pipesAndTrays, Kind2 = pipesAndTrays, Distance = 300 });
+            parallel.Add(new ParallelRuleRecord { Kind1 = Cat(BuiltInCategory.OST_DuctCurves), Kind2 = Cat(BuiltInCategory.OST_DuctCurves), Distance = 200 });
+            parallel.PipingCriterion = new PipingCriterion { Evaluator = NumericEvaluator.GreaterOrEqual, Value = 50 };
+            var opening = OpeningRule.Create("开洞");
+            opening.WallOpeningOrthogonal = false;
+            opening.Add(new OpeningRuleRecord { Kind1 = Cat(BuiltInCategory.OST_Walls), Kind2 = Cat(BuiltInCategory.OST_PipeCurves), FamilyName = "钢套管", SymbolName = "DN100" });
+
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                foreach (var rule in new IRule[] { collision, cross, parallel, opening })
+                {
+                    var path = Path.Combine(dir, "导出 " + rule.Name + ".rule");
+                    RuleManager.SaveRuleXml(rule, path);
+                    var loaded = RuleManager.LoadRuleXml(path);
+
+                    Assert.IsType(rule.GetType(), loaded);
+                    Assert.Equal(rule.RuleType, loaded.RuleType);
+                    Assert.Equal("导出 " + rule.Name.Split(' ').Last(), loaded.Name);
+                    Assert.Equal(rule.Insulation, loaded.Insulation);
+                    Assert.Equal(rule.Records.Count, loaded.Records.Count);
+                    for (var i = 0; i < rule.Records.Count; i++)
+                    {
+                        var saved = rule.Records[i];
+                        var back = loaded.Records[i];
+                        Assert.IsType(saved.GetType(), back);
+                        Assert.Equal(saved.Kind1, back.Kind1);
+                        Assert.Equal(saved.Kind2, back.Kind2);
+                        Assert.Equal(loaded.Name, back.RuleName);
+                        if (saved is DistanceRuleRecord distance)
+                        {
+                            Assert.Equal(distance.Distance, ((DistanceRuleRecord)back).Distance);
+                        }
+                    }
+                }
+
+                // The filter kind resolves again from the program's filters: pipes and their fittings.
+                var group = (KindGroup)RuleManager.LoadRuleXml(Path.Combine(dir, "导出 交叉.rule")).Records[0].Kind1;
+                Assert.True(group.IsValid(out _));
+                Assert.Equal(new[] { BuiltInCategory.OST_CableTray, BuiltInCategory.OST_PipeCurves, BuiltInCategory.OST_PipeFitting }, group.Categories.OrderBy(c => c.ToString()).ToArray());
+
+                var loadedParallel = RuleManager.LoadRuleXml(Path.Combine(dir, "导出 平行.rule"));
+                Assert.Equal(NumericEvaluator.GreaterOrEqual, loadedParallel.PipingCriterion.Evaluator);
+                Assert.Equal(50, loadedParallel.PipingCriterion.Value);
+                Assert.Equal(loadedParallel.Name, loadedParallel.PipingCriterion.RuleName);
+
+                var loadedOpening = (OpeningRule)RuleManager.LoadRuleXml(Path.Combine(dir, "导出 开洞.rule"));
+                var openingRecord = (OpeningRuleRecord)loadedOpening.Records[0];
+                Assert.Equal("钢套管", openingRecord.FamilyName);
+                Assert.Equal("DN100", openingRecord.SymbolName);
+                Assert.False(loadedOpening.WallOpeningOrthogonal);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void ARuleFileThatIsMissingOrNotARuleIsRefused()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".rule");
+            Assert.Throws<FileNotFoundException>(() => RuleManager.LoadRuleXml(path));
+            File.WriteAllText(path, "<Rule>不是规则</Rule>");
+            try
+            {
+                Assert.ThrowsAny<System.Runtime.Serialization.SerializationException>(() => RuleManager.LoadRuleXml(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+
+    /// <summary>Detection runs as the pane starts them: collision, distance (parallel and cross), and a rule that matches nothing.</summary>
+    [Collection("Session")]
+    public class DetectionRunTests
+    {
+        [Fact]
+        public void CrossingPipesGiveOneCollisionRecord()
+        {
+            var m = new DetectionModel();
+            var a = m.Model.Pipe(P(0, 0, 3000), P(8000, 0, 3000));
+            var b = m.Model.Pipe(P(4000, -1000, 3000), P(4000, 4000, 3000), 150);
+            m.Model.Pipe(P(0, 2000, 3000), P(3000, 2000, 3000));
+            var rule = DetectionModel.Managed(new CollisionRule("碰撞"));
+            rule.Add(new CollisionRuleRecord { Kind1 = new CategoryKind(BuiltInCategory.OST_PipeCurves), Kind2 = new CategoryKind(BuiltInCategory.OST_PipeCurves) });
+
+            var result = m.Run(rule);
+
+            Assert.IsType<CollisionResult>(result);
+            var record = Assert.Single(result.Records);
+            Assert.Equal(DetectionModel.Ids(a, b), DetectionModel.Ids(record));
+        }
+
+        [Fact]
+        public void ParallelPipesCloserThanTheNetDistanceGiveARecordAndFartherOnesNone()
+        {
+            var m = new DetectionModel();
+            var a = m.Model.Pipe(P(0, 0, 3000), P(8000, 0, 3000));
+            // Centre lines 560 mm apart, 460 mm between the pipes; and 640 mm apart, 540 mm between.
+            var near = m.Model.Pipe(P(0, -560, 3000), P(3000, -560, 3000));
+            m.Model.Pipe(P(0, 640, 3000), P(3000, 640, 3000));
+            var rule = DetectionModel.Managed(new ParallelRule("平行"));
+            rule.Add(new ParallelRuleRecord { Kind1 = new CategoryKind(BuiltInCategory.OST_PipeCurves), Kind2 = new CategoryKind(BuiltInCategory.OST_PipeCurves), Distance = 500 });
+
+            var result = m.Run(rule);
+
+            Assert.IsType<ParallelResult>(result);
+            var record = Assert.Single(result.Records);
+            Assert.Equal(DetectionModel.Ids(a, near), DetectionModel.Ids(record));
+        }
+
+        [Fact]
+        public void CrossingPipesCloserThanTheNetDistanceGiveARecordAndFartherOnesNone()
+        {
+            var m = new DetectionModel();
+            var a = m.Model.Pipe(P(0, 0, 3000), P(8000, 0, 3000));
+            // Passing 560 mm above a (460 mm between the pipes), and 640 mm above (540 mm between).
+            var near = m.Model.Pipe(P(2000, -1000, 3560), P(2000, 1000, 3560));
+            m.Model.Pipe(P(6000, -1000, 3640), P(6000, 1000, 3640));
+            var rule = DetectionModel.Managed(new CrossRule("交叉"));
+            rule.Add(new CrossRuleRecord { Kind1 = new CategoryKind(BuiltInCategory.OST_PipeCurves), Kind2 = new CategoryKind(BuiltInCategory.OST_PipeCurves), Distance = 500 });
+
+            var result = m.Run(rule);
+
+            Assert.IsType<CrossResult>(result);
+            var record = Assert.Single(result.Records);
+            Assert.Equal(DetectionModel.Ids(a, near), DetectionModel.Ids(record));
+        }
+
+        [Fact]
+        public void ARuleThatMatchesNothingGivesAnEmptyResult()
+        {
+            var m = new DetectionModel();
+            m.Model.Pipe(P(0, 0, 3000), P(8000, 0, 3000));
+            m.Model.Pipe(P(4000, -1000, 3000), P(4000, 4000, 3000));
+            var rule = DetectionModel.Managed(new CollisionRule("风管桥架"));
+            rule.Add(new CollisionRuleRecord { Kind1 = new CategoryKind(BuiltInCategory.OST_DuctCurves), Kind2 = new CategoryKind(BuiltInCategory.OST_CableTray) });
+
+            var result = m.Run(rule);
+
+            Assert.Empty(result.Records);
+        }
+    }
+
+    /// <summary>The results the pane keeps per document and rule, and clearing them.</summary>
+    [Collection("Session")]
+    public class DetectionResultTests
+    {
+        [Fact]
+        public void ResultsAreKeptPerDocumentAndRuleAndAreCleared()
+        {
+            var m = new DetectionModel();
+            m.Model.Pipe(P(0, 0, 3000), P(8000, 0, 3000));
+            m.Model.Pipe(P(4000, -1000, 3000), P(4000, 4000, 3000));
+            var rule = DetectionModel.Managed(new CollisionRule("碰撞"));
+            rule.Add(new CollisionRuleRecord { Kind1 = new CategoryKind(BuiltInCategory.OST_PipeCurves), Kind2 = new CategoryKind(BuiltInCategory.OST_PipeCurves) });
+
+            var result = m.Run(rule);
+            // A second run refills the same result rather than adding to it.
+            Assert.Same(result, m.Run(rule));
+            Assert.Equal(1, result.Count);
+            Assert.Equal(new[] { result }, ResultManager.ResultsModel.GetDocResultsList(m.DocGuid));
+            Assert.Throws<InvalidOperationException>(() => ResultManager.ResultsModel.GetOrCreateResult(m.DocGuid, "没有的规则 " + Guid.NewGuid()));
+
+            // The result pane's clear button empties the result it shows (DisplayResult.ClearRecords).
+            var cleared = 0;
+            result.ResultCleared += (s, e) => cleared++;
+            result.Clear();
+            Assert.Equal(0, result.Count);
+            Assert.Equal(1, cleared);
+
+            // Closing the document drops its results.
+            ResultManager.ResultsModel.RemoveResults(m.DocGuid);
+            Assert.Empty(ResultManager.ResultsModel.GetDocResultsList(m.DocGuid));
+        }
+    }
+
+    /// <summary>Results exported to Excel and Word, read back.</summary>
+    [Collection("Session")]
+    public class DetectionExportTests
+    {
+        [Fact]
+        public void CollisionResultIsExportedToExcelAndWordWithItsRows()
+        {
+            var m = new DetectionModel();
+            var a = m.Model.Pipe(P(0, 0, 3000), P(8000, 0, 3000));
+            var b = m.Model.Pipe(P(2000, -1000, 3000), P(2000, 4000, 3000), 150);
+            var c = m.Model.Pipe(P(6000, -1000, 3000), P(6000, 4000, 3000), 150);
+            var rule = DetectionModel.Managed(new CollisionRule("碰撞"));
+            rule.Add(new CollisionRuleRecord { Kind1 = new CategoryKind(BuiltInCategory.OST_PipeCurves), Kind2 = new CategoryKind(BuiltInCategory.OST_PipeCurves) });
+            var result = m.Run(rule);
+            Assert.Equal(2, result.Count);
+            var data = new ExportData { Records = result.Records, Result = result, Name = "项目" };
+            var expected = result.Records.Select(r => new[] { r.Id1.IntegerValue.ToString(), r.Id2.IntegerValue.ToString() }).ToList();
+
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                var xlsx = Path.Combine(dir, "碰撞.xlsx");
+                ExportManager.Export(xlsx, data, null);
+                using (var package = new ExcelPackage(new FileInfo(xlsx)))
+                {
+                    var sheet = package.Workbook.Worksheets[1];
+                    Assert.Equal("项目 碰撞检查分析报告", sheet.Cells[1, 1].Text);
+                    Assert.Equal("主体ID", sheet.Cells[3, 5].Text);
+                    var rows = Enumerable.Range(4, 2).Select(r => new[] { sheet.Cells[r, 5].Text, sheet.Cells[r, 9].Text }).ToList();
+                    Assert.Equal(expected, rows);
+                    Assert.Equal(a.Category.Name, sheet.Cells[4, 2].Text);
+                    Assert.Equal("", sheet.Cells[6, 1].Text);
+                }
+
+                var docx = Path.Combine(dir, "碰撞.docx");
+                ExportManager.Export(docx, data, null);
+                using (var word = WordprocessingDocument.Open(docx, false))
+                {
+                    var body = word.MainDocumentPart.Document.Body;
+                    Assert.Contains(body.Descendants<W.Paragraph>(), p => p.InnerText.Contains("碰撞检查"));
+                    var table = body.Descendants<W.Table>().Single();
+                    var rows = table.Elements<W.TableRow>().ToList();
+                    Assert.Equal(1 + 2, rows.Count);
+                    for (var i = 0; i < 2; i++)
+                    {
+                        var text = rows[1 + i].InnerText;
+                        Assert.Contains(expected[i][0], text);
+                        Assert.Contains(expected[i][1], text);
+                    }
+                }
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Openings as the create-openings command makes them: a temporary opening rule, a detection over the
+    /// picked elements, an opening for each record; and their linkage through the opening updater.
+    /// </summary>
+    [Collection("Session")]
+    public class OpeningTests
+    {
+        /// <summary>The model holds the sleeve family (its part atom, as the stand-in reads family files).</summary>
+        private static void LoadFamily(DetectionModel m, string familyName, string category, params string[] types)
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var path = Path.Combine(dir, familyName + ".rfa");
+            var parts = string.Concat(types.Select(t => $@"<A:part type=""user""><title>{t}</title>
+    <直径 typeOfParameter=""Length"" units=""mm"">100</直径><宽度 typeOfParameter=""Length"" units=""mm"">100</宽度><高度 typeOfParameter=""Length"" units=""mm"">100</高度><长度 typeOfParameter=""Length"" units=""mm"">200</长度>
+    <套管外径 typeOfParameter=""Length"" units=""mm"">120</套管外径><中心线 typeOfParameter=""Length"" units=""mm"">0</中心线><孔洞类型>套管</孔洞类型><系统缩写></系统缩写></A:part>"));
+            File.WriteAllText(path, $@"<?xml version=""1.0"" encoding=""utf-8""?>
+<entry xmlns=""http://www.w3.org/2005/Atom"" xmlns:A=""urn:schemas-autodesk-com:partatom"">
+  <title>{familyName}</title>
+  <category><term>{category}</term><scheme>adsk:revit:grouping</scheme></category>
+  <A:family type=""user"">{parts}</A:family>
+</entry>");
+            try
+            {
+                m.Model.InTransaction(() => Assert.True(m.Doc.LoadFamily(path, out _)));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>What the command does once the user has picked: analyse, then create an opening for each record.</summary>
+        private static IList<OpeningResultRecord> CreateOpenings(DetectionModel m, OpeningRule rule, params Element[] picked)
+        {
+            OpeningManager.GetOrCreateCache(m.Doc);
+            var agent = new DetectAgent { Doc = m.Doc, DetectRange = DetectRange.Selection, DetectView = m.Doc.ActiveView };
+            agent.SelectedElements.AddRange(picked.Select(e => ElemWrap.Create(e)));
+            var result = new OpeningResult(m.Doc, rule);
+            agent.Rules.Add(new Pair<IRule, IResult>(rule, result));
+            agent.Detect();
+            var records = result.Records.Cast<OpeningResultRecord>().ToList();
+            m.Model.InTransaction(() => records.ForEach(r => Assert.True(CreateOpeningHandler.CreateOpening(r))));
+            return records;
+        }
+
+        private static double ParamMm(Element e, string name) => Math.Round(e.GetParameters(name).First().AsDouble() * MmPerFoot, 3);
+
+        [Fact]
+        public void PipeThroughAWallGetsASleeveOfTheSizeTheLookupTableGives()
+        {
+            var m = new DetectionModel();
+            LoadFamily(m, "钢套管", "Pipe Fittings", "钢套管");
+            var wall = m.Model.Wall(P(3000, -2000, 0), P(3000, 2000, 0));
+            var pipe = m.Model.Pipe(P(0, 0, 1500), P(6000, 0, 1500), 100);
+            var model = new CreateOpeningModel { Insulation = false };
+            model.SetDefaultSymbolName(OpeningSpecies.Pipe, "钢套管");
+
+            var records = CreateOpenings(m, model.CreateRule(), wall, pipe);
+
+            var record = Assert.Single(records);
+            Assert.Equal(DetectionModel.Ids(wall, pipe), DetectionModel.Ids(record));
+            var opening = (FamilyInstance)m.Doc.GetElement(record.OpeningId);
+            Assert.Equal("钢套管", opening.Symbol.FamilyName);
+            // PipeND.csv: the DN100 pipe's opening size (114.3 mm outside) rounds up to the DN125 row.
+            Assert.Equal(125, ParamMm(opening, "直径"));
+            Assert.Equal(200, ParamMm(opening, "长度"));
+            var at = ((LocationPoint)opening.Location).Point;
+            Assert.True(at.IsAlmostEqualTo(P(3000, 0, 1500)), at.ToString());
+        }
+
+        [Fact]
+        public void RectangularDuctThroughAWallGetsAnOpeningRoundedUpToTheSizeStep()
+        {
+            var m = new DetectionModel();
+            LoadFamily(m, "矩形风管套管-带密闭肋", "Duct Fittings", "标准");
+            var wall = m.Model.Wall(P(3000, -2000, 0), P(3000, 2000, 0));
+            var duct = m.Model.Duct(P(0, 0, 1500), P(6000, 0, 1500), 430, 230);
+            var model = new CreateOpeningModel { Insulation = false };
+            model.SetDefaultSymbolName(OpeningSpecies.RectDuct, "标准");
+
+            var records = CreateOpenings(m, model.CreateRule(), wall, duct);
+
+            var record = Assert.Single(records);
+            var opening = m.Doc.GetElement(record.OpeningId);
+            // SizeSteps.xml: rectangular duct openings go up in 50 mm steps.
+            Assert.Equal(450, ParamMm(opening, "宽度"));
+            Assert.Equal(250, ParamMm(opening, "高度"));
+        }
+
+        [Fact]
+        public void WithLinkageOnMovingThePipeMovesItsSleeveEveryTime()
+        {
+            _ = StartedAddIn.Session; // the add-in started: the updater has its id
+            var m = new DetectionModel();
+            LoadFamily(m, "钢套管", "Pipe Fittings", "钢套管");
+            var wall = m.Model.Wall(P(3000, -2000, 0), P(3000, 2000, 0));
+            var pipe = m.Model.Pipe(P(0, 0, 1500), P(6000, 0, 1500), 100);
+            var model = new CreateOpeningModel { Insulation = false };
+            model.SetDefaultSymbolName(OpeningSpecies.Pipe, "钢套管");
+            var record = CreateOpenings(m, model.CreateRule(), wall, pipe).Single();
+            var opening = m.Doc.GetElement(record.OpeningId);
+
+            var linkage = Workspace.AppConfig.OpeningLinkage;
+            var updater = Singleton<OpeningUpdater>.Instance;
+            var wasRegistered = updater.IsRegistered();
+            if (!wasRegistered)
+            {
+                updater.Register();
+            }
+            try
+            {
+                m.Model.InTransaction(() => ElementTransformUtils.MoveElement(m.Doc, pipe.Id, P(0, 0, 300)));
+                Assert.True(((LocationPoint)opening.Location).Point.IsAlmostEqualTo(P(3000, 0, 1800)));
+                m.Model.InTransaction(() => ElementTransformUtils.MoveElement(m.Doc, pipe.Id, P(0, 500, 0)));
+                Assert.True(((LocationPoint)opening.Location).Point.IsAlmostEqualTo(P(3000, 500, 1800)));
+            }
+            finally
+            {
+                if (!wasRegistered)
+                {
+                    updater.Unregister();
+                }
+                Workspace.AppConfig.OpeningLinkage = linkage;
+                Workspace.AppConfig.Save();
+            }
+        }
+    }
+}

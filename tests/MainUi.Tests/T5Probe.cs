@@ -1,0 +1,25 @@
+using System;
+using Xunit;
+using Xunit.Abstractions;
+namespace MainUi.Tests
+{
+    public class T5Probe
+    {
+        private readonly ITestOutputHelper o;
+        public T5Probe(ITestOutputHelper o) { this.o = o; }
+        [Fact]
+        public void Probe()
+        {
+            foreach (var a in new Action[] {
+                () => o.WriteLine(RevitCommon.PickingTracker.IsPicking.ToString()),
+                () => o.WriteLine(typeof(RevitCommon.RevitNativeWindow).FullName),
+                () => o.WriteLine(RevitCommon.Workspace.RevitWindow?.ToString()),
+                () => o.WriteLine(typeof(RevitCommon.CannotPickException).FullName),
+                () => o.WriteLine(typeof(Autodesk.Revit.Exceptions.InternalException).FullName),
+            })
+            {
+                try { a(); } catch (Exception e) { o.WriteLine(e.ToString()); }
+            }
+        }
+    }
+}
