@@ -113,9 +113,9 @@ namespace Detection {
                 errorInfo = "过滤器名称为空。";
                 return false;
             }
-            // Only RuleFilterManager is checked, so a built-in filter whose name is not also
-            // registered there is reported as not existing.
-            if (!RuleFilterManager.Exists(Name)) {
+            // A built-in filter is looked up among the built-in filters, any other in
+            // RuleFilterManager, as GetFilter resolves them.
+            if (BuiltIn ? !BuiltInFilter.Exists(Name) : !RuleFilterManager.Exists(Name)) {
                 errorInfo = "过滤器“" + Name + "”不存在。";
                 return false;
             }

@@ -14,7 +14,7 @@ namespace Detection {
     public sealed class OpeningRule : RuleBase, ISerializable {
         #region Fields
         /// <summary>
-        /// Set to true by every constructor, including the deserialization one.
+        /// Set to true by every constructor; the deserialization one then reads the saved value.
         /// </summary>
         private bool wallOp;
         #endregion
@@ -126,13 +126,14 @@ namespace Detection {
         [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]
         public override void GetObjectData(SerializationInfo info, StreamingContext context) {
             base.GetObjectData(info, context);
+            info.AddValue(nameof(WallOpeningOrthogonal), WallOpeningOrthogonal);
         }
 
         private OpeningRule(SerializationInfo info, StreamingContext context)
             : base(info, context) {
-            // WallOpeningOrthogonal is not read from info, so it takes the default true after
-            // deserialization.
+            // WallOpeningOrthogonal takes the default true when info does not hold it (older files).
             this.wallOp = true;
+            foreach (var entry in info) if (entry.Name == nameof(WallOpeningOrthogonal)) this.wallOp = (bool)entry.Value;
             this.RuleType = DetectType.Opening;
         }
         #endregion

@@ -139,8 +139,8 @@ namespace Detection
                 return;
             }
 
-            // The flag is set to true here and never reset in this method, so later runs return at
-            // the check above until other code clears it.
+            // The flag is set to true here and reset when this run ends, so only the updater's own
+            // edits below return at the check above.
             AppContext.Global.IsUpdating = true;
             try
             {
@@ -172,6 +172,10 @@ namespace Detection
                 // Errors are logged and swallowed, so one bad opening does not abort the user's
                 // transaction.
                 Logger.Error(ex, "洞口更新器执行时异常");
+            }
+            finally
+            {
+                AppContext.Global.IsUpdating = false;
             }
 
             Logger.Trace("洞口更新器运行结束。");

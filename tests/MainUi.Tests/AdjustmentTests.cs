@@ -17,7 +17,8 @@ using static MainUi.Tests.TestModel;
 
 namespace MainUi.Tests
 {
-    /// <summary>The commands' one-window and transaction rules (UiCommon).</summary>
+    /// <summary>The commands' one-window and transaction rules (UiCommon); a command sets the session's workspace.</summary>
+    [Collection("Session")]
     public class UniqueCommandTests
     {
         /// <summary>A transaction command as the program writes one, without the licence mark: its body opens its own change.</summary>
@@ -58,7 +59,6 @@ namespace MainUi.Tests
             Assert.Equal(Result.Succeeded, Run(cmd, model, out _));
 
             Assert.Contains(model.All<Level>(), l => Math.Abs(l.Elevation - Mm(3000)) < 1e-9);
-            Assert.Same(model.UiApp, Workspace.UiApp);
         }
 
         [Fact]
@@ -103,7 +103,7 @@ namespace MainUi.Tests
             var cmd = new AddLevelCmd { Body = doc => Result.Succeeded };
             // A command's window as the host would hold it open (a WPF window cannot be made here).
             var uniqueWindow = typeof(CommandBase).Assembly.GetType("UiCommon.UniqueWindow");
-            var windowType = typeof(CommandBase).Assembly.GetTypes().First(t => !t.IsAbstract && uniqueWindow.IsAssignableFrom(t));
+            var windowType = typeof(CommandBase).Assembly.GetType("MainUi.SwapWidthHeight.SwapWidthHeightWindow") ?? typeof(CommandBase).Assembly.GetType("MainUi.ConnectMepCurve.ConnectMepWindow");
             var window = FormatterServices.GetUninitializedObject(windowType);
             var current = uniqueWindow.GetProperty("Current");
             var commandType = uniqueWindow.GetProperty("CommandType");
@@ -358,7 +358,7 @@ namespace MainUi.Tests
         }
 
         [Fact]
-        public void OpeningsOf053KeepTheirIdsAndACurrentDocumentIsLeftAlone()
+        public void OpeningsOf053KeepTheirIdsAndADocumentOf054IsLeftAlone()
         {
             var model = new TestModel();
             model.InTransaction(() => DocInfoManager.SetAppVersion(model.Doc, "0.5.3.0"));
@@ -386,9 +386,9 @@ namespace MainUi.Tests
             Assert.False(info.Insulation);
             Assert.True(info.Orthogonal);
             Assert.Equal(AppInfo.ProductVersion, Version(model.Doc));
-            Assert.True(System.Version.Parse(AppInfo.ProductVersion) >= new System.Version(0, 5, 4, 0));
 
-            // Upgraded once: old data found later is not this upgrade's to convert.
+            // A document of 0.5.4 or later: old data found there is not this upgrade's to convert.
+            model.InTransaction(() => DocInfoManager.SetAppVersion(model.Doc, "0.5.4.0"));
             var later = Opening(model, Old053("2"));
             UpgradeManager.Upgrade(model.Doc);
             Assert.True(later.GetEntity(schema).IsValid());

@@ -364,25 +364,30 @@ namespace MainUi.Tests
         private static double ParamMm(Element e, string name) => Math.Round(e.GetParameters(name).First().AsDouble() * MmPerFoot, 3);
 
         [Fact]
-        public void PipeThroughAWallGetsASleeveOfTheSizeTheLookupTableGives()
+        public void PipesThroughAWallGetSleevesOfTheSizesTheLookupTableGives()
         {
             var m = new DetectionModel();
             LoadFamily(m, "钢套管", "Pipe Fittings", "钢套管");
             var wall = m.Model.Wall(P(3000, -2000, 0), P(3000, 2000, 0));
-            var pipe = m.Model.Pipe(P(0, 0, 1500), P(6000, 0, 1500), 100);
+            // The stand-in's pipes are as thick outside as their size says.
+            var pipe = m.Model.Pipe(P(0, 0, 1500), P(6000, 0, 1500), 108);
+            var big = m.Model.Pipe(P(0, 1000, 1500), P(6000, 1000, 1500), 350);
             var model = new CreateOpeningModel { Insulation = false };
             model.SetDefaultSymbolName(OpeningSpecies.Pipe, "钢套管");
 
-            var records = CreateOpenings(m, model.CreateRule(), wall, pipe);
+            var records = CreateOpenings(m, model.CreateRule(), wall, pipe, big);
 
-            var record = Assert.Single(records);
-            Assert.Equal(DetectionModel.Ids(wall, pipe), DetectionModel.Ids(record));
-            var opening = (FamilyInstance)m.Doc.GetElement(record.OpeningId);
-            Assert.Equal("钢套管", opening.Symbol.FamilyName);
-            // PipeND.csv: the DN100 pipe's opening size (114.3 mm outside) rounds up to the DN125 row.
-            Assert.Equal(125, ParamMm(opening, "直径"));
-            Assert.Equal(200, ParamMm(opening, "长度"));
-            var at = ((LocationPoint)opening.Location).Point;
+            Assert.Equal(2, records.Count);
+            var sleeve = (FamilyInstance)m.Doc.GetElement(records.Single(r => r.Id2 == pipe.Id).OpeningId);
+            var bigSleeve = m.Doc.GetElement(records.Single(r => r.Id2 == big.Id).OpeningId);
+            Assert.Equal("钢套管", sleeve.Symbol.FamilyName);
+            // PipeND.csv: 108 mm goes up to the DN125 row; 350 mm is past the last row (300), and goes up
+            // from there in the overflow steps of SizeSteps.xml (200 mm).
+            Assert.Equal(125, ParamMm(sleeve, "直径"));
+            Assert.Equal(500, ParamMm(bigSleeve, "直径"));
+            // Through the 200 mm wall, centred in it on the pipe.
+            Assert.Equal(200, ParamMm(sleeve, "长度"));
+            var at = ((LocationPoint)sleeve.Location).Point;
             Assert.True(at.IsAlmostEqualTo(P(3000, 0, 1500)), at.ToString());
         }
 
@@ -417,6 +422,9 @@ namespace MainUi.Tests
             model.SetDefaultSymbolName(OpeningSpecies.Pipe, "钢套管");
             var record = CreateOpenings(m, model.CreateRule(), wall, pipe).Single();
             var opening = m.Doc.GetElement(record.OpeningId);
+            // The document's opening cache, as it is built when the document is opened.
+            OpeningManager.RemoveCache(m.Doc);
+            OpeningManager.GetOrCreateCache(m.Doc);
 
             var linkage = Workspace.AppConfig.OpeningLinkage;
             var updater = Singleton<OpeningUpdater>.Instance;
@@ -428,9 +436,11 @@ namespace MainUi.Tests
             try
             {
                 m.Model.InTransaction(() => ElementTransformUtils.MoveElement(m.Doc, pipe.Id, P(0, 0, 300)));
-                Assert.True(((LocationPoint)opening.Location).Point.IsAlmostEqualTo(P(3000, 0, 1800)));
+                var at = ((LocationPoint)opening.Location).Point;
+                Assert.True(at.IsAlmostEqualTo(P(3000, 0, 1800)), at.ToString());
                 m.Model.InTransaction(() => ElementTransformUtils.MoveElement(m.Doc, pipe.Id, P(0, 500, 0)));
-                Assert.True(((LocationPoint)opening.Location).Point.IsAlmostEqualTo(P(3000, 500, 1800)));
+                at = ((LocationPoint)opening.Location).Point;
+                Assert.True(at.IsAlmostEqualTo(P(3000, 500, 1800)), at.ToString());
             }
             finally
             {

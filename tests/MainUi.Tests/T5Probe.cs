@@ -16,6 +16,9 @@ namespace MainUi.Tests
                 () => o.WriteLine(RevitCommon.Workspace.RevitWindow?.ToString()),
                 () => o.WriteLine(typeof(RevitCommon.CannotPickException).FullName),
                 () => o.WriteLine(typeof(Autodesk.Revit.Exceptions.InternalException).FullName),
+                () => { var m = new TestModel(); RevitCommon.Workspace.UiApp = m.UiApp; o.WriteLine(new RevitCommon.SinglePicker(m.UiDoc).Execute().ToString()); },
+                () => { System.Runtime.CompilerServices.RuntimeHelpers.PrepareMethod(typeof(RevitCommon.PickerBase).GetMethod("Execute").MethodHandle); },
+                () => { o.WriteLine(typeof(RevitCommon.RevitNativeWindow).GetMethod("UndoSingleAsync").ToString()); },
             })
             {
                 try { a(); } catch (Exception e) { o.WriteLine(e.ToString()); }

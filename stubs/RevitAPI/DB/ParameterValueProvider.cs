@@ -19,10 +19,16 @@ namespace Autodesk.Revit.DB
         public ElementId Parameter { get; set; }
 
         /// <summary>The element's built-in parameter of the provider's id (the model holds no parameter
-        /// elements, by which other parameters are named), or null.</summary>
+        /// elements, by which other parameters are named), else its type's (filters see type parameters
+        /// of instances too), or null.</summary>
         internal Parameter GetParameter(Element element)
         {
-            return Parameter.IntegerValue < 0 ? element.get_Parameter((BuiltInParameter)Parameter.IntegerValue) : null;
+            if (Parameter.IntegerValue >= 0)
+            {
+                return null;
+            }
+            var id = (BuiltInParameter)Parameter.IntegerValue;
+            return element.get_Parameter(id) ?? element.Document?.GetElement(element.GetTypeId())?.get_Parameter(id);
         }
     }
 }

@@ -8,5 +8,9 @@ namespace Autodesk.Revit.DB.Mechanical
         }
 
         public ConnectorProfileType Shape { get; internal set; } = ConnectorProfileType.Rectangular;
+
+        /// <summary>The system family of the type's shape, as the host names it (Chinese).</summary>
+        public override string FamilyName => Shape == ConnectorProfileType.Round ? "圆形风管"
+            : Shape == ConnectorProfileType.Oval ? "椭圆形风管" : "矩形风管";
     }
 }
