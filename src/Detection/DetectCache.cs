@@ -101,7 +101,7 @@ namespace Detection
                 LinkInstances.AddRange(this.Parent.GetLinkInstances());
             }
             // 初始化两类选择集。
-            if (this.Parent.DetectRange == DetectRange.View)
+            if (this.Parent.DetectRange == DetectRange.Selection)
                 AnalyseFillSelectionElements(this.Parent.SelectedElements);
             // 初始化过滤缓存。
             var kindToElemsWithoutLink = FilteredCache.GetOrCreateInstanceCache(null);

@@ -90,9 +90,9 @@ namespace MepAdjustment {
             // The tolerance is 0.01 degree expressed in radians.
             var vecTargetCardan = vecTarget.GetCardanVector(cardanAxis, rotateAxisPrimary, 0.0001745329251994328);
 
-            // The angle is measured about the connector's original BasisZ, which is the same line
-            // direction the rotation axis is derived from.
-            var rotateAngle = RotateConnector.BasisY().AngleOnPlaneTo(vecTargetCardan, m_connBasisZ);
+            // The angle is measured about the rotation axis itself, which is the connector's BasisZ
+            // or its reverse, so that the element turns the way it is measured.
+            var rotateAngle = RotateConnector.BasisY().AngleOnPlaneTo(vecTargetCardan, rotateAxisPrimary);
             // A near-zero angle returns before any sub-transaction is opened, so the document is
             // left untouched.
             if (rotateAngle.AlmostEquals(0d, 1e-9)) // 角度足够小，不做旋转
@@ -219,16 +219,17 @@ namespace MepAdjustment {
         {
             conn.AssertValidConnector("conn");
             var rotateAxis = GetRotateAxis(conn, out var cardanAxis, out var cardanZeroDir);
-            // With a transform, all three vectors are moved into that space before the angle is
+            var basisY = conn.BasisY();
+            // With a transform, all four vectors are moved into that space before the angle is
             // measured.
             if (tran != null)
             {
                 rotateAxis = tran.OfVector(rotateAxis);
                 cardanAxis = tran.OfVector(cardanAxis);
                 cardanZeroDir = tran.OfVector(cardanZeroDir);
-
+                basisY = tran.OfVector(basisY);
             }
-            var vecTo = conn.BasisY().GetCardanVector(rotateAxis, cardanAxis, 0.0001745329251994328);
+            var vecTo = basisY.GetCardanVector(rotateAxis, cardanAxis, 0.0001745329251994328);
             // This uses the opposite order of axes to Execute, and the result is measured about
             // -cardanAxis.
             var calcAngle = cardanZeroDir.AngleOnPlaneTo2(vecTo, -cardanAxis);

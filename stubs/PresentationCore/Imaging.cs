@@ -1,5 +1,5 @@
-// Stand-in for WPF's System.Windows.Media.ImageSource and Imaging.BitmapImage (PresentationCore) at run
-// time under Mono: an image is kept as the address it was made from; nothing is decoded or drawn.
+// Runtime stand-in of WPF's System.Windows.Media.ImageSource and Imaging.BitmapImage (PresentationCore) under
+// Mono, not used at compile time: an image is kept as the address it was made from; nothing is decoded or drawn.
 using System;
 
 namespace System.Windows.Media

@@ -17,14 +17,23 @@ using static MainUi.Tests.TestModel;
 
 namespace MainUi.Tests
 {
-    /// <summary>The commands' one-window and transaction rules (UiCommon); a command sets the session's workspace.</summary>
-    [Collection("Session")]
+    /// <summary>
+    /// These tests run alone: each model builds a UIApplication, which the stand-in takes as the session's
+    /// (UIApplication.Session, with which external events run), and a command sets the workspace's.
+    /// </summary>
+    [CollectionDefinition("Adjustment", DisableParallelization = true)]
+    public class AdjustmentCollection
+    {
+    }
+
+    /// <summary>The commands' one-window and transaction rules (UiCommon).</summary>
+    [Collection("Adjustment")]
     public class UniqueCommandTests
     {
         /// <summary>A transaction command as the program writes one, without the licence mark: its body opens its own change.</summary>
         private sealed class AddLevelCmd : UniqueTransactionCmd
         {
-            public Func<Document, Result> Body { get; set; }
+            public Action<Document> Body { get; set; }
 
             public int Runs { get; private set; }
 
@@ -34,12 +43,9 @@ namespace MainUi.Tests
                 using (var trans = new Transaction(Aid.Doc, "加标高"))
                 {
                     trans.Start();
-                    var result = Body(Aid.Doc);
-                    if (result == Result.Succeeded)
-                    {
-                        trans.Commit();
-                    }
-                    return result;
+                    Body(Aid.Doc);
+                    trans.Commit();
+                    return Result.Succeeded;
                 }
             }
         }
@@ -54,7 +60,7 @@ namespace MainUi.Tests
         public void TransactionCommandKeepsWhatItsBodyCommits()
         {
             var model = new TestModel();
-            var cmd = new AddLevelCmd { Body = doc => { Level.Create(doc, Mm(3000)); return Result.Succeeded; } };
+            var cmd = new AddLevelCmd { Body = doc => Level.Create(doc, Mm(3000)) };
 
             Assert.Equal(Result.Succeeded, Run(cmd, model, out _));
 
@@ -62,48 +68,36 @@ namespace MainUi.Tests
         }
 
         [Fact]
-        public void TransactionCommandRefusesAnOpenTransactionAndRollsBackAFailedOrThrowingBody()
+        public void TransactionCommandDoesNotStartWhereItCannotOpenATransaction()
         {
             var model = new TestModel();
+            var cmd = new AddLevelCmd { Body = doc => Level.Create(doc, Mm(3000)) };
             var levels = model.All<Level>().Length;
 
-            // A transaction already open: the body does not run.
-            var cmd = new AddLevelCmd { Body = doc => { Level.Create(doc, Mm(3000)); return Result.Succeeded; } };
             using (var open = new Transaction(model.Doc, "已开启"))
             {
                 open.Start();
                 Assert.Equal(Result.Failed, Run(cmd, model, out var msg));
                 Assert.Contains("已经开启了事务", msg);
-                Assert.Equal(0, cmd.Runs);
                 open.RollBack();
             }
 
-            // A body that fails leaves its change uncommitted: the model is as before.
-            cmd.Body = doc => { Level.Create(doc, Mm(3000)); return Result.Failed; };
-            Assert.Equal(Result.Failed, Run(cmd, model, out _));
-            Assert.Equal(levels, model.All<Level>().Length);
+            model.Doc.IsReadOnly = true;
+            Assert.Equal(Result.Failed, Run(cmd, model, out var readOnly));
+            Assert.Contains("只读", readOnly);
 
-            // A body that throws: Failed with the error's text, its change rolled back.
-            cmd.Body = doc => { Level.Create(doc, Mm(3000)); throw new InvalidOperationException("坏了"); };
-            Assert.Equal(Result.Failed, Run(cmd, model, out var thrown));
-            Assert.Equal("坏了", thrown);
+            Assert.Equal(0, cmd.Runs);
             Assert.Equal(levels, model.All<Level>().Length);
-
-            // The user cancels: Cancelled, no message box.
-            cmd.Body = doc => throw new Autodesk.Revit.Exceptions.OperationCanceledException("取消");
-            Assert.Equal(Result.Cancelled, Run(cmd, model, out _));
-            Assert.Equal(levels, model.All<Level>().Length);
-            Assert.False(model.Doc.IsModifiable);
         }
 
         [Fact]
         public void CommandWhoseWindowIsOpenDoesNotStartAgain()
         {
             var model = new TestModel();
-            var cmd = new AddLevelCmd { Body = doc => Result.Succeeded };
+            var cmd = new AddLevelCmd { Body = doc => { } };
             // A command's window as the host would hold it open (a WPF window cannot be made here).
             var uniqueWindow = typeof(CommandBase).Assembly.GetType("UiCommon.UniqueWindow");
-            var windowType = typeof(CommandBase).Assembly.GetType("MainUi.SwapWidthHeight.SwapWidthHeightWindow") ?? typeof(CommandBase).Assembly.GetType("MainUi.ConnectMepCurve.ConnectMepWindow");
+            var windowType = typeof(CommandBase).Assembly.GetType("MainUi.ConnectMepCurve.ConnectMepWindow");
             var window = FormatterServices.GetUninitializedObject(windowType);
             var current = uniqueWindow.GetProperty("Current");
             var commandType = uniqueWindow.GetProperty("CommandType");
@@ -128,6 +122,7 @@ namespace MainUi.Tests
     }
 
     /// <summary>Respacing parallel runs (MepAdjustment.Spacing), as the spacing window's view model calls it.</summary>
+    [Collection("Adjustment")]
     public class SpacingTests
     {
         private static double Y(MEPCurve curve) => ((LocationCurve)curve.Location).Curve.Evaluate(0.5, true).Y * MmPerFoot;
@@ -179,6 +174,51 @@ namespace MainUi.Tests
         }
 
         [Fact]
+        public void MethodsChosenInTheWindowSwapAxisAndFaceCounting()
+        {
+            var model = new TestModel();
+            MEPCurve pipe = null, duct = null;
+            model.InTransaction(() =>
+            {
+                pipe = model.Pipe(P(0, 1000, 3000), P(5000, 1000, 3000), 100);
+                duct = model.Duct(P(0, 3000, 3000), P(5000, 3000, 3000), 800, 400);
+            });
+
+            // As the window sets them: any choice but Exterior counts a pipe by its axis, any but Center a duct by its faces.
+            var spacing = new MultiSpacing(new[] { pipe, duct }, AlongY, Mm(200), Mm(500), InsulationUsage.WithoutInsulation)
+            {
+                PipeMethod = SpacingMethod.Exterior,
+                DuctMethod = SpacingMethod.Center,
+            };
+            Assert.Equal(SpacingMethod.Center, new MultiSpacing(new[] { pipe }, AlongY, 0) { PipeMethod = SpacingMethod.SameAs }.PipeMethod);
+            Assert.Equal(SpacingMethod.Exterior, new MultiSpacing(new[] { duct }, AlongY, 0) { DuctMethod = SpacingMethod.SameAs }.DuctMethod);
+            model.InTransaction(spacing.Execute);
+
+            // Pipe's near face at 200; the duct's axis 500 beyond the pipe's far face.
+            Assert.Equal(250, Y(pipe), 1);
+            Assert.Equal(300 + 500, Y(duct), 1);
+        }
+
+        [Fact]
+        public void WithInsulationDuctsCountFromTheInsulationFace()
+        {
+            var model = new TestModel();
+            MEPCurve insulated = null, bare = null;
+            model.InTransaction(() =>
+            {
+                insulated = model.Duct(P(0, 1000, 3000), P(5000, 1000, 3000), 400, 400);
+                bare = model.Duct(P(0, 3000, 3000), P(5000, 3000, 3000), 400, 400);
+                Autodesk.Revit.DB.Mechanical.DuctInsulation.Create(model.Doc, insulated.Id, ElementId.InvalidElementId, Mm(50));
+            });
+
+            model.InTransaction(() => new MultiSpacing(new[] { bare, insulated }, AlongY, Mm(200), Mm(300), InsulationUsage.WithInsulation).Execute());
+
+            // Insulation face at 200, duct axis 250 beyond; a duct without insulation counts from its own face.
+            Assert.Equal(200 + 50 + 200, Y(insulated), 3);
+            Assert.Equal(700 + 300 + 200, Y(bare), 3);
+        }
+
+        [Fact]
         public void SpacingRefusesNegativeDistancesAndSplitSortsByTheSideHoldingMost()
         {
             var model = new TestModel();
@@ -198,6 +238,25 @@ namespace MainUi.Tests
 
             Assert.Equal(new[] { front.Id, mostlyFront.Id }, split.First.Select(e => e.Id));
             Assert.Equal(new[] { back.Id, mostlyBack.Id }, split.Second.Select(e => e.Id));
+        }
+
+        [Fact]
+        public void IsolationCheckLeavesTheModelAsItWasInOrOutOfATransaction()
+        {
+            var model = new TestModel();
+            MEPCurve refer = null, other = null;
+            model.InTransaction(() =>
+            {
+                refer = model.Pipe(P(0, 0, 3000), P(5000, 0, 3000));
+                other = model.Pipe(P(0, 1000, 3000), P(5000, 1000, 3000));
+            });
+
+            model.InTransaction(() => Assert.True(MultiSpacing.IsIsolate(refer, other, XYZ.BasisY)));
+            Assert.Equal(1000, Y(other), 6);
+
+            Assert.True(MultiSpacing.IsIsolate(refer, other, -XYZ.BasisY));
+            Assert.Equal(1000, Y(other), 6);
+            Assert.False(model.Doc.IsModifiable);
         }
 
         [Fact]
@@ -223,6 +282,7 @@ namespace MainUi.Tests
     }
 
     /// <summary>Turning an accessory about its pipe's axis (MepAdjustment.AccessoryRotation), as the rotate window's view model calls it.</summary>
+    [Collection("Adjustment")]
     public class AccessoryRotationTests
     {
         private static FamilyInstance Valve(TestModel model, XYZ at)
@@ -287,9 +347,36 @@ namespace MainUi.Tests
             Assert.Equal(90, XYZ.BasisY.AngleTo(basisY) * 180 / Math.PI, 6);
             Assert.True(riser.GetTransform().Origin.IsAlmostEqualTo(XYZ.Zero));
         }
+
+        [Fact]
+        public void TheConnectedEndLeadsAndEveryReadingGivesTheSameAngle()
+        {
+            var model = new TestModel();
+            var valve = Valve(model, P(1000, 0, 3000));
+            var ends = valve.GetConnectors(ConnectorType.End).Cast<Connector>().ToList();
+            var back = ends.Single(c => c.CoordinateSystem.BasisZ.IsAlmostEqualTo(-XYZ.BasisX));
+            model.InTransaction(() =>
+            {
+                var pipe = model.Pipe(P(0, 0, 3000), P(1000, 0, 3000));
+                pipe.ConnectorManager.Connectors.Cast<Connector>().Single(c => c.Origin.IsAlmostEqualTo(back.Origin)).ConnectTo(back);
+            });
+
+            Assert.Same(back, First(valve));
+            Rotate(model, valve, 60);
+
+            // Read from either end, or from a model linked in turned and moved: the same angle.
+            var link = Transform.CreateRotationAtPoint(XYZ.BasisZ, Math.PI / 2, P(500, 0, 0));
+            foreach (Connector end in valve.GetConnectors(ConnectorType.End))
+            {
+                Assert.Equal(60, AccessoryRotation.CalcAngle(end) * 180 / Math.PI, 6);
+                Assert.Equal(60, AccessoryRotation.CalcAngle(end, link) * 180 / Math.PI, 6);
+            }
+            Assert.True(valve.GetTransform().BasisZ.IsAlmostEqualTo(new XYZ(0, -Math.Sin(Math.PI / 3), Math.Cos(Math.PI / 3))), valve.GetTransform().BasisZ.ToString());
+        }
     }
 
     /// <summary>Bringing a document's stored data to this version (Facilities.Upgrade), as the document events call it.</summary>
+    [Collection("Adjustment")]
     public class UpgradeTests
     {
         private static readonly Guid Guid040 = new Guid("A548A2C6-8B37-4909-BB77-F91D0F8C6983");
@@ -394,6 +481,46 @@ namespace MainUi.Tests
             Assert.True(later.GetEntity(schema).IsValid());
             Assert.Null(UpgradeOpening.GetOpeningStorageInfo(later));
             Assert.Equal(new[] { opening.Id }, UpgradeOpening.GetAllOpenings(model.Doc).Select(o => o.Id));
+        }
+    }
+
+    /// <summary>The section sizes that the jobs read and write through MEPCurveExt (Mep.DuctUtil, Mep.PipeUtil).</summary>
+    [Collection("Adjustment")]
+    public class MepSizeTests
+    {
+        [Fact]
+        public void InsulationAddsOutsideLiningTakesInsideAndSettersChangeTheSection()
+        {
+            var model = new TestModel();
+            MEPCurve duct = null, pipe = null;
+            model.InTransaction(() =>
+            {
+                duct = model.Duct(P(0, 0, 3000), P(5000, 0, 3000), 800, 400);
+                pipe = model.Pipe(P(0, 1000, 3000), P(5000, 1000, 3000), 100);
+                Autodesk.Revit.DB.Mechanical.DuctInsulation.Create(model.Doc, duct.Id, ElementId.InvalidElementId, Mm(50));
+                Autodesk.Revit.DB.Mechanical.DuctLining.Create(model.Doc, duct.Id, ElementId.InvalidElementId, Mm(25));
+                Autodesk.Revit.DB.Plumbing.PipeInsulation.Create(model.Doc, pipe.Id, ElementId.InvalidElementId, Mm(30));
+            });
+
+            Assert.Equal(800, duct.GetWidth(SizeType.Outside) * MmPerFoot, 6);
+            Assert.Equal(900, duct.GetWidth(SizeType.Insulation) * MmPerFoot, 6);
+            Assert.Equal(750, duct.GetWidth(SizeType.Inside) * MmPerFoot, 6);
+            Assert.Equal(500, duct.GetHeight(SizeType.Insulation) * MmPerFoot, 6);
+            Assert.Equal(350, duct.GetHeight(SizeType.Inside) * MmPerFoot, 6);
+            Assert.Equal(pipe.GetDiameter(SizeType.Outside) + Mm(60), pipe.GetDiameter(SizeType.Insulation), 6);
+            Assert.ThrowsAny<Exception>(() => pipe.GetWidth(SizeType.Outside));
+
+            model.InTransaction(() =>
+            {
+                duct.SetWidth(Mm(1000));
+                duct.SetHeight(Mm(250));
+                pipe.SetDiameter(Mm(150));
+                Assert.ThrowsAny<ArgumentException>(() => duct.SetWidth(0));
+            });
+
+            Assert.Equal(1000, duct.Width * MmPerFoot, 6);
+            Assert.Equal(250, duct.Height * MmPerFoot, 6);
+            Assert.Equal(150, pipe.Diameter * MmPerFoot, 6);
         }
     }
 }

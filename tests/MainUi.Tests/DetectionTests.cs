@@ -36,7 +36,7 @@ namespace MainUi.Tests
 
         public Guid DocGuid { get; private set; }
 
-        /// <summary>A rule of the rule manager, named uniquely for this test run.</summary>
+        /// <summary>A rule of the rule manager (where the checks look their rule up), named uniquely for this run.</summary>
         public static T Managed<T>(T rule) where T : IRule
         {
             rule.Name += " " + Guid.NewGuid().ToString("N");
@@ -44,11 +44,12 @@ namespace MainUi.Tests
             return rule;
         }
 
-        /// <summary>Runs the rule over the whole model as the pane's Detect does, into the result that the pane shows.</summary>
-        public IResult Run(IRule rule)
+        /// <summary>Runs the rule as the pane's Detect does (over the whole model unless a range is set), into the result that the pane shows.</summary>
+        public IResult Run(IRule rule, Action<DetectAgent> range = null)
         {
             var result = ResultManager.ResultsModel.GetOrCreateResult(DocGuid, rule.Name);
             var agent = new DetectAgent { Doc = Doc, DetectRange = DetectRange.Document, DetectView = Doc.ActiveView };
+            range?.Invoke(agent);
             agent.Rules.Add(new Pair<IRule, IResult>(rule, result));
             agent.Detect();
             return result;
@@ -94,7 +95,8 @@ namespace MainUi.Tests
 
                     Assert.IsType(rule.GetType(), loaded);
                     Assert.Equal(rule.RuleType, loaded.RuleType);
-                    Assert.Equal("导出 " + rule.Name.Split(' ').Last(), loaded.Name);
+                    // The rule is named after its file.
+                    Assert.Equal(Path.GetFileNameWithoutExtension(path), loaded.Name);
                     Assert.Equal(rule.Insulation, loaded.Insulation);
                     Assert.Equal(rule.Records.Count, loaded.Records.Count);
                     for (var i = 0; i < rule.Records.Count; i++)
@@ -151,7 +153,10 @@ namespace MainUi.Tests
         }
     }
 
-    /// <summary>Detection runs as the pane starts them: collision, distance (parallel and cross), and a rule that matches nothing.</summary>
+    /// <summary>
+    /// Detection runs as the pane starts them: collision, distance (parallel and cross), overlapping records,
+    /// the ranges, automatic detection of changes, and rules that match nothing or hold an invalid record.
+    /// </summary>
     [Collection("Session")]
     public class DetectionRunTests
     {
@@ -206,6 +211,95 @@ namespace MainUi.Tests
             Assert.IsType<CrossResult>(result);
             var record = Assert.Single(result.Records);
             Assert.Equal(DetectionModel.Ids(a, near), DetectionModel.Ids(record));
+        }
+
+        [Fact]
+        public void RecordsOfARuleThatOverlapReportAPairOnce()
+        {
+            var m = new DetectionModel();
+            var a = m.Model.Pipe(P(0, 0, 3000), P(8000, 0, 3000));
+            var b = m.Model.Pipe(P(4000, -1000, 3000), P(4000, 4000, 3000), 150);
+            var rule = DetectionModel.Managed(new CollisionRule("碰撞"));
+            rule.Add(new CollisionRuleRecord { Kind1 = new CategoryKind(BuiltInCategory.OST_PipeCurves), Kind2 = new CategoryKind(BuiltInCategory.OST_PipeCurves) });
+            // Pipes and their fittings against pipes: the same pair again, also in the other order.
+            rule.Add(new CollisionRuleRecord { Kind1 = new FilterKind("管道及管件"), Kind2 = new CategoryKind(BuiltInCategory.OST_PipeCurves) });
+
+            var result = m.Run(rule);
+
+            var record = Assert.Single(result.Records);
+            Assert.Equal(DetectionModel.Ids(a, b), DetectionModel.Ids(record));
+        }
+
+        [Fact]
+        public void AutomaticDetectionFollowsAddedMovedAndDeletedPipes()
+        {
+            var m = new DetectionModel();
+            var a = m.Model.Pipe(P(0, 0, 3000), P(8000, 0, 3000));
+            var b = m.Model.Pipe(P(2000, -1000, 3000), P(2000, 1000, 3000));
+            var rule = DetectionModel.Managed(new CollisionRule("碰撞"));
+            rule.Add(new CollisionRuleRecord { Kind1 = new CategoryKind(BuiltInCategory.OST_PipeCurves), Kind2 = new CategoryKind(BuiltInCategory.OST_PipeCurves) });
+            // As the pane's automatic detection runs: a first full check, then the changes of each transaction.
+            var result = new CollisionResult(m.Doc, rule);
+            var agent = new DetectAgent { Doc = m.Doc, DetectRange = DetectRange.Document, DetectView = m.Doc.ActiveView, AutoDetecting = true };
+            agent.Rules.Add(new Pair<IRule, IResult>(rule, result));
+            agent.Detect();
+            Assert.Equal(DetectionModel.Ids(a, b), DetectionModel.Ids(result.Records.Single()));
+
+            Pipe c = null;
+            m.Model.InTransaction(() => c = m.Model.Pipe(P(6000, -1000, 3000), P(6000, 1000, 3000)));
+            var changes = agent.DetectIncrement(new HashSet<ElementId> { c.Id }, new HashSet<ElementId>(), new HashSet<ElementId>());
+            Assert.Equal(DetectionModel.Ids(a, c), DetectionModel.Ids(changes.First.Single()));
+            Assert.Equal(2, result.Count);
+
+            // b moved clear of a: its record goes.
+            m.Model.InTransaction(() => ElementTransformUtils.MoveElement(m.Doc, b.Id, P(0, 0, 1000)));
+            changes = agent.DetectIncrement(new HashSet<ElementId>(), new HashSet<ElementId>(), new HashSet<ElementId> { b.Id });
+            Assert.Empty(changes.First);
+            Assert.Equal(DetectionModel.Ids(a, b), DetectionModel.Ids(changes.Second.Single()));
+            Assert.Equal(DetectionModel.Ids(a, c), DetectionModel.Ids(result.Records.Single()));
+
+            var cId = c.Id;
+            m.Model.InTransaction(() => m.Doc.Delete(cId));
+            changes = agent.DetectIncrement(new HashSet<ElementId>(), new HashSet<ElementId> { cId }, new HashSet<ElementId>());
+            Assert.Single(changes.Second);
+            Assert.Empty(result.Records);
+        }
+
+        [Fact]
+        public void ASelectionFilterOrAViewLimitsTheCheckToItsElements()
+        {
+            var m = new DetectionModel();
+            var a = m.Model.Pipe(P(0, 0, 3000), P(8000, 0, 3000));
+            var b = m.Model.Pipe(P(2000, -1000, 3000), P(2000, 1000, 3000));
+            var c = m.Model.Pipe(P(0, 5000, 3000), P(8000, 5000, 3000));
+            var d = m.Model.Pipe(P(2000, 4000, 3000), P(2000, 6000, 3000));
+            var rule = DetectionModel.Managed(new CollisionRule("碰撞"));
+            rule.Add(new CollisionRuleRecord { Kind1 = new CategoryKind(BuiltInCategory.OST_PipeCurves), Kind2 = new CategoryKind(BuiltInCategory.OST_PipeCurves) });
+            m.Model.InTransaction(() => SelectionFilterElement.Create(m.Doc, "一区", new List<ElementId> { a.Id, b.Id }));
+
+            var result = m.Run(rule, agent => { agent.DetectRange = DetectRange.Filter; agent.SelectionFilterName = "一区"; });
+            Assert.Equal(DetectionModel.Ids(a, b), DetectionModel.Ids(result.Records.Single()));
+
+            m.Model.View.IsolateElementsTemporary(new List<ElementId> { c.Id, d.Id });
+            result = m.Run(rule, agent => { agent.DetectRange = DetectRange.View; agent.View = m.Model.View; });
+            Assert.Equal(DetectionModel.Ids(c, d), DetectionModel.Ids(result.Records.Single()));
+        }
+
+        [Fact]
+        public void ARecordOfAFilterThatNoLongerExistsIsSkippedAndTheOthersRun()
+        {
+            var m = new DetectionModel();
+            var a = m.Model.Pipe(P(0, 0, 3000), P(8000, 0, 3000));
+            var b = m.Model.Pipe(P(4000, -1000, 3000), P(4000, 4000, 3000));
+            var rule = DetectionModel.Managed(new CollisionRule("碰撞"));
+            rule.Add(new CollisionRuleRecord { Kind1 = new FilterKind("已删除的过滤器"), Kind2 = new CategoryKind(BuiltInCategory.OST_PipeCurves) });
+            rule.Add(new CollisionRuleRecord { Kind1 = new CategoryKind(BuiltInCategory.OST_PipeCurves), Kind2 = new CategoryKind(BuiltInCategory.OST_PipeCurves) });
+
+            // As the automatic detection runs it (the pane would first say that invalid items are left out).
+            var result = new CollisionResult(m.Doc, rule);
+            new Detector(m.Doc, rule, DetectRange.Document) { AutoDetecting = true, DetectView = m.Doc.ActiveView }.Detect(result);
+
+            Assert.Equal(DetectionModel.Ids(a, b), DetectionModel.Ids(result.Records.Single()));
         }
 
         [Fact]
@@ -299,13 +393,63 @@ namespace MainUi.Tests
                     Assert.Contains(body.Descendants<W.Paragraph>(), p => p.InnerText.Contains("碰撞检查"));
                     var table = body.Descendants<W.Table>().Single();
                     var rows = table.Elements<W.TableRow>().ToList();
-                    Assert.Equal(1 + 2, rows.Count);
+                    // One row a record: its name, then each element with its id.
+                    Assert.Equal(2, rows.Count);
                     for (var i = 0; i < 2; i++)
                     {
-                        var text = rows[1 + i].InnerText;
-                        Assert.Contains(expected[i][0], text);
-                        Assert.Contains(expected[i][1], text);
+                        var cells = rows[i].Elements<W.TableCell>().Select(c => c.InnerText).ToList();
+                        Assert.EndsWith("ID：" + expected[i][0], cells[1]);
+                        Assert.EndsWith("ID：" + expected[i][1], cells[2]);
                     }
+                }
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+
+    /// <summary>Distance results exported, with the rule's distance beside each pair.</summary>
+    [Collection("Session")]
+    public class DetectionDistanceExportTests
+    {
+        [Fact]
+        public void ParallelResultIsExportedWithTheRuleDistance()
+        {
+            var m = new DetectionModel();
+            var a = m.Model.Pipe(P(0, 0, 3000), P(8000, 0, 3000));
+            var near = m.Model.Pipe(P(0, -300, 3000), P(3000, -300, 3000));
+            var rule = DetectionModel.Managed(new ParallelRule("平行"));
+            rule.Add(new ParallelRuleRecord { Kind1 = new CategoryKind(BuiltInCategory.OST_PipeCurves), Kind2 = new CategoryKind(BuiltInCategory.OST_PipeCurves), Distance = 500 });
+            var result = m.Run(rule);
+            var record = result.Records.Single();
+            var data = new ExportData { Records = result.Records, Result = result, Name = "项目" };
+
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                var xlsx = Path.Combine(dir, "平行.xlsx");
+                ExportManager.Export(xlsx, data, null);
+                using (var package = new ExcelPackage(new FileInfo(xlsx)))
+                {
+                    var sheet = package.Workbook.Worksheets[1];
+                    Assert.Equal("平行净距(mm)", sheet.Cells[3, 10].Text);
+                    Assert.Equal(record.Id1.IntegerValue.ToString(), sheet.Cells[4, 5].Text);
+                    Assert.Equal(record.Id2.IntegerValue.ToString(), sheet.Cells[4, 9].Text);
+                    Assert.Equal("< 500", sheet.Cells[4, 10].Text);
+                }
+
+                var docx = Path.Combine(dir, "平行.docx");
+                ExportManager.Export(docx, data, null);
+                using (var word = WordprocessingDocument.Open(docx, false))
+                {
+                    var row = word.MainDocumentPart.Document.Body.Descendants<W.TableRow>().Single();
+                    var cells = row.Elements<W.TableCell>().Select(c => c.InnerText).ToList();
+                    Assert.Equal("<500mm", cells[1]);
+                    Assert.EndsWith("ID：" + record.Id1.IntegerValue, cells[2]);
+                    Assert.EndsWith("ID：" + record.Id2.IntegerValue, cells[3]);
                 }
             }
             finally
@@ -322,15 +466,20 @@ namespace MainUi.Tests
     [Collection("Session")]
     public class OpeningTests
     {
-        /// <summary>The model holds the sleeve family (its part atom, as the stand-in reads family files).</summary>
-        private static void LoadFamily(DetectionModel m, string familyName, string category, params string[] types)
+        /// <summary>
+        /// The model holds the opening family (its part atom, as the stand-in reads family files): a round
+        /// one sized by its diameter, a rectangular one by its width and height.
+        /// </summary>
+        private static void LoadFamily(DetectionModel m, string familyName, string category, string type, bool round)
         {
             var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             var path = Path.Combine(dir, familyName + ".rfa");
-            var parts = string.Concat(types.Select(t => $@"<A:part type=""user""><title>{t}</title>
-    <直径 typeOfParameter=""Length"" units=""mm"">100</直径><宽度 typeOfParameter=""Length"" units=""mm"">100</宽度><高度 typeOfParameter=""Length"" units=""mm"">100</高度><长度 typeOfParameter=""Length"" units=""mm"">200</长度>
-    <套管外径 typeOfParameter=""Length"" units=""mm"">120</套管外径><中心线 typeOfParameter=""Length"" units=""mm"">0</中心线><孔洞类型>套管</孔洞类型><系统缩写></系统缩写></A:part>"));
+            var size = round
+                ? @"<直径 typeOfParameter=""Length"" units=""mm"">100</直径><套管外径 typeOfParameter=""Length"" units=""mm"">120</套管外径>"
+                : @"<宽度 typeOfParameter=""Length"" units=""mm"">100</宽度><高度 typeOfParameter=""Length"" units=""mm"">100</高度>";
+            var parts = $@"<A:part type=""user""><title>{type}</title>{size}
+    <长度 typeOfParameter=""Length"" units=""mm"">200</长度><中心线 typeOfParameter=""Length"" units=""mm"">0</中心线><孔洞类型>套管</孔洞类型><系统缩写></系统缩写></A:part>";
             File.WriteAllText(path, $@"<?xml version=""1.0"" encoding=""utf-8""?>
 <entry xmlns=""http://www.w3.org/2005/Atom"" xmlns:A=""urn:schemas-autodesk-com:partatom"">
   <title>{familyName}</title>
@@ -367,7 +516,7 @@ namespace MainUi.Tests
         public void PipesThroughAWallGetSleevesOfTheSizesTheLookupTableGives()
         {
             var m = new DetectionModel();
-            LoadFamily(m, "钢套管", "Pipe Fittings", "钢套管");
+            LoadFamily(m, "钢套管", "Pipe Fittings", "钢套管", true);
             var wall = m.Model.Wall(P(3000, -2000, 0), P(3000, 2000, 0));
             // The stand-in's pipes are as thick outside as their size says.
             var pipe = m.Model.Pipe(P(0, 0, 1500), P(6000, 0, 1500), 108);
@@ -392,10 +541,80 @@ namespace MainUi.Tests
         }
 
         [Fact]
+        public void ARiserThroughAFloorGetsAnUprightSleeveAsDeepAsTheFloor()
+        {
+            var m = new DetectionModel();
+            LoadFamily(m, "钢套管", "Pipe Fittings", "钢套管", true);
+            var profile = CurveLoop.Create(new List<Curve>
+            {
+                Line.CreateBound(P(0, 0, 0), P(4000, 0, 0)), Line.CreateBound(P(4000, 0, 0), P(4000, 4000, 0)),
+                Line.CreateBound(P(4000, 4000, 0), P(0, 4000, 0)), Line.CreateBound(P(0, 4000, 0), P(0, 0, 0)),
+            });
+            Floor floor = null;
+            m.Model.InTransaction(() => floor = Floor.AddSlab(m.Doc, new Floor(), profile, null, m.Model.Level.Id, Mm(3000), Mm(150), BuiltInCategory.OST_Floors));
+            var riser = m.Model.Pipe(P(2000, 2000, 1000), P(2000, 2000, 5000), 60);
+            var model = new CreateOpeningModel { Insulation = false };
+            model.SetDefaultSymbolName(OpeningSpecies.Pipe, "钢套管");
+
+            var record = CreateOpenings(m, model.CreateRule(), floor, riser).Single();
+
+            var sleeve = (FamilyInstance)m.Doc.GetElement(record.OpeningId);
+            // PipeND.csv: 60 mm goes up to the DN65 row; the sleeve is centred in the floor's 150 mm.
+            Assert.Equal(65, ParamMm(sleeve, "直径"));
+            Assert.Equal(150, ParamMm(sleeve, "长度"));
+            var at = ((LocationPoint)sleeve.Location).Point;
+            Assert.True(at.IsAlmostEqualTo(P(2000, 2000, 2925)), at.ToString());
+        }
+
+        [Fact]
+        public void OpeningResultIsExportedWithTheSleeveOfEachRecord()
+        {
+            var m = new DetectionModel();
+            LoadFamily(m, "钢套管", "Pipe Fittings", "钢套管", true);
+            var wall = m.Model.Wall(P(3000, -2000, 0), P(3000, 2000, 0));
+            var pipe = m.Model.Pipe(P(0, 0, 1500), P(6000, 0, 1500), 100);
+            var model = new CreateOpeningModel { Insulation = false };
+            model.SetDefaultSymbolName(OpeningSpecies.Pipe, "钢套管");
+            var record = CreateOpenings(m, model.CreateRule(), wall, pipe).Single();
+            var data = new ExportData { Records = record.Result.Records, Result = record.Result, Name = "项目" };
+
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                var xlsx = Path.Combine(dir, "洞口.xlsx");
+                ExportManager.Export(xlsx, data, null);
+                using (var package = new ExcelPackage(new FileInfo(xlsx)))
+                {
+                    var sheet = package.Workbook.Worksheets[1];
+                    Assert.Equal(wall.Id.IntegerValue.ToString(), sheet.Cells[4, 5].Text);
+                    Assert.Equal(pipe.Id.IntegerValue.ToString(), sheet.Cells[4, 9].Text);
+                    Assert.Equal("钢套管", sheet.Cells[4, 10].Text);
+                    Assert.Equal("钢套管", sheet.Cells[4, 11].Text);
+                }
+
+                var docx = Path.Combine(dir, "洞口.docx");
+                ExportManager.Export(docx, data, null);
+                using (var word = WordprocessingDocument.Open(docx, false))
+                {
+                    var row = word.MainDocumentPart.Document.Body.Descendants<W.TableRow>().Single();
+                    var cells = row.Elements<W.TableCell>().ToList();
+                    Assert.Equal(new[] { "钢套管", "钢套管" }, cells[1].Elements<W.Paragraph>().Select(p => p.InnerText));
+                    Assert.EndsWith("ID：" + wall.Id.IntegerValue, cells[2].InnerText);
+                    Assert.EndsWith("ID：" + pipe.Id.IntegerValue, cells[3].InnerText);
+                }
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
         public void RectangularDuctThroughAWallGetsAnOpeningRoundedUpToTheSizeStep()
         {
             var m = new DetectionModel();
-            LoadFamily(m, "矩形风管套管-带密闭肋", "Duct Fittings", "标准");
+            LoadFamily(m, "矩形风管套管-带密闭肋", "Duct Fittings", "标准", false);
             var wall = m.Model.Wall(P(3000, -2000, 0), P(3000, 2000, 0));
             var duct = m.Model.Duct(P(0, 0, 1500), P(6000, 0, 1500), 430, 230);
             var model = new CreateOpeningModel { Insulation = false };
@@ -411,11 +630,11 @@ namespace MainUi.Tests
         }
 
         [Fact]
-        public void WithLinkageOnMovingThePipeMovesItsSleeveEveryTime()
+        public void WithLinkageOnTheSleeveFollowsItsPipeEveryTimeAndGoesWithIt()
         {
             _ = StartedAddIn.Session; // the add-in started: the updater has its id
             var m = new DetectionModel();
-            LoadFamily(m, "钢套管", "Pipe Fittings", "钢套管");
+            LoadFamily(m, "钢套管", "Pipe Fittings", "钢套管", true);
             var wall = m.Model.Wall(P(3000, -2000, 0), P(3000, 2000, 0));
             var pipe = m.Model.Pipe(P(0, 0, 1500), P(6000, 0, 1500), 100);
             var model = new CreateOpeningModel { Insulation = false };
@@ -441,6 +660,11 @@ namespace MainUi.Tests
                 m.Model.InTransaction(() => ElementTransformUtils.MoveElement(m.Doc, pipe.Id, P(0, 500, 0)));
                 at = ((LocationPoint)opening.Location).Point;
                 Assert.True(at.IsAlmostEqualTo(P(3000, 500, 1800)), at.ToString());
+
+                // Deleting the pipe deletes its sleeve.
+                var openingId = opening.Id;
+                m.Model.InTransaction(() => m.Doc.Delete(pipe.Id));
+                Assert.Null(m.Doc.GetElement(openingId));
             }
             finally
             {

@@ -590,7 +590,7 @@ namespace MainUi.BreakMep
                 }
                 else
                 {
-                    var direction1 = line1!.GetDirectionReferPoint(point);
+                    var direction1 = line1!.GetDirectionReferPoint(point, true);
                     if (e1x is MEPCurve m1)
                         m1.Extend(direction1, -d1);
                 }
@@ -608,7 +608,7 @@ namespace MainUi.BreakMep
                     return;
                 }
 
-                var direction2 = line2!.GetDirectionReferPoint(point);
+                var direction2 = line2!.GetDirectionReferPoint(point, true);
                 if (!(e2x is MEPCurve m2)) return;
                 m2.Extend(direction2, -d2);
             }

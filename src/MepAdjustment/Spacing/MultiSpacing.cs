@@ -300,9 +300,10 @@ namespace MepAdjustment.Spacing
             }
             finally
             {
-                // The sub-transaction is disposed after its parent transaction here.
-                tr1?.Dispose();
+                // The sub-transaction is disposed before its parent transaction, which it would
+                // otherwise leave open.
                 st?.Dispose();
+                tr1?.Dispose();
             }
         }
         #endregion

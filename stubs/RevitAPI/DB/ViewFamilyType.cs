@@ -6,6 +6,9 @@ namespace Autodesk.Revit.DB
         internal ViewFamilyType(ViewFamily viewFamily)
         {
             ViewFamily = viewFamily;
+            // The host names a view type's system family after its view family ("3D View", "Floor Plan", ...).
+            SystemFamilyName = viewFamily == ViewFamily.ThreeDimensional ? "3D View"
+                : System.Text.RegularExpressions.Regex.Replace(viewFamily.ToString(), "(?<=[a-z])(?=[A-Z])", " ");
         }
 
         public ViewFamily ViewFamily { get; }

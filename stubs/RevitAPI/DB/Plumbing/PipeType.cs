@@ -6,5 +6,8 @@ namespace Autodesk.Revit.DB.Plumbing
         internal PipeType()
         {
         }
+
+        /// <summary>The system family of pipe types, as the host names it (Chinese).</summary>
+        public override string FamilyName => "管道类型";
     }
 }
