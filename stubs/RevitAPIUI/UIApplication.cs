@@ -19,8 +19,17 @@ namespace Autodesk.Revit.UI
             Session = this;
         }
 
-        /// <summary>The session's UIApplication: the one built last.</summary>
-        internal static UIApplication Session { get; private set; }
+        /// <summary>The session's UIApplication: the one built last (on this thread if one was, as tests run side by side).</summary>
+        internal static UIApplication Session
+        {
+            get { return threadSession ?? lastSession; }
+            private set { threadSession = lastSession = value; }
+        }
+
+        [ThreadStatic]
+        private static UIApplication threadSession;
+
+        private static UIApplication lastSession;
 
         public Application Application { get; }
 

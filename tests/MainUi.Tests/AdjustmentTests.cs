@@ -18,8 +18,8 @@ using static MainUi.Tests.TestModel;
 namespace MainUi.Tests
 {
     /// <summary>
-    /// These tests run alone: each model builds a UIApplication, which the stand-in takes as the session's
-    /// (UIApplication.Session, with which external events run), and a command sets the workspace's.
+    /// These tests run alone: a command sets the session's workspace (Workspace.UiApp), and the one-window
+    /// test sets the session's open window (UniqueWindow.Current).
     /// </summary>
     [CollectionDefinition("Adjustment", DisableParallelization = true)]
     public class AdjustmentCollection
