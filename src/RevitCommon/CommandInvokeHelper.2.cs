@@ -37,10 +37,10 @@ namespace RevitCommon
     public class ShowCommandInfoCmd : IExternalCommand
     {
         /// <summary>
-        /// State lives in this instance, so toggling works only while Revit reuses the same command
-        /// object; a new instance starts unsubscribed.
+        /// State and handler are static: Revit makes a new command object for every press, so the
+        /// second press must find the first one's subscription.
         /// </summary>
-        private bool _State = false;
+        private static bool _State = false;
         public Result Execute(ExternalCommandData commandData,
             ref string message, ElementSet elements)
         {
@@ -59,7 +59,7 @@ namespace RevitCommon
             return Result.Succeeded;
         }
 
-        private void OnItemExecuted(object sender, RibbonItemExecutedEventArgs args)
+        private static void OnItemExecuted(object sender, RibbonItemExecutedEventArgs args)
         {
             // Executions with no item are ignored because there is no text or id to show.
             if (args.Item == null) return;

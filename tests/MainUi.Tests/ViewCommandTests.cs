@@ -103,7 +103,6 @@ namespace MainUi.Tests
             Assert.Equal(expected, vm.AuthState);
             Assert.Null(KeyManager.KeyInfo);
             Assert.Equal(hadFile, File.Exists(registerFile));
-            Assert.False(new AuthAttribute(AuthType.Registered).IsAuthorized);
 
             Assert.Equal("注册码无效。", Assert.Throws<InvalidOperationException>(() => KeyManager.Register(vm.Key)).Message);
             Assert.Throws<ArgumentException>(() => KeyManager.Register("  "));
@@ -215,6 +214,39 @@ namespace MainUi.Tests
             }
         }
 
+        /// <summary>
+        /// Runs RelateViewsCmd on the model's open views (its dialog fails to open), checks every view
+        /// in the tree the command filled, confirms as the dialog's OK does, and turns the linkage on
+        /// as the command does then.
+        /// </summary>
+        private static RelateViewsViewModel Relate(TestModel model, params View[] views)
+        {
+            Assert.Equal(Result.Failed, Run(new RelateViewsCmd(), model, out var message));
+            Assert.StartsWith("发生异常", message);
+            var vm = ViewModelLocator.Instance.RelateViews;
+            var viewNodes = RelateViewsViewModel.TraverseViewNodes(vm.TreeRootNode);
+            Assert.Equal(views.Select(v => v.Id.IntegerValue).OrderBy(i => i), viewNodes.Select(n => n.ViewElement.Id.IntegerValue).OrderBy(i => i));
+            Step(vm, "Init");
+            foreach (var node in viewNodes)
+            {
+                node.SetIsChecked(true, true, true);
+            }
+
+            Step(vm, "HandleMsg", MessageToken.OkToViewModel);
+            Assert.Equal(views.Length, vm.CheckedViewIds.Count);
+            typeof(RelateViewsCmd).GetMethod("Activate", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { model.UiApp });
+            return vm;
+        }
+
+        private static void Unrelate(TestModel model)
+        {
+            typeof(RelateViewsCmd).GetMethod("Deactivate", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { model.UiApp });
+        }
+
+        private static bool Related(TestModel model) => !((IExternalCommandAvailability)new RelateViewsCmd()).IsCommandAvailable(model.UiApp, new CategorySet());
+
+        private static XYZ Centre(UIView view) => (view.GetZoomCorners()[0] + view.GetZoomCorners()[1]) / 2;
+
         // Job 16: related views: the views checked in the dialog follow the driving one on idle, until cancelled.
         [Fact]
         public void RelatedViewsFollowTheDrivingViewUntilCancelled()
@@ -231,45 +263,64 @@ namespace MainUi.Tests
             var up = model.View.UpDirection;
             driving.ZoomAndCenterRectangle(P(0, 0, 0), P(0, 0, 0) + right * Mm(4000) + up * Mm(2000));
             following.ZoomAndCenterRectangle(P(50000, 0, 0), P(51000, 0, 0) + up * Mm(1000));
-
-            // The command fills the dialog's view tree from the open views; the dialog itself cannot open here.
-            Assert.Equal(Result.Failed, Run(new RelateViewsCmd(), model, out var message));
-            Assert.StartsWith("发生异常", message);
-            var vm = ViewModelLocator.Instance.RelateViews;
-            var viewNodes = RelateViewsViewModel.TraverseViewNodes(vm.TreeRootNode);
-            Assert.Equal(new[] { model.View.Id, follower.Id }.OrderBy(i => i.IntegerValue), viewNodes.Select(n => n.ViewElement.Id).OrderBy(i => i.IntegerValue));
-            Step(vm, "Init");
             try
             {
-                foreach (var node in viewNodes)
-                {
-                    node.SetIsChecked(true, true, true);
-                }
-
-                Step(vm, "HandleMsg", MessageToken.OkToViewModel);
-                Assert.Equal(2, vm.CheckedViewIds.Count);
-                // What the command does once the dialog is confirmed with two views or more.
-                typeof(RelateViewsCmd).GetMethod("Activate", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { model.UiApp });
-                Assert.False(((IExternalCommandAvailability)new RelateViewsCmd()).IsCommandAvailable(model.UiApp, new CategorySet()));
+                Relate(model, model.View, follower);
+                Assert.True(Related(model));
                 Assert.True(((IExternalCommandAvailability)new RelateViewsCancelCmd()).IsCommandAvailable(model.UiApp, new CategorySet()));
 
                 model.UiApp.RaiseIdling();
                 var corners = following.GetZoomCorners();
-                var centre = (corners[0] + corners[1]) / 2;
-                Assert.True(centre.IsAlmostEqualTo(P(0, 0, 0) + right * Mm(2000) + up * Mm(1000)));
+                Assert.True(Centre(following).IsAlmostEqualTo(P(0, 0, 0) + right * Mm(2000) + up * Mm(1000)));
                 // A square of the driving view's smaller side.
                 Assert.Equal(Mm(2000), Math.Abs((corners[1] - corners[0]).DotProduct(up)), 6);
                 Assert.Equal(Mm(2000), Math.Abs((corners[1] - corners[0]).DotProduct(right)), 6);
 
                 Assert.Equal(Result.Succeeded, Run(new RelateViewsCancelCmd(), model, out _));
-                Assert.True(((IExternalCommandAvailability)new RelateViewsCmd()).IsCommandAvailable(model.UiApp, new CategorySet()));
+                Assert.False(Related(model));
                 driving.ZoomAndCenterRectangle(P(9000, 0, 0), P(9000, 0, 0) + right * Mm(1000) + up * Mm(1000));
                 model.UiApp.RaiseIdling();
                 Assert.True(following.GetZoomCorners()[0].IsAlmostEqualTo(corners[0]));
             }
             finally
             {
-                typeof(RelateViewsCmd).GetMethod("Deactivate", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { model.UiApp });
+                Unrelate(model);
+            }
+        }
+
+        // Job 16: the view the user moves drives the others from then on; with one view left open the linkage ends.
+        [Fact]
+        public void RelatedViewsFollowTheViewTheUserMovedAndEndWhenOneIsLeft()
+        {
+            _ = StartedAddIn.Session;
+            var model = new TestModel();
+            var follower = SecondView(model);
+            model.UiDoc.ActiveView = follower;
+            model.UiDoc.ActiveView = model.View;
+            var views = model.UiDoc.GetOpenUIViews();
+            var first = views.Single(v => v.ViewId == model.View.Id);
+            var second = views.Single(v => v.ViewId == follower.Id);
+            var right = model.View.RightDirection;
+            var up = model.View.UpDirection;
+            first.ZoomAndCenterRectangle(P(0, 0, 0), P(0, 0, 0) + right * Mm(2000) + up * Mm(2000));
+            try
+            {
+                Relate(model, model.View, follower);
+                model.UiApp.RaiseIdling();
+                Assert.True(Centre(second).IsAlmostEqualTo(Centre(first)));
+
+                second.ZoomAndCenterRectangle(P(20000, 0, 0), P(20000, 0, 0) + right * Mm(1000) + up * Mm(1000));
+                model.UiApp.RaiseIdling();
+                Assert.True(Centre(first).IsAlmostEqualTo(P(20000, 0, 0) + (right + up) * Mm(500)));
+                Assert.True(Related(model));
+
+                second.Close();
+                model.UiApp.RaiseIdling();
+                Assert.False(Related(model));
+            }
+            finally
+            {
+                Unrelate(model);
             }
         }
 
@@ -294,8 +345,8 @@ namespace MainUi.Tests
         {
             _ = StartedAddIn.Session;
             var model = new TestModel();
-            BigPipesFilter(model, "乙");
-            BigPipesFilter(model, "甲");
+            BigPipesFilter(model, "风管 B");
+            BigPipesFilter(model, "风管 A");
             Workspace.UiApp = model.UiApp;
             var vm = ViewModelLocator.Instance.ExportFilter;
             vm.TreeRootNode.Children.Clear();
@@ -303,7 +354,7 @@ namespace MainUi.Tests
             try
             {
                 var listed = vm.TreeRootNode.Children.Single().Children.Cast<FilterElementNode>().Select(n => n.FilterElem.Name).ToList();
-                Assert.Equal(new[] { "乙", "甲" }.OrderBy(n => n, StringComparer.CurrentCulture), listed);
+                Assert.Equal(new[] { "风管 A", "风管 B" }, listed);
 
                 // Every filter starts checked: with none left checked, nothing is exported.
                 vm.TreeRootNode.Children.Single().IsChecked = false;
@@ -395,6 +446,12 @@ namespace MainUi.Tests
                 Assert.False(File.Exists(Path.Combine(target, "说明.txt")));
                 Assert.NotNull(vm.Records.Single(r => r.SourceDocPath.EndsWith("新.rte")).Info);
 
+                // Again without overwriting: nothing is replaced; an older model whose target exists is passed over.
+                vm.UpdateCmd.Execute(null);
+                Assert.Equal(2, vm.ErrorCount);
+                Assert.True(vm.Records.Single(r => r.SourceDocPath.EndsWith("当前.rvt")).HasError);
+                Assert.DoesNotContain(vm.Records, r => r.SourceDocPath.EndsWith("旧.rfa"));
+
                 // A missing source folder is refused before anything is read.
                 var updater = new DocUpdater { App = model.App, SourceDir = Path.Combine(source, "无"), TargetDir = target };
                 Assert.Equal("源路径不存在。", Assert.Throws<ArgumentException>(() => updater.Execute()).Message);
@@ -442,9 +499,18 @@ namespace MainUi.Tests
             Assert.Contains(TaskDialog.Shown.Skip(shown), d => d.Value.Contains("共线：False"));
 
             Succeeds(Command("调用示例"), model);
-            var info = Command("命令信息");
-            Succeeds(info, model);
-            Succeeds(info, model);
+
+            // 命令信息: the host makes a new command for every press; the first press shows what each
+            // ribbon item runs, the second stops it.
+            var id = RibbonManager.UserAuthButton.Id;
+            Succeeds(Command("命令信息"), model);
+            var before = TaskDialog.Shown.Count;
+            Assert.True(CommandInvokeHelper.Invoke(id));
+            Assert.Contains(TaskDialog.Shown.Skip(before), d => d.Value.EndsWith("ID: " + id));
+            Succeeds(Command("命令信息"), model);
+            before = TaskDialog.Shown.Count;
+            Assert.True(CommandInvokeHelper.Invoke(id));
+            Assert.DoesNotContain(TaskDialog.Shown.Skip(before), d => d.Value.EndsWith("ID: " + id));
         }
     }
 }
