@@ -1,1 +1,0 @@
-// RevitAPI: types are added as the project calls them.
