@@ -167,8 +167,8 @@ namespace Detection
                 case ItemType.Host:
                 case ItemType.Pipe:
                 {
-                    // MySelf and Other items are highlighted only when the element is linked; host
-                    // elements return null here. This presumably leaves host elements to selection
+                    // Host and Pipe items are highlighted only when the element is linked; elements
+                    // of the open model return null here. This presumably leaves them to selection
                     // and isolation, which skip linked ones.
                     if (resultItem.ElemWrap.IsLinked)
                     {

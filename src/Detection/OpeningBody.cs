@@ -783,7 +783,7 @@ namespace Detection
           case OpeningPipeType.Duct:
           case OpeningPipeType.CableTray:
             abbreviation = MepElementUtil.GetSystemAbbreviation(pipeWrap.Elem);
-            // A duct without a system abbreviation falls back to the system type name; a null
+            // A duct or tray without a system abbreviation falls back to the system type name; a null
             // result leaves the parameter unchanged.
             if (abbreviation.IsNullOrEmpty())
             {
@@ -793,7 +793,7 @@ namespace Detection
             break;
           case OpeningPipeType.Pipe:
           case OpeningPipeType.Conduit:
-            // Pipes use the symbol name of the element instead of a system abbreviation.
+            // Pipes and conduits use the symbol name of the element instead of a system abbreviation.
             abbreviation = pipeWrap.SymbolName;
             break;
           default:

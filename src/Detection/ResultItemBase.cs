@@ -111,7 +111,7 @@ namespace Detection
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // Only Context rows show the record name; element rows leave the column blank.
+                // Only Host rows show the record name; Pipe and Opening rows leave the column blank.
                 return ItemType != ItemType.Host ? null : Record.Name;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]

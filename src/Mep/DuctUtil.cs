@@ -105,7 +105,7 @@ namespace Mep
         public static void SetDuctWidth(MEPCurve elem, double width)
         {
             elem.AssertNotNull("elem");
-            // Unlike the getters, this checks IsDuct rather than the Duct or FlexDuct types.
+            // Unlike the getters, this checks the mechanical category rather than the Duct or FlexDuct types.
             if (!elem.IsOfMechanical()) throw ExceptionHelper.ArgumentWrongType("elem");
             if (elem.IsRound()) throw new InvalidOperationException("圆管不能设置宽度");
             // Zero and negative widths are rejected before any transaction opens.

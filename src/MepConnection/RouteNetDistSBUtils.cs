@@ -300,7 +300,7 @@ namespace MepConnection
                 XYZ pp = null;
                 if (mode == NetDistDimMode.Closest)
                 {
-                    // Surface mode measures the clear distance normal to the sloped leg, plus half
+                    // Closest mode measures the clear distance normal to the sloped leg, plus half
                     // the height to reach the centre line.
                     pp = closestPoint - verticalProc * (netDist + halfHeight);
                 }

@@ -849,7 +849,7 @@ namespace RevitCommon
         public static Connector GetConnectorCloseTo(Element elem, XYZ point, ConnectorType connectorType)
         {
             point.AssertNotNull("point");
-            // MinBy may return several connectors with equal distance; the first is taken, and
+            // Of several connectors at equal distance the first is taken (the sort is stable), and
             // null comes back when the element has no connectors of that type.
             var ret = (from conn in GetMepConnectors(elem, connectorType) select conn).OrderBy(a => a.Origin.DistanceTo(point)).FirstOrDefault();
             return ret;

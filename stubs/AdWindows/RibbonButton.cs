@@ -6,7 +6,5 @@ namespace Autodesk.Windows
     public class RibbonButton : RibbonItem
     {
         public ICommand CommandHandler { get; set; }
-
-        public object CommandParameter { get; set; }
     }
 }

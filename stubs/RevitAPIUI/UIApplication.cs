@@ -148,11 +148,6 @@ namespace Autodesk.Revit.UI
             return args;
         }
 
-        public void RaiseApplicationClosing(ApplicationClosingEventArgs args)
-        {
-            Autodesk.Revit.ApplicationServices.EventRaiser.Raise(ApplicationClosing, this, args, nameof(ApplicationClosing));
-        }
-
         internal void RaiseViewActivating(ViewActivatingEventArgs args)
         {
             Autodesk.Revit.ApplicationServices.EventRaiser.Raise(ViewActivating, this, args, nameof(ViewActivating));

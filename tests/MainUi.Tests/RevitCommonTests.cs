@@ -251,7 +251,7 @@ namespace MainUi.Tests
     /// <summary>View filters and view overrides saved to files and brought into another model.</summary>
     public class ViewFilterTests
     {
-        private static ParameterFilterElement BigPipesFilter(TestModel model, string name)
+        internal static ParameterFilterElement BigPipesFilter(TestModel model, string name)
         {
             ParameterFilterElement filter = null;
             model.InTransaction(() =>

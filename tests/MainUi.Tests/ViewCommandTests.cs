@@ -57,19 +57,6 @@ namespace MainUi.Tests
 
         private static IEnumerable<TreeViewElement> Nodes(TreeViewElement node) => node.Children.SelectMany(c => new[] { c }.Concat(Nodes(c)));
 
-        private static ParameterFilterElement BigPipesFilter(TestModel model, string name)
-        {
-            ParameterFilterElement filter = null;
-            model.InTransaction(() =>
-            {
-                var rule = new FilterDoubleRule(new ParameterValueProvider(new ElementId(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM)),
-                    new FilterNumericGreater(), Mm(150), 1e-6);
-                filter = ParameterFilterElement.Create(model.Doc, name, new List<ElementId> { new ElementId(BuiltInCategory.OST_PipeCurves) },
-                    new LogicalAndFilter(new List<ElementFilter> { new ElementParameterFilter(rule) }));
-            });
-            return filter;
-        }
-
         private static View3D SecondView(TestModel model)
         {
             View3D view = null;
@@ -152,7 +139,7 @@ namespace MainUi.Tests
         {
             _ = StartedAddIn.Session;
             var source = new TestModel();
-            var filter = BigPipesFilter(source, "大管");
+            var filter = ViewFilterTests.BigPipesFilter(source, "大管");
             source.InTransaction(() =>
             {
                 source.View.SetFilterOverrides(filter.Id, new OverrideGraphicSettings().SetProjectionLineWeight(6).SetHalftone(true));
@@ -333,7 +320,7 @@ namespace MainUi.Tests
             Assert.Equal(Result.Failed, Run(new MainUi.MigrateViewFilter.MigrateViewFilterCmd(), model, out var message));
             Assert.Equal("当前视图没有应用任何过滤器。", message);
 
-            var filter = BigPipesFilter(model, "大管");
+            var filter = ViewFilterTests.BigPipesFilter(model, "大管");
             model.InTransaction(() => model.View.AddFilter(filter.Id));
             Assert.Equal(Result.Failed, Run(new MainUi.MigrateViewFilter.MigrateViewFilterCmd(), model, out message));
             Assert.Equal("当前文档只有一个有效的视图。", message);
@@ -345,8 +332,8 @@ namespace MainUi.Tests
         {
             _ = StartedAddIn.Session;
             var model = new TestModel();
-            BigPipesFilter(model, "风管 B");
-            BigPipesFilter(model, "风管 A");
+            ViewFilterTests.BigPipesFilter(model, "风管 B");
+            ViewFilterTests.BigPipesFilter(model, "风管 A");
             Workspace.UiApp = model.UiApp;
             var vm = ViewModelLocator.Instance.ExportFilter;
             vm.TreeRootNode.Children.Clear();

@@ -5,7 +5,7 @@ namespace MainUi.Theme
     /// <summary>
     /// Code-behind for a XAML resource dictionary, with no logic of its own.
     /// </summary>
-    public partial class SoldarixButtonBaseStyle : ResourceDictionary
+    public class SoldarixButtonBaseStyle : ResourceDictionary
     {
         public SoldarixButtonBaseStyle()
         {

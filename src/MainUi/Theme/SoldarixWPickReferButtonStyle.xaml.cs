@@ -4,9 +4,9 @@ using System.Windows.Controls;
 namespace MainUi.Theme
 {
     /// <summary>
-    /// Code-behind of a XAML resource dictionary (its base class comes from the XAML), with no logic of its own.
+    /// This is a plain class, not a ResourceDictionary, and holds only a constructor.
     /// </summary>
-    public partial class SoldarixWPickReferButtonStyle
+    public class SoldarixWPickReferButtonStyle
     {
         public SoldarixWPickReferButtonStyle()
         {

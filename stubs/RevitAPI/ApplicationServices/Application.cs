@@ -139,24 +139,9 @@ namespace Autodesk.Revit.ApplicationServices
             EventRaiser.Raise(DocumentChanged, this, args, nameof(DocumentChanged));
         }
 
-        public void RaiseDocumentCreated(DocumentCreatedEventArgs args)
-        {
-            EventRaiser.Raise(DocumentCreated, this, args, nameof(DocumentCreated));
-        }
-
         public void RaiseDocumentOpened(DocumentOpenedEventArgs args)
         {
             EventRaiser.Raise(DocumentOpened, this, args, nameof(DocumentOpened));
-        }
-
-        public void RaiseDocumentClosing(DocumentClosingEventArgs args)
-        {
-            EventRaiser.Raise(DocumentClosing, this, args, nameof(DocumentClosing));
-        }
-
-        public void RaiseDocumentClosed(DocumentClosedEventArgs args)
-        {
-            EventRaiser.Raise(DocumentClosed, this, args, nameof(DocumentClosed));
         }
     }
 }

@@ -242,14 +242,6 @@ namespace Autodesk.Revit.DB
             });
         }
 
-        internal void DisconnectAll()
-        {
-            foreach (var r in refs.ToList())
-            {
-                DisconnectFrom(r);
-            }
-        }
-
         // What the family says of its connector (the first is the primary, the second the secondary); a curve's
         // connector has no family and so none.
         public MEPConnectorInfo GetMEPConnectorInfo() => curve != null || ConnectorType == ConnectorType.Curve ? null : new MEPConnectorInfo(Id == 0, Id == 1);

@@ -103,8 +103,6 @@ namespace Autodesk.Revit.DB
 
         public double ComputeRawParameter(double normalizedParameter) => T0 + normalizedParameter * (T1 - T0);
 
-        public double ComputeNormalizedParameter(double rawParameter) => (rawParameter - T0) / (T1 - T0);
-
         public XYZ Evaluate(double parameter, bool normalized) =>
             RawPoint(normalized ? ComputeRawParameter(parameter) : parameter);
 

@@ -8,22 +8,6 @@ namespace Autodesk.Revit.DB
         {
         }
 
-        public Curve GeometryCurve
-        {
-            get { return (Location as LocationCurve)?.Curve; }
-            set
-            {
-                if (Location is LocationCurve location)
-                {
-                    location.Curve = value;
-                }
-                else
-                {
-                    Location = new LocationCurve(value);
-                }
-            }
-        }
-
         public SketchPlane SketchPlane
         {
             get { return Document?.GetElement(SketchPlaneId) as SketchPlane; }

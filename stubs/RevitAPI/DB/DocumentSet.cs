@@ -33,11 +33,6 @@ namespace Autodesk.Revit.DB
             return items.Contains(document);
         }
 
-        public int Erase(Document document)
-        {
-            return items.Remove(document) ? 1 : 0;
-        }
-
         public IEnumerator GetEnumerator()
         {
             return items.GetEnumerator();

@@ -23,15 +23,5 @@ namespace Autodesk.Revit.DB
         public XYZ BasisY { get; set; }
 
         public XYZ BasisZ { get; set; }
-
-        internal Transform ToTransform()
-        {
-            var t = Transform.Identity;
-            t.Origin = Origin;
-            t.BasisX = BasisX;
-            t.BasisY = BasisY;
-            t.BasisZ = BasisZ;
-            return t;
-        }
     }
 }

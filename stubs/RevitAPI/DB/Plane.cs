@@ -56,8 +56,6 @@ namespace Autodesk.Revit.DB
             return new Plane(origin, x, y);
         }
 
-        internal double SignedDistance(XYZ point) => (point - Origin).DotProduct(Normal);
-
         internal override XYZ EvaluateCore(UV uv) => Origin + XVec * uv.U + YVec * uv.V;
 
         internal override UV ProjectCore(XYZ point)

@@ -59,8 +59,6 @@ namespace Autodesk.Revit.DB
 
         public double Volume => AllPolys.Sum(PolyMath.SignedVolume6) / 6;
 
-        public double SurfaceArea => FaceList.Sum(f => f.Area);
-
         public XYZ ComputeCentroid()
         {
             // Sum of the tetrahedra (origin, triangle), weighted by their signed volumes.

@@ -106,11 +106,6 @@ namespace Autodesk.Revit.DB
             return failureHandlingOptions;
         }
 
-        public void SetFailureHandlingOptions(FailureHandlingOptions options)
-        {
-            failureHandlingOptions = options ?? throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(options));
-        }
-
         private void EnsureOpen()
         {
             if (status != TransactionStatus.Started)
