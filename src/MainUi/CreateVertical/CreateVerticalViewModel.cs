@@ -1294,7 +1294,7 @@ namespace MainUi.CreateVertical {
                 var connected = DisconnectCase(uiApp, trans, null);
                 // DisconnectCase has already committed, so the transaction is started again for
                 // the rotation and the fitting.
-                if (trans.GetStatus() != TransactionStatus.Started) { trans.Start("连接立管"); }
+                if (!trans.HasStarted()) { trans.Start("连接立管"); }
                 if (IfAutoRotate) { connected.CopySelfRotation(disconnected); }
                 // Regenerate so the new run's geometry is current before fittings are placed.
                 doc.Regenerate();

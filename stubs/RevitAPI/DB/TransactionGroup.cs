@@ -89,9 +89,10 @@ namespace Autodesk.Revit.DB
             return status;
         }
 
+        /// <summary>Started and not yet committed or rolled back.</summary>
         public bool HasStarted()
         {
-            return status != TransactionStatus.Uninitialized;
+            return status == TransactionStatus.Started;
         }
 
         private void EnsureOpen()
