@@ -20,6 +20,8 @@ namespace MainUi.Detection
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
+            // A list box's selection cannot be bound: the view model reads the live one.
+            this.ViewModel.SelectedItems = this.lstFilters.SelectedItems;
             // The view is null before the list is built or when ItemsSource gives no
             // ListCollectionView, and then filtering and sorting are skipped.
             var filtersCollectionView = GetListCollectionView();
