@@ -117,6 +117,8 @@ namespace Detection
             rule.AssertNotNull(nameof(rule));
             other.AssertNotNull(nameof(other));
             if (rule.RuleType != other.RuleType) throw new ArgumentException("规则类型不匹配。");
+            // 同一个规则对象无需复制，否则清空记录时会把要复制的记录一起清掉
+            if (ReferenceEquals(rule, other)) return;
 
             // 根据不同的规则类型复制不同的数据
             var openingRule = rule as OpeningRule;

@@ -316,9 +316,14 @@ namespace MainUi.Tests
         public void SaddleBendPointBendsThePipeOverBetweenTheTwoPickedPoints()
         {
             var model = new TestModel();
-            Pipe pipe = null;
-            model.InTransaction(() => pipe = model.Pipe(P(0, 0, 3000), P(10000, 0, 3000), 100));
-            model.Pick(On(pipe, P(3000, 50, 3000)), On(pipe, P(7000, 50, 3000)));
+            Pipe pipe = null, apart = null;
+            model.InTransaction(() =>
+            {
+                pipe = model.Pipe(P(0, 0, 3000), P(10000, 0, 3000), 100);
+                apart = model.Pipe(P(0, 2000, 3000), P(10000, 2000, 3000), 100);
+            });
+            // The second point on a parallel pipe not joined to the first is refused; the next one is taken.
+            model.Pick(On(pipe, P(3000, 50, 3000)), On(apart, P(7000, 2050, 3000)), On(pipe, P(7000, 50, 3000)));
 
             RunWindow(new SaddleBendPointViewModel(), model, vm =>
             {
@@ -330,6 +335,9 @@ namespace MainUi.Tests
                 bend.Height = Mm(500);
             });
 
+            // The pipe apart is as it was; it is not one of the runs below.
+            AssertLine(apart, P(0, 2000, 3000), P(10000, 2000, 3000));
+            model.InTransaction(() => model.Doc.Delete(apart.Id));
             // Up 500 at 45 degrees from the first point, down again to the second.
             AssertRuns(model, 4, (P(0, 0, 3000), P(3000, 0, 3000)), (P(3000, 0, 3000), P(3500, 0, 3500)), (P(3500, 0, 3500), P(6500, 0, 3500)),
                 (P(6500, 0, 3500), P(7000, 0, 3000)), (P(7000, 0, 3000), P(10000, 0, 3000)));
@@ -530,14 +538,16 @@ namespace MainUi.Tests
         {
             var model = new TestModel();
             var categories = new CategorySet();
-            Assert.False(new AlignHorizontalAvailability().IsCommandAvailable(model.UiApp, categories));
-            Assert.False(new AlignVerticalAvailability().IsCommandAvailable(model.UiApp, categories));
+            // The ribbon asks each command class, its own availability class: refused in the 3D view.
+            IExternalCommandAvailability horizontal = new AlignHorizontalCmd(), vertical = new AlignVerticalCmd();
+            Assert.False(horizontal.IsCommandAvailable(model.UiApp, categories));
+            Assert.False(vertical.IsCommandAvailable(model.UiApp, categories));
 
             ViewPlan plan = null;
             model.InTransaction(() => plan = ViewPlan.Create(model.Doc, model.Doc.GetDefaultElementTypeId(ElementTypeGroup.ViewTypeFloorPlan), model.Level.Id));
             model.UiDoc.ActiveView = plan;
-            Assert.True(new AlignHorizontalAvailability().IsCommandAvailable(model.UiApp, categories));
-            Assert.True(new AlignVerticalAvailability().IsCommandAvailable(model.UiApp, categories));
+            Assert.True(horizontal.IsCommandAvailable(model.UiApp, categories));
+            Assert.True(vertical.IsCommandAvailable(model.UiApp, categories));
         }
 
         [Fact]

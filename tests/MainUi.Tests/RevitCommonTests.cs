@@ -8,7 +8,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
-using Autodesk.Windows;
 using RevitCommon;
 using RevitCommon.Ribbon;
 using Xunit;
@@ -193,26 +192,14 @@ namespace MainUi.Tests
         {
             _ = StartedAddIn.Session;
             var model = new TestModel();
-            var executed = new List<string>();
-            var thread = System.Threading.Thread.CurrentThread;
-            // Only what this test runs (on its thread) is recorded; other tests may run commands meanwhile.
-            EventHandler<Autodesk.Internal.Windows.RibbonItemExecutedEventArgs> record = (s, e) =>
-            {
-                if (System.Threading.Thread.CurrentThread == thread) executed.Add(e.Item.Id);
-            };
-            ComponentManager.ItemExecuted += record;
-            try
+            var executed = StartedAddIn.ItemsExecutedBy(() =>
             {
                 var command = new Licensed();
                 Assert.Equal(Result.Succeeded, Run(command, model, out _));
                 Assert.False(command.Ran);
                 // The detection pane asks the same question before it runs.
                 Assert.False(CommandBase.CheckAuthorization());
-            }
-            finally
-            {
-                ComponentManager.ItemExecuted -= record;
-            }
+            });
 
             Assert.Equal(2, executed.Count(id => id == RibbonManager.UserAuthButton.Id));
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using AppContext;
@@ -46,6 +47,28 @@ namespace MainUi.Tests
         public Result? StartupResult { get; }
 
         public Exception StartupError { get; }
+
+        /// <summary>The ids of the ribbon items that run while the action runs on this thread (other tests may run commands meanwhile).</summary>
+        public static List<string> ItemsExecutedBy(Action action)
+        {
+            var executed = new List<string>();
+            var thread = System.Threading.Thread.CurrentThread;
+            EventHandler<Autodesk.Internal.Windows.RibbonItemExecutedEventArgs> record = (s, e) =>
+            {
+                if (System.Threading.Thread.CurrentThread == thread) executed.Add(e.Item.Id);
+            };
+            Autodesk.Windows.ComponentManager.ItemExecuted += record;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Autodesk.Windows.ComponentManager.ItemExecuted -= record;
+            }
+
+            return executed;
+        }
     }
 
     /// <summary>Tests that use the session's ribbon run one after another.</summary>
@@ -99,6 +122,27 @@ namespace MainUi.Tests
             }
 
             Assert.Equal(Result.Succeeded, started.Entry.OnShutdown(started.CtrlApp));
+        }
+
+        [Fact]
+        public void TheRuleManagersCommandIdIsFoundAndPostingItRunsRulesCmd()
+        {
+            _ = StartedAddIn.Session;
+            var model = new TestModel();
+            // The id that 导入规则 and 导出规则 post to open the rule manager afterwards.
+            var id = RevitCommandId.LookupCommandId("CustomCtrl_%CustomCtrl_%管综易%分析%规则管理");
+            Assert.NotNull(id);
+            var button = (PushButtonModel)RibbonManager.DefaultRibbonModel.FindRittonItem("规则管理");
+            Assert.Equal(id.Name, button.Id);
+            Assert.Equal(typeof(MainUi.Detection.RulesCmd).FullName, button.ClassName);
+
+            var executed = StartedAddIn.ItemsExecutedBy(() =>
+            {
+                model.UiApp.PostCommand(id);
+                model.UiApp.RaiseIdling();
+            });
+            // Unlicensed, RulesCmd hands on to the register button.
+            Assert.Equal(new[] { RibbonManager.UserAuthButton.Id, id.Name }, executed);
         }
     }
 }

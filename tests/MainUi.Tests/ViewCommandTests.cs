@@ -132,6 +132,43 @@ namespace MainUi.Tests
             }
         }
 
+        // Job 3: a rule added in the rule manager keeps its records on disk when it is applied, edited and applied again.
+        [Fact]
+        public void ARuleAddedAppliedEditedAndAppliedAgainKeepsItsRecords()
+        {
+            _ = StartedAddIn.Session;
+            var source = new CollisionRule("碰撞 " + Guid.NewGuid().ToString("N"));
+            source.Add(new CollisionRuleRecord { Kind1 = new CategoryKind(BuiltInCategory.OST_PipeCurves), Kind2 = new CategoryKind(BuiltInCategory.OST_DuctCurves) });
+            RuleManager.RulesModel.AddRule(source);
+            var vm = ViewModelLocator.Instance.Rules;
+            IRule added = null;
+            try
+            {
+                // Added as a copy (the one way in without the new-rule dialog), applied, edited, applied again.
+                vm.ResetModel();
+                vm.CopyRuleCmd.Execute(vm.Model.GetRule(source.UniqueId));
+                added = vm.AllRules.Last();
+                vm.ApplyCmd.Execute(null);
+                vm.CurrentRule = added;
+                vm.RuleCtrlViewModel.Insulation = true;
+                vm.ApplyCmd.Execute(null);
+
+                var saved = RuleManager.LoadRuleXml(added.FilePath);
+                Assert.True(saved.Insulation);
+                Assert.Equal(BuiltInCategory.OST_PipeCurves, ((CategoryKind)Assert.Single(saved.Records).Kind1).Category);
+            }
+            finally
+            {
+                vm.Clear();
+                RuleManager.RulesModel.RemoveRule(source.UniqueId);
+                if (added != null)
+                {
+                    RuleManager.RulesModel.RemoveRule(added.UniqueId);
+                    RuleManager.DeleteRuleFile(added);
+                }
+            }
+        }
+
         // Job 15: the view overrides dialog applies the active view's filter overrides to the views picked,
         // and its exported file brings them into another model.
         [Fact]

@@ -72,5 +72,11 @@ namespace MainUi.AlignMepCurve {
 
             return Result.Succeeded;
         }
+
+        /// <summary>
+        /// 按钮可用性，由 <see cref="AlignHorizontalAvailability"/> 决定
+        /// </summary>
+        protected override bool IsCommandAvailable(UIApplication uiApp, CategorySet categories)
+            => new AlignHorizontalAvailability().IsCommandAvailable(uiApp, categories);
     }
 }

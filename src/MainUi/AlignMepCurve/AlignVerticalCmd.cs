@@ -57,6 +57,10 @@ namespace MainUi.AlignMepCurve
 
       return Result.Succeeded;
     }
+
+    // The ribbon asks the command class itself; AlignVerticalAvailability decides.
+    protected override bool IsCommandAvailable(UIApplication uiApp, CategorySet categories)
+      => new AlignVerticalAvailability().IsCommandAvailable(uiApp, categories);
   }
 
   public sealed class AlignVerticalAvailability : IExternalCommandAvailability

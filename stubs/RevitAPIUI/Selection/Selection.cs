@@ -156,13 +156,14 @@ namespace Autodesk.Revit.UI.Selection
                 return true;
             }
 
-            if (objectType == ObjectType.Element)
+            // As the host does, every pick asks the element first; point, edge and face picks then ask the reference.
+            var element = _uiDocument.Document.GetElement(reference.ElementId);
+            if (element == null || !filter.AllowElement(element))
             {
-                var element = _uiDocument.Document.GetElement(reference.ElementId);
-                return element != null && filter.AllowElement(element);
+                return false;
             }
 
-            return filter.AllowReference(reference, reference.GlobalPoint);
+            return objectType == ObjectType.Element || filter.AllowReference(reference, reference.GlobalPoint);
         }
     }
 }
