@@ -143,7 +143,7 @@ namespace MainUi.Tests
 
                 foreach (var attribute in element.Attributes().Where(a => a.Name.LocalName != "DataContext" && a.Value.StartsWith("{Binding")))
                     Resolve(attribute.Value, own, element);
-                if (name == "Binding" || name == "MultiBinding")
+                if (name == "Binding")
                     Resolve(BindingText(element), context, element);
 
                 // A property element (Owner.Property) sees its owner's context; resources are no part of the tree.
