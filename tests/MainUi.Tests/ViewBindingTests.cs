@@ -62,7 +62,7 @@ namespace MainUi.Tests
 
         private static readonly Regex bindingPath = new Regex(@"^\{Binding(?:\s+(?:Path=)?(?<path>[^,=}\s]+)(?=[,}\s]))?(?<rest>.*)\}$");
 
-        /// <summary>Where a view names a member that its view model doesn't have, or lacks the Locator that it should have.</summary>
+        /// <summary>Where a view names a member that its view model doesn't have, lacks the Locator that it should have, or names a type or static member that its namespace doesn't hold.</summary>
         [Fact]
         public void EachViewBindsMembersOfItsViewModel()
         {
@@ -84,9 +84,35 @@ namespace MainUi.Tests
                 var rootContext = checker.Walk(root, type);
                 if (fromLocator && (!checker.RootFromLocator || rootContext != type))
                     faults.Add(view + ": gets no " + viewModel + " from the Locator");
+                faults.AddRange(MissingNames(view, root, types));
             }
 
             Assert.True(faults.Count == 0, string.Join(Environment.NewLine, faults));
+        }
+
+        private static readonly Regex typeOrStatic = new Regex(@"\{x:(?<kind>Type|Static)\s+(?:(?:TypeName|Member)=)?(?<prefix>\w+):(?<name>[\w.]+)\s*\}");
+
+        /// <summary>Each {x:Type p:T} and {x:Static p:T.Member} (element form too) whose type or member isn't in the clr-namespace that p maps to.</summary>
+        private static IEnumerable<string> MissingNames(string view, XElement root, Type[] types)
+        {
+            var uses = root.DescendantsAndSelf().Attributes().Select(a => a.Value)
+                .Concat(root.Descendants().Where(e => e.Name.LocalName == "Static" && e.Attribute("Member") != null)
+                    .Select(e => "{x:Static " + e.Attribute("Member").Value + "}"));
+            foreach (Match use in uses.SelectMany(value => typeOrStatic.Matches(value).Cast<Match>()))
+            {
+                var map = root.GetNamespaceOfPrefix(use.Groups["prefix"].Value)?.NamespaceName ?? string.Empty;
+                var clr = Regex.Match(map, @"^clr-namespace:(?<ns>[\w.]+)(?:;assembly=(?<asm>[\w.]+))?$");
+                if (!clr.Success)
+                    continue;
+                var name = use.Groups["name"].Value;
+                var member = use.Groups["kind"].Value == "Static" ? name.Substring(name.LastIndexOf('.') + 1) : null;
+                var typeName = clr.Groups["ns"].Value + "." + (member == null ? name : name.Substring(0, name.LastIndexOf('.')));
+                var type = clr.Groups["asm"].Success
+                    ? Type.GetType(typeName + ", " + clr.Groups["asm"].Value)
+                    : types.FirstOrDefault(t => t.FullName == typeName);
+                if (type == null || member != null && type.GetMember(member, BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).Length == 0)
+                    yield return $"{view}: {use.Value} names {typeName}{(member == null ? "" : "." + member)}, which {map} does not hold";
+            }
         }
 
         /// <summary>The add-in's types that load here: those that derive from WPF types that the run-time stand-in lacks do not.</summary>

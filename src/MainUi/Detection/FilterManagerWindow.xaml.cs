@@ -1,5 +1,6 @@
 using GalaSoft.MvvmLight.Messaging;
 using System.ComponentModel;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
@@ -20,8 +21,6 @@ namespace MainUi.Detection
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // A list box's selection cannot be bound: the view model reads the live one.
-            this.ViewModel.SelectedItems = this.lstFilters.SelectedItems;
             // The view is null before the list is built or when ItemsSource gives no
             // ListCollectionView, and then filtering and sorting are skipped.
             var filtersCollectionView = GetListCollectionView();
@@ -57,6 +56,16 @@ namespace MainUi.Detection
             }
 
             return CollectionViewSource.GetDefaultView(this.lstFilters.ItemsSource) as ListCollectionView;
+        }
+
+        /// <summary>
+        /// A list box's selection cannot be bound. The view model gets a copy of it: it removes the
+        /// selected filters from the list, which would change the live SelectedItems while it loops over them.
+        /// </summary>
+        private void LstFilters_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (this.ViewModel != null)
+                this.ViewModel.SelectedItems = this.lstFilters.SelectedItems.Cast<object>().ToList();
         }
 
         private void FamiliesWindow_Unloaded(object sender, RoutedEventArgs e)
