@@ -16,9 +16,9 @@ namespace Common
         /// <returns></returns>
         public static int HiWord(IntPtr dword)
         {
-            // ToInt32 throws OverflowException on a 64-bit process if the pointer value does not
-            // fit in 32 bits. Example: 0x00030002 gives 3. The mask keeps the result non-negative.
-            return (dword.ToInt32() >> 16) & 0xffff;
+            // Only the low 32 bits of the pointer value are used, also on a 64-bit process.
+            // Example: 0x00030002 gives 3. The mask keeps the result non-negative.
+            return (unchecked((int)dword.ToInt64()) >> 16) & 0xffff;
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace Common
         public static int LoWord(IntPtr dword)
         {
             // Example: 0x00030002 gives 2.
-            return dword.ToInt32() & 0xffff;
+            return unchecked((int)dword.ToInt64()) & 0xffff;
         }
 
         /// <summary>
