@@ -56,6 +56,7 @@ namespace Common {
                 p.StartInfo.UseShellExecute = false;
                 //启动cmd窗口  
                 p.Start();
+                p.BeginErrorReadLine();
                 //开始写入  
                 p.StandardInput.WriteLine(command);
                 //强制刷新  
