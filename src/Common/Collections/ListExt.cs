@@ -227,9 +227,9 @@ namespace Common.Collections
             collection.AssertNotNull("collection");
 
             if (index < 0) throw ExceptionHelper.ArgumentNegative("index", index);
-            // An index equal to Count is rejected, so a range cannot be appended at the end with
-            // this method, and an empty list always throws.
-            if (index >= list.Count) throw ExceptionHelper.ArgumentOutOfRange("index", index);
+            // An index equal to Count is accepted, so a range can be appended at the end with
+            // this method, including into an empty list.
+            if (index > list.Count) throw ExceptionHelper.ArgumentOutOfRange("index", index);
 
             // index advances after each Insert, so the items keep their order. For list a, b,
             // inserting x, y at 1 gives a, x, y, b.
