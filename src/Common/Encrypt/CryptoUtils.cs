@@ -76,7 +76,10 @@ namespace Common.Encrypt
             var cryptoStream = new CryptoStream(stream, decryptor, CryptoStreamMode.Read);
             var plainTextBytes = new byte[cipherTextBytes.Length];
 
-            var decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+            var decryptedByteCount = 0;
+            int read;
+            while (decryptedByteCount < plainTextBytes.Length && (read = cryptoStream.Read(plainTextBytes, decryptedByteCount, plainTextBytes.Length - decryptedByteCount)) > 0)
+                decryptedByteCount += read;
 
             stream.Close();
             cryptoStream.Close();
