@@ -269,16 +269,19 @@ namespace Common
     /// <param name="startType">The required type.</param>
     private static List<FieldInfo> getEventFields( Type startType )
     {
-      // Is value already stored ?
-      if ( EventFieldTable.ContainsKey( startType ) )
-        return EventFieldTable[ startType ];
-      // Search all event fields
-      var result = new List<FieldInfo>();
-      // The result, an empty list included, is cached per runtime type, so the reflection scan
-      // runs once per type.
-      storeEventFieldList( startType, result );
-      EventFieldTable.Add( startType, result );
-      return result;
+      lock ( EventFieldTable )
+      {
+        // Is value already stored ?
+        if ( EventFieldTable.ContainsKey( startType ) )
+          return EventFieldTable[ startType ];
+        // Search all event fields
+        var result = new List<FieldInfo>();
+        // The result, an empty list included, is cached per runtime type, so the reflection scan
+        // runs once per type.
+        storeEventFieldList( startType, result );
+        EventFieldTable.Add( startType, result );
+        return result;
+      }
     }
 
     /// <summary>
@@ -351,7 +354,7 @@ namespace Common
           continue;
 
         // Check, if event is static
-        if ( eventFieldInfo.IsStatic )
+        if ( eventFieldInfo.IsStatic && !typeof( Delegate ).IsAssignableFrom( eventFieldInfo.FieldType ) )
         {
           // Get EventHandlerList on demand
           if ( eventHandlerList == null )
@@ -381,7 +384,7 @@ namespace Common
         }
         else
         {
-          // Not static
+          // The field holds the delegate itself (instance or static field-like event)
           EventInfo eventInfo = type.GetEvent( eventFieldInfo.Name, getSearchFlags() );
           if ( eventInfo != null )
           {
