@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Common.Expressions
 {
@@ -489,9 +490,9 @@ namespace Common.Expressions
 
                         // Now the input index is on the first char after the '(' token.
 
-                        // A word right after '(' starts a type cast such as (int)x;
+                        // A word other than true, false or null right after '(' starts a type cast such as (int)x;
                         // anything else is a parenthesized expression such as (a+b)/2.
-                        if (this.token.Type == TokenType.Word)
+                        if (this.token.Type == TokenType.Word && !ValueIsIn(this.token.Value, "true", "false", "null"))
                         {
                             return this.ParseTypeCast();
                         }
@@ -707,7 +708,7 @@ namespace Common.Expressions
             {
                 case RealNodeType.Double:
                     double doubleValue;
-                    if (!double.TryParse(s, out doubleValue))
+                    if (!double.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out doubleValue))
                     {
                         throw new ParseException("Invalid number: " + this.token.Value);
                     }
@@ -716,7 +717,7 @@ namespace Common.Expressions
                     return new ConstantNode<double>(doubleValue);
                 case RealNodeType.Single:
                     float floatValue;
-                    if (!float.TryParse(s, out floatValue))
+                    if (!float.TryParse(s, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out floatValue))
                     {
                         throw new ParseException("Invalid number: " + this.token.Value);
                     }
@@ -725,7 +726,7 @@ namespace Common.Expressions
                     return new ConstantNode<float>(floatValue);
                 case RealNodeType.Decimal:
                     decimal decimalValue;
-                    if (!decimal.TryParse(s, out decimalValue))
+                    if (!decimal.TryParse(s, NumberStyles.Number, CultureInfo.InvariantCulture, out decimalValue))
                     {
                         throw new ParseException("Invalid number: " + this.token.Value);
                     }
