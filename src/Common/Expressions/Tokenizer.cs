@@ -199,6 +199,11 @@ namespace Common.Expressions
                 this.ReadNext();
             }
 
+            if (this.ch != '"')
+            {
+                throw new ParseException("Unterminated string literal.");
+            }
+
             return new Token(TokenType.String, this.tokenValue.ToString());
         }
 
