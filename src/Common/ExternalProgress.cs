@@ -101,6 +101,7 @@ namespace Common
       // message carries everything set before Start.
       StartProcess();
       pipe.StartSend( serverName );
+      pipe.StartReceive( clientName );
       ProgressInfo progressInfo = new ProgressInfo();
       progressInfo.Maximum = Maximum;
       progressInfo.Title = Title;
