@@ -48,7 +48,7 @@ namespace Connection
 			// it runs straight along the offset at a right angle.
 			if (mc.IsRound() && sc.IsRound())
 			{
-				_climbAngle = angle;
+				_climbAngle = angle.ToAcute2();
 				_climbConnZ = SlaveConnZ.RotateTo(op.First - op.Second, ClimbAngle);
 			}
 			else
