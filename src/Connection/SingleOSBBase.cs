@@ -181,14 +181,20 @@ namespace Connection
                     var refStPoint = refLine.UnboundProject(startOffset);
                     var disp = startOffset - refStPoint;
 
-                    // When refStPoint falls outside elem, nothing moves and elem is returned
-                    // unchanged.
+                    // When refStPoint falls outside elem, elem is moved without shrinking so that
+                    // start lands on startOffset.
                     if (elemLine.BoundContains(refStPoint))
                     {
                         // 缩短refStPoint点到start段，这保证了到start点没有会被一次Regeration激活的连接点
                         elem.Shrink(refStPoint - start);
                         // 移动图元
                         ElementTransformUtils.MoveElement(doc, elem.Id, disp);
+                        doc.Regenerate();
+                    }
+                    else
+                    {
+                        // 无法对齐时手动移动图元
+                        ElementTransformUtils.MoveElement(doc, elem.Id, startOffset - start);
                         doc.Regenerate();
                     }
 
