@@ -134,7 +134,7 @@ namespace Connection
                             var conMas = slave.CopyMepCurve(shortCurve);
 
                             // 与主管生成接头
-                            var tee = new TapTilt(master, conMas);
+                            var tee = new TapPerpendicular(master, conMas);
                             var teeEles = tee.Execute();
                             elements.AddRange(teeEles);
 
