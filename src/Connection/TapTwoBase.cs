@@ -78,12 +78,12 @@ namespace Connection
                         {
                             // If the takeoff cannot be placed, the size is estimated from the
                             // cross-sections instead: half the main's section measured along
-                            // inMas, plus the full section measured along inSla.
+                            // inMas, plus the branch's full section measured along inSla.
                             var perpendicular = masElem.GetDirectionVector().CrossProduct(slaElem.GetDirectionVector()).Normalize();
                             var inMas = perpendicular.CrossProduct(masElem.GetDirectionVector());
                             var inSla = perpendicular.CrossProduct(slaElem.GetDirectionVector());
                             var masSectionA = masElem.GetSectionSize(perpendicular, inMas, SizeType.Outside);
-                            var masSectionB = masElem.GetSectionSize(perpendicular, inSla, SizeType.Outside);
+                            var masSectionB = slaElem.GetSectionSize(perpendicular, inSla, SizeType.Outside);
 
                             // For example, a section size of 1.0 along inMas and 0.5 along inSla
                             // gives dx = 0.5 + 0.5 = 1.0.
