@@ -43,9 +43,9 @@ namespace Detection
         protected ConditionBase(ConditionBase other)
         {
             other.AssertNotNull(nameof(other));
-            // Copies the list so the clone and the source can be changed independently. This
-            // throws if the source list is null.
-            this.BuiltInCategoryList = new List<BuiltInCategory>(other.BuiltInCategoryList);
+            // Copies the list so the clone and the source can be changed independently. A null
+            // source list stays null.
+            this.BuiltInCategoryList = other.BuiltInCategoryList == null ? null : new List<BuiltInCategory>(other.BuiltInCategoryList);
             // A deep copy of the criterion; a null criterion stays null.
             this.Criterion = other.Criterion?.Clone();
         }
