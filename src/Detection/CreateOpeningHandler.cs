@@ -90,13 +90,22 @@ namespace Detection
                     // back the openings already made in this batch.
                     foreach (OpeningResultRecord record in this.Records)
                     {
-                        try
+                        using (SubTransaction subTran = new SubTransaction(doc))
                         {
-                            CreateOpening(record);
-                        }
-                        catch (Exception ex)
-                        {
-                            Logger.Error(ex, "创建洞口时出错。");
+                            subTran.Start();
+                            try
+                            {
+                                CreateOpening(record);
+                                subTran.Commit();
+                            }
+                            catch (Exception ex)
+                            {
+                                if (subTran.GetStatus() == TransactionStatus.Started)
+                                {
+                                    subTran.RollBack();
+                                }
+                                Logger.Error(ex, "创建洞口时出错。");
+                            }
                         }
                     }
 
