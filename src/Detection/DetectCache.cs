@@ -282,11 +282,12 @@ namespace Detection
             return addLinkInstances.IsEmpty() ? null : addLinkInstances;
         }
         /// <summary>
-        /// Clears the kinds and the stored instance data of all caches. The kinds set is left as
-        /// is, and InitializeCache fills it again.
+        /// Clears the kinds and the stored instance data of all caches. InitializeCache fills the
+        /// kinds set again.
         /// </summary>
         public void Clear()
         {
+            this.Kinds.Clear();
             FilteredCache.Clear();
             ColliderCache.Clear();
             CheckedCache.Clear();
