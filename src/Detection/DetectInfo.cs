@@ -230,6 +230,7 @@ namespace Detection
         {
             // The weak result reference is not restored here; Result stays unavailable after this
             // constructor.
+            _mResult = new WeakReference<IResult>(null);
             DetectRange = (DetectRange)info.GetValue(@"DetectRange", typeof(DetectRange));
             // Reads keys by the same names used in GetObjectData; renaming one side breaks stored
             // data.
