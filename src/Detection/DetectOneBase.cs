@@ -281,6 +281,8 @@ namespace Detection
             // Resets state left over from the previous Check, since one detector instance is
             // reused across many other elements.
             OtherInsulationElem = null;
+            ResultAppendage.Position = null;
+            ResultAppendage.IntersectSolid = null;
 
             if (RuleInsulation())
             {
