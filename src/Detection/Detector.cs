@@ -693,7 +693,7 @@ namespace Detection
                         continue;
 
                     var record = CheckOne( detectOne, elem2 );
-                    if (record != null)
+                    if (record != null && !result.Exists( record ))
                     {
                         list.Add( record );
                         result.Add( record );
