@@ -36,6 +36,7 @@ namespace Detection
             // The collider is built in the element's own model space; a linked element still needs
             // its link transform applied below.
             var collider = elemWrap.Elem.GetCollider(expand, insulation);
+            if (collider is null) return null;
             // An identity transform is skipped, since transforming would not move the shape.
             if (elemWrap.IsLinked && !elemWrap.LinkInstanceWrap.Transform.IsIdentity)
             {
@@ -54,6 +55,7 @@ namespace Detection
         {
             // Same steps as GetCollider, but starting from the element's regular collider.
             var collider = elemWrap.Elem.GetRegularCollider(expand, insulation);
+            if (collider is null) return null;
             if (elemWrap.IsLinked && !elemWrap.LinkInstanceWrap.Transform.IsIdentity)
             {
                 collider = collider.CreateTransformed(elemWrap.LinkInstanceWrap.Transform);
