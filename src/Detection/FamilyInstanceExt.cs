@@ -102,8 +102,8 @@ namespace Detection
             var localInvTsfm = localTsfm.Inverse;
 
             var dataTsfm = openingData.GetRotateTransform();
-            // The data rotation is applied first, then the inverse of the current orientation.
-            var finalTsfm = localInvTsfm.Multiply(dataTsfm);
+            // The inverse of the current orientation is applied first, then the data rotation.
+            var finalTsfm = dataTsfm.Multiply(localInvTsfm);
 
             instance.ApplyTransform(finalTsfm);
 
