@@ -713,7 +713,10 @@ namespace Detection
             if (!ElementIdUtils.IsValid(levelId))
             {
               ElemWrap host = GetHostElem();
-              levelId = host.GetLevelId(false);
+              if (!host.IsLinked)
+              {
+                levelId = host.GetLevelId(false);
+              }
             }
             // When no level is found the raw elevation is written unchanged. Example: elevation
             // 3.5 with a level at 1.0 writes 2.5.
