@@ -318,10 +318,10 @@ namespace Detection
             p.First = list[0];
             p.Second = list[1];
 
-            // The radius is read at parameter zero and its X component is taken as the scalar
+            // The radius is read at parameter zero and its length is taken as the scalar
             // radius of the cylinder.
-            var radius0 = list[0].get_Radius(0).X;
-            var radius1 = list[1].get_Radius(0).X;
+            var radius0 = list[0].get_Radius(0).GetLength();
+            var radius1 = list[1].get_Radius(0).GetLength();
             // The pair is ordered so that First is always the inner face with the smaller radius
             // and Second the outer one.
             if (radius0.Compare(radius1) > 0)
@@ -401,7 +401,7 @@ namespace Detection
             OpeningData.Diameter = Math.Max(OpeningData.Width, OpeningData.Height);
             OpeningData.Position = wallPointInWorkPlane;
             OpeningData.Length = wall.Width;
-            var radius0 = wallCylinders.First.get_Radius(0).X;
+            var radius0 = wallCylinders.First.get_Radius(0).GetLength();
             OpeningData.InnerFaceRadius = radius0;
 
             return true;
