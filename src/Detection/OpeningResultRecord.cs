@@ -163,7 +163,7 @@ namespace Detection
                 throw new DocumentHasNoGuidException(doc);
             }
             var cache = OpeningManager.GetCache(docGuid);
-            var body = cache.FindByHostAndPipe(this.ElemWrap1, this.ElemWrap2);
+            var body = cache?.FindByHostAndPipe(this.ElemWrap1, this.ElemWrap2);
             return body?.OpeningInstance;
         }
 
