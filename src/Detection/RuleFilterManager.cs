@@ -33,14 +33,21 @@ namespace Detection
         private static bool _allCategoriesMatchKindFamily;
 
         /// <summary>
-        /// Loading in the static constructor means a missing filters folder surfaces as a
-        /// TypeInitializationException on first use of this class, and later calls keep failing.
+        /// A missing filters folder on first use of this class leaves the caches unloaded, and
+        /// later calls retry the load.
         /// </summary>
         [MethodImpl( MethodImplOptions.NoInlining )]
         static RuleFilterManager()
         {
             _isLoaded = false;
-            EnsureLoaded();
+            try
+            {
+                EnsureLoaded();
+            }
+            catch ( InvalidOperationException )
+            {
+                // 文件夹不存在时，稍后调用会重新加载。
+            }
         }
 
         /// <summary>
