@@ -22,7 +22,7 @@ namespace Detection
         {
             rule.AssertNotNull(nameof(rule));
             var dir = AppContext.AppPathUtils.GetRulesDir();
-            var fileName = rule.Name;
+            var fileName = rule.Name + ".rule";
             var path = Path.Combine(dir, fileName);
             path = Path.ChangeExtension(path, ".rule");
             return path;
