@@ -145,12 +145,13 @@ namespace Detection
             foreach (var item in m_rulesDic)
             {
                 var l = item.Value;
-                // Only the first matching rule per type is taken, so one result per type at most,
-                // even if several names match within the same type.
-                IRule rule = l.FirstOrDefault(a => names.Contains(a.Name, StringComparer.OrdinalIgnoreCase));
-                if (rule != null)
+                // Every matching rule is taken, but only the first one found for each name.
+                foreach (IRule rule in l.Where(a => names.Contains(a.Name, StringComparer.OrdinalIgnoreCase)))
                 {
-                    rules.Add(rule);
+                    if (!rules.Any(r => r.Name.OrdinalEquals(rule.Name, true)))
+                    {
+                        rules.Add(rule);
+                    }
                 }
             }
 
