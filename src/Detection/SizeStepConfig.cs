@@ -138,8 +138,7 @@ namespace Detection
         }
 
         /// <summary>
-        /// Step values are written through GetStepSize's default millimetre conversion, while the
-        /// Unit attribute records Unit.
+        /// Step values are written in Unit, which the Unit attribute records.
         /// </summary>
         public static void Save()
         {
@@ -150,11 +149,11 @@ namespace Detection
                             new XAttribute("Unit", Unit.ToString()),
                             new XAttribute("PipeTableOverflowStep", PipeTableOverflowStep.ToString()),
                             new XAttribute("ConduitTableOverflowStep", ConduitTableOverflowStep.ToString()),
-                            new XElement("RectDuct", new XAttribute("StepSize", GetStepSize(OpeningSpecies.RectDuct).ToString())),
-                            new XElement("RoundDuct", new XAttribute("StepSize", GetStepSize(OpeningSpecies.RoundDuct).ToString())),
-                            new XElement("Pipe", new XAttribute("StepSize", GetStepSize(OpeningSpecies.Pipe).ToString())),
-                            new XElement("CableTray", new XAttribute("StepSize", GetStepSize(OpeningSpecies.CableTray).ToString())),
-                            new XElement("Conduit", new XAttribute("StepSize", GetStepSize(OpeningSpecies.Conduit).ToString()))
+                            new XElement("RectDuct", new XAttribute("StepSize", GetStepSize(OpeningSpecies.RectDuct, Unit).ToString())),
+                            new XElement("RoundDuct", new XAttribute("StepSize", GetStepSize(OpeningSpecies.RoundDuct, Unit).ToString())),
+                            new XElement("Pipe", new XAttribute("StepSize", GetStepSize(OpeningSpecies.Pipe, Unit).ToString())),
+                            new XElement("CableTray", new XAttribute("StepSize", GetStepSize(OpeningSpecies.CableTray, Unit).ToString())),
+                            new XElement("Conduit", new XAttribute("StepSize", GetStepSize(OpeningSpecies.Conduit, Unit).ToString()))
                         )
                     );
 
