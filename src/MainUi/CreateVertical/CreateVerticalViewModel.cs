@@ -1287,6 +1287,7 @@ namespace MainUi.CreateVertical {
                 (stressed.Z - disconnectedRadius).GreaterThan(end)) {
                 var elemNew = DisconnectCase(uiApp, trans, null);
                 if (IfAutoRotate) {
+                    if (!trans.HasStarted()) { trans.Start(); }
                     elemNew.CopySelfRotation(disconnected);
                     return;
                 }
