@@ -205,6 +205,10 @@ namespace MainUi.Detection
                     // finished or the dialog was closed.
                     var task = DoFirst(Agent);
                     ProgressManager.Show();
+                    if (task.IsFaulted)
+                    {
+                        task.GetAwaiter().GetResult();
+                    }
 
                     // Cleared only after Show() returns; if DoFirst or Show throws, the catch path
                     // stops auto detection instead.
