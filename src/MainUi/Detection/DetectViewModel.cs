@@ -522,6 +522,7 @@ namespace MainUi.Detection
                         if (_pickedObjects.IsEmpty())
                         {
                             RevitCommon.Util.ShowMessageBox("没有选中任何构件，无法执行分析。");
+                            Messenger.Default.Send<Document>(null, "StopAutoDetecting");
                             return;
                         }
                         DetectAuto.Agent.SelectedElements.Clear();
