@@ -51,14 +51,16 @@ namespace MainUi.Detection
         void ShowRuleManager()
         {
             this.IfShowRuleManager = true;
-            this.DialogResult = true;
+            if (this.IsModal())
+                this.DialogResult = true;
             this.Close();
         }
 
         void Cancel()
         {
             this.IfShowRuleManager = false;
-            this.DialogResult = false;
+            if (this.IsModal())
+                this.DialogResult = false;
             this.Close();
         }
 
