@@ -532,6 +532,7 @@ namespace MainUi.Detection
         public RelayCommand ClearResultCmd { get; }
         private void ClearResult()
         {
+            if(DisplayResult.Result is null) return;
             var doc = DisplayResult.Result.GetDocument();
             // 在这里需要获取所有记录ID，DisplayResult.Result.Records 里面的记录已经不存在了，直接清除里面的记录会报错
             var recordGuids = DisplayResult.Result.Records.Select(r => r.UniqueId).ToList();
