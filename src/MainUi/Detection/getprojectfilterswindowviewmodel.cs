@@ -115,8 +115,9 @@ namespace MainUi.Detection
 
     private void Start()
     {
-      // Each call appends to AllFilters without clearing, so running StartCmd twice lists every
-      // filter twice.
+      // Each call clears AllFilters first, so running StartCmd again lists every
+      // filter once.
+      AllFilters.Clear();
       var allFilters = RuleFilterManager.GetProjectFilters(Workspace.Doc);
       foreach (var ruleFilter in allFilters)
       {
