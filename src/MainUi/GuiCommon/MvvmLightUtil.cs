@@ -38,13 +38,14 @@ namespace MainUi.GuiCommon
                         // exception goes to the caller.
                         element = new T ();
                     }
+                    else
+                        throw;
                 }
                 else
                     throw;
             }
 
-            // Can still be null when an ArgumentException had a different message and no retry
-            // happened.
+            // Set by either the first construction or the retry.
             return element;
         }
     }
