@@ -37,9 +37,9 @@ namespace MainUi.MigrateViewFilter
                 // and is reported through the catch as a failed result.
                 var viewFamily = (view.Document.GetElement(view.GetTypeId()) as ViewFamilyType).ViewFamily;
                 var filters = view.GetFilters();
-                // Each filter id is cast to ParameterFilterElement, so a filter of another kind
-                // throws and the command fails with that message.
-                var appliedFilters = filters.Select(GetFilterElement).ToList();
+                // Each filter id is read as a ParameterFilterElement; a filter of another kind
+                // is left out of the list.
+                var appliedFilters = filters.Select(GetFilterElement).Where(a => a != null).ToList();
                 var appliedFilterNames = appliedFilters.Select(a => a.Name).ToList();
                 // Nothing to copy when the source view holds no filters, so the command stops
                 // before the dialog opens.
@@ -249,7 +249,7 @@ namespace MainUi.MigrateViewFilter
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private ParameterFilterElement GetFilterElement(ElementId a) => (ParameterFilterElement) Aid.Doc.GetElement(a);
+        private ParameterFilterElement GetFilterElement(ElementId a) => Aid.Doc.GetElement(a) as ParameterFilterElement;
 
         #endregion
     }
