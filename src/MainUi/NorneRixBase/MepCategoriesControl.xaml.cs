@@ -90,7 +90,7 @@ namespace MainUi.NorneRixBase
             // so a toggle that leaves the flags the same raises nothing.
             if (m_preCategory != MepCategories)
             {
-                var newEvent = new RoutedPropertyChangedEventArgs<MepCategory>(m_preCategory, MepCategories,
+                var newEvent = new MepCategoriesChangedEventArgs(m_preCategory, MepCategories,
                     MepCategoriesChangedEvent);
                 RaiseEvent(newEvent);
             }
@@ -98,6 +98,19 @@ namespace MainUi.NorneRixBase
             // Stored after raising, so the event arguments carry the old value followed by the new
             // one.
             m_preCategory = MepCategories;
+        }
+
+        private sealed class MepCategoriesChangedEventArgs : RoutedPropertyChangedEventArgs<MepCategory>
+        {
+            public MepCategoriesChangedEventArgs(MepCategory oldValue, MepCategory newValue, RoutedEvent routedEvent)
+                : base(oldValue, newValue, routedEvent)
+            {
+            }
+
+            protected override void InvokeEventHandler(Delegate genericHandler, object genericTarget)
+            {
+                ((RoutedEventHandler) genericHandler)(genericTarget, this);
+            }
         }
     }
 }
