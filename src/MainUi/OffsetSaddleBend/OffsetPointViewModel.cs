@@ -99,7 +99,7 @@ namespace MainUi.OffsetSaddleBend
                     var selfDirection = HitElem1.GetSelfDirection(RevitOrient.Front);
                     XYZ surveyDirection = HitElem1.GetSurveyDirection(Orient);
                     SingleOffset so
-                        = new SingleOffset(HitElem1, Point1, Height, Angle, surveyDirection, offset);
+                        = new SingleOffset(HitElem1, absoluteUpPointPoint1, Height, Angle, surveyDirection, offset);
 
                     so.Execute();
                 }
