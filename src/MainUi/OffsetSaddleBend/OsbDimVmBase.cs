@@ -164,6 +164,7 @@ namespace MainUi.OffsetSaddleBend
             ObstacleElemWraps.Clear();
             do
             {
+                Repick = false;
                 // Link instances can only be picked when IfPickLink is on.
                 var filter = new SelectionFilter { AllowLinkInstance = IfPickLink };
                 var predicate = CategorySettingWindow.GetPredicate(ObstCatetories, true);
@@ -188,7 +189,7 @@ namespace MainUi.OffsetSaddleBend
                 switch (result)
                 {
                     // When nothing is picked and no link instance is chosen, Repick keeps its
-                    // earlier value. That value is false from the start of the method, so the loop
+                    // earlier value. That value is false from the start of each pass, so the loop
                     // ends with an empty list and SingleLoop skips the commit.
                     case PickerResult.Finished:
                         if (picker.PickedData.HostElemWraps.Any())
