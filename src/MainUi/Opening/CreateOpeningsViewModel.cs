@@ -676,8 +676,12 @@ namespace MainUi.Opening
                     _ = MessageBox.Show($"有 {existCount} 个结果条目的洞口已经存在。");
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                string msg = $"生成洞口时发生异常：{ex.Message}";
+                Logger.Error(msg);
+                _ = MessageBox.Show(msg);
+                throw;
             }
             finally
             {
