@@ -218,10 +218,14 @@ namespace MainUi.RelateViews
                     SetColumnWindow(list3, 0, height * 2 / 3, width, height / 3);
                 }
             }
-            else
+            else if (tileHandles.Count == 1)
             {
-                // Counts of 0, 1 or above 9 reach this branch; GetRange(6, 3) throws when fewer
-                // than 9 handles exist, and any handles beyond the ninth are left cascaded.
+                SetColumnWindow(tileHandles, 0, 0, width, height);
+            }
+            else if (tileHandles.Count > 9)
+            {
+                // Counts above 9 reach this branch; any handles beyond the ninth are left
+                // cascaded.
                 var list1 = tileHandles.GetRange(0, 3);
                 var list2 = tileHandles.GetRange(3, 3);
                 var list3 = tileHandles.GetRange(6, 3);
