@@ -296,10 +296,10 @@ namespace MainUi.RelateViews
                         // angles are measured about the up and right axes between the boundary
                         // directions and the point, and the 1e-9 tolerance is used as the
                         // threshold.
-                        var aa1 = upRight.AngleOnPlaneTo2(p, upD);
-                        var ab1 = p.AngleOnPlaneTo2(lowLeft, upD);
-                        var cc1 = lowLeft.AngleOnPlaneTo2(p, rightD);
-                        var cd1 = p.AngleOnPlaneTo2(upRight, rightD);
+                        var aa1 = upRight.AngleOnPlaneTo2(p - eyeP, upD);
+                        var ab1 = (p - eyeP).AngleOnPlaneTo2(lowLeft, upD);
+                        var cc1 = lowLeft.AngleOnPlaneTo2(p - eyeP, rightD);
+                        var cd1 = (p - eyeP).AngleOnPlaneTo2(upRight, rightD);
                         var condi = aa1.IsPositive(1e-09)
                                      && ab1.IsPositive(1e-09)
                                      && cc1.IsPositive(1e-09)
@@ -582,7 +582,7 @@ namespace MainUi.RelateViews
                 // UpDirection and world Y. The smaller of the rotated X and Y extents becomes the
                 // cube side. Example: extents of 30 and 18 give a cube of half size 9 around the
                 // centre.
-                var angle = vPlan.UpDirection.AngleTo(XYZ.BasisY);
+                var angle = vPlan.UpDirection.AngleOnPlaneTo(XYZ.BasisY, XYZ.BasisZ);
                 var trf = Transform.CreateRotationAtPoint(XYZ.BasisZ, angle, center);
                 var sortedCornersRotate = new Pair<XYZ, XYZ>(trf.OfPoint(corners.First), trf.OfPoint(corners.Second));
                 var dimension2 = sortedCornersRotate.Second - sortedCornersRotate.First;
@@ -612,9 +612,9 @@ namespace MainUi.RelateViews
                 var dimension = corners.Second - corners.First;
                 var line1Up = Line.CreateUnbound(corners.First, XYZ.BasisZ);
                 var line1Comple = Line.CreateUnbound(corners.First, new XYZ(dimension.X, dimension.Y, 0));
-                // AngleTo returns an unsigned angle between 0 and pi. The rotation is always
-                // applied counterclockwise about Z at the centre.
-                var angle = (-vSec.ViewDirection).AngleTo(XYZ.BasisY);// between 0 and np.pi
+                // AngleOnPlaneTo returns a counterclockwise angle about Z between 0 and 2 pi, so
+                // the rotation at the centre carries the view's facing direction onto world Y.
+                var angle = (-vSec.ViewDirection).AngleOnPlaneTo(XYZ.BasisY, XYZ.BasisZ);// between 0 and 2 pi
                 var trf = Transform.CreateRotationAtPoint(XYZ.BasisZ, angle, center);
                 var sortedCornersRotate= new Pair<XYZ, XYZ>(trf.OfPoint(corners.First),trf.OfPoint(corners.Second));
                 var dimension2 = sortedCornersRotate.Second - sortedCornersRotate.First;
