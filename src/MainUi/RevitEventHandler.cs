@@ -100,12 +100,14 @@ namespace MainUi
             var paneDetect = Workspace.UiCtrlApp.GetDockablePane(AppContext.Global.DetectPaneId);
             AppContext.Global.ResultPaneVisible = paneDetect.IsShown();
             RefreshResultPaneButtonState();
-            if (doc.IsFamilyDocument)
+            if (doc == null || doc.IsFamilyDocument)
                 return;
 
             // Each step below runs in its own transaction and would otherwise reach
             // UpdateOpeningCacheOn through DocumentChanged.
             _duringOpening = true;
+            try
+            {
 
             // 记录已经检查分析的内容
             Guid docGuid;
@@ -143,9 +145,11 @@ namespace MainUi
                 t.Commit();
             }
 
-            // If any step above throws, this line is skipped and later document changes stay
-            // ignored.
-            _duringOpening = false;
+            }
+            finally
+            {
+                _duringOpening = false;
+            }
         }
 
         /// <summary>
@@ -159,10 +163,12 @@ namespace MainUi
             var paneDetect = Workspace.UiCtrlApp.GetDockablePane(AppContext.Global.DetectPaneId);
             AppContext.Global.ResultPaneVisible = paneDetect.IsShown();
             RefreshResultPaneButtonState();
-            if (doc.IsFamilyDocument)
+            if (doc == null || doc.IsFamilyDocument)
                 return;
 
             _duringOpening = true;
+            try
+            {
 
             // 记录已经检查分析的内容
             if (!DocInfoManager.TryGetGuid(doc, out Guid docGuid))
@@ -212,7 +218,11 @@ namespace MainUi
             // The highlight is switched only after both styles are known to exist.
             Messenger.Default.Send(doc, "SwitchDetectAvfHighlight");
 
-            _duringOpening = false;
+            }
+            finally
+            {
+                _duringOpening = false;
+            }
         }
 
 
@@ -293,6 +303,8 @@ namespace MainUi
 
             // 获取对应文档的监视缓存。
             var doc = e.GetDocument();
+            if (doc.IsFamilyDocument)
+                return;
             if (!DocInfoManager.TryGetGuid(doc, out Guid docGuid))
                 throw new DocumentHasNoGuidException("文档没有 Guid");
             var cache = OpeningManager.GetCache(docGuid);
