@@ -253,7 +253,7 @@ namespace MainUi.Theme
         {
             if (string.IsNullOrWhiteSpace(str)) return false;
             if (!int.TryParse(str, out int res)) return false;
-            if (Math.Abs(res) > 9999999)
+            if (res > 9999999 || res < -9999999)
                 return false;
             return true;
         }
