@@ -47,7 +47,7 @@ namespace MainUi
             }
         }
 
-        void OnShowTooltip(object sender, IdlingEventArgs e)
+        static void OnShowTooltip(object sender, IdlingEventArgs e)
         {
             var uiApp = sender as UIApplication;
             var uiDoc = uiApp.ActiveUIDocument;
