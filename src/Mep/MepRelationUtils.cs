@@ -240,7 +240,7 @@ namespace Mep
                     // The normal is set only when both tops point the same way.
                     if (topOfNonRound.IsSameDirectionAs(topOfR)) { nml = rightOrient; return true; }
                     nml = null;
-                    return true;
+                    return false;
                 }
             }
 
