@@ -186,9 +186,9 @@ namespace Mep
 
         public bool Contains(XYZ point, double outerOffset = 0)
         {
-            // Only a one-sided collapse is rejected; a point-like section falls through and both
-            // bound lines below would be built from coincident points.
-            if (IsZero)
+            // Any collapsed section is rejected, whether one side or both sides have collapsed,
+            // since a bound line below would otherwise be built from coincident points.
+            if (IsZero || IsBothZero)
             {
                 return false;
             }
