@@ -226,7 +226,7 @@ namespace Mep
                         elem.get_Parameter(BuiltInParameter
                             .RBS_REFERENCE_INSULATION_THICKNESS);
                     trans.Start();
-                    p?.Set(thickness);
+                    pipeIns.Thickness = thickness;
                     trans.Commit();
                 }
                 catch (Exception e)
