@@ -68,9 +68,9 @@ namespace MepConnection
       elem2.AssertValidElement("elem2");
 
       // if need:
-      if (elem1 is InsulationLiningBase) elem1 = (elem1 as InsulationLiningBase).GetHost();
+      if ((Element)elem1 is InsulationLiningBase) elem1 = ((InsulationLiningBase)(Element)elem1).GetHost() as MEPCurve;
 
-      if (elem2 is InsulationLiningBase) elem2 = (elem2 as InsulationLiningBase).GetHost();
+      if ((Element)elem2 is InsulationLiningBase) elem2 = ((InsulationLiningBase)(Element)elem2).GetHost() as MEPCurve;
 
       elem1.AssertRegularMep();
       elem2.AssertRegularMep();
