@@ -1322,12 +1322,12 @@ namespace MepConnection
             ptOri = elem.GetLine().GetEndPoint(0);
             ptNml = dirFront;
             // The start-point plane is stored under Back, facing along the run. The end-point
-            // plane is stored under the Top key, facing back along the run.
+            // plane is stored under the Front key, facing back along the run.
             dict.Add(RevitOrient.Back, RevitCommon.PlaneRevit.CreateByNormalAndOrigin(ptNml, ptOri));
 
             ptOri = elem.GetLine().GetEndPoint(1);
             ptNml = -dirFront;
-            dict.Add(RevitOrient.Top, RevitCommon.PlaneRevit.CreateByNormalAndOrigin(ptNml, ptOri));
+            dict.Add(RevitOrient.Front, RevitCommon.PlaneRevit.CreateByNormalAndOrigin(ptNml, ptOri));
 
             // 左面是“弯头”弯向的那一面。
             ptOri = elem.Midpoint() + cross * halfUdSize;
