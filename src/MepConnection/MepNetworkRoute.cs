@@ -559,7 +559,7 @@ namespace MepConnection
                     {
                         if (i != 0)
                         {
-                            if (i == 2)
+                            if (i == 1)
                             {
                                 num0 = this.IndexOf(otherRoute.elemIdInternal[i]) - num1;
                             }
