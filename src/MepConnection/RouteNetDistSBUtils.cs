@@ -92,9 +92,8 @@ namespace MepConnection
         }
 
         /// <summary>
-        /// Removes duplicate points and sorts them along the run direction. Above 2000 points, only
-        /// the first 500 and last 500 are kept, because only the ends of the span are needed. For
-        /// example, 3000 points become 1000.
+        /// Removes duplicate points and sorts them along the run direction. All distinct points are
+        /// kept, because the highest obstacle can lie anywhere along the span.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static List<XYZ> exs(IEnumerable<XYZ> source, XYZ paralDir)
@@ -107,8 +106,8 @@ namespace MepConnection
             List<XYZ> sameSurveyPipesSlim;
             if (sameSurveyPipes.Count > 2000)
             {
-                sameSurveyPipesSlim = new List<XYZ>(sameSurveyPipes.GetRange(0, 500));
-                sameSurveyPipesSlim.AddRange(sameSurveyPipes.GetRange(sameSurveyPipes.Count - 500, 500));
+                // Middle points can hold the highest or nearest obstacle, so none are dropped.
+                sameSurveyPipesSlim = sameSurveyPipes;
             }
             else
             {
