@@ -60,8 +60,8 @@ namespace MepConnection
             Start = start;
 
             // 偏移后的终点
-            StartOffset = start + ProcessDirection * (offset * Math.Cos(AngleRad) / Math.Sin(AngleRad))
-                          + BendVector * offset;
+            StartOffset = start + ProcessDirection * (CenterOffset * Math.Cos(AngleRad) / Math.Sin(AngleRad))
+                          + BendVector * CenterOffset;
 
             
 
