@@ -123,7 +123,7 @@ namespace MepConnection
                             var mep = slaElem.CopyMepCurve(line);
 
                             //===========这里需要偏移一定距离再旋转生成弯头============
-                            var tilt = new TapTilt(masElem, mep);
+                            var tilt = new TapPerpendicular(masElem, mep);
                             var ele = tilt.Execute();
 
                             eles.AddRange(ele);
@@ -246,7 +246,7 @@ namespace MepConnection
                     var vertiMas1 = vertiSla.CrossProduct(masElem.GetDirectionVector());
                     var vertiMas2 = vertiSla.CrossProduct(slaElem.GetDirectionVector());
                     var h1 = masElem.GetSectionSize(vertiSla, vertiMas1, SizeType.Outside);
-                    var h2 = masElem.GetSectionSize(vertiSla, vertiMas2, SizeType.Outside);
+                    var h2 = slaElem.GetSectionSize(vertiSla, vertiMas2, SizeType.Outside);
                     sizeJoinerTap = h1.Item2 / 2 + h2.Item2;
                 }
                 finally
