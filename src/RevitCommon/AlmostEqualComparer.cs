@@ -31,14 +31,14 @@ namespace RevitCommon
         }
 
         /// <summary>
-        /// 用double的哈希代码吧。。。
+        /// 返回常量哈希代码，使误差范围内相等的值哈希相同
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int GetHashCode(double obj)
         {
-            // The exact hash means two values that compare equal within tolerance can still hash
-            // differently, so hashed lookups may miss them.
-            return obj.GetHashCode();
+            // A constant hash means values that compare equal within tolerance always share a
+            // bucket, so hashed lookups fall back to Equals.
+            return 0;
         }
     }
 }
