@@ -330,20 +330,20 @@ namespace RevitCommon
             XYZ ea = GetExtents(other);
 
             double ra, rb, tMag, sum;
+            bool touching = false;
             for (int i = 0; i < 3; i++)
             {
                 ra = da[i];
                 rb = ea[0] * AR[i, 0] + ea[1] * AR[i, 1] + ea[2] * AR[i, 2];
                 tMag = Math.Abs(st[i]);
                 sum = ra + rb;
-                // A gap within the tolerance of the touching distance returns null, meaning the
-                // boxes only touch. This is checked before the strict greater-than test.
+                // A gap within the tolerance of the touching distance marks the boxes as touching;
+                // null is returned only if no other axis separates them.
                 if (tMag.AlmostEquals(sum, tolerance))
                 {
-                    return null;
+                    touching = true;
                 }
-
-                if (tMag > sum)
+                else if (tMag > sum)
                 {
                     return false;
                 }
@@ -359,10 +359,9 @@ namespace RevitCommon
                 sum = ra + rb;
                 if (tMag.AlmostEquals(sum, tolerance))
                 {
-                    return null;
+                    touching = true;
                 }
-
-                if (tMag > sum)
+                else if (tMag > sum)
                 {
                     return false;
                 }
@@ -371,7 +370,7 @@ namespace RevitCommon
             {
                 // Only the face axes were tested here, so true can include cases that the
                 // cross-product axes would have separated.
-                return true;
+                return touching ? (bool?)null : true;
             }
 
             // 9 cross products        
@@ -382,10 +381,9 @@ namespace RevitCommon
             sum = ra + rb;
             if (tMag.AlmostEquals(sum, tolerance))
             {
-                return null;
+                touching = true;
             }
-
-            if (tMag > sum)
+            else if (tMag > sum)
             {
                 return false;
             }
@@ -397,10 +395,9 @@ namespace RevitCommon
             sum = ra + rb;
             if (tMag.AlmostEquals(sum, tolerance))
             {
-                return null;
+                touching = true;
             }
-
-            if (tMag > sum)
+            else if (tMag > sum)
             {
                 return false;
             }
@@ -411,10 +408,9 @@ namespace RevitCommon
             sum = ra + rb;
             if (tMag.AlmostEquals(sum, tolerance))
             {
-                return null;
+                touching = true;
             }
-
-            if (tMag > sum)
+            else if (tMag > sum)
             {
                 return false;
             }
@@ -425,10 +421,9 @@ namespace RevitCommon
             sum = ra + rb;
             if (tMag.AlmostEquals(sum, tolerance))
             {
-                return null;
+                touching = true;
             }
-
-            if (tMag > sum)
+            else if (tMag > sum)
             {
                 return false;
             }
@@ -440,10 +435,9 @@ namespace RevitCommon
             sum = ra + rb;
             if (tMag.AlmostEquals(sum, tolerance))
             {
-                return null;
+                touching = true;
             }
-
-            if (tMag > sum)
+            else if (tMag > sum)
             {
                 return false;
             }
@@ -455,10 +449,9 @@ namespace RevitCommon
             sum = ra + rb;
             if (tMag.AlmostEquals(sum, tolerance))
             {
-                return null;
+                touching = true;
             }
-
-            if (tMag > sum)
+            else if (tMag > sum)
             {
                 return false;
             }
@@ -470,10 +463,9 @@ namespace RevitCommon
             sum = ra + rb;
             if (tMag.AlmostEquals(sum, tolerance))
             {
-                return null;
+                touching = true;
             }
-
-            if (tMag > sum)
+            else if (tMag > sum)
             {
                 return false;
             }
@@ -485,10 +477,9 @@ namespace RevitCommon
             sum = ra + rb;
             if (tMag.AlmostEquals(sum, tolerance))
             {
-                return null;
+                touching = true;
             }
-
-            if (tMag > sum)
+            else if (tMag > sum)
             {
                 return false;
             }
@@ -500,17 +491,16 @@ namespace RevitCommon
             sum = ra + rb;
             if (tMag.AlmostEquals(sum, tolerance))
             {
-                return null;
+                touching = true;
             }
-
-            if (tMag > sum)
+            else if (tMag > sum)
             {
                 return false;
             }
 
             // no separating axis found, 
             // the two boxes overlap 
-            return true;
+            return touching ? (bool?)null : true;
         }
 
         /// <summary>
