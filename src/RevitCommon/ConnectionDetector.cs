@@ -39,9 +39,8 @@ namespace RevitCommon
             set
             {
                 if (value == _maxDepth) return;
-                // The guard tests the old value, not the new one, so a negative value can still be
-                // stored.
-                if (_maxDepth < 0)
+                // The guard tests the new value, so a negative value is never stored.
+                if (value < 0)
                 {
                     throw new ArgumentOutOfRangeException(nameof(MaxDepth), "值不能为负数。");
                 }
@@ -119,8 +118,8 @@ namespace RevitCommon
                     return true;
                 }
 
-                // Marked visited before descending, so each element is tried on one path only;
-                // depth-first search may then miss a shorter route.
+                // Marked visited before descending; with a depth limit the mark is cleared on
+                // backtrack, so a shorter route through the element can still be tried.
                 visited.Add(neigbhorId);
 
                 // AdjacentMepCurve
@@ -133,6 +132,7 @@ namespace RevitCommon
                 {
                     if (depth >= MaxDepth)
                     {
+                        visited.Remove(neigbhorId);
                         continue;
                     }
                 }
@@ -144,10 +144,14 @@ namespace RevitCommon
                 }
                 else
                 {
-                    // Dequeue removes the front of the queue, not the element just added, so after
-                    // a dead end the recorded route can lose its first element and keep the failed
-                    // one.
-                    route?.Dequeue();
+                    // The queue is rotated so the element just added reaches the front and is
+                    // removed after a dead end.
+                    if (route != null)
+                    {
+                        for (int i = 1; i < route.Count; i++) route.Enqueue(route.Dequeue());
+                        route.Dequeue();
+                    }
+                    if (MaxDepth > 0) visited.Remove(neigbhorId);
                 }
             }
             return false;
