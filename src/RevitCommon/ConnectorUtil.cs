@@ -181,7 +181,7 @@ namespace RevitCommon
                                 }
                                 // SetDiameter skips non-round connectors without throwing, so a
                                 // rectangular tee connector reports true here.
-                                ConnectorExt.SetDiameter(conn2, conn2.Radius * 3d);
+                                ConnectorExt.SetDiameter(conn2, conn2.Shape == ConnectorProfileType.Round ? conn2.Radius * 3d : 0d);
                                 result = true;
                             }
                             else if (fi.IsMepCross())
@@ -283,7 +283,7 @@ namespace RevitCommon
                                 }
                                 // SetWidth only acts on rectangular and oval profiles. A round
                                 // connector therefore returns true without anything being tried.
-                                ConnectorExt.SetWidth(conn2, conn2.Width * 1.5);
+                                ConnectorExt.SetWidth(conn2, (conn2.Shape == ConnectorProfileType.Rectangular || conn2.Shape == ConnectorProfileType.Oval) ? conn2.Width * 1.5 : 0d);
                                 result = true;
                             }
                             else if (fi.IsMepCross())
@@ -382,7 +382,7 @@ namespace RevitCommon
                                 {
                                     conn2 = fi.GetTeeBranchConnector();
                                 }
-                                ConnectorExt.SetHeight(conn2, conn2.Height * 1.5);
+                                ConnectorExt.SetHeight(conn2, (conn2.Shape == ConnectorProfileType.Rectangular || conn2.Shape == ConnectorProfileType.Oval) ? conn2.Height * 1.5 : 0d);
                                 result = true;
                             }
                             else if (fi.IsMepCross())
@@ -606,7 +606,7 @@ namespace RevitCommon
             {
                 return result;
             }
-            IList<Connector> tmps = ConnectorExt.GetConnectedConnectors(connector, ConnectorType.End | ConnectorType.Curve | ConnectorType.MasterSurface );
+            IList<Connector> tmps = ConnectorExt.GetConnectedConnectors(connector, connectorType);
             return tmps.Select(i=>i.Owner).ToList();
         }
         
