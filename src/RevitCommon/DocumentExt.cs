@@ -111,7 +111,7 @@ namespace RevitCommon
             var collector = new FilteredElementCollector(doc);
             // The match is ordinal and case-sensitive, and the first match in collector order
             // wins.
-            var result = collector.OfClass(typeof(T)).FirstOrDefault(x => x.Name.Equals(name, StringComparison.Ordinal))
+            var result = collector.OfClass(typeof(T)).FirstOrDefault(x => name == null || x.Name.Equals(name, StringComparison.Ordinal))
                        as T;
 
             return result;
