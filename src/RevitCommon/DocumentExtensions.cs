@@ -161,7 +161,7 @@ namespace RevitCommon
                 // This compares paths with ordinal equality, so any difference in case or path
                 // form counts as a mismatch. The first matching instance wins: if the same file is
                 // placed several times, only the first instance's transform is returned.
-                if (linkDocPath.OrdinalEquals(i.GetLinkDocument().PathName))
+                if (i.GetLinkDocument() != null && linkDocPath.OrdinalEquals(i.GetLinkDocument().PathName))
                 {
                     return i.GetTotalTransform();
                 }
