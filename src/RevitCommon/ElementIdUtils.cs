@@ -90,7 +90,7 @@ namespace RevitCommon
               // still to be visited in this pass.
               for (int i = na - 1; i >= 0; i--)
               {
-                for (int j = nb - 1; j >= 0; j--)
+                for (int j = b.Count - 1; j >= 0; j--)
                 {
                   if (a[i].IntegerValue == b[j].IntegerValue)
                   {
