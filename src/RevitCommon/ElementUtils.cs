@@ -398,7 +398,10 @@ namespace RevitCommon
             if (elem is MEPCurve mepCurve)
             {
                 // MEC
-                levels.Add(mepCurve.ReferenceLevel);
+                if (mepCurve.ReferenceLevel != null)
+                {
+                    levels.Add(mepCurve.ReferenceLevel);
+                }
             }
             else if (elem is Floor floor)
             {
