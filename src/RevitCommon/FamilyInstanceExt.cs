@@ -479,7 +479,7 @@ namespace RevitCommon
             using (var para = instance.Symbol.Family.get_Parameter(BuiltInParameter.PART_TYPE))
             {
                 var value = para.AsInteger();
-                return value == 11 || value == 10;
+                return value == (int)PartType.TapPerpendicular || value == (int)PartType.TapAdjustable;
             }
         }
 
