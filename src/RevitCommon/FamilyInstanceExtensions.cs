@@ -249,7 +249,7 @@ namespace RevitCommon
             var t = fi.GetTransform();
             XYZ selfBaseZ = t.BasisZ;
             var h = fi.GetLine();
-            XYZ lineDir = h.Direction;
+            XYZ lineDir = h?.Direction;
             XYZ lineBaseX, lineBaseY, lineBaseZ;
             //非平型
             if (h != null && !lineDir.IsParallelTo(selfBaseZ, 0.0001745329251994328))
