@@ -205,6 +205,7 @@ namespace RevitCommon
             }
 
             ElementParameterFilterModel model = new ElementParameterFilterModel();
+            model.Inverted = parameterFilter.Inverted;
 
             IList<FilterRule> rules = parameterFilter.GetRules();
             foreach (FilterRule rule in rules)
