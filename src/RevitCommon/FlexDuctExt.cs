@@ -65,13 +65,15 @@ namespace RevitCommon
             // Read before removing, so passing the same duct as other still copies its own
             // insulation.
             var insulation = other.GetDuctInsulation();
+            var insulationTypeId = insulation?.GetTypeId();
+            var insulationThickness = insulation?.Thickness ?? 0;
             if (duct.HasInsulation())
             {
                 duct.RemoveInsulation();
             }
             if (null != insulation)
             {
-                return DuctInsulation.Create(duct.Document, duct.Id, insulation.GetTypeId(), insulation.Thickness);
+                return DuctInsulation.Create(duct.Document, duct.Id, insulationTypeId, insulationThickness);
             }
             // When other has no insulation the duct ends with none, since any existing one was
             // already removed.
@@ -130,13 +132,15 @@ namespace RevitCommon
         public static DuctLining CreateLiningRefer(this FlexDuct duct, FlexDuct other)
         {
             var temp = other.GetLining();
+            var liningTypeId = temp?.GetTypeId();
+            var liningThickness = temp?.Thickness ?? 0;
             if (duct.HasLining())
             {
                 duct.RemoveLining();
             }
             if (null != temp)
             {
-                return DuctLining.Create(duct.Document, duct.Id, temp.GetTypeId(), temp.Thickness);
+                return DuctLining.Create(duct.Document, duct.Id, liningTypeId, liningThickness);
             }
             return null;
         }
