@@ -26,7 +26,8 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int GetHashCode(XYZ obj)
         {
-            return obj.GetHashCode();
+            // Equality uses a tolerance, so nearby points cannot be bucketed apart; all share one hash.
+            return 0;
         }
     }
 
@@ -76,7 +77,7 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int GetHashCode(Reference obj)
         {
-            return obj.GetHashCode();
+            return obj.ElementId == null ? 0 : obj.ElementId.IntegerValue;
         }
 
         #endregion
@@ -205,7 +206,8 @@ namespace RevitCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int GetHashCode(Connector x)
         {
-            return ToStringUtils.HashString(x.Origin).GetHashCode();
+            // Origins match within a tolerance, so nearby origins cannot be bucketed apart; all share one hash.
+            return 0;
         }
 
         #endregion
