@@ -139,8 +139,8 @@ namespace RevitCommon {
                 && curve1.IsBound == curve2.IsBound
                 && curve1.IsCyclic == curve2.IsCyclic
                 && curve1.ApproximateLength.AlmostEquals(curve2.ApproximateLength, tolerance)) {
-                // Arcs compare only radius and frame directions, not the centre. Two equal arcs at
-                // different positions therefore compare as equal.
+                // Arcs compare radius, centre and frame directions, so two equal arcs at
+                // different positions do not compare as equal.
                 if (curve2 is Autodesk.Revit.DB.Arc)
                     return AlmostEqualsArc(curve1 as Autodesk.Revit.DB.Arc, curve2 as Autodesk.Revit.DB.Arc, tran, tolerance);
                 else if (curve2 is Autodesk.Revit.DB.CylindricalHelix)
@@ -161,9 +161,10 @@ namespace RevitCommon {
             Autodesk.Revit.DB.Arc arc2,
             Autodesk.Revit.DB.Transform tran,
             double tolerance) {
-            // The transform is applied through OfVector, which carries direction only. Translation
-            // in tran has no effect on these checks.
+            // The centre is mapped with OfPoint, so translation in tran applies to it. The frame
+            // directions are mapped with OfVector, which carries direction only.
             return arc1.Radius.AlmostEquals(arc2.Radius, tolerance)
+                && arc1.Center.IsAlmostEqualTo(tran.OfPoint(arc2.Center), tolerance)
                 && arc1.Normal.IsAlmostEqualTo(tran.OfVector(arc2.Normal), tolerance)
                 && arc1.XDirection.IsAlmostEqualTo(tran.OfVector(arc2.XDirection), tolerance)
                 && arc1.YDirection.IsAlmostEqualTo(tran.OfVector(arc2.YDirection), tolerance);
