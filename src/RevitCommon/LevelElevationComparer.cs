@@ -68,7 +68,7 @@ namespace RevitCommon
             if (!doc.IsValidObject)
                 throw new System.InvalidOperationException(nameof(doc));
 
-            var lvlCltor = new FilteredElementCollector(doc);
+            var lvlCltor = new FilteredElementCollector(doc).OfClass(typeof(Level));
             var lvls = lvlCltor.OfType<Level>().ToList();
             if (lvls.Any())
             {
@@ -142,7 +142,7 @@ namespace RevitCommon
                 throw new System.InvalidOperationException(nameof(lvl));
 
             var doc = lvl.Document;
-            var lvlCltor = new FilteredElementCollector(doc);
+            var lvlCltor = new FilteredElementCollector(doc).OfClass(typeof(Level));
             var lvls = lvlCltor.OfType<Level>()
                 .Where(a => lvl.Id.IntegerValue != a.Id.IntegerValue &&
                             a.Elevation.GreaterThan(lvl.Elevation, 1e-9))
@@ -169,7 +169,7 @@ namespace RevitCommon
                 throw new System.InvalidOperationException(nameof(lvl));
 
             var doc = lvl.Document;
-            var lvlCltor = new FilteredElementCollector(doc);
+            var lvlCltor = new FilteredElementCollector(doc).OfClass(typeof(Level));
             var lvls = lvlCltor.OfType<Level>()
                 .Where(a => lvl.Id.IntegerValue != a.Id.IntegerValue &&
                     a.Elevation.LessThan(lvl.Elevation, 1e-9))
