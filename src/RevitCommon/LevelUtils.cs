@@ -58,6 +58,7 @@ namespace RevitCommon {
 
       return levels
         .Cast<Level>()
+        .OrderBy(l => l.Elevation)
         .FirstOrDefault(l => l.Elevation.GreaterThan(level.Elevation));
     }
 
@@ -72,7 +73,8 @@ namespace RevitCommon {
 
       return levels
         .Cast<Level>()
-        .FirstOrDefault(l => l.Elevation.LessOrEqual(level.Elevation));
+        .OrderByDescending(l => l.Elevation)
+        .FirstOrDefault(l => level.Elevation.GreaterThan(l.Elevation));
     }
   }
 }
