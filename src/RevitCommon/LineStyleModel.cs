@@ -28,7 +28,7 @@ namespace RevitCommon
         {
             this.weight = -1;
 
-            if (weight <= 0 && Weight > 16)
+            if ((weight <= 0 && weight != OverrideGraphicSettings.InvalidPenNumber) || weight > 16)
                 throw new ArgumentOutOfRangeException("weight");
 
             if (lineColor == null) Color = null;
