@@ -109,12 +109,13 @@ namespace RevitCommon
                 typeof(Autodesk.Revit.DB.Structure.Truss),
             };
             var mcf = new ElementMulticlassFilter(includeSymbols);
-            // With includeLinkInstance false the class filter is inverted, so link instances are
-            // dropped; with true only link instances pass, because this filter is ANDed with the
-            // multiclass filter.
-            var cf = new ElementClassFilter(typeof(RevitLinkInstance), !includeLinkInstance);
-            var initialFilter = new LogicalAndFilter(
-                new List<ElementFilter> { mcf, cf });
+            // With includeLinkInstance false the inverted class filter is ANDed with the
+            // multiclass filter, so link instances are dropped; with true the multiclass filter
+            // alone is used, and link instances pass as Instance.
+            var cf = new ElementClassFilter(typeof(RevitLinkInstance), true);
+            ElementFilter initialFilter = includeLinkInstance
+                ? mcf
+                : new LogicalAndFilter(new List<ElementFilter> { mcf, cf });
             // Collecting by view id limits the result to elements visible in that view.
             return new HashSet<ElementId>(new FilteredElementCollector(doc, view.Id)
                 .WhereElementIsNotElementType()
