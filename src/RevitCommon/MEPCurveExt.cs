@@ -1019,9 +1019,9 @@ namespace RevitCommon
                     // and height 4 give 5.
                     return Math.Sqrt(Math.Pow(elem.GetWidth(sizeType), 2) + Math.Pow(elem.GetHeight(sizeType), 2));
                 case DuctShape.Oval:
-                    // Twice the larger side is returned for an oval. For example, width 2 and
-                    // height 1 give 4.
-                    return Math.Max(elem.GetWidth(sizeType), elem.GetHeight(sizeType)) * 2;
+                    // The larger side is returned for an oval. For example, width 2 and
+                    // height 1 give 2.
+                    return Math.Max(elem.GetWidth(sizeType), elem.GetHeight(sizeType));
                 default:
                     throw new InvalidOperationException();
             }
