@@ -240,7 +240,7 @@ namespace RevitCommon
                 }
 
                 nml = null;
-                return true;
+                return false;
             }
 
             // Used only when clamping along the right direction failed.
