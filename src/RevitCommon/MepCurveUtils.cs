@@ -449,7 +449,7 @@ namespace RevitCommon
                 adjacentsO = adjacents;
                 fittingsO = fittings;
             }
-            else if (fittings.Count < fittings1.Count)
+            else if (adjacents.Count == adjacents1.Count && fittings.Count < fittings1.Count)
             {
                 e0 = 1;
                 e1 = 0;
