@@ -128,7 +128,7 @@ namespace RevitCommon
 			{
 				mep = mepA ? e1 : e2;
 				// Because exactly one flag is true, other is always the element that mep is not.
-				other = mepB ? e2 : e1;
+				other = mepA ? e2 : e1;
 
 				if (mep is Autodesk.Revit.DB.Mechanical.Duct)
 				{
