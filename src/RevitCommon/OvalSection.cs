@@ -115,8 +115,10 @@ namespace RevitCommon
         {
             var rollAngle = GetRollAngle();
             // The round ends add the diameter in every direction, and the flat part adds its
-            // length times |cos roll|. For 800 by 400 at roll 0 this gives 400 + 400 = 800.
-            return Diameter + GetFlatLen()*Math.Abs(Math.Cos(rollAngle));
+            // length times |cos roll|, or |sin roll| when the section is longitudinal. For 800 by
+            // 400 at roll 0 this gives 400 + 400 = 800.
+            var factor = IsLongitudinal() ? Math.Abs(Math.Sin(rollAngle)) : Math.Abs(Math.Cos(rollAngle));
+            return Diameter + GetFlatLen()*factor;
         }
 
         /// <summary>
@@ -125,7 +127,8 @@ namespace RevitCommon
         public override double GetRegularHeight()
         {
             var rollAngle = GetRollAngle();
-            return Diameter + GetFlatLen() * Math.Abs(Math.Sin(rollAngle));
+            var factor = IsLongitudinal() ? Math.Abs(Math.Cos(rollAngle)) : Math.Abs(Math.Sin(rollAngle));
+            return Diameter + GetFlatLen() * factor;
         }
 
         /// <summary>
