@@ -83,7 +83,7 @@ namespace RevitCommon
                             // The id belongs to the linked document, so it must be resolved there
                             // and not in the host document.
                             var linkElem = linkDoc.GetElement(@ref.LinkedElementId);
-                            if (linkElem != null)
+                            if (linkElem != null && !_linkElemsMap[linkInst.Id].Contains(linkElem, SameElemComparer.Default))
                                 _linkElemsMap[linkInst.Id].Add( linkElem);
                         }
                     }
