@@ -61,6 +61,7 @@ namespace RevitCommon
                 } catch {
                     ;
                 }
+                DateTime outerStartTime = DateTime.UtcNow;
                 while (true) {
                     // Timed separately on each attempt, so only an attempt that fails almost
                     // immediately is retried.
@@ -78,9 +79,11 @@ namespace RevitCommon
                     }
                     catch (Exception ex) {
                         // An exception within 160 ms of starting is treated as a pick that failed
-                        // to start and is retried. It is not taken as a user action. Later
-                        // exceptions go to the outer handlers.
-                        if (DateTime.UtcNow - innerDoWhileStartTime < RapidCancelDelay) {
+                        // to start and is retried while all attempts together stay within that
+                        // span. It is not taken as a user action. Other exceptions go to the
+                        // outer handlers.
+                        if (DateTime.UtcNow - innerDoWhileStartTime < RapidCancelDelay
+                            && DateTime.UtcNow - outerStartTime < RapidCancelDelay) {
                             Common.DiagnosticUtils.PickerWriteLine(CLASS_NAME + "内层 do while 刚刚开启拾取操作就引发异常: " + Common.DiagnosticUtils.GetExceptionMessage(ex) + "继续重启拾取。");
                             continue;
                         }
