@@ -288,15 +288,14 @@ namespace RevitCommon
 							{
 								if (curve != null && globalPoint != null)
 								{
-									// curvePicked is set before the containment test, so a linear
-									// pick whose transformed curve misses the point adds nothing
-									// and skips the solid search.
-									curvePicked = true;
+									// curvePicked is set only when the transformed curve holds the
+									// point; otherwise the code falls through to the solid search.
 									Curve transedCurve = curve.CreateTransformed(RLT_X_IFT);// 应用了最终变换到这个曲线了,那么曲线就变了,需要用变后的曲线来验证变换是否正确
 									if (curve.CreateTransformed(RLT_X_IFT).Contains(globalPoint))
 									{
 										DiagnosticUtils.PickerWriteLine("API直接拾取了一个链接图元的<Curve>对象");
 										outPut.Add(transedCurve);
+										curvePicked = true;
 									}
 								}
 							}
@@ -310,7 +309,7 @@ namespace RevitCommon
 									// The family instance transform is applied first and the link
 									// transform after it, taking geometry from family space to
 									// link space to host space.
-									RLT_X_IFT = FIT.Multiply(RLT_X_IFT);
+									RLT_X_IFT = RLT_X_IFT.Multiply(FIT);
 								}
 								pickedGeoObj = GeometryObjectUtils.FindInHost(snapSolids, pickedGeoObj, RLT_X_IFT, 1e-6);
 								if (pickedGeoObj != null)
@@ -465,16 +464,17 @@ namespace RevitCommon
 			if (this.disposed) { return; }
 			if (disposing)
 			{
-				// Dispose also disposes the host document, the reference, the element wrap and
-				// each cached geometry object, so none of them may be used elsewhere afterwards.
-				this.GetOwnerDocument()?.Dispose();
+				// Dispose also disposes the reference, the element wrap and each cached geometry
+				// object, so none of them may be used elsewhere afterwards.
 				((APIObject)this.Reference)?.Dispose();
-				this.ElemWrap?.Dispose();
-				// GeometryObjects may compute the list here if it was never cached, before its
-				// items are disposed.
-				if (this.GeometryObjects != null)
+				if (Getter.HasValue(this.elemWrap))
 				{
-					foreach (GeometryObject geo in this.GeometryObjects)
+					Getter.GetValue(this.elemWrap)?.Dispose();
+				}
+				// Only a list that was already cached has its items disposed.
+				if (Getter.HasValue(this.geomBjtList) && Getter.GetValue(this.geomBjtList) != null)
+				{
+					foreach (GeometryObject geo in Getter.GetValue(this.geomBjtList))
 					{
 						((APIObject)geo)?.Dispose();
 					}
