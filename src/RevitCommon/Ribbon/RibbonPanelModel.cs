@@ -170,9 +170,12 @@ namespace RevitCommon.Ribbon
             // NullReferenceException.
             if (isFamilyDoc) RibbonPanel.Visible = (ShowMode & ShowMode.Family) != 0;
             else RibbonPanel.Visible = (ShowMode & ShowMode.Project) != 0;
-            // Only main items are refreshed; slide-out items keep whatever visibility they already
-            // have.
+            // Both main items and slide-out items are refreshed.
             foreach (var item in ItemModelList)
+            {
+                item.RefreshShow(isFamilyDoc);
+            }
+            foreach (var item in SlideOutItemModelList)
             {
                 item.RefreshShow(isFamilyDoc);
             }
