@@ -94,10 +94,10 @@ namespace RevitCommon
             var results = new System.Collections.Generic.List<Wintellect.PowerCollections.Pair<XYZ, Face>>();
             foreach (Face face in solid.Faces)
             {
-                // A Subset result means the line crosses the face; only the first hit point of
+                // An Overlap result means the line crosses the face; only the first hit point of
                 // each face is kept.
                 SetComparisonResult setCompareResult = face.Intersect(line, out IntersectionResultArray resultArr);
-                if (setCompareResult == SetComparisonResult.Subset)
+                if (setCompareResult == SetComparisonResult.Overlap)
                 {
                     var ixnResult = resultArr[0];
                     var result = Pair.Create(ixnResult.XYZPoint, face);//定义相交点和相交的面
