@@ -122,6 +122,11 @@ namespace RevitCommon
             // 如果是链接实例，则直接返回，后续进行遍历
             if (element is RevitLinkInstance rvtLink)
             {
+                if (rvtLink.GetLinkDocument() == null)
+                {
+                    return RenderNodeAction.Skip;
+                }
+
                 var linkInstanceWrap = new LinkInstanceWrap(rvtLink);
                 // 链接实例处理前，入栈
                 this.LinkInstanceStack.Push(linkInstanceWrap);
