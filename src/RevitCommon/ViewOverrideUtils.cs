@@ -19,14 +19,13 @@ namespace RevitCommon
             view.AssertNotNull(nameof(view));
             var filtersIds = view.GetFilters();
 
-            // The cast assumes every filter id on the view resolves to a ParameterFilterElement;
-            // any other filter element type would throw here.
-            var filters = view.Document.GetElements(filtersIds).Cast<Autodesk.Revit.DB.ParameterFilterElement>().ToList();
+            // Only ParameterFilterElement filters are read; any other filter element type on the
+            // view is skipped.
+            var filters = view.Document.GetElements(filtersIds).OfType<Autodesk.Revit.DB.ParameterFilterElement>().ToList();
             if (filters.IsEmpty())
             {
-                // Returns null rather than an empty list when the view has no filters, so callers
-                // iterating FilterOverrides must check for null first.
-                return null;
+                // Returns an empty list when the view has no filters.
+                return new List<FilterOverrideModel>();
             }
             var newItems = new List<FilterOverrideModel>();
             foreach (var filter in filters)
@@ -122,8 +121,7 @@ namespace RevitCommon
             doc.AssertNotNull(nameof(doc));
             model.AssertNotNull(nameof(model));
 
-            // Throws if FilterOverrides is null, which happens when the source view had no
-            // filters.
+            // Throws if FilterOverrides is null.
             foreach (var item in model.FilterOverrides)
             {
                 var filterName = item.ParameterFilterElement.Name;
