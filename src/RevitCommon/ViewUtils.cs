@@ -1152,7 +1152,7 @@ namespace RevitCommon
                 if ( !view3D.IsLocked )
                     return false;
             }
-            if ( !( view is ViewPlan ) && !( view is ViewSection ) )
+            if ( null == view3D && !( view is ViewPlan ) && !( view is ViewSection ) )
                 return false;
 
             // An existing sketch plane is kept as is.
