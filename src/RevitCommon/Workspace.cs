@@ -53,7 +53,7 @@ namespace RevitCommon
         /// <summary>
         /// 应用程序
         /// </summary>
-        public static Application App => UiApp.Application;
+        public static Application App => UiApp?.Application;
 
         /// <summary>
         /// UI文档
