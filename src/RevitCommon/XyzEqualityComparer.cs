@@ -58,12 +58,12 @@ namespace RevitCommon
 		}
 
 		/// <summary>
-		/// The exact hash does not follow the tolerance in Equals, so two nearly equal points can
-		/// land in different buckets in a hash set or dictionary.
+		/// All points share one hash, so the tolerance in Equals decides equality in a hash set
+		/// or dictionary.
 		/// </summary>
 		public int GetHashCode(XYZ obj)
 		{
-			return obj.GetHashCode();
+			return 0;
 		}
 	}
 }
