@@ -40,12 +40,12 @@ namespace RevitCommon
         }
 
         /// <summary>
-        /// The hash does not follow the parallel rule, so hash-based sets and lookups will not
-        /// group parallel vectors; only direct Equals calls follow it.
+        /// Returns the same hash for every vector, since the parallel rule uses a tolerance and
+        /// no direction-based hash can match it; hash-based lookups then defer to Equals.
         /// </summary>
         public int GetHashCode(XYZ obj)
         {
-            return obj.GetHashCode();
+            return 0;
         }
 
         #endregion
