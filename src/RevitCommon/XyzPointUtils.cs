@@ -267,22 +267,24 @@ namespace RevitCommon
 
             // An empty sequence leaves center null, so null is returned rather than an exception.
             XYZ center = null;
+            int count = 0;
 
             foreach (var point in points)
             {
+                count++;
                 if (center == null)
                 {
                     center = point;
                 }
                 else
                 {
-                    // Each step halves with the running value. For example, a, b, c gives ((a+b)/2
-                    // + c)/2.
-                    center = (center + point) / 2;
+                    // Points are summed here and divided by the count at the end, so every point
+                    // has equal weight.
+                    center = center + point;
                 }
             }
 
-            return center;
+            return center == null ? null : center / count;
         }
 
         /// <summary>
