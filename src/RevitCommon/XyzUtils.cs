@@ -98,7 +98,7 @@ namespace RevitCommon
     public static bool IsVertical(XYZ vector, double angleTolerance, View view)
     {
       vector.AssertNotNull("vector");
-      if (view != null && view.IsValidObject) return vector.IsPerpendicularTo(view.ViewDirection);
+      if (view != null && view.IsValidObject) return vector.IsParallelTo(view.ViewDirection);
       return(vector.X.IsAlmostZero(angleTolerance) && vector.Y.IsAlmostZero(angleTolerance));
     }
 
@@ -515,7 +515,7 @@ namespace RevitCommon
       using (var l2 = Line.CreateUnbound(XYZ.Zero, refAxis))
       using (var bPlane = l1.GetBisectorPlane(l2))
       {
-        var bp = refAxis.VectorProject(bPlane);
+        var bp = rightDir.VectorProject(bPlane);
         return mainAxis.CrossProduct(bp.CrossProduct(mainAxis)).Normalize();
       }
     }
