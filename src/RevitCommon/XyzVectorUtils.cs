@@ -440,7 +440,7 @@ namespace RevitCommon
 
       var plane = line1.GetBisectorPlane(line2, 0.0017453292519943279);
 
-      var dirProj = refAxis.VectorProject(plane);
+      var dirProj = refTestDir.VectorProject(plane);
 
       var resultVector = mainAxis.CrossProduct(dirProj.CrossProduct(mainAxis));
 
