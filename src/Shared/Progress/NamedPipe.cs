@@ -226,14 +226,17 @@ namespace Shared.Progress
         {
             // Disposing the server stream here makes a pending read throw ObjectDisposedException,
             // which ends StartReceive.
+            CancellationTokenSource?.Cancel();
             if (ReceivingState != ReceivingState.Disconnected)
             {
-                _namedPipeServerStream?.Disconnect();
+                if (_namedPipeServerStream?.IsConnected == true)
+                {
+                    _namedPipeServerStream.Disconnect();
+                }
                 _namedPipeServerStream?.Close();
                 _namedPipeServerStream = null;
             }
-            // The source is dropped without being cancelled, so a pending WaitForConnectionAsync
-            // stays blocked here.
+            // The source is cancelled above, so a pending WaitForConnectionAsync ends with "Cancel".
             CancellationTokenSource = null;
             ReceivingState = ReceivingState.Disconnected;
         }
