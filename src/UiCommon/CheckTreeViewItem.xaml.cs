@@ -74,6 +74,7 @@ namespace UiCommon
         /// </summary>
         public CheckTreeViewItem()
         {
+            SetValue(ChildrenItemsProperty, new ObservableCollection<CheckTreeViewItem>());
             
         }
         /// <summary>
