@@ -59,8 +59,8 @@ namespace UiCommon
 			{
 				return null;
 			}
-			// The index passed on is the column's DisplayIndex, not its position in Columns.
-			return row.GetCell ( column.DisplayIndex, grid );
+			// The index passed on is the column's position in Columns, not its DisplayIndex.
+			return row.GetCell ( grid.Columns.IndexOf ( column ), grid );
 		}
 	}
 }
