@@ -44,7 +44,7 @@ namespace UiCommon
 				{
 					throw new ArgumentException ( "Type must be an Enum." );
 				}
-				this.enumType = value;
+				this.enumType = enumType;
 			}
 		}
 
