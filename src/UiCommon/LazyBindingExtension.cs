@@ -47,12 +47,12 @@ namespace UiCommon
 			targetObject = provideValueTarget.TargetObject as FrameworkElement;
 			targetProperty = provideValueTarget.TargetProperty as DependencyProperty;
 
-			// For an element target the binding is deferred: null is returned now and the real
-			// binding is set on the first visibility change.
+			// For an element target the binding is deferred: the property's default value is
+			// returned now and the real binding is set on the first visibility change.
 			if (!(targetObject is null) && !(targetProperty is null))
 			{
                 targetObject.IsVisibleChanged += TargetObject_IsVisibleChanged;
-                return null;
+                return targetProperty.GetMetadata(targetObject).DefaultValue;
 			}
 			else
             {
