@@ -687,8 +687,8 @@ namespace UiCommon
         /// </summary>
         protected void TryCommit(UIApplication uiApp)
         {
-            Document doc = uiApp.ActiveUIDocument.Document;
-            using (Transaction trans = new Transaction(doc))
+            Document doc = uiApp.ActiveUIDocument?.Document;
+            using (Transaction trans = (doc == null) ? null : new Transaction(doc))
             {
                 try
                 {
