@@ -458,11 +458,9 @@ namespace UiCommon
         /// <param name="uiApp"></param>
         protected void TryCommit(UIApplication uiApp)
         {
-            // This is read before the try, so with no active document the exception escapes
-            // unreported and IsCommitting is never set.
-            var doc = uiApp.ActiveUIDocument.Document;
+            var doc = uiApp.ActiveUIDocument?.Document;
 
-            using (var trans = new Transaction(doc))
+            using (var trans = (doc == null) ? null : new Transaction(doc))
             {
                 try
                 {
