@@ -624,8 +624,8 @@ namespace UiCommon
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected void TryCommit(UIApplication uiApp)
         {
-            var doc = uiApp.ActiveUIDocument.Document;
-            using (var trans = new Transaction(doc))
+            var doc = uiApp.ActiveUIDocument?.Document;
+            using (var trans = (doc == null) ? null : new Transaction(doc))
             {
                 try
                 {
