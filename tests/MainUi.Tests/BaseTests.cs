@@ -91,5 +91,33 @@ namespace MainUi.Tests
         {
             Assert.Throws<ParseException>(() => Eval("1 2"));
         }
+
+        [Fact]
+        public void GroupedBooleanIsNotACast()
+        {
+            Assert.Equal(false, Eval("(true && false) || {0} < 2", 3));
+        }
+
+        [Fact]
+        public void UnterminatedStringIsRejected()
+        {
+            Assert.Throws<ParseException>(() => Eval("{0} == \"DN100", "DN100"));
+        }
+
+        [Fact]
+        public void RealLiteralsReadTheDotWhateverTheCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                Assert.Equal(1.5, Eval("1.5"));
+                Assert.Equal(2.5f, Eval("2.5f"));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
     }
 }
