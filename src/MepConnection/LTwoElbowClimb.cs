@@ -46,7 +46,7 @@ namespace MepConnection
 
             if (masterCutted.IsRound() && slaveCutted.IsRound())
             {
-                this.climbAngle = angle;
+                this.climbAngle = angle.ToAcute2();
                 this.climbConnZ = this.SlaveConnZ.RotateTo(pair.First - pair.Second, ClimbAngle);
             }
             else
