@@ -243,7 +243,7 @@ namespace Mep
                 {
                     var p = elem.get_Parameter(BuiltInParameter.RBS_REFERENCE_INSULATION_THICKNESS);
                     trans.Start();
-                    p?.Set(thickness);
+                    GetDuctInsulation(elem).Thickness = thickness;
                     trans.Commit();
                 }
                 catch
@@ -431,7 +431,7 @@ namespace Mep
                     {
                         var p = elem.get_Parameter(BuiltInParameter.RBS_REFERENCE_LINING_THICKNESS);
                         trans.Start();
-                        p?.Set(thickness);
+                        GetDuctLining(elem).Thickness = thickness;
                         trans.Commit();
                     }
                     catch (Exception e)
