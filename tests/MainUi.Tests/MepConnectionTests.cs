@@ -430,6 +430,25 @@ namespace MainUi.Tests
         }
 
         [Fact]
+        public void RouteContainsAStretchOfItselfInOrder()
+        {
+            var m = new TestModel();
+            Pipe a = null, b = null, c = null;
+            m.InTransaction(() =>
+            {
+                a = m.Pipe(P(0, 0, 3000), P(3000, 0, 3000));
+                b = m.Pipe(P(3000, 0, 3000), P(3000, 3000, 3000));
+                c = m.Pipe(P(3000, 3000, 3000), P(6000, 3000, 3000));
+                new MEPCurve[] { a, b }.Connect();
+                new MEPCurve[] { b, c }.Connect();
+            });
+
+            // a, elbow, b is the start of a, elbow, b, elbow, c.
+            var route = new MepRouteFinder().BfsGetRoute(a, c);
+            Assert.True(route.Contains(new MepRouteFinder().BfsGetRoute(a, b)));
+        }
+
+        [Fact]
         public void RouteFinderLeavesOutTeeBranchesAndTurnsBackOnlyWhenAllowed()
         {
             // A run with a branch: from the run onto the branch only when tee branches are followed.
