@@ -600,8 +600,8 @@ namespace Detection
                 return null;
             CylindricalFace face1 = outerFaces[0];
             CylindricalFace face2 = outerFaces[1];
-            var radius1 = outerFaces[0].get_Radius(0).X;
-            var radius2 = outerFaces[1].get_Radius(0).X;
+            var radius1 = outerFaces[0].get_Radius(0).GetLength();
+            var radius2 = outerFaces[1].get_Radius(0).GetLength();
             // The faces are ordered so that First is the smaller-radius inner face, which is later
             // stored as InnerFaceRadius.
             if (radius1.Compare(radius2) > 0)
@@ -652,7 +652,7 @@ namespace Detection
                 //完全相交就结束了。
                 CheckWallArcExt(interPoints, pipe, wallArc, groundPoints);
                 OpeningData.Length = wallElem.Width;
-                OpeningData.InnerFaceRadius = outFaces.First.get_Radius(0).X;
+                OpeningData.InnerFaceRadius = outFaces.First.get_Radius(0).GetLength();
                 return true;
             }
 
@@ -677,7 +677,7 @@ namespace Detection
             CheckWallArcExt(exInterPoints, pipe, wallArc, groundPoints);
 
             OpeningData.Length = wallElem.Width;
-            var r = outFaces.First.get_Radius(0).X;
+            var r = outFaces.First.get_Radius(0).GetLength();
             OpeningData.InnerFaceRadius = r;
             return true;
         }
