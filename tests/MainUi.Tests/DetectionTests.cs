@@ -137,6 +137,23 @@ namespace MainUi.Tests
         }
 
         [Fact]
+        public void ARuleWithADotInItsNameKeepsItsWholeNameInItsFile()
+        {
+            var name = "碰撞 1.5 " + Guid.NewGuid().ToString("N");
+            var rule = new CollisionRule(name);
+            rule.Add(new CollisionRuleRecord { Kind1 = Cat(BuiltInCategory.OST_PipeCurves), Kind2 = Cat(BuiltInCategory.OST_DuctCurves) });
+            RuleManager.AddRulesAndFiles(new List<IRule> { rule });
+            try
+            {
+                Assert.Equal(name, RuleManager.LoadRuleXml(rule.FilePath).Name);
+            }
+            finally
+            {
+                RuleManager.DeleteRulesAndFiles(new List<Guid> { rule.UniqueId });
+            }
+        }
+
+        [Fact]
         public void ARuleFileThatIsMissingOrNotARuleIsRefused()
         {
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".rule");
@@ -665,6 +682,46 @@ namespace MainUi.Tests
                 var openingId = opening.Id;
                 m.Model.InTransaction(() => m.Doc.Delete(pipe.Id));
                 Assert.Null(m.Doc.GetElement(openingId));
+            }
+            finally
+            {
+                if (!wasRegistered)
+                {
+                    updater.Unregister();
+                }
+                Workspace.AppConfig.OpeningLinkage = linkage;
+                Workspace.AppConfig.Save();
+            }
+        }
+
+        [Fact]
+        public void WithLinkageASleeveAlongItsPipeTurnsWithThePipeWhenThePipeIsSloped()
+        {
+            _ = StartedAddIn.Session;
+            var m = new DetectionModel();
+            LoadFamily(m, "钢套管", "Pipe Fittings", "钢套管", true);
+            var wall = m.Model.Wall(P(3000, -2000, 0), P(3000, 2000, 0));
+            var pipe = m.Model.Pipe(P(0, 0, 1500), P(6000, 0, 1500), 100);
+            var model = new CreateOpeningModel { Insulation = false, WallOpeningOrthogonal = false };
+            model.SetDefaultSymbolName(OpeningSpecies.Pipe, "钢套管");
+            var opening = (FamilyInstance)m.Doc.GetElement(CreateOpenings(m, model.CreateRule(), wall, pipe).Single().OpeningId);
+            OpeningManager.RemoveCache(m.Doc);
+            OpeningManager.GetOrCreateCache(m.Doc);
+
+            var linkage = Workspace.AppConfig.OpeningLinkage;
+            var updater = Singleton<OpeningUpdater>.Instance;
+            var wasRegistered = updater.IsRegistered();
+            if (!wasRegistered)
+            {
+                updater.Register();
+            }
+            try
+            {
+                var sloped = Line.CreateBound(P(0, 0, 1000), P(6000, 0, 2000));
+                m.Model.InTransaction(() => ((LocationCurve)pipe.Location).Curve = sloped);
+                // The sleeve runs along the pipe (its Y axis), now sloped.
+                var along = opening.GetTransform().BasisY;
+                Assert.True(along.IsAlmostEqualTo(sloped.Direction), along.ToString());
             }
             finally
             {
