@@ -365,6 +365,15 @@ namespace MainUi.Tests
             ResultManager.ResultsModel.RemoveResults(m.DocGuid);
             Assert.Empty(ResultManager.ResultsModel.GetDocResultsList(m.DocGuid));
         }
+
+        [Fact]
+        public void TheResultPanesClearDoesNothingWhileNoResultIsShown()
+        {
+            _ = new DetectionModel();
+            var pane = new MainUi.Detection.ResultCtrlViewModel();
+            pane.ClearResultCmd.Execute(null);
+            Assert.Null(pane.DisplayResult.Result);
+        }
     }
 
     /// <summary>Results exported to Excel and Word, read back.</summary>

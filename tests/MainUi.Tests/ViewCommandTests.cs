@@ -363,6 +363,22 @@ namespace MainUi.Tests
             Assert.Equal("当前文档只有一个有效的视图。", message);
         }
 
+        // Job 17: a selection filter applied to the view is left out; the view's other filters are still read.
+        [Fact]
+        public void MigrateViewFilterLeavesOutASelectionFilterOfTheView()
+        {
+            _ = StartedAddIn.Session;
+            var model = new TestModel();
+            var filter = ViewFilterTests.BigPipesFilter(model, "大管");
+            model.InTransaction(() =>
+            {
+                model.View.AddFilter(SelectionFilterElement.Create(model.Doc, "一区", new List<ElementId>()).Id);
+                model.View.AddFilter(filter.Id);
+            });
+            Assert.Equal(Result.Failed, Run(new MainUi.MigrateViewFilter.MigrateViewFilterCmd(), model, out var message));
+            Assert.Equal("当前文档只有一个有效的视图。", message);
+        }
+
         // Job 17: the export dialog lists the model's filters by name and exports nothing unless some are checked.
         [Fact]
         public void ExportFilterListsTheFiltersByNameAndAsksForAChoice()
