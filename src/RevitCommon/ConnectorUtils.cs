@@ -217,7 +217,7 @@ namespace RevitCommon
                                 // Tripling the radius, which is a diameter of 1.5 times the
                                 // current one, is just a trial value; SetDiameter sets radius as
                                 // half of it.
-                                c.SetDiameter(c.Radius * 3);
+                                c.SetDiameter(c.Shape == ConnectorProfileType.Round ? c.Radius * 3 : 0d);
                                 return true;
                             }
                             else if (fi.IsMepCross())
@@ -310,7 +310,7 @@ namespace RevitCommon
 
                                 // Growing the width by half is a trial value only; the rollback in
                                 // finally discards it.
-                                c.SetWidth(c.Width * 1.5);
+                                c.SetWidth((c.Shape == ConnectorProfileType.Rectangular || c.Shape == ConnectorProfileType.Oval) ? c.Width * 1.5 : 0d);
                                 return true;
                             }
                             else if (fi.IsMepCross())
@@ -403,7 +403,7 @@ namespace RevitCommon
 
                                 // Growing the height by half is a trial value only; the rollback
                                 // in finally discards it.
-                                c.SetHeight(c.Height * 1.5);
+                                c.SetHeight((c.Shape == ConnectorProfileType.Rectangular || c.Shape == ConnectorProfileType.Oval) ? c.Height * 1.5 : 0d);
                                 return true;
                             }
                             else if (fi.IsMepCross())
