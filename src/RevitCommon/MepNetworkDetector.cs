@@ -96,8 +96,8 @@ namespace RevitCommon
                         return true;
                     }
 
-                    // An element is marked visited before the depth check below, so one reached
-                    // first at the depth limit is not explored again through a shorter path.
+                    // An element is marked visited before the depth check below; one reached at the
+                    // depth limit is unmarked again, so a shorter path can still explore it.
                     visited.Add(itemId);
                     if (adjacentMepCurve)
                     {
@@ -122,6 +122,10 @@ namespace RevitCommon
                             return true;
                         }
                         route?.RemoveFromBack();
+                    }
+                    else
+                    {
+                        visited.Remove(itemId);
                     }
                 }
             }
