@@ -313,6 +313,29 @@ namespace MainUi.Tests
         }
 
         [Fact]
+        public void InvertedParameterFilterSurvivesTheFile()
+        {
+            var model = new TestModel();
+            var big = model.Pipe(P(0, 0, 3000), P(5000, 0, 3000), 200);
+            var small = model.Pipe(P(0, 1000, 3000), P(5000, 1000, 3000), 100);
+            ParameterFilterElement filter = null;
+            model.InTransaction(() =>
+            {
+                var rule = new FilterDoubleRule(new ParameterValueProvider(new ElementId(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM)),
+                    new FilterNumericGreater(), Mm(150), 1e-6);
+                filter = ParameterFilterElement.Create(model.Doc, "非大管", new List<ElementId> { new ElementId(BuiltInCategory.OST_PipeCurves) },
+                    new LogicalAndFilter(new List<ElementFilter> { new ElementParameterFilter(rule, true) }));
+            });
+            Workspace.UiApp = model.UiApp; // as the export command has set it
+            var path = TempFile("非大管.xml");
+            FilterIO.SaveFilterModelXml(ParameterFilterElementModel.FromParameterFilterElement(filter), path);
+
+            var loaded = FilterIO.ReadFilterModelXml(path);
+            Assert.False(loaded.IsMatch(big));
+            Assert.True(loaded.IsMatch(small));
+        }
+
+        [Fact]
         public void ViewOverridesRoundTripEncryptedIntoAnotherView()
         {
             var source = new TestModel();
