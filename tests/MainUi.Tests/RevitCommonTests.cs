@@ -506,6 +506,27 @@ namespace MainUi.Tests
         }
 
         [Fact]
+        public void ElementsBetweenLeaveOutADeadEndBranch()
+        {
+            var model = new TestModel();
+            Pipe start = null, deadEnd = null, target = null;
+            FamilyInstance tee = null;
+            model.InTransaction(() =>
+            {
+                start = model.Pipe(P(0, 0, 3000), P(2000, 0, 3000));
+                deadEnd = model.Pipe(P(2000, 0, 3000), P(4000, 0, 3000));
+                target = model.Pipe(P(2000, 0, 3000), P(2000, 2000, 3000));
+                tee = model.Doc.Create.NewTeeFitting(
+                    ConnectorUtils.GetConnectorAt(start, P(2000, 0, 3000), ConnectorType.End, 1e-6),
+                    ConnectorUtils.GetConnectorAt(deadEnd, P(2000, 0, 3000), ConnectorType.End, 1e-6),
+                    ConnectorUtils.GetConnectorAt(target, P(2000, 0, 3000), ConnectorType.End, 1e-6));
+            });
+
+            var between = new ConnectionDetector().GetElementsBetween(start, target);
+            Assert.Equal(new[] { tee.Id }, between.Select(e => e.Id));
+        }
+
+        [Fact]
         public void CentreLineContactsAndFacingConnectorsOfPipes()
         {
             var model = new TestModel();
