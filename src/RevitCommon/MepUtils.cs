@@ -81,8 +81,8 @@ namespace RevitCommon
             IList<Tuple<Connector, Connector, Element>> effectiveBadAdjacents;
             IList<Tuple<Connector, Connector, Element, Connector, Connector>> effectiveGoodAdjs;
             // The first branch runs when side 0 has fewer non-fitting neighbours, the second when
-            // it has fewer fittings. Both copy the side-0 fittings and keep end 1 as the new
-            // curve's start.
+            // both sides have as many and side 0 has fewer fittings. Both copy the side-0 fittings
+            // and keep end 1 as the new curve's start.
             if (badAdjs.Count < badAdjs2.Count)
             {
                 index = 1;
@@ -90,7 +90,7 @@ namespace RevitCommon
                 effectiveBadAdjacents = badAdjs;
                 effectiveGoodAdjs = goodAdjs;
             }
-            else if (goodAdjs.Count < goodAdjs2.Count)
+            else if (badAdjs.Count == badAdjs2.Count && goodAdjs.Count < goodAdjs2.Count)
             {
                 index = 1;
                 oppoIndex = 0;
