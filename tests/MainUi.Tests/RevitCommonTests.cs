@@ -583,6 +583,40 @@ namespace MainUi.Tests
         }
 
         [Fact]
+        public void TallOvalSectionSpansItsWidthAcrossAndItsHeightUp()
+        {
+            // An oval duct running along X, 400 wide and 800 high, not rolled.
+            var section = new OvalSection(Mm(400), Mm(800)) { Center = P(0, 0, 3000), NormalDirection = XYZ.BasisX, TopDirection = XYZ.BasisZ };
+            Assert.Equal(Mm(400), section.GetRegularWidth(), 9);
+            Assert.Equal(Mm(800), section.GetRegularHeight(), 9);
+        }
+
+        [Fact]
+        public void AverageCenterWeighsEveryPointAlike()
+        {
+            var center = XyzExtensions.AverageCenter(new[] { P(0, 0, 0), P(3000, 0, 0), P(0, 3000, 0) });
+            Assert.True(center.IsAlmostEqualTo(P(1000, 1000, 0)));
+        }
+
+        [Fact]
+        public void ViewExportReadsTheModelPastAnUnloadedLink()
+        {
+            var model = new TestModel();
+            Pipe pipe = null;
+            model.InTransaction(() =>
+            {
+                var type = RevitLinkType.Create(model.Doc, new Document(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Linked.rvt")));
+                var link = RevitLinkInstance.Place(model.Doc, type, Transform.Identity);
+                link.Extent = new BoundingBoxXYZ { Min = P(0, 0, 0), Max = P(1000, 1000, 1000) };
+                type.Unload(null);
+                pipe = model.Pipe(P(0, 0, 3000), P(4000, 0, 3000));
+            });
+
+            var context = ViewUtils.GetExportContext(model.View);
+            Assert.Contains(context.GetInstanceElemWraps(null), w => w.Elem.Id == pipe.Id);
+        }
+
+        [Fact]
         public void BreakingATraySplitsItAndKeepsItsNeighbourConnected()
         {
             var model = new TestModel();
