@@ -208,7 +208,7 @@ namespace RevitCommon
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool Contains(XYZ point, double outerOffset = 0)
 		{
-			if(IsZero)
+			if(IsZero || IsBothZero)
 			{
 				return false;
 			}
