@@ -313,6 +313,29 @@ namespace MainUi.Tests
         }
 
         [Fact]
+        public void InvertedParameterFilterSurvivesTheFile()
+        {
+            var model = new TestModel();
+            var big = model.Pipe(P(0, 0, 3000), P(5000, 0, 3000), 200);
+            var small = model.Pipe(P(0, 1000, 3000), P(5000, 1000, 3000), 100);
+            ParameterFilterElement filter = null;
+            model.InTransaction(() =>
+            {
+                var rule = new FilterDoubleRule(new ParameterValueProvider(new ElementId(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM)),
+                    new FilterNumericGreater(), Mm(150), 1e-6);
+                filter = ParameterFilterElement.Create(model.Doc, "非大管", new List<ElementId> { new ElementId(BuiltInCategory.OST_PipeCurves) },
+                    new LogicalAndFilter(new List<ElementFilter> { new ElementParameterFilter(rule, true) }));
+            });
+            Workspace.UiApp = model.UiApp; // as the export command has set it
+            var path = TempFile("非大管.xml");
+            FilterIO.SaveFilterModelXml(ParameterFilterElementModel.FromParameterFilterElement(filter), path);
+
+            var loaded = FilterIO.ReadFilterModelXml(path);
+            Assert.False(loaded.IsMatch(big));
+            Assert.True(loaded.IsMatch(small));
+        }
+
+        [Fact]
         public void ViewOverridesRoundTripEncryptedIntoAnotherView()
         {
             var source = new TestModel();
@@ -483,6 +506,27 @@ namespace MainUi.Tests
         }
 
         [Fact]
+        public void ElementsBetweenLeaveOutADeadEndBranch()
+        {
+            var model = new TestModel();
+            Pipe start = null, deadEnd = null, target = null;
+            FamilyInstance tee = null;
+            model.InTransaction(() =>
+            {
+                start = model.Pipe(P(0, 0, 3000), P(2000, 0, 3000));
+                deadEnd = model.Pipe(P(2000, 0, 3000), P(4000, 0, 3000));
+                target = model.Pipe(P(2000, 0, 3000), P(2000, 2000, 3000));
+                tee = model.Doc.Create.NewTeeFitting(
+                    ConnectorUtils.GetConnectorAt(start, P(2000, 0, 3000), ConnectorType.End, 1e-6),
+                    ConnectorUtils.GetConnectorAt(deadEnd, P(2000, 0, 3000), ConnectorType.End, 1e-6),
+                    ConnectorUtils.GetConnectorAt(target, P(2000, 0, 3000), ConnectorType.End, 1e-6));
+            });
+
+            var between = new ConnectionDetector().GetElementsBetween(start, target);
+            Assert.Equal(new[] { tee.Id }, between.Select(e => e.Id));
+        }
+
+        [Fact]
         public void CentreLineContactsAndFacingConnectorsOfPipes()
         {
             var model = new TestModel();
@@ -536,6 +580,40 @@ namespace MainUi.Tests
                     Assert.Equal(0, offset.DotProduct(((Line)((LocationCurve)duct.Location).Curve).Direction), 9);
                 }
             }
+        }
+
+        [Fact]
+        public void TallOvalSectionSpansItsWidthAcrossAndItsHeightUp()
+        {
+            // An oval duct running along X, 400 wide and 800 high, not rolled.
+            var section = new OvalSection(Mm(400), Mm(800)) { Center = P(0, 0, 3000), NormalDirection = XYZ.BasisX, TopDirection = XYZ.BasisZ };
+            Assert.Equal(Mm(400), section.GetRegularWidth(), 9);
+            Assert.Equal(Mm(800), section.GetRegularHeight(), 9);
+        }
+
+        [Fact]
+        public void AverageCenterWeighsEveryPointAlike()
+        {
+            var center = XyzExtensions.AverageCenter(new[] { P(0, 0, 0), P(3000, 0, 0), P(0, 3000, 0) });
+            Assert.True(center.IsAlmostEqualTo(P(1000, 1000, 0)));
+        }
+
+        [Fact]
+        public void ViewExportReadsTheModelPastAnUnloadedLink()
+        {
+            var model = new TestModel();
+            Pipe pipe = null;
+            model.InTransaction(() =>
+            {
+                var type = RevitLinkType.Create(model.Doc, new Document(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Linked.rvt")));
+                var link = RevitLinkInstance.Place(model.Doc, type, Transform.Identity);
+                link.Extent = new BoundingBoxXYZ { Min = P(0, 0, 0), Max = P(1000, 1000, 1000) };
+                type.Unload(null);
+                pipe = model.Pipe(P(0, 0, 3000), P(4000, 0, 3000));
+            });
+
+            var context = ViewUtils.GetExportContext(model.View);
+            Assert.Contains(context.GetInstanceElemWraps(null), w => w.Elem.Id == pipe.Id);
         }
 
         [Fact]
