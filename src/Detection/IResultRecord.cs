@@ -1,61 +1,104 @@
 using System;
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
-using Common;
 using RevitCommon;
 
 namespace Detection
 {
     /// <summary>
-    /// 检测事件参数。
+    /// 检测结果记录，对于不同的检测类别有不同的字段
     /// </summary>
-    public class RecordAddedEventArgs : EventArgs
+    public interface IResultRecord
     {
-        /// <summary>
-        /// Set once in the constructor and never null afterwards.
-        /// </summary>
-        private readonly IResultRecord _mResultRecord;
-
-        /// <param name="resultRecord">单次检测结果信息。</param>
-        public RecordAddedEventArgs(IResultRecord resultRecord)
-        {
-            // A null record is rejected so handlers can always read ResultRecord.
-            resultRecord.AssertNotNull(@"resultRecord");
-
-            _mResultRecord = resultRecord;
-        }
+        #region 基础属性
 
         /// <summary>
-        /// 单次检测结果信息。
+        /// Stable identity of the record, separate from the element IDs it holds.
         /// </summary>
-        public IResultRecord ResultRecord
-        {
-            get { return _mResultRecord; }
-        }
-    }
-
-
-    /// <summary>
-    /// 移除检测结果的事件参数。
-    /// </summary>
-    public class RecordRemovedEventArgs : EventArgs
-    {
-        private readonly IResultRecord _mResultRecord;
-
-        /// <param name="resultRecord">单次检测结果信息。</param>
-        public RecordRemovedEventArgs(IResultRecord resultRecord)
-        {
-            // A null record is rejected so handlers can always read ResultRecord.
-            resultRecord.AssertNotNull(@"resultRecord");
-
-            _mResultRecord = resultRecord;
-        }
+        Guid UniqueId { get; }
 
         /// <summary>
-        /// 单次检测结果信息。
+        /// Link instance IDs locate elements that come from linked models.
         /// </summary>
-        public IResultRecord ResultRecord
-        {
-            get { return _mResultRecord; }
-        }
+        ElementId LinkInstanceId1 { get; }
+
+        ElementId LinkInstanceId2 { get; }
+
+        ElementId Id1 { get; }
+
+        ElementId Id2 { get; }
+
+        string LinkInstanceUniqueId1 { get; }
+
+        string LinkInstanceUniqueId2 { get; }
+
+        string Name { get; set; }
+
+        /// <summary>
+        /// Position used for numbering records.
+        /// </summary>
+        int Index { get; set; }
+
+        /// <summary>
+        /// UniqueIds keep the record resolvable after save and reload, where ElementIds may change.
+        /// </summary>
+        string UniqueId1 { get; }
+
+        string UniqueId2 { get; }
+
+        ElemWrap ElemWrap1 { get; }
+
+        ElemWrap ElemWrap2 { get; }
+
+        /// <summary>
+        /// 是否有效，相关构件至少需要主体有效存在与模型中
+        /// </summary>
+        bool IsValid { get; }
+
+        #endregion
+
+        #region 公共属性
+
+        /// <summary>
+        /// 定位点
+        /// </summary>
+        XYZ Location { get; set; }
+
+        #endregion
+
+        #region 扩展属性
+
+        /// <summary>
+        /// 附注
+        /// </summary>
+        string Remark { get; set; }
+
+        /// <summary>
+        /// 图片路径
+        /// </summary>
+        List<string> Images { get; }
+
+        /// <summary>
+        /// 截图
+        /// </summary>
+        CapturedImage CapturedImage { get; set; }
+
+        #endregion
+
+        IResult Result { get; set; }
+
+        /// <summary>
+        /// Stores only the rule record ID; GetRuleRecord resolves it.
+        /// </summary>
+        Guid RuleRecordId { get; set; }
+
+        IRuleRecord GetRuleRecord();
+
+        DetectType GetDetectType();
+
+        /// <summary>
+        /// 是否包含指定的构件
+        /// </summary>
+        bool IsHostRelatedWith(ElementId id);
     }
 }
