@@ -2,60 +2,31 @@ using System.Runtime.CompilerServices;
 
 namespace Common
 {
-  /// <summary>
-  /// Tells an unset value apart from a default one. HasValue stays false until a value is set, even
-  /// when that value is default(T).
-  /// </summary>
-  public class Getter<T>
+  public static class Getter
   {
-    private bool hasValue;
-    private T value;
-
     [MethodImpl( MethodImplOptions.NoInlining )]
-    internal Getter()
+    public static bool HasValue<T>( Getter<T> getter )
     {
+      return getter?.HasValue ?? false;
     }
 
     [MethodImpl( MethodImplOptions.NoInlining )]
-    internal Getter( T value )
+    public static Getter<T> SetValue<T>( ref Getter<T> getter, T value )
     {
-      Value = value;
-      HasValue = true;
-    }
-
-    internal bool HasValue
-    {
-      [MethodImpl( MethodImplOptions.NoInlining )]
-      get
-      {
-        return hasValue;
-      }
-      [MethodImpl( MethodImplOptions.NoInlining )]
-      private set
-      {
-        hasValue = value;
-      }
-    }
-
-    public T Value
-    {
-      [MethodImpl( MethodImplOptions.NoInlining )]
-      get
-      {
-        return this.value;
-      }
-      [MethodImpl( MethodImplOptions.NoInlining )]
-      private set
-      {
-        this.value = value;
-      }
+      // Makes the getter on first use through the ref parameter, so the caller's field is filled.
+      if ( getter == null )
+        getter = new Getter<T>( value );
+      else
+        getter.SetValue( value );
+      return getter;
     }
 
     [MethodImpl( MethodImplOptions.NoInlining )]
-    internal void SetValue( T value )
+    public static T GetValue<T>( Getter<T> getter )
     {
-      Value = value;
-      HasValue = true;
+      // A null getter or one with no value gives default(T), so the caller cannot tell these apart
+      // from a stored default.
+      return !HasValue( getter ) ? default ( T ) : getter.Value;
     }
   }
 }
