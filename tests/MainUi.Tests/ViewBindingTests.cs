@@ -36,7 +36,7 @@ namespace MainUi.Tests
             ("MainUi/Detection/FilterManagerWindow.xaml", "FilterManagerWindowViewModel", false),
             ("MainUi/Detection/DimentionConfigWindow.xaml", "DimentionConfigWindowViewModel", false),
             ("MainUi/Detection/ExportWindow.xaml", "ExportWindowViewModel", false),
-            ("MainUi/Detection/getprojectfilterswindow.xaml", "GetProjectFiltersWindowViewModel", false),
+            ("MainUi/Detection/GetProjectFiltersWindow.xaml", "GetProjectFiltersWindowViewModel", false),
             ("MainUi/Detection/ApplyProjectFiltersWindow.xaml", "ApplyProjectFiltersWindowViewModel", false),
             ("MainUi/Opening/CreateOpeningsWindow.xaml", "CreateOpeningsViewModel", true),
             ("MainUi/ConnectMepCurve/ConnectMepWindow.xaml", "ConnectMepViewModel", true),
