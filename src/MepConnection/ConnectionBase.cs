@@ -56,8 +56,8 @@ namespace MepConnection
         #endregion
 
         #region 字段
-        private readonly List<MEPCurve> emp;
-        private Document emq;
+        private readonly List<MEPCurve> _inputElems;
+        private Document _doc;
         #endregion
 
         #region 构造函数
@@ -67,7 +67,7 @@ namespace MepConnection
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected ConnectionBase(params MEPCurve[] inputElems)
         {
-            this.emp = new List<MEPCurve>();
+            this._inputElems = new List<MEPCurve>();
             // Validation runs before inputElems[0] is read, so empty or null input fails the
             // assertion and never reaches the index.
             ValidInputElems(inputElems);
@@ -91,7 +91,7 @@ namespace MepConnection
         public List<MEPCurve> InputElems
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return this.emp; }
+            get { return this._inputElems; }
         }
 
         /// <summary>
@@ -100,10 +100,10 @@ namespace MepConnection
         protected Document Doc
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return this.emq; }
+            get { return this._doc; }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            private set { this.emq = value; }
+            private set { this._doc = value; }
         }
         #endregion
 
