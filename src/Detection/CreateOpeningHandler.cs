@@ -16,8 +16,8 @@ namespace Detection
     /// </summary>
     public class CreateOpeningHandler
     {
-        private OpeningRule dpl;
-        private readonly IList<OpeningResultRecord> dpm = new List<OpeningResultRecord>();
+        private OpeningRule _rule;
+        private readonly IList<OpeningResultRecord> _records = new List<OpeningResultRecord>();
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public CreateOpeningHandler(OpeningRule rule)
@@ -32,12 +32,12 @@ namespace Detection
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
-                return dpl;
+                return _rule;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
-                dpl = value;
+                _rule = value;
             }
         }
 
@@ -46,7 +46,7 @@ namespace Detection
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
-                return dpm;
+                return _records;
             }
         }
 
