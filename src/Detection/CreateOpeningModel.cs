@@ -15,9 +15,9 @@ namespace Detection
         /// Host categories are kept in a set, so a category added twice yields only one set of rule
         /// records.
         /// </summary>
-        private readonly ISet<BuiltInCategory> dpp = new HashSet<BuiltInCategory>();
+        private readonly ISet<BuiltInCategory> _hostCategories = new HashSet<BuiltInCategory>();
         // 用来设置默认的族名和族类型名称。
-        private readonly IDictionary<OpeningSpecies, Pair<string, string>> dpq = new Dictionary<OpeningSpecies, Pair<string, string>>();
+        private readonly IDictionary<OpeningSpecies, Pair<string, string>> _defaultSpeciesFamilies = new Dictionary<OpeningSpecies, Pair<string, string>>();
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public CreateOpeningModel()
@@ -59,14 +59,14 @@ namespace Detection
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
-                return this.dpp;
+                return this._hostCategories;
             }
         }
 
         private IDictionary<OpeningSpecies, Pair<string, string>> DefaultSpeciesFamilies
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-            get { return this.dpq; }
+            get { return this._defaultSpeciesFamilies; }
         }
 
         /// <summary>
