@@ -93,7 +93,7 @@ namespace Detection
 		/// <summary>
 		/// 实体。
 		/// </summary>
-		private readonly Solid dct;
+		private readonly Solid _solid;
 
 		#endregion
 
@@ -114,7 +114,7 @@ namespace Detection
 				throw new ArgumentException("无效的 Solid。");
 
 			// 初始化
-			dct = solid;
+			_solid = solid;
 			ColliderType = ColliderType.Solid;
 		}
 
@@ -134,7 +134,7 @@ namespace Detection
 				throw new ArgumentException("无效的 Solid。");
 
 			// 初始化
-			dct = solid;
+			_solid = solid;
 			ColliderType = ColliderType.Solid;
 		}
 
@@ -182,7 +182,7 @@ namespace Detection
 		/// </summary>
 		public Solid Solid
 		{
-			get { return dct; }
+			get { return _solid; }
 		}
 
 		/// <summary>
