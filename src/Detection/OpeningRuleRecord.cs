@@ -17,7 +17,7 @@ namespace Detection {
         #region Fields
         private bool? isWallOp;
 
-        private string fn, sn;
+        private string familyName, symbolName;
         #endregion
 
         #region Properties
@@ -127,11 +127,11 @@ namespace Detection {
         {
             get
             {
-                return fn;
+                return familyName;
             }
             set
             {
-                this.Set(ref fn, value);
+                this.Set(ref familyName, value);
             }
         }
         /// <summary>套管族类型名称，如220x270，匹配到套管或洞口族都指定该值。</summary>
@@ -139,11 +139,11 @@ namespace Detection {
         {
             get
             {
-                return sn;
+                return symbolName;
             }
             set
             {
-                this.Set(ref sn, value);
+                this.Set(ref symbolName, value);
             }
         }
         #endregion
