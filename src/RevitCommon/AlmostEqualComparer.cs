@@ -12,12 +12,12 @@ namespace RevitCommon
         /// <summary>
         /// The comparer is stateless, so one shared instance is used.
         /// </summary>
-        static readonly AlmostEqualComparer dqe = new AlmostEqualComparer();
+        static readonly AlmostEqualComparer _default = new AlmostEqualComparer();
 
         /// <summary>
         /// 误差范围内相等的double比较器
         /// </summary>
-        public static AlmostEqualComparer Default => dqe;
+        public static AlmostEqualComparer Default => _default;
 
         /// <summary>
         /// 比较两个double是否误差范围内相等
