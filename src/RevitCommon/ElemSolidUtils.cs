@@ -11,13 +11,13 @@ namespace RevitCommon
     public static class ElemSolidUtils
     {
         // By default, we always use fine solids.
-        private readonly static Options gdi;
+        private readonly static Options _defaultOptions;
 
         static ElemSolidUtils()
         {
             // This is shared by every call. Fine detail without invisible objects or references
             // keeps the solids consistent and cheaper to compute.
-            gdi = new Options()
+            _defaultOptions = new Options()
             {
                 DetailLevel = ViewDetailLevel.Fine,
                 IncludeNonVisibleObjects = false,
@@ -27,7 +27,7 @@ namespace RevitCommon
 
         public static Options DefaultOptions
         {
-            get { return gdi; }
+            get { return _defaultOptions; }
         }
 
         /// <summary>
