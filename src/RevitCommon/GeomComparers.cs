@@ -245,9 +245,9 @@ namespace RevitCommon
         #endregion
     }
 
-    public class PointComparer1 : IComparer<XYZ>
+    public class PointComparer : IComparer<XYZ>
     {
-        public static PointComparer1 Default = new PointComparer1();
+        public static PointComparer Default = new PointComparer();
 
         #region Implementation of IComparer<in XYZ>
 
