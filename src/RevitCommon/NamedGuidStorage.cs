@@ -36,7 +36,7 @@ namespace RevitCommon
                         ds.Name = name;
                         // Passing true builds the schema on first use, so the entity can be made
                         // in a document that has never held it.
-                        var entity = new Entity(Schema2.Value(true));
+                        var entity = new Entity(GuidSchema.Value(true));
                         entity.Set<Guid>("Guid", guid = Guid.NewGuid());
                         ds.SetEntity(entity);
                         trans.Commit();
@@ -50,7 +50,7 @@ namespace RevitCommon
             }
             // Passing false only looks the schema up; a storage found by the filter already
             // implies the schema exists.
-            var entity2 = ds.GetEntity(Schema2.Value(false));
+            var entity2 = ds.GetEntity(GuidSchema.Value(false));
             if (entity2.IsValid())
             {
                 guid = entity2.Get<Guid>("Guid");
@@ -65,7 +65,7 @@ namespace RevitCommon
         /// </summary>
         internal static DataStorage GetDataStorage(Document doc, string name)
         {
-            var filter = new ExtensibleStorageFilter(Schema2.Guid);
+            var filter = new ExtensibleStorageFilter(GuidSchema.Guid);
             var result = new FilteredElementCollector(doc)
                 .OfClass(typeof(DataStorage))
                 .WherePasses(filter)
@@ -73,7 +73,7 @@ namespace RevitCommon
             return result;
         }
 
-        private static class Schema2
+        private static class GuidSchema
         {
             internal static readonly Guid Guid = new Guid("48ABFCBE-1DC7-4E30-B510-9326E6FC83AD");
 
