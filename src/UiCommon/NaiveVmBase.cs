@@ -176,14 +176,14 @@ namespace UiCommon
             var ce = new CmdAid(uiApp);
             // Removing the handler before adding it keeps a second Loaded from subscribing twice,
             // which would count every commit twice.
-            ce.App.DocumentChanged -= ScommitMonitor;
-            ce.App.DocumentChanged += ScommitMonitor;
+            ce.App.DocumentChanged -= CommitMonitor;
+            ce.App.DocumentChanged += CommitMonitor;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)] private void DetachCommitMonitor(UIApplication uiApp)
         {
             var ce = new CmdAid(uiApp);
-            ce.App.DocumentChanged -= ScommitMonitor;
+            ce.App.DocumentChanged -= CommitMonitor;
         }
 
         /// <summary>
@@ -200,7 +200,7 @@ namespace UiCommon
         /// 记录已提交次数与当前提交位置；撤销或重做后重新开启拾取循环。
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void ScommitMonitor(object sender, DocumentChangedEventArgs args)
+        private void CommitMonitor(object sender, DocumentChangedEventArgs args)
         {
             var uo = args.Operation;
 
