@@ -27,7 +27,7 @@ namespace MainUi.Tests
             Assert.Equal("MainUi.Detection.ResultCmd", RibbonManager.ResultPaneButton.ClassName);
             Assert.Equal("MainUi.Opening.OpeningLinkageCmd", RibbonManager.OpeningLinkageButton.ClassName);
             Assert.Equal("MainUi.Protector.RegisterCmd", RibbonManager.UserAuthButton.ClassName);
-            Assert.Null(RibbonManager.DefaultRibbonModel.FindRittonItem("没有的按钮"));
+            Assert.Null(RibbonManager.DefaultRibbonModel.FindRibbonItem("没有的按钮"));
             // A model's Id is the host's id of its ribbon item: the program runs a button by that id.
             foreach (var button in new PushButtonModel[] { RibbonManager.ResultPaneButton, RibbonManager.OpeningLinkageButton, RibbonManager.UserAuthButton })
             {
@@ -65,8 +65,8 @@ namespace MainUi.Tests
                 Assert.Equal("关于程序", items[3].ToolTip);
                 Assert.Equal(Path.Combine(Path.GetDirectoryName(typeof(MainEntry).Assembly.Location), "MainUi.dll"), items[0].AssemblyName);
 
-                var linkage = (CheckedButtonModel)model.FindRittonItem("联动");
-                var rotate = (CheckedButtonModel)model.FindRittonItem("旋转");
+                var linkage = (CheckedButtonModel)model.FindRibbonItem("联动");
+                var rotate = (CheckedButtonModel)model.FindRibbonItem("旋转");
                 Assert.Equal("开启", items[1].ItemText);
                 linkage.SetChecked(false);
                 rotate.SetChecked(false);

@@ -132,7 +132,7 @@ namespace MainUi.Tests
             // The id that 导入规则 and 导出规则 post to open the rule manager afterwards.
             var id = RevitCommandId.LookupCommandId("CustomCtrl_%CustomCtrl_%管综易%分析%规则管理");
             Assert.NotNull(id);
-            var button = (PushButtonModel)RibbonManager.DefaultRibbonModel.FindRittonItem("规则管理");
+            var button = (PushButtonModel)RibbonManager.DefaultRibbonModel.FindRibbonItem("规则管理");
             Assert.Equal(id.Name, button.Id);
             Assert.Equal(typeof(MainUi.Detection.RulesCmd).FullName, button.ClassName);
 

@@ -61,7 +61,7 @@ namespace MainUi.CreateVertical
         }
         static AutoConnectCmd()
         {
-            Button = RibbonManager.DefaultRibbonModel.FindRittonItem("自动连接") as CheckedButtonModel;
+            Button = RibbonManager.DefaultRibbonModel.FindRibbonItem("自动连接") as CheckedButtonModel;
         }
     }
 }

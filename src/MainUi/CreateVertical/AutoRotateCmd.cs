@@ -61,7 +61,7 @@ namespace MainUi.CreateVertical
         }
         static AutoRotateCmd()
         {
-            Button = RibbonManager.DefaultRibbonModel.FindRittonItem("自动旋转") as CheckedButtonModel;
+            Button = RibbonManager.DefaultRibbonModel.FindRibbonItem("自动旋转") as CheckedButtonModel;
         }
     }
 }

@@ -87,7 +87,7 @@ namespace RevitCommon.Ribbon
                 if (!Getter.HasValue(_resultPaneButton))
                 {
                     // The cast yields null when the item named "管综分析" is not a CheckedButtonModel.
-                    Getter.SetValue(ref _resultPaneButton, DefaultRibbonModel.FindRittonItem("管综分析") as CheckedButtonModel);
+                    Getter.SetValue(ref _resultPaneButton, DefaultRibbonModel.FindRibbonItem("管综分析") as CheckedButtonModel);
                 }
                 return _resultPaneButton.Value;
             }
@@ -100,7 +100,7 @@ namespace RevitCommon.Ribbon
                 if (!Getter.HasValue(_openingLinkageButton))
                 {
                     // The cast yields null when the item named "随管联动" is not a CheckedButtonModel.
-                    Getter.SetValue(ref _openingLinkageButton, DefaultRibbonModel.FindRittonItem("随管联动") as CheckedButtonModel);
+                    Getter.SetValue(ref _openingLinkageButton, DefaultRibbonModel.FindRibbonItem("随管联动") as CheckedButtonModel);
                 }
                 return _openingLinkageButton.Value;
             }
@@ -113,7 +113,7 @@ namespace RevitCommon.Ribbon
                 if (!Getter.HasValue(_userAuthButton))
                 {
                     // The cast yields null when the item named "用户授权" is not a PushButtonModel.
-                    Getter.SetValue(ref _userAuthButton, DefaultRibbonModel.FindRittonItem("用户授权") as PushButtonModel);
+                    Getter.SetValue(ref _userAuthButton, DefaultRibbonModel.FindRibbonItem("用户授权") as PushButtonModel);
                 }
                 return _userAuthButton.Value;
             }

@@ -68,12 +68,12 @@ namespace RevitCommon.Ribbon
         /// </summary>
         /// <param name="name"></param>
         /// <returns></returns>
-        public RibbonItemModelBase FindRittonItem(string name)
+        public RibbonItemModelBase FindRibbonItem(string name)
         {
             name.AssertNotNullOrEmpty("name");
             foreach (var tab in RibbonTabList)
             {
-                var itemModel = tab.FindRittonItem(name);
+                var itemModel = tab.FindRibbonItem(name);
                 if (itemModel != null) return itemModel;
             }
             return null;

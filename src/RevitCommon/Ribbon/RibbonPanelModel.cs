@@ -234,7 +234,7 @@ namespace RevitCommon.Ribbon
         /// </summary>
         /// <param name="name"></param>
         /// <returns></returns>
-        public RibbonItemModelBase FindRittonItem(string name)
+        public RibbonItemModelBase FindRibbonItem(string name)
         {
             name.AssertNotNullOrEmpty("name");
             foreach (var itemModel in ItemModelList)

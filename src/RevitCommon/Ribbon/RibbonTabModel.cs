@@ -149,13 +149,13 @@ namespace RevitCommon.Ribbon
         /// Returns the first match in panel order, or null when no panel holds an item with that
         /// name.
         /// </summary>
-        public RibbonItemModelBase FindRittonItem(string name)
+        public RibbonItemModelBase FindRibbonItem(string name)
         {
             name.AssertNotNullOrEmpty("name");
 
             foreach (var panel in this.PanelModelList)
             {
-                var result = panel.FindRittonItem(name);
+                var result = panel.FindRibbonItem(name);
                 if (result != null)
                 {
                     return result;
