@@ -10,13 +10,13 @@ namespace RevitCommon.RevitUI
     public static class RibbonItemExtensions
     {
         [CLSCompliant(false)]
-        public static Autodesk.Windows.RibbonItem GetRibbonItemByRefection(this Autodesk.Revit.UI.RibbonItem rittonItem)
+        public static Autodesk.Windows.RibbonItem GetRibbonItemByReflection(this Autodesk.Revit.UI.RibbonItem ribbonItem)
         {
-            rittonItem.AssertNotNull("rittonItem");
+            ribbonItem.AssertNotNull("ribbonItem");
 
-            var type = rittonItem.GetType();
+            var type = ribbonItem.GetType();
             var method = type.GetMethod("getRibbonItem", BindingFlags.NonPublic | BindingFlags.Instance);
-            object result = method.Invoke(rittonItem, null);
+            object result = method.Invoke(ribbonItem, null);
             return result as Autodesk.Windows.RibbonItem;
         }
 
@@ -26,9 +26,9 @@ namespace RevitCommon.RevitUI
         /// matches.
         /// </summary>
         [CLSCompliant(false)]
-        public static Autodesk.Windows.RibbonItem GetRibbonItemByName(this Autodesk.Revit.UI.RibbonItem rittonItem)
+        public static Autodesk.Windows.RibbonItem GetRibbonItemByName(this Autodesk.Revit.UI.RibbonItem ribbonItem)
         {
-            rittonItem.AssertNotNull("rittonItem");
+            ribbonItem.AssertNotNull("ribbonItem");
 
             var ribbonControl = UIFramework.RevitRibbonControl.RibbonControl;
             foreach (var tab in ribbonControl.Tabs)
@@ -39,7 +39,7 @@ namespace RevitCommon.RevitUI
                     var items = panelSource.Items;
                     foreach (var item in items)
                     {
-                        if (item.AutomationName.OrdinalEquals(rittonItem.Name))
+                        if (item.AutomationName.OrdinalEquals(ribbonItem.Name))
                         {
                             return item;
                         }

@@ -141,7 +141,7 @@ namespace RevitCommon.Ribbon
                 // a subclass.
                 var ribItem = RibbonItem;
                 if (ribItem == null) return null;
-                return ribItem.GetRibbonItemByRefection();
+                return ribItem.GetRibbonItemByReflection();
             }
         }
 
