@@ -65,9 +65,9 @@ namespace MainUi.RelateViews {
         /// 当视图联动功能启动之后,第一次执行驱动视口的可见图元集合：
         /// 之后的过程中不再重新更新,防止随动视口在重定向位置点的过程中再次计算可见图元集合
         /// 从而造成循环添加随动视图到随动队列的情形发生。
-        /// <para>RelateViews.DriviewViewPoints;RelateViews_Idling</para>
+        /// <para>RelateViews.DrivingViewPoints;RelateViews_Idling</para>
         ///</summary>
-        internal static HashSet<XYZ> DriviewViewPoints {
+        internal static HashSet<XYZ> DrivingViewPoints {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get;
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -226,7 +226,7 @@ namespace MainUi.RelateViews {
             // otherwise the first checked view; every other tracked view is queued to follow it.
             DrivingViewId = vm.CheckedViewIds.FirstOrDefault(id => StaticUiDoc.Document.GetElement(id) is View3D)
                 ?? Singleton<ViewModelLocator>.Instance.RelateViews.CheckedViewIds.FirstOrDefault();
-            DriviewViewPoints = null;
+            DrivingViewPoints = null;
             if (DrivingViewId != null) {
                 ViewsToFollow.Clear();
                 foreach (KeyValuePair<ElementId, IList<XYZ>> pair in UiViewCorners) {
@@ -247,7 +247,7 @@ namespace MainUi.RelateViews {
             uiApp.Application.DocumentClosing -= DocumentClosing;
             Activated = false;
             DrivingViewId = null;
-            DriviewViewPoints = null;
+            DrivingViewPoints = null;
             StaticUiDoc = null;
             UiViewCorners.Clear();
             Logger.Trace("视图联动关闭");
@@ -281,7 +281,7 @@ namespace MainUi.RelateViews {
                     }
                     if (DrivingViewId != null && DrivingViewId != ElementId.InvalidElementId && deletedIds.Contains(DrivingViewId)) {
                         DrivingViewId = null;
-                        DriviewViewPoints = null;
+                        DrivingViewPoints = null;
                     }
                 }
             }
@@ -305,7 +305,7 @@ namespace MainUi.RelateViews {
                 ElementId changedViewId = FindDrivingViewByEventTimeAndIdlingTime(UiViewCorners, idlingTimeViewCorners);
                 if (changedViewId != null) {
                     DrivingViewId = changedViewId;
-                    DriviewViewPoints = null;
+                    DrivingViewPoints = null;
                     ViewsToFollow.Clear();
                     foreach (KeyValuePair<ElementId, IList<XYZ>> pair in UiViewCorners) {
                         if (pair.Key != DrivingViewId) {
@@ -374,17 +374,17 @@ namespace MainUi.RelateViews {
                             Logger.Trace("视口观察方向不平行，采用视口内可见实体图元位置点算法");
                             // The visible points are gathered once per round and reused for every
                             // follow view; they are reset whenever the driving view changes.
-                            if (DriviewViewPoints == null) {
-                                DriviewViewPoints = RelateViewsUtils.GetVisiblePoints(drivingUiView, drivingView);
+                            if (DrivingViewPoints == null) {
+                                DrivingViewPoints = RelateViewsUtils.GetVisiblePoints(drivingUiView, drivingView);
                             }
-                            if (DriviewViewPoints.Count > 0) {
+                            if (DrivingViewPoints.Count > 0) {
                                 XYZ rightDir = followView.RightDirection;
                                 XYZ upDir = followView.UpDirection;
                                 // The extreme points along the follow view's right and up
                                 // directions, at most four distinct points, are enough to frame
                                 // the driving view's content in the follow view.
-                                IList<XYZ> horizontalBorder = GetDrivingViewBoarderPoints(DriviewViewPoints, rightDir);
-                                IList<XYZ> verticalBorder = GetDrivingViewBoarderPoints(DriviewViewPoints, upDir);
+                                IList<XYZ> horizontalBorder = GetDrivingViewBoarderPoints(DrivingViewPoints, rightDir);
+                                IList<XYZ> verticalBorder = GetDrivingViewBoarderPoints(DrivingViewPoints, upDir);
                                 HashSet<XYZ> borderPoints = new HashSet<XYZ>(horizontalBorder);
                                 borderPoints.AddRange(verticalBorder);
                                 RelateViewsUtils.ZoomToFit(followUiView, followView, borderPoints);
@@ -407,7 +407,7 @@ namespace MainUi.RelateViews {
                     // With the queue empty the round is over, so the driving view is cleared and
                     // only a new user change starts another round.
                     DrivingViewId = null;
-                    DriviewViewPoints = null;
+                    DrivingViewPoints = null;
                     ViewsToFollow.Clear();
                 }
                 if (ViewsToFollow.Any()) {
@@ -433,7 +433,7 @@ namespace MainUi.RelateViews {
                     }
                     if (DrivingViewId != null && !UiViewCorners.ContainsKey(DrivingViewId)) {
                         DrivingViewId = null;
-                        DriviewViewPoints = null;
+                        DrivingViewPoints = null;
                         ViewsToFollow.Clear();
                     }
                 }
