@@ -23,7 +23,7 @@ namespace MainUi.ViewOverrides
     {
         #region 字段
 
-        private ViewOverridesModel mximportFilterOverrides;
+        private ViewOverridesModel importedFilterOverrides;
 
         private readonly ObservableCollection<CheckListItemData<FilterOverrideModel>> viewFilterOverrides;
 
@@ -65,14 +65,14 @@ namespace MainUi.ViewOverrides
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
-                if (mximportFilterOverrides == null)
+                if (importedFilterOverrides == null)
                 {
                     return string.Empty;
                 }
 
                 // Tag holds the View when the data was read from a view; anything else is treated
                 // as file-based data and named by its file path.
-                var view = mximportFilterOverrides.Tag as View;
+                var view = importedFilterOverrides.Tag as View;
                 if (view != null)
                 {
                     var familyName = view.GetViewFamilyName();
@@ -84,7 +84,7 @@ namespace MainUi.ViewOverrides
                     }
                     return view.Title;
                 }
-                return Path.GetFileName(mximportFilterOverrides.FilePath) + "（外部文件）";
+                return Path.GetFileName(importedFilterOverrides.FilePath) + "（外部文件）";
             }
         }
 
@@ -96,8 +96,8 @@ namespace MainUi.ViewOverrides
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
-                var view = mximportFilterOverrides?.Tag as View;
-                return view != null ? view.Title : mximportFilterOverrides?.FilePath ?? string.Empty;
+                var view = importedFilterOverrides?.Tag as View;
+                return view != null ? view.Title : importedFilterOverrides?.FilePath ?? string.Empty;
             }
         }
 
@@ -180,7 +180,7 @@ namespace MainUi.ViewOverrides
         {
             activeView.AssertNotNull("view");
             //从视图获取数据
-            mximportFilterOverrides = ViewOverrideUtils.GetViewOverridesModel(activeView);
+            importedFilterOverrides = ViewOverrideUtils.GetViewOverridesModel(activeView);
             //更新绑定的属性
             RaisePropertyChanged("Source");
             RaisePropertyChanged("SourceTip");
@@ -249,7 +249,7 @@ namespace MainUi.ViewOverrides
             // The loaded model replaces the active-view data, so Source and SourceTip switch to
             // the file name and later applies target every selected view, including the active
             // one.
-            mximportFilterOverrides = viewOverrides;
+            importedFilterOverrides = viewOverrides;
             RaisePropertyChanged("Source");
             RaisePropertyChanged("SourceTip");
             UpdateFilterOverrideCollection();
@@ -261,11 +261,11 @@ namespace MainUi.ViewOverrides
             // The list is rebuilt from scratch each time, and every item starts checked; the
             // user's earlier selection is not carried over.
             FilterOverrides.Clear();
-            if (mximportFilterOverrides == null || mximportFilterOverrides.IsEmpty())
+            if (importedFilterOverrides == null || importedFilterOverrides.IsEmpty())
             {
                 return;
             }
-            foreach (FilterOverrideModel filterOverrideModel in mximportFilterOverrides.FilterOverrides)
+            foreach (FilterOverrideModel filterOverrideModel in importedFilterOverrides.FilterOverrides)
             {
                 var itemData = new CheckListItemData<FilterOverrideModel>(filterOverrideModel, filterOverrideModel.ToString());
                 itemData.IsSelected = true;
@@ -284,7 +284,7 @@ namespace MainUi.ViewOverrides
         private void Export()
         {
             // Nothing is exported when there is no data, so an empty file is never written.
-            if (mximportFilterOverrides == null || mximportFilterOverrides.IsEmpty())
+            if (importedFilterOverrides == null || importedFilterOverrides.IsEmpty())
             {
                 return;
             }
@@ -312,7 +312,7 @@ namespace MainUi.ViewOverrides
             string filePath = fileDialogSettings.FileName;
             try
             {
-                mximportFilterOverrides.SaveAs(filePath);
+                importedFilterOverrides.SaveAs(filePath);
             }
             catch (Exception exception)
             {
@@ -371,7 +371,7 @@ namespace MainUi.ViewOverrides
             // callers cannot tell "applied without conflict" from "nothing done" by this value
             // alone.
             var result = MessageBoxResult.None;
-            if (mximportFilterOverrides == null || mximportFilterOverrides.IsEmpty())
+            if (importedFilterOverrides == null || importedFilterOverrides.IsEmpty())
             {
                 UiUtil.ShowMessageBox("当前视图未添加过滤器或未导入外部文件。");
                 return result;
@@ -424,7 +424,7 @@ namespace MainUi.ViewOverrides
                     foreach (var view in selectedViews)
                     {
                         //选中的视图不是创建过滤器的视图时才添加
-                        var currentView = mximportFilterOverrides.Tag as View;
+                        var currentView = importedFilterOverrides.Tag as View;
                         if (currentView == null || currentView.Id != view.Id)
                         {
                             //ParameterFilterElement应用步骤
