@@ -444,40 +444,40 @@ namespace MepConnection
                             var brachPair = new Pair<MEPCurve, MEPCurve>(brachPairList.Last(), brachPairList.First());
 
                             var compare = MepRoughnessComparer.Outside.Compare(mainPair.First, brachPair.First);
-                            ElementId mars1, mars2, brac1, brac2;
+                            ElementId mainId1, mainId2, branchId1, branchId2;
                             if (compare > 0)
                             {
-                                mars1 = mainPair.First.Id;
-                                mars2 = mainPair.Second.Id;
-                                brac1 = brachPair.First.Id;
-                                brac2 = brachPair.Second.Id;
+                                mainId1 = mainPair.First.Id;
+                                mainId2 = mainPair.Second.Id;
+                                branchId1 = brachPair.First.Id;
+                                branchId2 = brachPair.Second.Id;
                             }
                             else if (compare < 0)
                             {
-                                mars1 = brachPair.First.Id;
-                                mars2 = brachPair.Second.Id;
-                                brac1 = mainPair.First.Id;
-                                brac2 = mainPair.Second.Id;
+                                mainId1 = brachPair.First.Id;
+                                mainId2 = brachPair.Second.Id;
+                                branchId1 = mainPair.First.Id;
+                                branchId2 = mainPair.Second.Id;
                             }
                             else if (mainPair.First.Id <= brachPair.First.Id)
                             {
-                                mars1 = mainPair.First.Id;
-                                mars2 = mainPair.Second.Id;
-                                brac1 = brachPair.First.Id;
-                                brac2 = brachPair.Second.Id;
+                                mainId1 = mainPair.First.Id;
+                                mainId2 = mainPair.Second.Id;
+                                branchId1 = brachPair.First.Id;
+                                branchId2 = brachPair.Second.Id;
                             }
                             else
                             {
-                                mars1 = brachPair.First.Id;
-                                mars2 = brachPair.Second.Id;
-                                brac1 = mainPair.First.Id;
-                                brac2 = mainPair.Second.Id;
+                                mainId1 = brachPair.First.Id;
+                                mainId2 = brachPair.Second.Id;
+                                branchId1 = mainPair.First.Id;
+                                branchId2 = mainPair.Second.Id;
                             }
 
-                            var mass = Pair.Create(mars1, mars2);
-                            var braa = Pair.Create(brac1, brac2);
+                            var mainIds = Pair.Create(mainId1, mainId2);
+                            var branchIds = Pair.Create(branchId1, branchId2);
 
-                            return Pair.Create(mass, braa);
+                            return Pair.Create(mainIds, branchIds);
                         }
                     }
                 }
