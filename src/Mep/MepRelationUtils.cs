@@ -129,13 +129,13 @@ namespace Mep
                     var dist = lx.ParallelDistance(ly);
                     var xRadius = x.GetDiameter(st) / 2;
                     var yRadius = y.GetDiameter(st) / 2;
-                    var cat = Math.Max(xRadius, yRadius);
-                    var beneka = Math.Min(xRadius, yRadius);
+                    var largerRadius = Math.Max(xRadius, yRadius);
+                    var smallerRadius = Math.Min(xRadius, yRadius);
 
                     // Two round curves count as collinear when the smaller circle fits inside the
                     // larger one, within tolerance. For radii 100 and 60 with axes 30 apart: 30 +
                     // 60 - 100 = -10, which is not greater than 0, so they are collinear.
-                    if ((dist + beneka - cat).GreaterThan(outerTolerance)) { return false; }
+                    if ((dist + smallerRadius - largerRadius).GreaterThan(outerTolerance)) { return false; }
 
                     return true;
                 }
