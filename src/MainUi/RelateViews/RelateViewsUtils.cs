@@ -150,10 +150,10 @@ namespace MainUi.RelateViews
             var upD = v.UpDirection;
             var rightD = v.RightDirection;
             var corners = uiv.SortedCorners();
-            var abaup = Line.CreateUnbound(corners.First, upD);
-            var baabright = Line.CreateUnbound(corners.First, rightD);
-            var topAChosen = abaup.UnboundProject(corners.Second);
-            var btmBChosen = baabright.UnboundProject(corners.Second);
+            var upLine = Line.CreateUnbound(corners.First, upD);
+            var rightLine = Line.CreateUnbound(corners.First, rightD);
+            var topAChosen = upLine.UnboundProject(corners.Second);
+            var btmBChosen = rightLine.UnboundProject(corners.Second);
             return new[]
             {
                 Line.CreateBound(corners.First, topAChosen),
