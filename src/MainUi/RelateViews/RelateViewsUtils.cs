@@ -402,7 +402,7 @@ namespace MainUi.RelateViews
                 // picks the extreme points on each axis, and planes through those extremes bound
                 // the points.
                 res.Sort(new PointDirectionComparer(viewD));
-                var farst = res.First();
+                var first = res.First();
                 var lst = res.Last();
 
                 res.Sort(new PointDirectionComparer(upD));
@@ -418,7 +418,7 @@ namespace MainUi.RelateViews
                 var c1 = PlaneRevit.CreateByNormalAndOrigin(upD, aBottom);
                 var c2 = PlaneRevit.CreateByNormalAndOrigin(upD, bTop);
 
-                var downPlane = PlaneRevit.CreateByNormalAndOrigin(viewD, farst);
+                var downPlane = PlaneRevit.CreateByNormalAndOrigin(viewD, first);
                 var upPlane = PlaneRevit.CreateByNormalAndOrigin(viewD, lst);
                 // Two opposite corners are made by intersecting one plane from each axis: left,
                 // bottom and far for one corner, and right, top and near for the other.
