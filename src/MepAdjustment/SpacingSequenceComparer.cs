@@ -64,24 +64,24 @@ namespace MepAdjustment
                     Solid mepSolid = x.GetUnionSolid();
                     Solid neighborSolid = y.GetUnionSolid();
 
-                    Pair<XYZ, XYZ> mydds = mepSolid.ClosestFarthestPoints(Direction, 100);
-                    Pair<XYZ, XYZ> nedds = neighborSolid.ClosestFarthestPoints(Direction, 100);
+                    Pair<XYZ, XYZ> mepExtremes = mepSolid.ClosestFarthestPoints(Direction, 100);
+                    Pair<XYZ, XYZ> neighborExtremes = neighborSolid.ClosestFarthestPoints(Direction, 100);
 
-                    XYZ myp1 = mydds.First;
-                    XYZ newp1 = nedds.First;
+                    XYZ mepClosest = mepExtremes.First;
+                    XYZ neighborClosest = neighborExtremes.First;
 
 
                     // Midpoints tie here, so the nearest points of each solid along Direction
                     // decide the order.
-                    v = newp1 - myp1;
+                    v = neighborClosest - mepClosest;
                     int cp_cp = -DoubleUtils.Compare(v.DotProduct(Direction), 0d, 1e-09);
                     if (cp_cp == 0)
                     {
-                        XYZ myp2 = mydds.Second;
-                        XYZ newp2 = nedds.Second;
+                        XYZ mepFarthest = mepExtremes.Second;
+                        XYZ neighborFarthest = neighborExtremes.Second;
                         // Nearest points tie too, so the farthest points decide. A tie there
                         // returns 0.
-                        v = newp2 - myp2;
+                        v = neighborFarthest - mepFarthest;
                         int cp_fp = -DoubleUtils.Compare(v.DotProduct(Direction), 0d, 1e-09);
 
                         return cp_fp;
