@@ -150,13 +150,13 @@ namespace MepConnection
 
                     double beginOffsetDist = NetDistCenterOffset(beginMep, path.First, netHeight, beginSurveyDir, st);
                     double endOffsetDist = NetDistCenterOffset(endMep, path.Second, netHeight, endSurveyDir, st);
-                    Plane endpitleInsect1Pln = PlaneRevit.CreateByNormalAndOrigin(procDir, beginFootPoint);
-                    Plane endpitleInsect2Pln = PlaneRevit.CreateByNormalAndOrigin(procDir, endFootPoint);
+                    Plane beginFootPlane = PlaneRevit.CreateByNormalAndOrigin(procDir, beginFootPoint);
+                    Plane endFootPlane = PlaneRevit.CreateByNormalAndOrigin(procDir, endFootPoint);
 
-                    XYZ beginPt1 = endpitleInsect1Pln.Intersect(beginMepLine);
-                    XYZ beginPt2 = endpitleInsect2Pln.Intersect(beginMepLine);
-                    XYZ endPt1 = endpitleInsect1Pln.Intersect(endMepLine);
-                    XYZ endPt2 = endpitleInsect2Pln.Intersect(endMepLine);
+                    XYZ beginPt1 = beginFootPlane.Intersect(beginMepLine);
+                    XYZ beginPt2 = endFootPlane.Intersect(beginMepLine);
+                    XYZ endPt1 = beginFootPlane.Intersect(endMepLine);
+                    XYZ endPt2 = endFootPlane.Intersect(endMepLine);
                     // 只有一个弯头的情况：
                     if ((beginPt1 != null && endPt2 != null) || (beginPt2 != null && endPt1 != null))
                     {
