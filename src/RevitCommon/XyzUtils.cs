@@ -610,11 +610,11 @@ namespace RevitCommon
         throw new InvalidOperationException("Cannot project Vector to Plane if they are perpendicular.");
       }
 
-      var orzin = new XYZ(1000, 1000, 1000);
-      var last = orzin + v;
-      var pOrzin = PointProjectToPlane(orzin, p);
+      var origin = new XYZ(1000, 1000, 1000);
+      var last = origin + v;
+      var pOrigin = PointProjectToPlane(origin, p);
       var pLast = PointProjectToPlane(last, p);
-      var result = pLast - pOrzin;
+      var result = pLast - pOrigin;
       return result;
     }
 
