@@ -265,17 +265,17 @@ namespace RevitCommon
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string ToString2(
-          this CylindricalFace cylinda, int digit = 2)
+          this CylindricalFace cylindrical, int digit = 2)
         {
             StringBuilder s = new StringBuilder();
 
-            s.AppendLine(((Autodesk.Revit.DB.Face)cylinda).ToString2(digit));
+            s.AppendLine(((Autodesk.Revit.DB.Face)cylindrical).ToString2(digit));
 
-            if (null != cylinda)
+            if (null != cylindrical)
             {
-                string str = StringExt.NameValue("Axis", cylinda.Axis.ToString2(digit));
+                string str = StringExt.NameValue("Axis", cylindrical.Axis.ToString2(digit));
 
-                str = str.LineConcat(StringExt.NameValue("Origin", cylinda.Origin.ToString2(digit)));
+                str = str.LineConcat(StringExt.NameValue("Origin", cylindrical.Origin.ToString2(digit)));
 
                 s.Append(str);
             }
