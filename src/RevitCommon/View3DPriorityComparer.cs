@@ -38,22 +38,22 @@ namespace RevitCommon
                 }
             }
 
-            bool xxisp = x.IsPerspective;
-            bool yyisp = y.IsPerspective;
+            bool xIsPerspective = x.IsPerspective;
+            bool yIsPerspective = y.IsPerspective;
             // When both views are perspective they are equal and the element id is not compared.
-            if (xxisp & yyisp)
+            if (xIsPerspective & yIsPerspective)
             {
                 return 0;
             }
             else
             {
-                if (xxisp && !yyisp)
+                if (xIsPerspective && !yIsPerspective)
                 {
                     return -1;
                 }
                 else
                 {
-                    if (!xxisp & yyisp)
+                    if (!xIsPerspective & yIsPerspective)
                     {
                         return 1;
                     }

@@ -19,12 +19,12 @@ namespace RevitCommon
             {
                 var xx = x as View3D;
                 var yy = y as View3D;
-                bool xxisp = xx.IsPerspective;
-                bool yyisp = yy.IsPerspective;
+                bool xIsPerspective = xx.IsPerspective;
+                bool yIsPerspective = yy.IsPerspective;
                 // The exclusive-or is true only when exactly one of the two views is perspective.
-                if (xxisp ^ yyisp)
+                if (xIsPerspective ^ yIsPerspective)
                 {
-                    if (xxisp)
+                    if (xIsPerspective)
                         return 1;
                     else
                         return -1;
