@@ -124,7 +124,7 @@ namespace Common
       // and those methods agree.
       defaultComparer = new DoubleComparer( 1e-09 );
       defaultRoughComparer = new DoubleComparer( 1.0000000000000002e-06 );
-      angleComparer = new DoubleComparer( 0.0017453292519943279 );
+      angleComparer = new DoubleComparer( Constants.AngleTolerance );
     }
   }
 }

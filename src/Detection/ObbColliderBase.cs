@@ -40,7 +40,7 @@ namespace Detection
             {
                 throw new ArgumentOutOfRangeException(nameof(basisX));
             }
-            if (!basisX.IsPerpendicularTo(line.Direction, 0.0017453292519943279))
+            if (!basisX.IsPerpendicularTo(line.Direction, Constants.AngleTolerance))
             {
                 throw new ArgumentException(nameof(basisX));
             }

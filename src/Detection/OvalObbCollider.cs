@@ -34,7 +34,7 @@ namespace Detection
             double angle = 0;
             // A vertical run measures the section rotation from world X. Any other run measures it
             // from world Z, using the section's up direction.
-            if (this.BaseLine.Direction.IsVertical(0.0017453292519943279))
+            if (this.BaseLine.Direction.IsVertical(Constants.AngleTolerance))
             {
                 angle = XYZ.BasisX.AngleOnPlaneTo(this.BasisX, this.BaseLine.Direction);
             }

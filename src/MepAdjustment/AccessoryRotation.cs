@@ -135,7 +135,7 @@ namespace MepAdjustment {
             // within 0.1 degree, and the first match wins.
             var conn = fi.GetConnectors(ConnectorType.End)
                 .Where(x => x.Origin.IsAlmostEqualTo(origin, 1e-6))
-                .Where(x => x.BasisZ().IsSameDirectionAs(basisZ, 0.0017453292519943279))
+                .Where(x => x.BasisZ().IsSameDirectionAs(basisZ, Constants.AngleTolerance))
                 .FirstOrDefault();
             if (conn == null) throw new Exception("没有找到连接件");
             return conn;
@@ -254,7 +254,7 @@ namespace MepAdjustment {
                  .OrderByDescending(x => x.IsConnected ? 1 : 0) // 3.
                  .ThenByDescending(x => x.Owner.GetNaiveDomain() == x.GetNaiveDomain() ? 1 : 0)
                  .ThenBy(x => (int)x.Shape)
-                 .ThenByDescending(connector => conns.Where(x => !x.IsSameAs(connector)).Any(x => x.BasisZ().IsOppositeDirection(connector.BasisZ(), 0.0017453292519943279)) ? 1 : 0)
+                 .ThenByDescending(connector => conns.Where(x => !x.IsSameAs(connector)).Any(x => x.BasisZ().IsOppositeDirection(connector.BasisZ(), Constants.AngleTolerance)) ? 1 : 0)
                  .ThenBy((Connector x) => x.BasisZ().AngleTo(GetRotateAxis(x.BasisZ(), out var _, out _)))
                  .ThenByDescending(x => x.GetSelfRoughness())
                  .ThenBy(x => x.Owner?.IsValidObject == true ? (int)x.Owner.Id.IntegerValue : int.MaxValue)

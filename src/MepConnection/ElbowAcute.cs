@@ -30,7 +30,7 @@ namespace MepConnection
       var mmAngle = MasterConnZ.AngleTo(SlaveConnZ).ToHalfCircular();
       // The 0.0017453292519943279 tolerance is one tenth of a degree in radians, so angles within
       // that of a right angle are rejected here and left to the obtuse elbow.
-      if (!mmAngle.LessThan(Math.PI / 2, 0.0017453292519943279)) {
+      if (!mmAngle.LessThan(Math.PI / 2, Constants.AngleTolerance)) {
         throw new InvalidOperationException("要连接的两个连接件夹角大于等于90度，不能生成锐角弯头。");
       }
     }

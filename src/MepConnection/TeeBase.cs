@@ -57,7 +57,7 @@ namespace MepConnection
                 var slaLine = slaElem.GetLine();
                 // The first overlapped point lies on the main line and is used as the split point,
                 // cutting the main into two pieces.
-                var overlappedPoints = masLine.GetOverlappedPoints(slaLine, 0.0017453292519943279);
+                var overlappedPoints = masLine.GetOverlappedPoints(slaLine, Constants.AngleTolerance);
                 var masterSplitPoint = overlappedPoints.First;
                 var result = masElem.BreakMepCurve(masterSplitPoint);
                 return new Pair<ElementId, ElementId>(result.First.Id, result.Second.Id);

@@ -84,7 +84,7 @@ namespace MepConnection
                 var slaPlane = PlaneRevit.CreateByNormalAndOrigin(SlaveConnZ.CrossProduct(ClimbConnZ),
                     slaElem.Midpoint());
 
-                var msIntersection = slaPlane.Intersect(masElem1.GetLine().GetUnbound(), 0.0017453292519943279);
+                var msIntersection = slaPlane.Intersect(masElem1.GetLine().GetUnbound(), Constants.AngleTolerance);
                 var anotherPoint = Line.CreateUnbound(msIntersection, ClimbConnZ)
                     .GetOverlappedPoints(slaElem.GetLine(), 0.0001745329251994328).First;
                 var tempShortLine = MepCurveExt.CopyMepCurve(slaElem, msIntersection, anotherPoint);

@@ -78,9 +78,9 @@ namespace MepConnection
                         b = this.Doc.Create.NewTeeFitting(c1, c2, c3);
                         this.Doc.Regenerate();
                         if (b != null && b.IsValidObject && !b.HasTransition()
-                                      && tillCurve1.GetDirectionVector().AngleTo(ls1.Direction).LessThan(0.0017453292519943279)
-                                      && tillCurve2.GetDirectionVector().AngleTo(ls2.Direction).LessThan(0.0017453292519943279)
-                                      && tillCurve3.GetDirectionVector().AngleTo(ls3.Direction).LessThan(0.0017453292519943279))
+                                      && tillCurve1.GetDirectionVector().AngleTo(ls1.Direction).LessThan(Constants.AngleTolerance)
+                                      && tillCurve2.GetDirectionVector().AngleTo(ls2.Direction).LessThan(Constants.AngleTolerance)
+                                      && tillCurve3.GetDirectionVector().AngleTo(ls3.Direction).LessThan(Constants.AngleTolerance))
                         {
                             subSub.Commit();
                         }

@@ -134,7 +134,7 @@ namespace RevitCommon
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static bool IsAcuteAngle(double radian, double angleTolerance = 0.0017453292519943279)
+        public static bool IsAcuteAngle(double radian, double angleTolerance = Constants.AngleTolerance)
         {
             // The magnitude is compared with tolerance, so an input of -π/3 counts as acute. The
             // default tolerance is 0.1° expressed in radians.
@@ -142,13 +142,13 @@ namespace RevitCommon
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static bool IsRightAngle(double radian, double angleTolerance = 0.0017453292519943279)
+        public static bool IsRightAngle(double radian, double angleTolerance = Constants.AngleTolerance)
         {
             return DoubleUtils.AlmostEquals(radian, Math.PI / 2, angleTolerance);
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static bool IsObtuseAngle(this double radian, double angleTolerance = 0.0017453292519943279)
+        public static bool IsObtuseAngle(this double radian, double angleTolerance = Constants.AngleTolerance)
         {
             double absValue = Math.Abs(radian);
             // The value must lie strictly between π/2 and π, both with tolerance, so right and

@@ -205,7 +205,7 @@ namespace RevitCommon
 			// more than the tolerance, which is about 0.1 degree in radians; near-perpendicular
 			// lines keep their given direction. Reversing keeps the new line pointing the same
 			// general way as the old one, so start and end ends stay on the same side.
-			if (angle.IsObtuseAngle(0.0017453292519943279)) line = line.GetReversed();
+			if (angle.IsObtuseAngle(Constants.AngleTolerance)) line = line.GetReversed();
 			var locationCurve = elem.Location as LocationCurve;
 			// Only reached when GetLine succeeded, so the location is always a LocationCurve here;
 			// the null check does not change behaviour.

@@ -3,6 +3,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
+using Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -346,7 +347,7 @@ namespace RevitCommon
                     // Exactly two end connectors whose Z axes are parallel within
                     // 0.0017453292519943279 rad (0.1 degree) mark an inline part. Three-way or
                     // four-way fittings fail the count test.
-                    if (cons.Count == 2 && XyzExtensions.IsParallelTo(cons[0].BasisZ(), cons[1].BasisZ(), 0.0017453292519943279))
+                    if (cons.Count == 2 && XyzExtensions.IsParallelTo(cons[0].BasisZ(), cons[1].BasisZ(), Constants.AngleTolerance))
                     {
                         return true;
                     }
@@ -410,7 +411,7 @@ namespace RevitCommon
                             // A wall whose line runs on a slope returns false. The tolerance of
                             // 0.0017453292519943279 rad is 0.1 degree. Arc walls also return false
                             // because the curve is not a Line.
-                            return curve.Direction.IsHorizontal(0.0017453292519943279);
+                            return curve.Direction.IsHorizontal(Constants.AngleTolerance);
                         }
                     }
                     return false;
@@ -531,7 +532,7 @@ namespace RevitCommon
                 if (lc != null)
                 {
                     var curve = lc.Curve as Line;
-                    return curve != null ? curve.Direction.IsHorizontal(0.0017453292519943279) : false;
+                    return curve != null ? curve.Direction.IsHorizontal(Constants.AngleTolerance) : false;
                 }
                 return false;
             }

@@ -319,8 +319,8 @@ namespace RevitCommon
                 // The tolerance is 0.1 degree in radians. A tee qualifies only when exactly one
                 // non-primary connector is parallel (the run outlet); the branch is then the first
                 // one that is not parallel.
-                if (notPrimaryConns.Count(conn => conn.BasisZ().IsParallelTo(primaryConn.BasisZ(), 0.0017453292519943279)) == 1)
-                    return notPrimaryConns.First(conn => !conn.BasisZ().IsParallelTo(primaryConn.BasisZ(), 0.0017453292519943279));
+                if (notPrimaryConns.Count(conn => conn.BasisZ().IsParallelTo(primaryConn.BasisZ(), Constants.AngleTolerance)) == 1)
+                    return notPrimaryConns.First(conn => !conn.BasisZ().IsParallelTo(primaryConn.BasisZ(), Constants.AngleTolerance));
                 return null;
                 #endregion
             }

@@ -158,7 +158,7 @@ namespace RevitCommon {
         /// <param name="angleTolerance">角度容差</param>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static RPair<Autodesk.Revit.DB.XYZ, Autodesk.Revit.DB.XYZ> GetOverlappedPoints(this Autodesk.Revit.DB.Line line, Autodesk.Revit.DB.Line other,
-            double angleTolerance = 0.0017453292519943279)
+            double angleTolerance = Constants.AngleTolerance)
             => LineUtils.GetOverlappedPoints(line, other, angleTolerance);
 
         #endregion survery
@@ -174,7 +174,7 @@ namespace RevitCommon {
         /// <returns>夹角平分面，当两条线段平行时，返回任一平行的平面，且在 XY 平面上的部分在两条线之间</returns>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static Autodesk.Revit.DB.Plane GetBisectorPlane(this Autodesk.Revit.DB.Line l1, Autodesk.Revit.DB.Line l2,
-            double angleTolerance = 0.0017453292519943279)
+            double angleTolerance = Constants.AngleTolerance)
             => LineUtils.BisectorPlane(l1, l2, angleTolerance);
 
         /// <summary>
@@ -239,14 +239,14 @@ namespace RevitCommon {
         public static bool IsParallelTo(
             this Autodesk.Revit.DB.Line line,
             Autodesk.Revit.DB.Line other,
-            double angleTolerance = 0.0017453292519943279)
+            double angleTolerance = Constants.AngleTolerance)
             => LineUtils.IsParallel(line, other, angleTolerance);
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IsParallelTo(
             this Autodesk.Revit.DB.Line line,
             Autodesk.Revit.DB.Plane pln,
-            double angleTolerance = 0.0017453292519943279)
+            double angleTolerance = Constants.AngleTolerance)
             => LineUtils.IsParallel(line, pln, angleTolerance);
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -257,7 +257,7 @@ namespace RevitCommon {
         public static bool IsPerpendicularTo(
             this Autodesk.Revit.DB.Line line,
             Autodesk.Revit.DB.Line other,
-            double angleTolerance = 0.0017453292519943279)
+            double angleTolerance = Constants.AngleTolerance)
             => LineUtils.IsPerpendicular(line, other, angleTolerance);
 
         /// <summary>

@@ -185,7 +185,7 @@ namespace RevitCommon
 
       // The pair comes from the infinite lines. A null result leaves both points null, which makes
       // the IsOnLine and IsOnLine*EndPoint properties return false.
-      var points = UnboundLine1.GetOverlappedPoints(UnboundLine2, 0.0017453292519943279);
+      var points = UnboundLine1.GetOverlappedPoints(UnboundLine2, Constants.AngleTolerance);
       mPoints.First = points?.First;
       mPoints.Second = points?.Second;
       // With no point pair, the unbound distance falls back to the distance from Line1's origin to
@@ -246,7 +246,7 @@ namespace RevitCommon
     {
       // The angular tolerance is the same one used for the overlap search and the cross-overlap
       // angle test.
-      get { return mLine1.Direction.IsParallelTo(mLine2.Direction, 0.0017453292519943279); }
+      get { return mLine1.Direction.IsParallelTo(mLine2.Direction, Constants.AngleTolerance); }
     }
 
     /// <summary>
@@ -267,7 +267,7 @@ namespace RevitCommon
         var angle = mLine1.Direction.AcuteAngleTo(mLine2.Direction);
         // Directions within the angular tolerance count as parallel or collinear, and so are never
         // cross-overlapped.
-        if (angle.GreaterThan(0.0017453292519943279, 1e-09) == false) {
+        if (angle.GreaterThan(Constants.AngleTolerance, 1e-09) == false) {
           return false;
         }
 
@@ -291,7 +291,7 @@ namespace RevitCommon
     /// </summary>
     public Boolean IsPerpendicular
     {
-      get { return mLine1.IsPerpendicularTo(mLine2, 0.0017453292519943279); }
+      get { return mLine1.IsPerpendicularTo(mLine2, Constants.AngleTolerance); }
     }
 
     /// <summary>

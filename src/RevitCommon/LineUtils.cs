@@ -128,7 +128,7 @@ namespace RevitCommon
 
 			// The tolerance is about 0.1 degree in radians; a line along the normal would project
 			// to a single point, so null is returned.
-			if (line.Direction.IsParallelTo(plane.Normal, 0.0017453292519943279))
+			if (line.Direction.IsParallelTo(plane.Normal, Constants.AngleTolerance))
 			{
 				return null;
 			}
@@ -240,7 +240,7 @@ namespace RevitCommon
 
 			// Parallel directions plus one point of other lying on line's infinite extension mean
 			// the two lines share one carrier line.
-			return IsParallel(line, other, 0.0017453292519943279) && CurveUtils.UnboundContains(line, other.Origin, tolerance);
+			return IsParallel(line, other, Constants.AngleTolerance) && CurveUtils.UnboundContains(line, other.Origin, tolerance);
 		}
 
 		/// <summary>
@@ -298,7 +298,7 @@ namespace RevitCommon
 			line1.AssertNotNull("line1");
 			line2.AssertNotNull("line2");
 
-			if (!IsParallel(line1, line2, 0.0017453292519943279))
+			if (!IsParallel(line1, line2, Constants.AngleTolerance))
 			{
 				throw new InvalidOperationException(Locale.RevitExceptions.NotParallel);
 			}
@@ -340,7 +340,7 @@ namespace RevitCommon
 			line.AssertBound("line");
 			other.AssertBound("other");
 
-			if (!IsParallel(line, other, 0.0017453292519943279))
+			if (!IsParallel(line, other, Constants.AngleTolerance))
 			{
 				return false;
 			}
@@ -382,7 +382,7 @@ namespace RevitCommon
 			line1.AssertBound("line1");
 			line2.AssertBound("line2");
 
-			if (IsParallel(line1, line2, 0.0017453292519943279))
+			if (IsParallel(line1, line2, Constants.AngleTolerance))
 			{
 				return false; // 包含共线情况。
 			}
@@ -408,7 +408,7 @@ namespace RevitCommon
 			line1.AssertBound("line1");
 			line2.AssertBound("line2");
 
-			if (IsParallel(line1, line2, 0.0017453292519943279))
+			if (IsParallel(line1, line2, Constants.AngleTolerance))
 			{
 				return false;
 			}
@@ -434,7 +434,7 @@ namespace RevitCommon
 			line1.AssertBound("line1");
 			line2.AssertBound("line2");
 
-			if (IsParallel(line1, line2, 0.0017453292519943279))
+			if (IsParallel(line1, line2, Constants.AngleTolerance))
 			{
 				return false;
 			}
@@ -604,7 +604,7 @@ namespace RevitCommon
 		/// <param name="angleTolerance"></param>
 		/// <returns></returns>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static XYZ IntersectWithPlane(Autodesk.Revit.DB.Plane plane, XYZ lineOrigin, XYZ lineDirection, double angleTolerance = 0.0017453292519943279)
+		public static XYZ IntersectWithPlane(Autodesk.Revit.DB.Plane plane, XYZ lineOrigin, XYZ lineDirection, double angleTolerance = Constants.AngleTolerance)
 		{
 
 			#region 检查参数
@@ -1085,19 +1085,19 @@ namespace RevitCommon
 
 			// The checks run from right angle to acute to obtuse to straight, so a vector near 90
 			// degrees gives null before either sense is chosen.
-			if (AngleUtils.IsRightAngle(angle, 0.0017453292519943279))
+			if (AngleUtils.IsRightAngle(angle, Constants.AngleTolerance))
 			{
 				return null;
 			}
-			else if (AngleUtils.IsAcuteAngle(angle, 0.0017453292519943279))
+			else if (AngleUtils.IsAcuteAngle(angle, Constants.AngleTolerance))
 			{
 				return line.Direction;
 			}
-			else if (AngleUtils.IsObtuseAngle(angle, 0.0017453292519943279))
+			else if (AngleUtils.IsObtuseAngle(angle, Constants.AngleTolerance))
 			{
 				return -line.Direction;
 			}
-			else if (angle.AlmostEquals(Math.PI, 0.0017453292519943279))
+			else if (angle.AlmostEquals(Math.PI, Constants.AngleTolerance))
 			{
 
 				return -line.Direction;
@@ -1128,19 +1128,19 @@ namespace RevitCommon
 
 			// The tolerance is about 0.1 degree; a direction nearly perpendicular to the segment
 			// points to neither end.
-			if (AngleUtils.IsRightAngle(angle, 0.0017453292519943279))
+			if (AngleUtils.IsRightAngle(angle, Constants.AngleTolerance))
 			{
 				return null;
 			}
-			else if (AngleUtils.IsAcuteAngle(angle, 0.0017453292519943279))
+			else if (AngleUtils.IsAcuteAngle(angle, Constants.AngleTolerance))
 			{
 				return endPnt;
 			}
-			else if (AngleUtils.IsObtuseAngle(angle, 0.0017453292519943279))
+			else if (AngleUtils.IsObtuseAngle(angle, Constants.AngleTolerance))
 			{
 				return originPnt;
 			}
-			else if (angle.AlmostEquals(Math.PI, 0.0017453292519943279))
+			else if (angle.AlmostEquals(Math.PI, Constants.AngleTolerance))
 			{
 				return originPnt;
 			}
@@ -1181,7 +1181,7 @@ namespace RevitCommon
 
 			// Folding an obtuse angle to π − angle makes the result independent of the normal's
 			// sense. Example: 120 degrees becomes 60 degrees and gives a line angle of 30 degrees.
-			var angleBetweenLineAndNormal = AngleUtils.IsObtuseAngle(angle, 0.0017453292519943279) ? Math.PI - angle : angle;
+			var angleBetweenLineAndNormal = AngleUtils.IsObtuseAngle(angle, Constants.AngleTolerance) ? Math.PI - angle : angle;
 
 			return Math.PI / 2 - angleBetweenLineAndNormal;
 		}
@@ -1206,7 +1206,7 @@ namespace RevitCommon
 
 			var angle = line.Direction.AngleTo(face.FaceNormal);  // 直线的方向和平面法向量之间的夹角。
 
-			var angleBetweenLineAndNormal = AngleUtils.IsObtuseAngle(angle, 0.0017453292519943279) ? Math.PI - angle : angle;
+			var angleBetweenLineAndNormal = AngleUtils.IsObtuseAngle(angle, Constants.AngleTolerance) ? Math.PI - angle : angle;
 
 			return Math.PI / 2 - angleBetweenLineAndNormal;
 		}
@@ -1293,7 +1293,7 @@ namespace RevitCommon
 			line1.AssertBound("line1");
 			line2.AssertBound("line2");
 
-			RPair<XYZ, XYZ> overlapped = GetOverlappedPoints(line1, line2, 0.0017453292519943279);
+			RPair<XYZ, XYZ> overlapped = GetOverlappedPoints(line1, line2, Constants.AngleTolerance);
 
 			if (overlapped == null)   // 平行
 			{
@@ -1483,7 +1483,7 @@ namespace RevitCommon
 			RPair<XYZ, XYZ> overlappedPoints = GetOverlappedPoints(
 				unboundLine,
 				boundLine,
-				0.0017453292519943279
+				Constants.AngleTolerance
 			);
 
 			XYZ overlappedPointOnBoundLine = overlappedPoints.Second;

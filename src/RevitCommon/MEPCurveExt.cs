@@ -834,7 +834,7 @@ namespace RevitCommon
         /// <param name="other">另一个管线图元。</param>
         /// <param name="angleToler">角度误差。</param>
         /// <returns></returns>
-        public static bool IsCenterParallelTo(this MEPCurve elem, MEPCurve other, double angleToler = 0.0017453292519943279)
+        public static bool IsCenterParallelTo(this MEPCurve elem, MEPCurve other, double angleToler = Constants.AngleTolerance)
         {
             return MepCurveUtils.IsCenterParallel(elem, other, angleToler);
         }
@@ -847,7 +847,7 @@ namespace RevitCommon
         /// <param name="other">另一个管线图元。</param>
         /// <param name="angleToler">角度误差。</param>
         /// <returns></returns>
-        public static bool IsCenterPerpendicularTo(this MEPCurve elem, MEPCurve other, double angleToler = 0.0017453292519943279)
+        public static bool IsCenterPerpendicularTo(this MEPCurve elem, MEPCurve other, double angleToler = Constants.AngleTolerance)
         {
             return MepCurveUtils.IsCenterPerpendicular(elem, other, angleToler);
         }
@@ -1322,7 +1322,7 @@ namespace RevitCommon
         /// <param name="other">另一个管线图元。</param>
         /// <param name="angleTolerance">角度容差。</param>
         /// <returns></returns>
-        public static Pair<Connector, Connector> GetParallelConnectorPair(this MEPCurve elem, MEPCurve other, double angleTolerance = 0.0017453292519943279)
+        public static Pair<Connector, Connector> GetParallelConnectorPair(this MEPCurve elem, MEPCurve other, double angleTolerance = Constants.AngleTolerance)
         {
             return ConnectorUtils.GetParallelConnectorPair(elem, other, angleTolerance);
         }

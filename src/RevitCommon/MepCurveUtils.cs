@@ -59,7 +59,7 @@ namespace RevitCommon
 
             // Throws when the vector is within about 0.1 degree of the run, since no cross-section
             // projection exists then.
-            if (e.GetDirectionVector().IsParallelTo(nml, 0.0017453292519943279))
+            if (e.GetDirectionVector().IsParallelTo(nml, Constants.AngleTolerance))
                 throw new InvalidOperationException("管线图元与向量平行，无法测量管线在向量上的投影粗度。");
 
             var od = e.GetSelfDirection(RevitOrient.Front);
@@ -237,7 +237,7 @@ namespace RevitCommon
             if (angleToler <= 0)
             {
                 // A tolerance of zero or less falls back to 0.1 degree in radians.
-                angleToler = 0.0017453292519943279;
+                angleToler = Constants.AngleTolerance;
             }
 
             if (elem1.IsRegularMep() && elem2.IsRegularMep())
@@ -266,7 +266,7 @@ namespace RevitCommon
             elem2.AssertNotNullAndValid("elem2");
             if (angleToler <= 0)
             {
-                angleToler = 0.0017453292519943279;
+                angleToler = Constants.AngleTolerance;
             }
 
             if (elem1.IsRegularMep() && elem2.IsRegularMep())

@@ -161,7 +161,7 @@ namespace RevitCommon
 
             // The tolerance is one tenth of a degree in radians. It is used for both the parallel
             // check and the perpendicular check.
-            if (vector1.IsParallelTo(vector2, 0.0017453292519943279)) {
+            if (vector1.IsParallelTo(vector2, Constants.AngleTolerance)) {
                 throw new ArgumentException("两向量不能共线。");
             }
 
@@ -169,7 +169,7 @@ namespace RevitCommon
             var pn = vector1.CrossProduct(vector2);
             // If the plane normal lies in the section plane, the sines used below can reach zero
             // and the divisions blow up.
-            if (pn.IsPerpendicularTo(NormalDirection, 0.0017453292519943279)) {
+            if (pn.IsPerpendicularTo(NormalDirection, Constants.AngleTolerance)) {
                 throw new ArgumentException("截向量构成的面不能与截面垂直。");
             }
 

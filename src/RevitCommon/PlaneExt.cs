@@ -284,7 +284,7 @@ namespace RevitCommon
         public static bool IsParallelTo(this Plane p, Line l)
         {
             // Argument order is reversed for LineUtils: line first, plane second.
-            return LineUtils.IsParallel(l, p, 0.0017453292519943279);
+            return LineUtils.IsParallel(l, p, Constants.AngleTolerance);
         }
 
         #region Plane and plane Inversion

@@ -105,7 +105,7 @@ namespace RevitCommon
         /// <param name="angleTolerance"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static XYZ Intersect(this Plane plane, Line line, double angleTolerance = 0.0017453292519943279)
+        public static XYZ Intersect(this Plane plane, Line line, double angleTolerance = Constants.AngleTolerance)
         {
             // An unbound line always reaches the plane unless it is parallel. A bound line has to
             // be checked first.
@@ -135,7 +135,7 @@ namespace RevitCommon
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static XYZ Intersect(this Plane plane, XYZ lineOrigin, 
-            XYZ lineDirection, double angleTolerance = 0.0017453292519943279)
+            XYZ lineDirection, double angleTolerance = Constants.AngleTolerance)
         {
             return LineUtils.IntersectWithPlane(plane, lineOrigin,
                 lineDirection, angleTolerance);
@@ -214,7 +214,7 @@ namespace RevitCommon
         /// <param name="angleTolerance">弧度制</param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsParallelTo(this Plane pln, XYZ vector, double angleTolerance = 0.0017453292519943279)
+        public static bool IsParallelTo(this Plane pln, XYZ vector, double angleTolerance = Constants.AngleTolerance)
         {
             return XyzVectorUtils.IsParallel(vector, pln, angleTolerance);
         }
@@ -227,7 +227,7 @@ namespace RevitCommon
         /// <param name="angleTolerance">弧度制</param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsParallelTo(this Plane pln, Line line, double angleTolerance = 0.0017453292519943279)
+        public static bool IsParallelTo(this Plane pln, Line line, double angleTolerance = Constants.AngleTolerance)
         {
             return LineUtils.IsParallel(line, pln, angleTolerance);
         }

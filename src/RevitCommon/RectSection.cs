@@ -140,7 +140,7 @@ namespace RevitCommon
 
             // The tolerance is one tenth of a degree in radians. The same value is used throughout
             // this file.
-            if (vector1.IsParallelTo(vector2, 0.0017453292519943279))
+            if (vector1.IsParallelTo(vector2, Constants.AngleTolerance))
             {
                 throw new ArgumentException("两向量不能共线。");
             }
@@ -149,7 +149,7 @@ namespace RevitCommon
             var pn = vector1.CrossProduct(vector2);
             // A cutting plane that contains the section normal would drive the sines below to zero
             // and cause division by zero.
-            if (pn.IsPerpendicularTo(NormalDirection, 0.0017453292519943279))
+            if (pn.IsPerpendicularTo(NormalDirection, Constants.AngleTolerance))
             {
                 throw new ArgumentException("截向量构成的面不能与截面垂直。");
             }

@@ -113,13 +113,13 @@ namespace RevitCommon
             // 产生两个方向向量的必要条件:
             // 1. 向量不共线
             // 2. 向量确定的平面与管道截面不垂直
-            if (vector1.IsParallelTo(vector2, 0.0017453292519943279))
+            if (vector1.IsParallelTo(vector2, Constants.AngleTolerance))
             {
                 throw new ArgumentException("两向量不能共线。");
             }
             // 理论矩形边界垂直风管, 需要计算出截面到望天边界的距离
             var pn = vector1.CrossProduct(vector2);
-            if (pn.IsPerpendicularTo(NormalDirection, 0.0017453292519943279))
+            if (pn.IsPerpendicularTo(NormalDirection, Constants.AngleTolerance))
             {
                 throw new ArgumentException("截向量构成的面不能与截面垂直。");
             }

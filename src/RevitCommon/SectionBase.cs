@@ -43,7 +43,7 @@ namespace RevitCommon
         {
             // For a vertical normal, the section basis would be undefined, so roll is measured
             // from the X axis instead.
-            if (NormalDirection.IsVertical(0.0017453292519943279))
+            if (NormalDirection.IsVertical(Constants.AngleTolerance))
             {
                 return XYZ.BasisX.AngleOnPlaneTo(TopDirection, NormalDirection);
             }
@@ -61,7 +61,7 @@ namespace RevitCommon
             // This mirrors GetRollAngle: it rotates the same reference direction by angle, so
             // reading the roll back returns the angle that was set.
             var transform = Transform.CreateRotation(NormalDirection, angle);
-            if (NormalDirection.IsVertical(0.0017453292519943279))
+            if (NormalDirection.IsVertical(Constants.AngleTolerance))
             {
                 TopDirection = transform.OfVector(XYZ.BasisX);
             }

@@ -39,7 +39,7 @@ namespace RevitCommon
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static IList<PlanarFace> GetFacesByNormalDirection(this Solid solid,
-            XYZ normal, bool includeOpposite, double angleTolerance = 0.0017453292519943279)
+            XYZ normal, bool includeOpposite, double angleTolerance = Constants.AngleTolerance)
         {
             // The angleTolerance is in radians. The default is 0.1 degree.
             return SolidUtilities.GetFacesByNormalDirection(solid, normal, includeOpposite, angleTolerance);

@@ -69,7 +69,7 @@ namespace RevitCommon
                 }
                 // The tolerance is 0.1 degree in radians. IsParallelTo also accepts opposite
                 // normals, so a face on either side of the solid qualifies.
-                if (!planarFace.FaceNormal.IsParallelTo(line.Direction, 0.0017453292519943279))
+                if (!planarFace.FaceNormal.IsParallelTo(line.Direction, Constants.AngleTolerance))
                 {
                     continue;
                 }
@@ -113,7 +113,7 @@ namespace RevitCommon
         /// <param name="includeOpposite">是否包括反向平行的</param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static IList<PlanarFace> GetFacesByNormalDirection(Solid solid, XYZ normal, bool includeOpposite, double angleTolerance = 0.0017453292519943279)
+        public static IList<PlanarFace> GetFacesByNormalDirection(Solid solid, XYZ normal, bool includeOpposite, double angleTolerance = Constants.AngleTolerance)
         {
             solid.AssertNotNull(nameof(solid));
             normal.AssertNotZeroVector(nameof(normal));

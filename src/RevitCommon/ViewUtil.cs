@@ -926,7 +926,7 @@ namespace RevitCommon
                 // in radians.
                 return plane != null && plane.IsValidObject &&
                     (viewDir == null || viewDir.IsZeroLength() ||
-                        plane.Normal.IsParallelTo(viewDir, 0.0017453292519943279));
+                        plane.Normal.IsParallelTo(viewDir, Constants.AngleTolerance));
             }
             return false;
         }
@@ -945,7 +945,7 @@ namespace RevitCommon
             {
                 // A section counts as a plan section only when it looks along the Z axis, up or
                 // down, within the angle tolerance.
-                if (v.ViewDirection.IsParallelTo(XYZ.BasisZ, 0.0017453292519943279))
+                if (v.ViewDirection.IsParallelTo(XYZ.BasisZ, Constants.AngleTolerance))
                     return true;
                 return false;
             }

@@ -74,13 +74,13 @@ namespace RevitCommon
         /// degree.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsHorizontal(this XYZ vector, double angleTolerance = 0.0017453292519943279)
+        public static bool IsHorizontal(this XYZ vector, double angleTolerance = Constants.AngleTolerance)
         {
             return XyzVectorUtils.IsHorizontal(vector, angleTolerance);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsVertical(this XYZ vector, double angleToler = 0.0017453292519943279)
+        public static bool IsVertical(this XYZ vector, double angleToler = Constants.AngleTolerance)
         {
             return XyzVectorUtils.IsVertical(vector, angleToler);
         }
@@ -114,31 +114,31 @@ namespace RevitCommon
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsPerpendicularTo(this XYZ vector, XYZ other, double angleTolerance = 0.0017453292519943279)
+        public static bool IsPerpendicularTo(this XYZ vector, XYZ other, double angleTolerance = Constants.AngleTolerance)
         {
             return XyzVectorUtils.IsPerpendicular(vector, other, angleTolerance);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsParallelTo(this XYZ vector, XYZ other, double angleTolerance = 0.0017453292519943279)
+        public static bool IsParallelTo(this XYZ vector, XYZ other, double angleTolerance = Constants.AngleTolerance)
         {
             return XyzVectorUtils.IsParallel(vector, other, angleTolerance);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsParallelTo(this XYZ vector, Plane pln, double angleTolerance = 0.0017453292519943279)
+        public static bool IsParallelTo(this XYZ vector, Plane pln, double angleTolerance = Constants.AngleTolerance)
         {
             return XyzVectorUtils.IsParallel(vector, pln, angleTolerance);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsSameDirectionAs(this XYZ vector, XYZ other, double angleTolerance = 0.0017453292519943279)
+        public static bool IsSameDirectionAs(this XYZ vector, XYZ other, double angleTolerance = Constants.AngleTolerance)
         {
             return XyzVectorUtils.IsSameDirection(vector, other, angleTolerance);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsOppositeDirection(this XYZ vector, XYZ other, double angleTolerance = 0.0017453292519943279)
+        public static bool IsOppositeDirection(this XYZ vector, XYZ other, double angleTolerance = Constants.AngleTolerance)
         {
             return XyzVectorUtils.IsOppositeDirection(vector, other, angleTolerance);
         }
@@ -195,13 +195,13 @@ namespace RevitCommon
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static XYZ GetBisector(this XYZ vector, XYZ other, double angleTolerance = 0.0017453292519943279)
+        public static XYZ GetBisector(this XYZ vector, XYZ other, double angleTolerance = Constants.AngleTolerance)
         {
             return XyzVectorUtils.GetBisector(vector, other, angleTolerance);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static XYZ GetCardanVector(this XYZ vectorOnAxis1, XYZ axis1, XYZ axis2, double angleTolerance = 0.0017453292519943279)
+        public static XYZ GetCardanVector(this XYZ vectorOnAxis1, XYZ axis1, XYZ axis2, double angleTolerance = Constants.AngleTolerance)
         {
             return XyzVectorUtils.GetCardanVector(vectorOnAxis1, axis1, axis2, angleTolerance);
         }

@@ -87,13 +87,13 @@ namespace RevitCommon
 
             // A ray parallel to the plane never meets it, so null is returned instead of calling
             // Intersect.
-            if (XyzVectorUtils.IsParallel(rayDir, plane, 0.0017453292519943279))
+            if (XyzVectorUtils.IsParallel(rayDir, plane, Constants.AngleTolerance))
             {
                 return null;
             }
 
             var rayLine = Line.CreateUnbound(point, rayDir);
-            return plane.Intersect(rayLine, 0.0017453292519943279);
+            return plane.Intersect(rayLine, Constants.AngleTolerance);
         }
 
         /// <summary>

@@ -407,7 +407,7 @@ namespace RevitCommon
 
       double ad = x.AngleTo(y);
       double tmp = Math.Abs(Math.PI / 2 - Math.Abs(ad));
-      return tmp.LessThan(0.0017453292519943279, 1e-09);
+      return tmp.LessThan(Constants.AngleTolerance, 1e-09);
     }
 
     /// <summary>
@@ -419,7 +419,7 @@ namespace RevitCommon
     /// <returns>如果两个矢量平行，则返回true；否则返回false。</returns>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static bool IsParallel(this XYZ x, XYZ y,
-      double angleTolerance = 0.0017453292519943279)
+      double angleTolerance = Constants.AngleTolerance)
     {
       x.AssertNotZeroVector("x");
       y.AssertNotZeroVector("y");
@@ -467,7 +467,7 @@ namespace RevitCommon
       y.AssertNotZeroVector("y");
 
       double ad = x.AngleTo(y);
-      var tmp = ad.GreaterThan(0.0017453292519943279, 1e-09);
+      var tmp = ad.GreaterThan(Constants.AngleTolerance, 1e-09);
       return !tmp;
     }
 

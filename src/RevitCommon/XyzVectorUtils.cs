@@ -293,7 +293,7 @@ namespace RevitCommon
     {
       // The rotation axis is vector × target, which is near zero when the two are parallel, so
       // that case is rejected before building the transform.
-      if (XyzExtensions.IsParallelTo(vector, target, 0.0017453292519943279))
+      if (XyzExtensions.IsParallelTo(vector, target, Constants.AngleTolerance))
       {
         throw new ParallelException("要旋转的向量与目标向量平行，无法计算旋转后的向量");
       }
@@ -311,7 +311,7 @@ namespace RevitCommon
     {
       // The cross product with BasisZ vanishes for a vertical vector, so BasisX is used as a fixed
       // fallback.
-      if (IsVertical(vector, 0.0017453292519943279))
+      if (IsVertical(vector, Constants.AngleTolerance))
       {
         return XYZ.BasisX;
       }
@@ -385,7 +385,7 @@ namespace RevitCommon
       pln.AssertNotNull(nameof(pln));
       // A vector along the normal would project to a zero vector, so it is rejected here rather
       // than returned.
-      if (IsParallel(vector, pln.Normal, 0.0017453292519943279))
+      if (IsParallel(vector, pln.Normal, Constants.AngleTolerance))
       {
         throw new PerpendicularException("向量与平面垂直，无法计算向量在平面上的投影");
       }
@@ -421,7 +421,7 @@ namespace RevitCommon
       refAxis.AssertNotZeroVector(nameof(refAxis));
       refDir.AssertNotZeroVector(nameof(refDir));
 
-      if (refAxis.IsParallelTo(refDir, 0.0017453292519943279))
+      if (refAxis.IsParallelTo(refDir, Constants.AngleTolerance))
       {
         throw new ParallelException("计算参照自旋转时，参照轴与参照侧方向平行，无法换算侧方向");
       }
@@ -430,7 +430,7 @@ namespace RevitCommon
       // perpendicular to refAxis; it is not normalized on this path.
       var refTestDir = refAxis.CrossProduct(refDir.CrossProduct(refAxis));
 
-      if (mainAxis.IsParallelTo(refAxis, 0.0017453292519943279))
+      if (mainAxis.IsParallelTo(refAxis, Constants.AngleTolerance))
       {
         return refTestDir;
       }
@@ -438,7 +438,7 @@ namespace RevitCommon
       var line1 = Line.CreateUnbound(XYZ.Zero, mainAxis);
       var line2 = Line.CreateUnbound(XYZ.Zero, refAxis);
 
-      var plane = line1.GetBisectorPlane(line2, 0.0017453292519943279);
+      var plane = line1.GetBisectorPlane(line2, Constants.AngleTolerance);
 
       var dirProj = refTestDir.VectorProject(plane);
 

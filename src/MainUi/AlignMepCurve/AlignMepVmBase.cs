@@ -48,7 +48,7 @@ namespace MainUi.AlignMepCurve
           return false;
         return mepCurve.IsRound()
           || mepCurve.GetSelfDirections().Values
-            .Any(dir => dir.IsSameDirectionAs(XYZ.BasisZ, 0.0017453292519943279));
+            .Any(dir => dir.IsSameDirectionAs(XYZ.BasisZ, Constants.AngleTolerance));
       };
       // Vertical candidates only need to be regular MEP curves running vertically; no roll check
       // is made.

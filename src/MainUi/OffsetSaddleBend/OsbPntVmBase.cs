@@ -318,7 +318,7 @@ namespace MainUi.OffsetSaddleBend
             // Runs nearly parallel to the view direction appear end-on in the view and give no
             // usable pick position along their length, so they are excluded. The tolerance is 0.1
             // degree in radians (0.1 × π / 180 ≈ 0.0017453).
-            predicate2.Predicates.Add(a => !a.GetDirectionVector().IsParallelTo(viewDirection, 0.0017453292519943279));
+            predicate2.Predicates.Add(a => !a.GetDirectionVector().IsParallelTo(viewDirection, Constants.AngleTolerance));
             // With an empty batch any run passes; otherwise only runs already gathered by the
             // batch pick may be hit.
             predicate2.Predicates.Add(a => list.Count <= 0 || list.Contains(a.Id));
@@ -405,7 +405,7 @@ namespace MainUi.OffsetSaddleBend
                 if (list.Count > 0 && !list.Contains(a.Id)) return false;
                 // Same end-on exclusion as the snap picker, with a 0.1 degree tolerance. The cast
                 // relies on the type check above admitting only MEP curve types.
-                return !(a as MEPCurve).GetDirectionVector().IsParallelTo(viewDirection, 0.0017453292519943279);
+                return !(a as MEPCurve).GetDirectionVector().IsParallelTo(viewDirection, Constants.AngleTolerance);
             }
 
             predicate1.ElemPredicates.Add(Predicate);

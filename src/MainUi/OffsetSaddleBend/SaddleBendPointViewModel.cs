@@ -73,7 +73,7 @@ namespace MainUi.OffsetSaddleBend
                         var pt = picker.HitResults.First().Value.First();
                         // The tolerance is 0.0017453292519943279 radians, one tenth of a degree,
                         // so the two curves' centre lines must be parallel within 0.1°.
-                        if (elem.IsCenterParallelTo(HitElem1, 0.0017453292519943279))
+                        if (elem.IsCenterParallelTo(HitElem1, Constants.AngleTolerance))
                         {
                             // Measured along the first curve's direction and shown to the user in
                             // millimetres, rounded to a whole number.
@@ -144,7 +144,7 @@ namespace MainUi.OffsetSaddleBend
             picker.ElemPredicates.Add(ElementPredicates.IsRegularMep);
             // The cast gives null for non-curves; the IsRegularMep predicate is added first to
             // keep other elements out.
-            picker.ElemPredicates.Add(elem => (elem as MEPCurve).IsCenterParallelTo(HitElem1, 0.0017453292519943279));
+            picker.ElemPredicates.Add(elem => (elem as MEPCurve).IsCenterParallelTo(HitElem1, Constants.AngleTolerance));
             picker.ElemPredicates.Add(elem => mepRouteFinder.IsConnected(elem, HitElem1));
             var result = picker.Execute();
             switch (result)

@@ -344,7 +344,7 @@ namespace MainUi.RelateViews {
                                 XYZ followForward = follow3d.GetOrientation().ForwardDirection;
                                 // 0.0017453292519943279 rad is π/1800, that is 0.1°. A locked 3D
                                 // view is never reoriented.
-                                if (!drivingForward.IsSameDirectionAs(followForward, 0.0017453292519943279) && !follow3d.IsLocked) {
+                                if (!drivingForward.IsSameDirectionAs(followForward, Constants.AngleTolerance) && !follow3d.IsLocked) {
                                     follow3d.OrientTo(drivingForward);
                                 }
                             }
@@ -354,7 +354,7 @@ namespace MainUi.RelateViews {
                         // points.
                         if (drivingView is View3D && (drivingView as View3D).IsPerspective) {
                             RelateViewsUtils.ZoomToFit(followUiView, followView, GetPerspectiveCorners(drivingView as View3D, followView));
-                        } else if (drivingView.ViewDirection.IsParallelTo(followView.ViewDirection, 0.0017453292519943279)) {
+                        } else if (drivingView.ViewDirection.IsParallelTo(followView.ViewDirection, Constants.AngleTolerance)) {
                             Logger.Trace("视口观察方向平行，采用角点算法");
                             // The corners are turned about Z by the angle between the two up
                             // directions, pivoting on their midpoint, so a view rotated in plane
@@ -515,7 +515,7 @@ namespace MainUi.RelateViews {
                 return false;
             }
             // A view counts as a plan when its view direction is within 0.1° of Z.
-            return v.ViewDirection.IsParallelTo(XYZ.BasisZ, 0.0017453292519943279);
+            return v.ViewDirection.IsParallelTo(XYZ.BasisZ, Constants.AngleTolerance);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -557,23 +557,23 @@ namespace MainUi.RelateViews {
             // non-parallel one it passes through the overlap of the two sight lines; for any other
             // view it passes through the follow view's origin.
             if (follow is View3D) {
-                if (forward.IsParallelTo(follow.ViewDirection, 0.0017453292519943279)) {
+                if (forward.IsParallelTo(follow.ViewDirection, Constants.AngleTolerance)) {
                     plane = PlaneRevit.CreateByNormalAndOrigin(follow.ViewDirection, XYZ.Zero);
                 } else {
                     View3D follow3d = follow as View3D;
                     Line drivingLine = Line.CreateUnbound(eye, forward);
                     Line followLine = Line.CreateUnbound(follow3d.GetOrientation().EyePosition, follow3d.ViewDirection);
-                    XYZ origin = drivingLine.GetOverlappedPoints(followLine, 0.0017453292519943279).First;
+                    XYZ origin = drivingLine.GetOverlappedPoints(followLine, Constants.AngleTolerance).First;
                     plane = PlaneRevit.CreateByNormalAndOrigin(follow.ViewDirection, origin);
                 }
             } else {
                 plane = PlaneRevit.CreateByNormalAndOrigin(follow.ViewDirection, follow.Origin);
             }
             return new List<XYZ> {
-                PlaneExtensions.Intersect(plane, Line.CreateUnbound(eye, topDir), 0.0017453292519943279),
-                PlaneExtensions.Intersect(plane, Line.CreateUnbound(eye, bottomDir), 0.0017453292519943279),
-                PlaneExtensions.Intersect(plane, Line.CreateUnbound(eye, leftDir), 0.0017453292519943279),
-                PlaneExtensions.Intersect(plane, Line.CreateUnbound(eye, rightDir), 0.0017453292519943279)
+                PlaneExtensions.Intersect(plane, Line.CreateUnbound(eye, topDir), Constants.AngleTolerance),
+                PlaneExtensions.Intersect(plane, Line.CreateUnbound(eye, bottomDir), Constants.AngleTolerance),
+                PlaneExtensions.Intersect(plane, Line.CreateUnbound(eye, leftDir), Constants.AngleTolerance),
+                PlaneExtensions.Intersect(plane, Line.CreateUnbound(eye, rightDir), Constants.AngleTolerance)
             };
         }
     }

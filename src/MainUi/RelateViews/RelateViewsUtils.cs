@@ -213,7 +213,7 @@ namespace MainUi.RelateViews
                 var rectPlane = rect.GetPlane();
                 // The plane intersection uses a tolerance of about 0.1 degree, expressed in
                 // radians. Rectangle containment uses an absolute tolerance of 1e-9.
-                var ppProj = rectPlane.Intersect(vpLine, 0.0017453292519943279);
+                var ppProj = rectPlane.Intersect(vpLine, Constants.AngleTolerance);
                 return rect.Contains(ppProj, 1e-09);
             }
             return rect.Contains(p, 1e-09);
@@ -422,8 +422,8 @@ namespace MainUi.RelateViews
                 var upPlane = PlaneRevit.CreateByNormalAndOrigin(viewD, lst);
                 // Two opposite corners are made by intersecting one plane from each axis: left,
                 // bottom and far for one corner, and right, top and near for the other.
-                var wCLeftA = aLeftPlane.Intersect(c1.Intersect(downPlane), 0.0017453292519943279);
-                var rightD2 = bRightPlane.Intersect(c2.Intersect(upPlane), 0.0017453292519943279);
+                var wCLeftA = aLeftPlane.Intersect(c1.Intersect(downPlane), Constants.AngleTolerance);
+                var rightD2 = bRightPlane.Intersect(c2.Intersect(upPlane), Constants.AngleTolerance);
                 // When the two corners coincide within 1e-5, there is no extent to zoom to, so the
                 // window is left as it is.
                 if (!wCLeftA.IsAlmostEqualTo(rightD2, 1e-05))
