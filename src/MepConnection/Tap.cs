@@ -298,7 +298,7 @@ namespace MepConnection
 
             // The centrelines must be more than this distance apart; otherwise there is no climb
             // to build.
-            if (connectVector.GetLength().GreaterThan(0.0025602645572916664))
+            if (connectVector.GetLength().GreaterThan(SHORT_LENGTH))
             {
                //垂直爬升
                 if (masterElement.IsCenterPerpendicularTo(slaveElement))
@@ -433,7 +433,7 @@ namespace MepConnection
             // 起始点与终点之间的向量
             var connectVector = result.First - result.Second;
 
-            if (connectVector.GetLength().GreaterThan(0.0025602645572916664))
+            if (connectVector.GetLength().GreaterThan(SHORT_LENGTH))
             {
                 // 垂直爬升
                 if (masterElement.IsCenterPerpendicularTo(slaveElement))

@@ -527,7 +527,7 @@ namespace RevitCommon
             // Revit refuses to create curves shorter than its minimum length, so a too-short
             // segment returns null and no element is made. Callers that append this result may
             // therefore store nulls.
-            if (dist < 0.0025602645572916664)
+            if (dist < Constants.ShortCurveTolerance)
             {
                 return null;
             }

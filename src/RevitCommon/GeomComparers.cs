@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
+using Common;
 
 namespace RevitCommon
 {
@@ -200,7 +201,7 @@ namespace RevitCommon
         {
             // Two null connectors are never equal, unlike SamePointComparer where two nulls match.
             // Origins match within the fixed tolerance passed to EqualsTo rather than exactly.
-            return x != null && y != null && XyzUtils.EqualsTo(x.Origin, y.Origin, 0.0025602645572916664);
+            return x != null && y != null && XyzUtils.EqualsTo(x.Origin, y.Origin, Constants.ShortCurveTolerance);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -1568,7 +1568,7 @@ namespace RevitCommon
 
 			// Rejects a negative extension that would shrink the line to about zero length, since
 			// CreateBound would fail. Example: length 3 with extend −3.
-			if (line.Length.AlmostEquals(-extend, 0.0025602645572916664))
+			if (line.Length.AlmostEquals(-extend, Constants.ShortCurveTolerance))
 			{
 				throw new InvalidOperationException("线段扩展后两端点重叠。");
 			}
@@ -1601,7 +1601,7 @@ namespace RevitCommon
 
 			// The same check applies to both extensions together, which must not cancel the whole
 			// length.
-			if (line.Length.AlmostEquals(-(extend1 + extend2), 0.0025602645572916664))
+			if (line.Length.AlmostEquals(-(extend1 + extend2), Constants.ShortCurveTolerance))
 			{
 				throw new InvalidOperationException("线段扩展后两端点重叠。");
 			}

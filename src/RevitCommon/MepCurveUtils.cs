@@ -505,7 +505,7 @@ namespace RevitCommon
             DisconnectConnectors(ads);
 
             // 修改孤建的几何信息
-            var endP = ConnectorUtils.GetConnectorAt(elem, p1, ConnectorType.Physical | ConnectorType.BlankEnd, 0.0025602645572916664);
+            var endP = ConnectorUtils.GetConnectorAt(elem, p1, ConnectorType.Physical | ConnectorType.BlankEnd, Constants.ShortCurveTolerance);
             if (endP != null) endP.Origin = ptBreakPro;
             // The copy's start is moved to the break point, so the two pieces meet there without
             // overlapping.

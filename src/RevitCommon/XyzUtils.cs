@@ -112,7 +112,7 @@ namespace RevitCommon
     /// <param name="tolerance">两个XYZ可判为相等的容差值。</param>
     /// <returns>如果两个XYZ相等，则返回true；否则返回false。</returns>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public static bool EqualsTo(this XYZ point, XYZ other, double tolerance = 0.0025602645572916664)
+    public static bool EqualsTo(this XYZ point, XYZ other, double tolerance = Constants.ShortCurveTolerance)
     {
       point.AssertNotNull("point");
       other.AssertNotNull("other");
