@@ -312,7 +312,7 @@ namespace Detection
                 {
                     // For parallel runs the distance between the unbounded lines is compared with
                     // the inner radii sum.
-                    if (relation.UnboundDistance.LessThan(inner, 0.00052338353))
+                    if (relation.UnboundDistance.LessThan(inner, Constants.CollisionTolerance))
                     {
                         return true;
                     }
@@ -336,7 +336,7 @@ namespace Detection
                 {
                     if (relation.IsOnLine2)
                     {
-                        if (relation.Distance.LessThan(inner, 0.00052338353))
+                        if (relation.Distance.LessThan(inner, Constants.CollisionTolerance))
                         {
                             return true;
                         }
@@ -345,7 +345,7 @@ namespace Detection
                     {
                         // 垂直
                         if (relation.IsPerpendicular &&
-                            relation.Distance.LessThan(diaI1 / 2, 0.00052338353))
+                            relation.Distance.LessThan(diaI1 / 2, Constants.CollisionTolerance))
                         {
                             return true;
                         }
@@ -356,7 +356,7 @@ namespace Detection
                     // 同理
                     if (relation.IsOnLine2 &&
                         relation.IsPerpendicular &&
-                        relation.Distance.LessThan(diaI2 / 2, 0.00052338353))
+                        relation.Distance.LessThan(diaI2 / 2, Constants.CollisionTolerance))
                     {
                         return true;
                     }

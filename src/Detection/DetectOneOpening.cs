@@ -692,7 +692,7 @@ namespace Detection
             // The centre-surface point that lies on the crossing segment (tolerance 0.00052338353
             // ft) fixes the opening position. FirstOrDefault gives null if no point matches, and
             // the next line would then throw.
-            var pointOnCurve = centerFaceIntersectList.FirstOrDefault(a => pipeLine.Contains(a, 0.00052338353));
+            var pointOnCurve = centerFaceIntersectList.FirstOrDefault(a => pipeLine.Contains(a, Constants.CollisionTolerance));
             var pointOnCurveNotNull = new XYZ(wallArc.Center.X, wallArc.Center.Y, pointOnCurve.Z);
             // perp is the horizontal radial direction at the crossing, and lineDir is the wall
             // tangent there.
@@ -1305,7 +1305,7 @@ namespace Detection
                 return false;
 
             var pipeLine = Line.CreateBound(endPointPair.First.First, endPointPair.Second.First);
-            var pointOnCurve = groundPoints.FirstOrDefault(a => pipeLine.Contains(a, 0.00052338353));
+            var pointOnCurve = groundPoints.FirstOrDefault(a => pipeLine.Contains(a, Constants.CollisionTolerance));
 
             var pointOnCurveNotNull = new XYZ(arc.Center.X, arc.Center.Y, pointOnCurve.Z);
             var perp = (pointOnCurve - pointOnCurveNotNull).Normalize();

@@ -91,7 +91,7 @@ namespace Detection
                     var relation = new LineRelation(this.BaseLine, other.BaseLine);
                     // Two lines collide only when they are coplanar and their distance is within
                     // the tolerance.
-                    return relation.IsCoplanar && relation.Distance.IsAlmostZero(0.00052338353);
+                    return relation.IsCoplanar && relation.Distance.IsAlmostZero(Constants.CollisionTolerance);
                 case ColliderType.Rectangular:
                 case ColliderType.Round:
                 case ColliderType.Oval:

@@ -87,7 +87,7 @@ namespace Detection
             var obb1 = this.GetOBB();
             // This relies on the other collider's GetOBB, which returns null for LineCollider.
             var obb2 = other.GetOBB();
-            var intersects = obb1.Intersects(obb2, 0.00052338353);
+            var intersects = obb1.Intersects(obb2, Constants.CollisionTolerance);
             return intersects;
         }
     }

@@ -74,7 +74,7 @@ namespace Detection
             
             var obb1 = this.GetOBB();
             var obb2 = other.GetOBB();
-            var intersects = obb1.Intersects(obb2, 0.00052338353);
+            var intersects = obb1.Intersects(obb2, Constants.CollisionTolerance);
 
             // The box result is returned only for section colliders, and any other type throws
             // NotSupportedException even when the boxes were tested.

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using Common;
 using Common.Collections;
 using Transaction = Autodesk.Revit.DB.Transaction;
 
@@ -188,7 +189,7 @@ namespace RevitCommon
         #region Intersects
         public static bool? Intersects(this BoundingBoxXYZ bbox, BoundingBoxXYZ other)
         {
-            return BoundingBoxXyzUtils.Intersects(bbox, other, 0.00052338353);
+            return BoundingBoxXyzUtils.Intersects(bbox, other, Constants.CollisionTolerance);
         }
 
         #endregion Intersects

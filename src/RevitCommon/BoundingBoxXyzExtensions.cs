@@ -97,7 +97,7 @@ namespace RevitCommon
         /// <param name="other"></param>
         /// <param name="tolerance">值越大，检测的范围越小（为负值时会包括仅仅相连的面)</param>
         /// <returns></returns>
-        public static bool? Intersects(this BoundingBoxXYZ box, BoundingBoxXYZ other, double tolerance = 0.00052338353) =>
+        public static bool? Intersects(this BoundingBoxXYZ box, BoundingBoxXYZ other, double tolerance = Constants.CollisionTolerance) =>
             BoundingBoxXyzUtils.Intersects(box, other, tolerance);
 
         /// <summary>

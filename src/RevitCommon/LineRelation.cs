@@ -254,7 +254,7 @@ namespace RevitCommon
     /// </summary>
     public Boolean IsParallelOverlapped
     {
-      get { return mLine1.IsParallelOverlapped(mLine2, 0.00052338353); }
+      get { return mLine1.IsParallelOverlapped(mLine2, Constants.CollisionTolerance); }
     }
 
     /// <summary>
