@@ -24,7 +24,7 @@ namespace RevitCommon
 		{
 			// Exactly pi, or within 1E-09 of it, still counts as obtuse; anything beyond is
 			// rejected.
-			return value.Compare(Constants.RightAngle, 1E-09) > 0 && !(value.Compare(3.141592653589793, 1E-09) > 0);
+			return value.Compare(Constants.RightAngle, 1E-09) > 0 && !(value.Compare(System.Math.PI, 1E-09) > 0);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static double RevitInternalConvertTo(this double value, DisplayUnitType displayUnit)
@@ -57,12 +57,12 @@ namespace RevitCommon
 		public static double RadToDeg(double value)
 		{
 			// Degrees = radians * 180 / pi, e.g. 1.5707963267948966 gives 90.
-			return value * 180.0 / 3.141592653589793;
+			return value * 180.0 / System.Math.PI;
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static double DegToRad(double value)
 		{
-			return value * 3.141592653589793 / 180.0;
+			return value * System.Math.PI / 180.0;
 		}
 	}
 }
