@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
+using Common;
 using JetBrains.Annotations;
 
 namespace RevitCommon
@@ -14,21 +15,21 @@ namespace RevitCommon
     public static class CurveExtensions
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool IsEndPoint(this Curve curve, XYZ point, double tolerance = 0.000000001)
+        public static bool IsEndPoint(this Curve curve, XYZ point, double tolerance = Constants.Epsilon)
         {
             // Default tolerance 1e-9 is in the document's internal length units.
             return CurveUtils.IsEndPoint(curve, point, tolerance);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool Contains(this Curve curve, XYZ point, double tolerance = 0.000000001)
+        public static bool Contains(this Curve curve, XYZ point, double tolerance = Constants.Epsilon)
         {
             // Bounded check: a point on the curve's extension beyond its ends counts as outside.
             return CurveUtils.Contains(curve, point, tolerance);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool UnboundContains(this Curve curve, XYZ point, double tolerance = 0.000000001)
+        public static bool UnboundContains(this Curve curve, XYZ point, double tolerance = Constants.Epsilon)
         {
             // Checks against the infinite extension of the curve, so points past its ends can
             // still count as contained.

@@ -133,11 +133,11 @@ namespace RevitCommon
       point.AssertNotNull("point");
       other.AssertNotNull("other");
 
-      int ret = point.X.Compare(other.X, 0.000000001);
+      int ret = point.X.Compare(other.X, Constants.Epsilon);
       if (ret != 0) return ret;
-      ret = point.Y.Compare(other.Y, 0.000000001);
+      ret = point.Y.Compare(other.Y, Constants.Epsilon);
       if (ret != 0) return ret;
-      return point.Z.Compare(other.Z, 0.000000001);
+      return point.Z.Compare(other.Z, Constants.Epsilon);
     }
 
     /// <summary>

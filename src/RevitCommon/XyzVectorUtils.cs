@@ -235,7 +235,7 @@ namespace RevitCommon
 
       // The order is by angle to direction: a smaller angle sorts first, and magnitude is never
       // compared.
-      return Common.DoubleExtensions.Compare(angle, angle2, 0.000000001);
+      return Common.DoubleExtensions.Compare(angle, angle2, Constants.Epsilon);
     }
 
     /// <summary>
@@ -252,7 +252,7 @@ namespace RevitCommon
 
       // Ties within 1e-9 on the Y angle are broken by the Z angle and then by the X angle, giving
       // a fixed ordering by direction.
-      var cmp = Common.DoubleExtensions.Compare(angle, angle2, 0.000000001);
+      var cmp = Common.DoubleExtensions.Compare(angle, angle2, Constants.Epsilon);
       if (cmp != 0)
       {
         return cmp;
@@ -261,7 +261,7 @@ namespace RevitCommon
       angle = vector.AngleTo(XYZ.BasisZ);
       angle2 = other.AngleTo(XYZ.BasisZ);
 
-      cmp = Common.DoubleExtensions.Compare(angle, angle2, 0.000000001);
+      cmp = Common.DoubleExtensions.Compare(angle, angle2, Constants.Epsilon);
       if (cmp != 0)
       {
         return cmp;
@@ -270,7 +270,7 @@ namespace RevitCommon
       angle = vector.AngleTo(XYZ.BasisX);
       angle2 = other.AngleTo(XYZ.BasisX);
 
-      return Common.DoubleExtensions.Compare(angle, angle2, 0.000000001);
+      return Common.DoubleExtensions.Compare(angle, angle2, Constants.Epsilon);
     }
 
     /// <summary>
@@ -341,32 +341,32 @@ namespace RevitCommon
       // always map to the same unit vector. For example, (0, -1, 0) gives (0, 1, 0).
       vector = vector.Normalize();
 
-      if (DoubleUtils.IsPositive(vector.Z, 0.000000001))
+      if (DoubleUtils.IsPositive(vector.Z, Constants.Epsilon))
       {
         return vector;
       }
 
-      if (DoubleUtils.IsNegative(vector.Z, 0.000000001))
+      if (DoubleUtils.IsNegative(vector.Z, Constants.Epsilon))
       {
         return -vector;
       }
 
-      if (DoubleUtils.IsPositive(vector.Y, 0.000000001))
+      if (DoubleUtils.IsPositive(vector.Y, Constants.Epsilon))
       {
         return vector;
       }
 
-      if (DoubleUtils.IsNegative(vector.Y, 0.000000001))
+      if (DoubleUtils.IsNegative(vector.Y, Constants.Epsilon))
       {
         return -vector;
       }
 
-      if (DoubleUtils.IsPositive(vector.X, 0.000000001))
+      if (DoubleUtils.IsPositive(vector.X, Constants.Epsilon))
       {
         return vector;
       }
 
-      if (DoubleUtils.IsNegative(vector.X, 0.000000001))
+      if (DoubleUtils.IsNegative(vector.X, Constants.Epsilon))
       {
         return -vector;
       }
