@@ -122,7 +122,7 @@ namespace Common
     {
       // This tolerance matches the 1e-09 default used by the DoubleExtensions methods, so Default
       // and those methods agree.
-      defaultComparer = new DoubleComparer( 1e-09 );
+      defaultComparer = new DoubleComparer( Constants.Epsilon );
       defaultRoughComparer = new DoubleComparer( 1.0000000000000002e-06 );
       angleComparer = new DoubleComparer( Constants.AngleTolerance );
     }

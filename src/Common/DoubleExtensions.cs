@@ -27,7 +27,7 @@ namespace Common
     /// <param name="tolerance">A tolerance for double number.</param>
     /// <returns>True if value is almost zero, false otherwise.</returns>
     [MethodImpl( MethodImplOptions.NoInlining )]
-    public static bool IsAlmostZero( this double value, double tolerance = 1e-09 )
+    public static bool IsAlmostZero( this double value, double tolerance = Constants.Epsilon )
     {
       // The default 1e-09 matches DoubleComparer.Default, so results agree with that comparer
       // unless a tolerance is passed.
@@ -41,7 +41,7 @@ namespace Common
     /// <param name="tolerance">A tolerance for number.</param>
     /// <returns>True if value equals otherwise.</returns>
     [MethodImpl( MethodImplOptions.NoInlining )]
-    public static bool AlmostEquals( this double value, double other, double tolerance = 1e-09 )
+    public static bool AlmostEquals( this double value, double other, double tolerance = Constants.Epsilon )
     {
       return DoubleUtils.AlmostEquals( value, other, tolerance );
     }
@@ -54,7 +54,7 @@ namespace Common
     /// <param name="tolerance">A tolerance for double numbers.</param>
     /// <returns>0 if abs (value-other) smaller than tolerance, -1 if value smaller than other, 1 if value larger than other.</returns>
     [MethodImpl( MethodImplOptions.NoInlining )]
-    public static int Compare( this double value, double other, double tolerance = 1e-09 )
+    public static int Compare( this double value, double other, double tolerance = Constants.Epsilon )
     {
       // Returns the same result as DoubleComparer.Compare when called with an equal tolerance.
       return DoubleUtils.Compare( value, other, tolerance );
@@ -67,7 +67,7 @@ namespace Common
     /// <param name="tolerance">A tolerance for double number.</param>
     /// <returns>True if value greater than tolerance, false otherwise.</returns>
     [MethodImpl( MethodImplOptions.NoInlining )]
-    public static bool IsPositive( this double value, double tolerance = 1e-09 )
+    public static bool IsPositive( this double value, double tolerance = Constants.Epsilon )
     {
       return DoubleUtils.IsPositive( value, tolerance );
     }
@@ -79,7 +79,7 @@ namespace Common
     /// <param name="tolerance">A tolerance for double number.</param>
     /// <returns>True if value smaller than tolerance, false otherwise.</returns>
     [MethodImpl( MethodImplOptions.NoInlining )]
-    public static bool IsNegative( this double value, double tolerance = 1e-09 )
+    public static bool IsNegative( this double value, double tolerance = Constants.Epsilon )
     {
       return DoubleUtils.IsNegative( value, tolerance );
     }
@@ -88,7 +88,7 @@ namespace Common
     /// value >other+tolerance
     /// </summary>
     [MethodImpl( MethodImplOptions.NoInlining )]
-    public static bool GreaterThan( this double value, double other, double tolerance = 1e-09 )
+    public static bool GreaterThan( this double value, double other, double tolerance = Constants.Epsilon )
     {
       // Each ordering helper passes the tolerance straight through, so callers that mix them
       // should pass the same tolerance to keep the results consistent.
@@ -99,7 +99,7 @@ namespace Common
     /// value >= other+tolerance
     /// </summary>
     [MethodImpl( MethodImplOptions.NoInlining )]
-    public static bool GreaterOrEqual( this double value, double other, double tolerance = 1e-09 )
+    public static bool GreaterOrEqual( this double value, double other, double tolerance = Constants.Epsilon )
     {
       return DoubleUtils.GreaterOrEqual( value, other, tolerance );
     }
@@ -108,7 +108,7 @@ namespace Common
     /// value <other+tolerance
     /// </summary>
     [MethodImpl( MethodImplOptions.NoInlining )]
-    public static bool LessThan( this double value, double other, double tolerance = 1e-09 )
+    public static bool LessThan( this double value, double other, double tolerance = Constants.Epsilon )
     {
       return DoubleUtils.LessThan( value, other, tolerance );
     }
@@ -117,7 +117,7 @@ namespace Common
     /// value <= other+tolerance
     /// </summary>
     [MethodImpl( MethodImplOptions.NoInlining )]
-    public static bool LessOrEqual( this double value, double other, double tolerance = 1e-09 )
+    public static bool LessOrEqual( this double value, double other, double tolerance = Constants.Epsilon )
     {
       return DoubleUtils.LessOrEqual( value, other, tolerance );
     }
@@ -126,7 +126,7 @@ namespace Common
     /// 变号
     /// </summary>
     [MethodImpl( MethodImplOptions.NoInlining )]
-    public static int GetSign( this double value, double tolerance = 1e-09 )
+    public static int GetSign( this double value, double tolerance = Constants.Epsilon )
     {
       // Sign test with a tolerance. Values within the tolerance of zero are handled by
       // DoubleUtils.GetSign, not by a plain Math.Sign.
@@ -139,7 +139,7 @@ namespace Common
     /// <param name="value">它表示一个数</param>
     /// <param name="step">它表示一个因子</param>
     [MethodImpl( MethodImplOptions.NoInlining )]
-    public static double GetCeiling( this double value, double step, double tolerance = 1e-09 )
+    public static double GetCeiling( this double value, double step, double tolerance = Constants.Epsilon )
     {
       // Every argument is forwarded as given. The step and tolerance together decide which
       // multiple is returned, so a caller that needs a stricter match must pass its own tolerance.

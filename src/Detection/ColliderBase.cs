@@ -299,7 +299,7 @@ namespace Detection
             // Inner is the sum of the two inner radii. Closer than this, the sections must overlap
             // whatever their orientation.
             var inner = (diaI1 + diaI2) / 2;
-            if (relation.Distance.GreaterThan(offset, 1e-9))
+            if (relation.Distance.GreaterThan(offset, Constants.Epsilon))
             {
                 return false;
             }

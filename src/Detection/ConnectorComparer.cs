@@ -41,7 +41,7 @@ namespace Detection
                         case ConnectorProfileType.Round:
                             // Radii closer than 1e-09 count as equal and fall through to the Id,
                             // so 0.5 and 0.5000000001 are ordered by Id.
-                            kind = DoubleExtensions.Compare(x.Radius, y.Radius, 1e-09);
+                            kind = DoubleExtensions.Compare(x.Radius, y.Radius, Constants.Epsilon);
                             if (kind != 0) return kind;
                             // 半径相同 比较 Id。
                             return Comparer<int>.Default.Compare(x.Id, y.Id);
@@ -68,7 +68,7 @@ namespace Detection
                         case ConnectorProfileType.Rectangular:
                             {
                                 var yLength = Math.Max(y.Width, y.Height);
-                                kind = DoubleExtensions.Compare(xLength, yLength, 1e-09);
+                                kind = DoubleExtensions.Compare(xLength, yLength, Constants.Epsilon);
                                 if (kind != 0) return kind;
                                 return Comparer<int>.Default.Compare(x.Id, y.Id);
                             }
@@ -76,7 +76,7 @@ namespace Detection
                         case ConnectorProfileType.Oval:
                             {
                                 var yLength = Math.Max(y.Width, y.Height);
-                                kind = DoubleExtensions.Compare(xLength, yLength, 1e-09);
+                                kind = DoubleExtensions.Compare(xLength, yLength, Constants.Epsilon);
                                 if (kind != 0) return kind;
                                 // On a tie a rectangle sorts after an oval, the mirror of the oval
                                 // case, so Compare(x, y) and Compare(y, x) keep opposite signs.
@@ -97,7 +97,7 @@ namespace Detection
                         case ConnectorProfileType.Rectangular:
                             {
                                 var _yLength = Math.Max(y.Width, y.Height);
-                                kind = DoubleExtensions.Compare(_xLength, _yLength, 1e-09);
+                                kind = DoubleExtensions.Compare(_xLength, _yLength, Constants.Epsilon);
                                 if (kind != 0) return kind;
                                 // On a tie an oval sorts before a rectangle, the mirror of the
                                 // rectangle case.
@@ -107,7 +107,7 @@ namespace Detection
                         case ConnectorProfileType.Oval:
                             {
                                 var _yLength = Math.Max(y.Width, y.Height);
-                                kind = DoubleExtensions.Compare(_xLength, _yLength, 1e-09);
+                                kind = DoubleExtensions.Compare(_xLength, _yLength, Constants.Epsilon);
                                 if (kind != 0) return kind;
                                 return Comparer<int>.Default.Compare(x.Id, y.Id);
                             }

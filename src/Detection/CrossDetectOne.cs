@@ -60,7 +60,7 @@ namespace Detection
                 var relation = new LineRelation(line, otherline);
 
                 // Lines within 5 degrees of each other count as parallel, not crossing.
-                if (!relation.Angle.RadToDeg().GreaterThan(5, 1e-9))
+                if (!relation.Angle.RadToDeg().GreaterThan(5, Constants.Epsilon))
                 {
                     return false;
                 }
@@ -91,7 +91,7 @@ namespace Detection
 
                 var degree = angle.RadToDeg();
 
-               return degree.GreaterThan(5, 1e-9);
+               return degree.GreaterThan(5, Constants.Epsilon);
             }
 
             if (ElementPredicates.IsStructuralFraming(other.Elem))
@@ -105,7 +105,7 @@ namespace Detection
 
                 var relation = new LineRelation(line, otherline);
 
-                if (!relation.Angle.RadToDeg().GreaterThan(5, 1e-9))
+                if (!relation.Angle.RadToDeg().GreaterThan(5, Constants.Epsilon))
                 {
                     return false;
                 }

@@ -481,7 +481,7 @@ namespace Detection
             // With only one face reached, the pipe must still cover the wall's middle, and it must
             // be joined at its open end to a fitting that carries on through the wall.
             var middlePoint = XyzPointUtils.GetMidpoint(exEndPoints.First, exEndPoints.Second);
-            if (!pipeLine.Contains(middlePoint, 1e-9))
+            if (!pipeLine.Contains(middlePoint, Constants.Epsilon))
                 return false;
             // The vector points from the face the pipe does reach toward the one it misses, so
             // refPoint is the pipe end lying inside the wall.
@@ -489,7 +489,7 @@ namespace Detection
             var refPoint = pipeLine.GetEndPointByDirection(vector);
             // adj.Item1 is cast to FamilyInstance without a check. A non-family neighbour gives
             // null, and the next call then fails.
-            var adj = pipeElem.GetAdjacentAt(refPoint, 1e-9, ConnectorType.Physical);
+            var adj = pipeElem.GetAdjacentAt(refPoint, Constants.Epsilon, ConnectorType.Physical);
             if (adj == null)
                 return false;
             var faceInstance = adj.Item1 as FamilyInstance;
@@ -666,7 +666,7 @@ namespace Detection
             if (interPoints.First == null)
                 exVector = -exVector;
             var refPoint = pipeLine.GetEndPointByDirection(exVector);
-            var adj = pipeElem.GetAdjacentAt(refPoint, 1e-9, ConnectorType.Physical);
+            var adj = pipeElem.GetAdjacentAt(refPoint, Constants.Epsilon, ConnectorType.Physical);
             if (adj == null)
                 return false;
             var faceInstance = adj.Item1 as FamilyInstance;
@@ -774,11 +774,11 @@ namespace Detection
             var vector = first ? pipeLine.Direction : -pipeLine.Direction;
             var middlePoint = ((exPairEndPoint.First.First + exPairEndPoint.Second.First) / 2);
             //中点在原始的Line上，说明管被Solid完全贯穿
-            var isEnclosed = pipeLine.Contains(middlePoint, 1e-9);
+            var isEnclosed = pipeLine.Contains(middlePoint, Constants.Epsilon);
             if (!isEnclosed)
                 return false;
             var refPoint = pipeLine.GetEndPointByDirection(vector);
-            var adj = pipeElem.GetAdjacentAt(refPoint, 1e-9, ConnectorType.Physical);
+            var adj = pipeElem.GetAdjacentAt(refPoint, Constants.Epsilon, ConnectorType.Physical);
             if (adj == null)
                 return false;
             var faceInstance = adj.Item1 as FamilyInstance;
@@ -1207,7 +1207,7 @@ namespace Detection
                 var intersectWithFaceLine = GetEndPointPair(solid, line);
                 // The unbound axis through the connector bounding box has to cross the host with a
                 // non-zero depth.
-                if (intersectWithFaceLine == null || intersectWithFaceLine.First.First.AlmostEquals(intersectWithFaceLine.Second.First, 1e-9))
+                if (intersectWithFaceLine == null || intersectWithFaceLine.First.First.AlmostEquals(intersectWithFaceLine.Second.First, Constants.Epsilon))
                     continue;
                 var interPoint = (intersectWithFaceLine.First.First + intersectWithFaceLine.Second.First) / 2;
                 //比较交点在连接件中心点的哪侧

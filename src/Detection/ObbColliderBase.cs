@@ -26,17 +26,17 @@ namespace Detection
             : base(line)
         {
             // Width and height must be strictly positive, beyond a tolerance of 1e-9.
-            if (!width.IsPositive(1e-9))
+            if (!width.IsPositive(Constants.Epsilon))
             {
                 throw new ArgumentOutOfRangeException(nameof(width));
             }
-            if (!height.IsPositive(1e-9))
+            if (!height.IsPositive(Constants.Epsilon))
             {
                 throw new ArgumentOutOfRangeException(nameof(height));
             }
             // BasisX must be a unit vector perpendicular to the line. Otherwise the box frame
             // built in GetOBB would not be orthonormal.
-            if (!basisX.GetLength().AlmostEquals(1, 1e-9))
+            if (!basisX.GetLength().AlmostEquals(1, Constants.Epsilon))
             {
                 throw new ArgumentOutOfRangeException(nameof(basisX));
             }

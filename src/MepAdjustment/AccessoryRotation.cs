@@ -95,7 +95,7 @@ namespace MepAdjustment {
             var rotateAngle = RotateConnector.BasisY().AngleOnPlaneTo(vecTargetCardan, rotateAxisPrimary);
             // A near-zero angle returns before any sub-transaction is opened, so the document is
             // left untouched.
-            if (rotateAngle.AlmostEquals(0d, 1e-9)) // 角度足够小，不做旋转
+            if (rotateAngle.AlmostEquals(0d, Constants.Epsilon)) // 角度足够小，不做旋转
             {
                 return;
             }

@@ -58,7 +58,7 @@ namespace MepAdjustment
                 // Negating the tolerance comparison of y's offset from x, projected onto
                 // Direction, gives the result the opposite sign. Projections within 1e-09 of zero
                 // count as equal and fall through to the geometry tie-breaks.
-                int cp_mp = -DoubleUtils.Compare(v.DotProduct(Direction), 0d, 1e-09);
+                int cp_mp = -DoubleUtils.Compare(v.DotProduct(Direction), 0d, Constants.Epsilon);
                 if (cp_mp == 0)
                 {
                     Solid mepSolid = x.GetUnionSolid();
@@ -74,7 +74,7 @@ namespace MepAdjustment
                     // Midpoints tie here, so the nearest points of each solid along Direction
                     // decide the order.
                     v = neighborClosest - mepClosest;
-                    int cp_cp = -DoubleUtils.Compare(v.DotProduct(Direction), 0d, 1e-09);
+                    int cp_cp = -DoubleUtils.Compare(v.DotProduct(Direction), 0d, Constants.Epsilon);
                     if (cp_cp == 0)
                     {
                         XYZ mepFarthest = mepExtremes.Second;
@@ -82,7 +82,7 @@ namespace MepAdjustment
                         // Nearest points tie too, so the farthest points decide. A tie there
                         // returns 0.
                         v = neighborFarthest - mepFarthest;
-                        int cp_fp = -DoubleUtils.Compare(v.DotProduct(Direction), 0d, 1e-09);
+                        int cp_fp = -DoubleUtils.Compare(v.DotProduct(Direction), 0d, Constants.Epsilon);
 
                         return cp_fp;
                     }

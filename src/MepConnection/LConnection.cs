@@ -33,7 +33,7 @@ namespace MepConnection
             var pair = masterCutted.GetLine().GetOverlappedPoints(slaveCutted.GetLine());
             var height = pair.First - pair.Second;
             // A gap up to SHORT_LENGTH counts as coplanar, leaving no room for a climb.
-            if (height.GetLength().GreaterThan(ConnectionBase.SHORT_LENGTH, 1e-9))
+            if (height.GetLength().GreaterThan(ConnectionBase.SHORT_LENGTH, Constants.Epsilon))
             {
                 // The angle passed in applies only to round curves meeting at right angles; every
                 // other case climbs straight along the gap at 90°.

@@ -30,11 +30,11 @@ namespace MepConnection
                 // A perpendicular procDir gives no forward or backward sense, so Front is used.
                 ProcessDirection = ElemSelfFront;
             }
-            else if (procDir.AngleTo(ElemSelfFront).LessThan(Math.PI / 2, 1e-9))
+            else if (procDir.AngleTo(ElemSelfFront).LessThan(Math.PI / 2, Constants.Epsilon))
             {
                 ProcessDirection = ElemSelfFront;
             }
-            else if (procDir.AngleTo(ElemSelfFront).GreaterThan(Math.PI / 2, 1e-9))
+            else if (procDir.AngleTo(ElemSelfFront).GreaterThan(Math.PI / 2, Constants.Epsilon))
             {
                 ProcessDirection = -ElemSelfFront;
             }

@@ -53,7 +53,7 @@ namespace MepConnection
 
                 // The jog runs along the curve's own Back side when procDir points more than 90
                 // degrees away from the curve direction, otherwise along Front.
-                RevitOrient procHO = procDir.AngleTo(elem.GetDirectionVector()).GreaterThan(Math.PI / 2, 1e-9)
+                RevitOrient procHO = procDir.AngleTo(elem.GetDirectionVector()).GreaterThan(Math.PI / 2, Constants.Epsilon)
                     ? RevitOrient.Back
                     : RevitOrient.Front;
             
@@ -180,7 +180,7 @@ namespace MepConnection
 
                 var front = mep.GetSelfDirection(RevitOrient.Front);
                 // 节管行进的方向
-                var processDir = procDir.AngleTo(front).GreaterThan(Math.PI / 2, 1e-9) ? -front : front;
+                var processDir = procDir.AngleTo(front).GreaterThan(Math.PI / 2, Constants.Epsilon) ? -front : front;
 
                 // 行进方向开始点
                 var start = avgStart - (processDir * (distance / 2));

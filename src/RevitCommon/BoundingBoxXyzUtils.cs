@@ -147,8 +147,8 @@ namespace RevitCommon
             XYZ p = box.Transform.Inverse.OfPoint(point);
             // The comparison is strict on both sides with a 1e-9 tolerance, so a point on or near
             // a face can return false.
-            return p.PointCompareTo(box.Min, 1e-9) > 0
-                && p.PointCompareTo(box.Max, 1e-9) < 0;
+            return p.PointCompareTo(box.Min, Constants.Epsilon) > 0
+                && p.PointCompareTo(box.Max, Constants.Epsilon) < 0;
         }
 
         /// <summary>
@@ -315,7 +315,7 @@ namespace RevitCommon
                     AR[i, j] = Math.Abs(R[i, j]);
                     // If any pair of axes is perpendicular, some of the nine cross-product axes
                     // below would be degenerate. In that case the test stops after the face axes.
-                    if (AR[i, j].IsAlmostZero(1e-9))
+                    if (AR[i, j].IsAlmostZero(Constants.Epsilon))
                     {
                         br = true;
                         //right angle edges

@@ -100,7 +100,7 @@ namespace RevitCommon
         ///     判断点是否在圆内，包括边上和内部。
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool Contains(XYZ point, double tolerance = 1e-09)
+        public bool Contains(XYZ point, double tolerance = Constants.Epsilon)
         {
             point.AssertNotNull("point");
 

@@ -98,7 +98,7 @@ namespace RevitCommon
         /// <param name="tran">转换器，是实施给 y 参数的，可通过 <see cref="GeometryObject.CreateTransformed(Transform)"/> 实现转换。</param>
         /// <param name="tolerance">判断相等时的容差。</param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public GeometryObjectComparer(Transform tran = null, double tolerance = 1E-09)
+        public GeometryObjectComparer(Transform tran = null, double tolerance = Constants.Epsilon)
         {
             // A null or identity transform leaves the comparer on the identity transform.
             Transform = Transform.Identity;

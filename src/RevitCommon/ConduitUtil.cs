@@ -52,7 +52,7 @@ namespace RevitCommon
         public static bool SetNominalDiameter(Conduit elem, double d)
         {
             // Rejects zero, negative, and values within 1e-9 of zero, for example 1e-10.
-            if (!d.GreaterThan(0, 1e-9))
+            if (!d.GreaterThan(0, Constants.Epsilon))
             {
                 throw new ArgumentOutOfRangeException(nameof(d));
             }

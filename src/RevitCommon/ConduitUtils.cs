@@ -73,7 +73,7 @@ namespace RevitCommon
         public static bool SetNominalDiameter(Conduit elem, double d)
         {
             // Zero, negative values and values within 1e-9 of zero are rejected.
-            if(!d.GreaterThan(0d, 1e-09))
+            if(!d.GreaterThan(0d, Constants.Epsilon))
             {
                 throw new ArgumentOutOfRangeException(nameof(d));
             }

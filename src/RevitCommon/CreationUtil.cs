@@ -111,7 +111,7 @@ public static class CreationUtil
 
         // Comparing with a tolerance of 1e-9 sends nearly equal sizes to the circle case instead
         // of making straight segments of near-zero length.
-        int flag = width.Compare(height, 1e-9);
+        int flag = width.Compare(height, Constants.Epsilon);
         CurveLoop loop = new();
         switch (flag)
         {
@@ -245,7 +245,7 @@ public static class CreationUtil
     {
         // The angle must lie in [0, 2π] within a tolerance of 1e-9; the rectangle and circle
         // versions do not make this check.
-        if (angle.IsNegative(1e-9) || angle.GreaterThan(Math.PI * 2, 1e-9))
+        if (angle.IsNegative(Constants.Epsilon) || angle.GreaterThan(Math.PI * 2, Constants.Epsilon))
         {
             throw new ArgumentOutOfRangeException("angle");
         }

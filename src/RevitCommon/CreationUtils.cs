@@ -109,7 +109,7 @@ namespace RevitCommon
 
             // Tolerance 1e-9 treats near-equal sides as a circle, since the straight sides would
             // have zero length.
-            int state = width.Compare(height, 1e-9);
+            int state = width.Compare(height, Constants.Epsilon);
             //等于0是圆
             if (state == 0)
             {

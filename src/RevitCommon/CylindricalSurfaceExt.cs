@@ -36,7 +36,7 @@ namespace RevitCommon
       line.AssertNotNull("line");
       // Only negative values beyond a 1e-09 margin are rejected, so a width of -1e-10 is accepted
       // as zero.
-      if ( width.IsNegative(1e-09) )
+      if ( width.IsNegative(Constants.Epsilon) )
       {
         throw new ArgumentOutOfRangeException("width");
       }

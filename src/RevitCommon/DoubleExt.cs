@@ -12,19 +12,19 @@ namespace RevitCommon
 			// Zero counts as acute and a value within 1E-09 of pi/2 does not, so a near-right
 			// angle is never both acute and right. The meaning of Compare's tolerance comes from
 			// Common.
-			return value.Compare(0.0, 1E-09) >= 0 && value.Compare(Constants.RightAngle, 1E-09) < 0;
+			return value.Compare(0.0, Constants.Epsilon) >= 0 && value.Compare(Constants.RightAngle, Constants.Epsilon) < 0;
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool IsRightAngle(this double value)
 		{
-			return value.AlmostEquals(Constants.RightAngle, 1E-09);
+			return value.AlmostEquals(Constants.RightAngle, Constants.Epsilon);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool IsObtuseAngle(this double value)
 		{
 			// Exactly pi, or within 1E-09 of it, still counts as obtuse; anything beyond is
 			// rejected.
-			return value.Compare(Constants.RightAngle, 1E-09) > 0 && !(value.Compare(System.Math.PI, 1E-09) > 0);
+			return value.Compare(Constants.RightAngle, Constants.Epsilon) > 0 && !(value.Compare(System.Math.PI, Constants.Epsilon) > 0);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static double RevitInternalConvertTo(this double value, DisplayUnitType displayUnit)

@@ -349,7 +349,7 @@ namespace RevitCommon
         /// 忘记指定<paramref name="tolerance"/>容易导致求出<c>null</c>，可以用<see cref="GetConnectorCloseTo(FamilyInstance, XYZ, ConnectorType)"/>替代。
         /// </summary>
         [Obsolete("忘记指定tolerance容易导致求出null，可以用GetConnectorCloseTo替代")]
-        public static Connector GetConnectorAt(this FamilyInstance famInstance, XYZ point, ConnectorType connType = ConnectorType.AllRefs, double tolerance = 1E-9)
+        public static Connector GetConnectorAt(this FamilyInstance famInstance, XYZ point, ConnectorType connType = ConnectorType.AllRefs, double tolerance = Constants.Epsilon)
         {
             return ConnectorUtils.GetConnectorAt(famInstance, point, connType, tolerance);
         }

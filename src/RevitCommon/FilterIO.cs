@@ -978,7 +978,7 @@ namespace RevitCommon
 
             double value = model.RuleValue;
 
-            FilterDoubleRule doubleRule = new FilterDoubleRule(provider, evaluator, value, 1e-09);
+            FilterDoubleRule doubleRule = new FilterDoubleRule(provider, evaluator, value, Constants.Epsilon);
             return doubleRule;
         }
 

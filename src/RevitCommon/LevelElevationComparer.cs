@@ -44,14 +44,14 @@ namespace RevitCommon
             var b = y.Elevation;
             // Near-equal elevations must go to the id tie-break first, otherwise the tolerant Less
             // and Greater tests below could disagree for the same pair.
-            if (a.AlmostEquals(b, 1e-9))
+            if (a.AlmostEquals(b, Constants.Epsilon))
                 return IsDescending
                     ? ElementIdComparer.Descend.Compare(x, y)
                     : ElementIdComparer.Ascend.Compare(x, y);
 
-            if (a.LessThan(b, 1e-9))
+            if (a.LessThan(b, Constants.Epsilon))
                 return IsDescending ? 1 : -1;
-            if (a.GreaterThan(b, 1e-9))
+            if (a.GreaterThan(b, Constants.Epsilon))
                 return IsDescending ? -1 : 1;
             // Reached only if the tolerant comparisons fail to cover a pair, for example when an
             // elevation is NaN.
@@ -75,7 +75,7 @@ namespace RevitCommon
                 lvls.Sort(Ascend);
 
                 foreach (var level in lvls)
-                    if (!level.Elevation.LessThan(0, 1e-9))
+                    if (!level.Elevation.LessThan(0, Constants.Epsilon))
                         return level;
 
                 // All levels are below zero here, so the last one after ascending sort is the one
@@ -94,7 +94,7 @@ namespace RevitCommon
                 lvls.Sort(Ascend);
 
                 foreach (var level in lvls)
-                    if (!level.Elevation.LessThan(0, 1e-9))
+                    if (!level.Elevation.LessThan(0, Constants.Epsilon))
                         return level;
 
                 return lvls.Last();
@@ -118,7 +118,7 @@ namespace RevitCommon
                 foreach (var level in lst)
                 {
                     var abs = System.Math.Abs(level.Elevation);
-                    if (abs.LessThan(min, 1e-9))
+                    if (abs.LessThan(min, Constants.Epsilon))
                     {
                         min = abs;
                         result = level;
@@ -145,7 +145,7 @@ namespace RevitCommon
             var lvlCltor = new FilteredElementCollector(doc).OfClass(typeof(Level));
             var lvls = lvlCltor.OfType<Level>()
                 .Where(a => lvl.Id.IntegerValue != a.Id.IntegerValue &&
-                            a.Elevation.GreaterThan(lvl.Elevation, 1e-9))
+                            a.Elevation.GreaterThan(lvl.Elevation, Constants.Epsilon))
                 .ToList();
 
             if (lvls.Any())
@@ -172,7 +172,7 @@ namespace RevitCommon
             var lvlCltor = new FilteredElementCollector(doc).OfClass(typeof(Level));
             var lvls = lvlCltor.OfType<Level>()
                 .Where(a => lvl.Id.IntegerValue != a.Id.IntegerValue &&
-                    a.Elevation.LessThan(lvl.Elevation, 1e-9))
+                    a.Elevation.LessThan(lvl.Elevation, Constants.Epsilon))
                 .ToList();
 
             if (lvls.Any())

@@ -143,7 +143,7 @@ namespace RevitCommon {
         /// 判断是否共线
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static bool IsCollinearTo(this Autodesk.Revit.DB.Line line, Autodesk.Revit.DB.Line other, double tolerance = 1e-09)
+        public static bool IsCollinearTo(this Autodesk.Revit.DB.Line line, Autodesk.Revit.DB.Line other, double tolerance = Constants.Epsilon)
             => LineUtils.IsCollinear(line, other, tolerance);
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -265,7 +265,7 @@ namespace RevitCommon {
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IsOver(this Autodesk.Revit.DB.Line line, Autodesk.Revit.DB.Line other)
-            => LineUtils.IsOver(line, other, 1e-09);
+            => LineUtils.IsOver(line, other, Constants.Epsilon);
 
         /// <summary>
         /// These are kept only for existing callers. New code should not depend on them.

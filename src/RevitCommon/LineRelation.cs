@@ -267,14 +267,14 @@ namespace RevitCommon
         var angle = mLine1.Direction.AcuteAngleTo(mLine2.Direction);
         // Directions within the angular tolerance count as parallel or collinear, and so are never
         // cross-overlapped.
-        if (angle.GreaterThan(Constants.AngleTolerance, 1e-09) == false) {
+        if (angle.GreaterThan(Constants.AngleTolerance, Constants.Epsilon) == false) {
           return false;
         }
 
         // If the segment distance equals the infinite-line distance, within 1e-09, the closest
         // points of the infinite lines lie on both segments. For example, segments that cross give
         // 0 and 0.
-        return Distance.GreaterThan(UnboundDistance, 1e-09) == false;
+        return Distance.GreaterThan(UnboundDistance, Constants.Epsilon) == false;
       }
     }
 
@@ -283,7 +283,7 @@ namespace RevitCommon
     /// </summary>
     public Boolean IsCollinear
     {
-      get { return mLine1.IsCollinearTo(mLine2, 1e-09); }
+      get { return mLine1.IsCollinearTo(mLine2, Constants.Epsilon); }
     }
 
     /// <summary>
@@ -306,7 +306,7 @@ namespace RevitCommon
           return false;
         }
 
-        return Line1.Contains(PointPair.First, 1e-09);
+        return Line1.Contains(PointPair.First, Constants.Epsilon);
       }
     }
 
@@ -321,7 +321,7 @@ namespace RevitCommon
           return false;
         }
 
-        return Line2.Contains(PointPair.Second, 1e-09);
+        return Line2.Contains(PointPair.Second, Constants.Epsilon);
       }
     }
 
@@ -336,7 +336,7 @@ namespace RevitCommon
           return false;
         }
 
-        return Line1.IsEndPoint(PointPair.First, 1e-09);
+        return Line1.IsEndPoint(PointPair.First, Constants.Epsilon);
       }
     }
 
@@ -351,7 +351,7 @@ namespace RevitCommon
           return false;
         }
 
-        return Line2.IsEndPoint(PointPair.Second, 1e-09);
+        return Line2.IsEndPoint(PointPair.Second, Constants.Epsilon);
       }
     }
 

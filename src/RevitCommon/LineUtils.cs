@@ -316,7 +316,7 @@ namespace RevitCommon
 		/// <param name="tolerance"></param>
 		/// <returns></returns>
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static bool IsOver(Autodesk.Revit.DB.Line line1, Autodesk.Revit.DB.Line line2, double tolerance = 1E-9)
+		public static bool IsOver(Autodesk.Revit.DB.Line line1, Autodesk.Revit.DB.Line line2, double tolerance = Constants.Epsilon)
 		{
 
 			// Both ends of line2 must project into line1's extent, so line2's projection lies
@@ -1268,7 +1268,7 @@ namespace RevitCommon
 
 
 			// 平行时叉乘为 0，直接返回另一直线上一点到这条线的距离。
-			if (crossProductLength.IsAlmostZero(1.0E-9))
+			if (crossProductLength.IsAlmostZero(Constants.Epsilon))
 			{
 				// For parallel lines the gap is the distance from a point of line2 to line1
 				// extended.

@@ -1286,7 +1286,7 @@ namespace RevitCommon
         /// <param name="connType">连接器类型。</param>
         /// <param name="tolerance">容差。</param>
         /// <returns></returns>
-        public static Connector GetConnectorAt(this MEPCurve elem, XYZ point, ConnectorType connType = ConnectorType.Curve | ConnectorType.End | ConnectorType.MasterSurface, double tolerance = 1e-9)
+        public static Connector GetConnectorAt(this MEPCurve elem, XYZ point, ConnectorType connType = ConnectorType.Curve | ConnectorType.End | ConnectorType.MasterSurface, double tolerance = Constants.Epsilon)
         {
             return ConnectorUtils.GetConnectorAt(elem, point, connType, tolerance);
         }

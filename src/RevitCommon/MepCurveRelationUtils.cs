@@ -117,7 +117,7 @@ namespace RevitCommon
                         // 0.5 and 0.3 with axes 0.2 apart give 0.2 + 0.3 - 0.5 = 0, which passes.
                         // Axes 0.25 apart give 0.05, which fails at tolerance 0. The 1e-9 absorbs
                         // rounding.
-                        return !(distance + min - max).GreaterThan(outerTolerance, 1e-9);
+                        return !(distance + min - max).GreaterThan(outerTolerance, Constants.Epsilon);
                     }
                 }
             }
@@ -680,7 +680,7 @@ namespace RevitCommon
 
             // Collinear centre lines, within 1e-9, have no unique plane, so no reference normal
             // exists.
-            if (l1.IsCollinearTo(l2, 1e-9)) {
+            if (l1.IsCollinearTo(l2, Constants.Epsilon)) {
                 throw new InvalidOperationException($"两个中心线共线的直管线无法求出参考法向量。");
             }
 

@@ -294,7 +294,7 @@ namespace RevitCommon
             elem2.AssertNotNullAndValid("elem2");
 
             // Collinearity uses a fixed tolerance of 1e-09, independent of any angle tolerance.
-            return elem1.IsRegularMep() && elem2.IsRegularMep() && elem1.GetLine().IsCollinearTo(elem2.GetLine(), 1e-09);
+            return elem1.IsRegularMep() && elem2.IsRegularMep() && elem1.GetLine().IsCollinearTo(elem2.GetLine(), Constants.Epsilon);
         }
 
 

@@ -177,7 +177,7 @@ namespace RevitCommon
 			Autodesk.Revit.DB.Connector,
 			Autodesk.Revit.DB.Connector
 		> GetAdjacentAt(this Autodesk.Revit.DB.Element elem,
-		                Autodesk.Revit.DB.XYZ point, double tolerance = 1e-9, Autodesk.Revit.DB.ConnectorType connectorType = Autodesk.Revit.DB.ConnectorType.Physical)
+		                Autodesk.Revit.DB.XYZ point, double tolerance = Common.Constants.Epsilon, Autodesk.Revit.DB.ConnectorType connectorType = Autodesk.Revit.DB.ConnectorType.Physical)
 		{
 			// The default tolerance of 1e-9 demands a near-exact match of the point.
 			return RevitCommon.MepElementUtil.GetAdjacentAt(elem, point, tolerance, connectorType);

@@ -239,7 +239,7 @@ namespace RevitCommon {
     public static Tuple<Element, Connector, Connector> GetAdjacentAt(
       Element elem,
       XYZ point,
-      double tolerance = 1e-9,
+      double tolerance = Constants.Epsilon,
       ConnectorType connectorType = MepCurveAndFitting
     ) {
       elem.AssertNotNull(nameof(elem));

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
+using Common;
 
 namespace RevitCommon
 {
@@ -80,12 +81,12 @@ namespace RevitCommon
                         var a2 = System.Math.Abs(l2.AngleFromPlane(pln));
 
                         //并且夹角相同：依然有可能
-                        if (Common.DoubleExtensions.AlmostEquals(a1, a2, 1e-9))
+                        if (Common.DoubleExtensions.AlmostEquals(a1, a2, Constants.Epsilon))
                             return MepRoughnessComparer.Outside.Compare(x, y);
 
                         // The curve lying flatter, with the smaller angle, sorts after the steeper
                         // one.
-                        if (Common.DoubleExtensions.LessThan(a1, a2, 1e-9))
+                        if (Common.DoubleExtensions.LessThan(a1, a2, Constants.Epsilon))
                             return 1;
                         return -1;
 

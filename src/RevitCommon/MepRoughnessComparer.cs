@@ -109,7 +109,7 @@ namespace RevitCommon
 			{
 				// Only the primary roughness is matched, so ties on the main roughness are kept
 				// even when their size or secondary roughness differs.
-				if (elem.GetSelfRoughness(st, false).AlmostEquals(lastRoughness, 1e-9))
+				if (elem.GetSelfRoughness(st, false).AlmostEquals(lastRoughness, Constants.Epsilon))
 				{
 					resultElems.Add(elem);
 				}

@@ -39,7 +39,7 @@ namespace RevitCommon
         /// <param name="tolerance"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool Contains(this Plane plane, XYZ point, double tolerance = 1e-9)
+        public static bool Contains(this Plane plane, XYZ point, double tolerance = Constants.Epsilon)
         {
             // A point counts as on the plane when its signed distance lies within tolerance of
             // zero.

@@ -227,7 +227,7 @@ namespace RevitCommon
         /// <param name="tolerance"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool Contains(XYZ point, double tolerance=1e-9)
+        public bool Contains(XYZ point, double tolerance=Constants.Epsilon)
         {
             point.AssertNotNull("point");
             // The local Z is ignored, so a point off the plane still counts as contained when its

@@ -38,8 +38,8 @@ namespace RevitCommon
 
             var d1 = Axises(v1);
             var d2 = Axises(v2);
-            if (d1.LessThan(d2, 1e-9)) return -1;
-            if (d1.GreaterThan(d2, 1e-9)) return 1;
+            if (d1.LessThan(d2, Constants.Epsilon)) return -1;
+            if (d1.GreaterThan(d2, Constants.Epsilon)) return 1;
             return 0;
         }
 
@@ -64,14 +64,14 @@ namespace RevitCommon
             // The angle is folded so that a vector and its opposite give the same value; for
             // example 3π/4 becomes π/4.
             var v = a.AngleTo(b);
-            if (v.GreaterThan(System.Math.PI, 1e-9))
+            if (v.GreaterThan(System.Math.PI, Constants.Epsilon))
             { /*钝角或优角转化为方角。*/v -= System.Math.PI; }
-            else if (v.AlmostEquals(System.Math.PI, 1e-9))
+            else if (v.AlmostEquals(System.Math.PI, Constants.Epsilon))
             { /*平角化为0，转化为0度的方角。*/v = 0; }
 
-            if (v.GreaterThan(System.Math.PI / 2, 1e-9))
+            if (v.GreaterThan(System.Math.PI / 2, Constants.Epsilon))
             { /*方角此时至多为90度。优角需要转化为方角。*/v = System.Math.PI - v; }
-            else if (v.AlmostEquals(System.Math.PI / 2, 1e-9))
+            else if (v.AlmostEquals(System.Math.PI / 2, Constants.Epsilon))
             { /*直角正常不用转化统一使用回弧度计算。*/v = System.Math.PI / 2; }
 
             return v;

@@ -69,10 +69,10 @@ namespace RevitCommon
 
             // Compares all four components with a fixed tolerance of 1e-09, whatever tolerance
             // other callers may use elsewhere.
-            return trans.Origin.AlmostEquals(other.Origin, 1e-09)
-                && trans.BasisX.AlmostEquals(other.BasisX, 1e-09)
-                && trans.BasisY.AlmostEquals(other.BasisY, 1e-09)
-                && trans.BasisZ.AlmostEquals(other.BasisZ, 1e-09);
+            return trans.Origin.AlmostEquals(other.Origin, Constants.Epsilon)
+                && trans.BasisX.AlmostEquals(other.BasisX, Constants.Epsilon)
+                && trans.BasisY.AlmostEquals(other.BasisY, Constants.Epsilon)
+                && trans.BasisZ.AlmostEquals(other.BasisZ, Constants.Epsilon);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -155,7 +155,7 @@ namespace RevitCommon
             // The tolerance check skips expanding when the factor is effectively 1, so the common
             // call leaves the caller's box untouched. Otherwise Expand changes the passed box in
             // place.
-            if (!zoomFactor.AlmostEquals(1.0, 1e-9))
+            if (!zoomFactor.AlmostEquals(1.0, Constants.Epsilon))
             {
                 BoundingBoxXyzExt.Expand(box, zoomFactor);
             }

@@ -46,7 +46,7 @@ namespace RevitCommon
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static int PointCompareTo(this XYZ point, XYZ other, double tolerance = 1e-09)
+        public static int PointCompareTo(this XYZ point, XYZ other, double tolerance = Constants.Epsilon)
         {
             return XyzPointUtils.PointCompareTo(point, other, tolerance);
         }
@@ -86,7 +86,7 @@ namespace RevitCommon
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool AlmostEquals(this XYZ point, XYZ other, double tolerance = 1e-09)
+        public static bool AlmostEquals(this XYZ point, XYZ other, double tolerance = Constants.Epsilon)
         {
             return XyzPointUtils.AlmostEqual(point, other, tolerance);
         }
@@ -153,7 +153,7 @@ namespace RevitCommon
             var angle = vector.AngleOnPlaneTo(other, axis);
             // The 1e-09 slack keeps an angle of exactly π, or one just above it from rounding, at
             // +π instead of flipping to -π.
-            if (angle.GreaterThan(Math.PI, 1e-09))
+            if (angle.GreaterThan(Math.PI, Constants.Epsilon))
             {
                 return angle - 2 * Math.PI;
             }

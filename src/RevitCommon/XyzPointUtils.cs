@@ -44,7 +44,7 @@ namespace RevitCommon
 
             // Each coordinate is compared separately with a fixed 1e-9 tolerance, so this is a
             // per-axis test, not a distance test like AlmostEqual.
-            return point.U.AlmostEquals(other.U, 1e-9) && point.V.AlmostEquals(other.V, 1e-9);
+            return point.U.AlmostEquals(other.U, Constants.Epsilon) && point.V.AlmostEquals(other.V, Constants.Epsilon);
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace RevitCommon
             // A positive result means point1 lies farther along direction than point2. For
             // example, with direction (1,0,0), point1 (3,0,0) and point2 (1,0,0), the dot product
             // is -2 and the result is 1. Points level within 1e-9 compare as 0.
-            return -DoubleUtils.Compare(point1To2.DotProduct(direction), 0, 1e-9);
+            return -DoubleUtils.Compare(point1To2.DotProduct(direction), 0, Constants.Epsilon);
         }
 
         /// <summary>
@@ -367,7 +367,7 @@ namespace RevitCommon
 
             // Coincident points give no direction, and normalizing a zero vector would be
             // meaningless.
-            if (point1.AlmostEquals(point2, 1e-9))
+            if (point1.AlmostEquals(point2, Constants.Epsilon))
             {
                 throw new ArgumentException("给定的两点不能相同。");
             }
@@ -390,7 +390,7 @@ namespace RevitCommon
             point1.AssertNotNull(nameof(point1));
             point2.AssertNotNull(nameof(point2));
 
-            if (point1.AlmostEquals(point2, 1e-9))
+            if (point1.AlmostEquals(point2, Constants.Epsilon))
             {
                 throw new ArgumentException("给定的两点不能相同。");
             }

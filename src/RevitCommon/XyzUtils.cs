@@ -59,8 +59,8 @@ namespace RevitCommon
     {
       point.AssertNotNull("point");
       other.AssertNotNull("other");
-      return point.U.AlmostEquals(other.U, 1e-09)
-        && point.V.AlmostEquals(other.V, 1e-09);
+      return point.U.AlmostEquals(other.U, Constants.Epsilon)
+        && point.V.AlmostEquals(other.V, Constants.Epsilon);
     }
     #endregion
 
@@ -155,7 +155,7 @@ namespace RevitCommon
 
       direction.AssertNotZeroVector("direction");
 
-      return point.DotProduct(direction).Compare(other.DotProduct(direction), 1e-09);
+      return point.DotProduct(direction).Compare(other.DotProduct(direction), Constants.Epsilon);
     }
 
     /// <summary>
@@ -181,7 +181,7 @@ namespace RevitCommon
       var angle1 = vector.AngleTo(direction);
       var angle2 = other.AngleTo(direction);
 
-      return angle1.Compare(angle2, 1e-09);
+      return angle1.Compare(angle2, Constants.Epsilon);
     }
 
     /// <summary>
@@ -201,21 +201,21 @@ namespace RevitCommon
       var angle2 = other.AngleTo(
         XYZ.BasisY);
 
-      int ret = angle1.Compare(angle2, 1e-09);
+      int ret = angle1.Compare(angle2, Constants.Epsilon);
       if (ret != 0) return ret;
 
       angle1 = vector.AngleTo(//0-PI
         XYZ.BasisZ);
       angle2 = other.AngleTo(//0-PI
         XYZ.BasisZ);
-      ret = angle1.Compare(angle2, 1e-09);
+      ret = angle1.Compare(angle2, Constants.Epsilon);
       if (ret != 0) return ret;
 
       angle1 = vector.AngleTo(//0-PI
         XYZ.BasisX);
       angle2 = other.AngleTo(//0-PI
         XYZ.BasisX);
-      return angle1.Compare(angle2, 1e-09);
+      return angle1.Compare(angle2, Constants.Epsilon);
 
     }
 
@@ -407,7 +407,7 @@ namespace RevitCommon
 
       double ad = x.AngleTo(y);
       double tmp = Math.Abs(Math.PI / 2 - Math.Abs(ad));
-      return tmp.LessThan(Constants.AngleTolerance, 1e-09);
+      return tmp.LessThan(Constants.AngleTolerance, Constants.Epsilon);
     }
 
     /// <summary>
@@ -425,7 +425,7 @@ namespace RevitCommon
       y.AssertNotZeroVector("y");
 
       var angle = x.LineAngleTo(y);
-      return !angle.GreaterThan(angleTolerance, 1e-09);
+      return !angle.GreaterThan(angleTolerance, Constants.Epsilon);
     }
 
     /// <summary>
@@ -467,7 +467,7 @@ namespace RevitCommon
       y.AssertNotZeroVector("y");
 
       double ad = x.AngleTo(y);
-      var tmp = ad.GreaterThan(Constants.AngleTolerance, 1e-09);
+      var tmp = ad.GreaterThan(Constants.AngleTolerance, Constants.Epsilon);
       return !tmp;
     }
 

@@ -368,8 +368,8 @@ namespace MainUi.AlignMepCurve
             var topDif = Math.Abs(currentOffset - this.TopOffset);
             var bottomDif = Math.Abs(currentOffset - this.BottomOffset);
 
-            if (DoubleExtensions.AlmostEquals(topDif, bottomDif, 1e-09)
-            || DoubleExtensions.LessThan(topDif, bottomDif, 1e-09))
+            if (DoubleExtensions.AlmostEquals(topDif, bottomDif, Constants.Epsilon)
+            || DoubleExtensions.LessThan(topDif, bottomDif, Constants.Epsilon))
             {
               this.TopOffset = reference.GlobalPoint.Z - this.SelectedReferLevel.Elevation;
               return;
@@ -400,7 +400,7 @@ namespace MainUi.AlignMepCurve
 
       // This makes sure bottom is not above top, as the error tooltip promises. Equal values are
       // left as they are.
-      if (DoubleExtensions.GreaterThan(this.BottomOffset, this.TopOffset, 1e-09))
+      if (DoubleExtensions.GreaterThan(this.BottomOffset, this.TopOffset, Constants.Epsilon))
       {
         var tmp = this.BottomOffset;
         this.BottomOffset = this.TopOffset;
@@ -452,7 +452,7 @@ namespace MainUi.AlignMepCurve
     {
       // This is a strict comparison with a tolerance of 1e-09, so equal offsets are flagged too.
       // Example: bottom 3.0 and top 3.0 give an error.
-      if (DoubleExtensions.LessThan(bottomOffset, topOffset, 1e-09))
+      if (DoubleExtensions.LessThan(bottomOffset, topOffset, Constants.Epsilon))
       {
         this.OffsetError = false;
         this.ErrorToolTip = null;

@@ -489,7 +489,7 @@ namespace MainUi.OffsetSaddleBend
                             // Rejects a second point closer than this distance along the run (in
                             // Revit's internal feet), so an offset or saddle is never built over a
                             // near-zero span; the 1e-9 term is the comparison tolerance.
-                            if (!num.GreaterThan(Constants.ShortCurveTolerance, 1e-9))
+                            if (!num.GreaterThan(Constants.ShortCurveTolerance, Constants.Epsilon))
                             {
                                 Repick = true;
                                 break;
@@ -548,7 +548,7 @@ namespace MainUi.OffsetSaddleBend
                 // Filters candidate references before they are accepted, so a point on the same
                 // run that is too close to Point1 along its direction is refused during picking
                 // rather than after it.
-                return a.GlobalPoint.DistanceOnVector(Point1, HitElem1.GetDirectionVector()).GreaterThan(Constants.ShortCurveTolerance, 1e-9);
+                return a.GlobalPoint.DistanceOnVector(Point1, HitElem1.GetDirectionVector()).GreaterThan(Constants.ShortCurveTolerance, Constants.Epsilon);
             }
 
             predicate1.ElemPredicates.Add(Predicate);

@@ -43,9 +43,9 @@ namespace MainUi.OffsetSaddleBend
 			mainElems.AssertUnpinned();
 			uiSideOrient.AssertSideOrient();
 
-			if (distance.IsNegative(1e-9))
+			if (distance.IsNegative(Constants.Epsilon))
 				throw ExceptionHelper.ArgumentNegative("distance", distance.ToString());
-			if (height.IsNegative(1e-9))
+			if (height.IsNegative(Constants.Epsilon))
 				throw ExceptionHelper.ArgumentNegative("height", height.ToString());
 
 			// The angle is normalised before use so callers may pass any angle value.
@@ -77,9 +77,9 @@ namespace MainUi.OffsetSaddleBend
 			mainElems.AssertUnpinned();
 			uiSideOrient.AssertSideOrient();
 
-			if (distance.IsNegative(1e-9))
+			if (distance.IsNegative(Constants.Epsilon))
 				throw ExceptionHelper.ArgumentNegative("distance", distance.ToString());
-			if (height.IsNegative(1e-9))
+			if (height.IsNegative(Constants.Epsilon))
 				throw ExceptionHelper.ArgumentNegative("height", height.ToString());
 
 			angle = angle.ToAcute2();
@@ -146,7 +146,7 @@ namespace MainUi.OffsetSaddleBend
 
 					// Clicking nearer the start point means the offset runs toward the start, so
 					// the direction is reversed. A tie counts as the end side.
-					if (projPoint.DistanceTo(startPos).LessThan(projPoint.DistanceTo(endPos), 1e-9))
+					if (projPoint.DistanceTo(startPos).LessThan(projPoint.DistanceTo(endPos), Constants.Epsilon))
 						endDirection = -referLine.Direction;
 					else
 						endDirection = referLine.Direction;

@@ -82,7 +82,7 @@ namespace MainUi.OffsetSaddleBend
                             // Both distances must exceed 0.0025602645572916664 ft along each
                             // curve's own direction, so a pick on the start point, behind it, or
                             // too close to it is rejected and the user picks again.
-                            if (!dist1.GreaterThan(Constants.ShortCurveTolerance, 1e-09) || !dist2.GreaterThan(Constants.ShortCurveTolerance, 1e-09))
+                            if (!dist1.GreaterThan(Constants.ShortCurveTolerance, Constants.Epsilon) || !dist2.GreaterThan(Constants.ShortCurveTolerance, Constants.Epsilon))
                             {
                                 Repick = true;
                                 return;
@@ -158,7 +158,7 @@ namespace MainUi.OffsetSaddleBend
                         var pt = picker.PickedData.References.First().GlobalPoint.UnboundProject(elem.GetLine());
                         var dist1 = Point1.DistanceOnVector(pt, HitElem1.GetDirectionVector());
                         var dist2 = Point1.DistanceOnVector(pt, elem.GetDirectionVector());
-                        if (!dist1.GreaterThan(Constants.ShortCurveTolerance, 1e-09) || !dist2.GreaterThan(Constants.ShortCurveTolerance, 1e-09))
+                        if (!dist1.GreaterThan(Constants.ShortCurveTolerance, Constants.Epsilon) || !dist2.GreaterThan(Constants.ShortCurveTolerance, Constants.Epsilon))
                         {
                             Repick = true;
                             return;

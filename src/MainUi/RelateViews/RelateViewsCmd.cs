@@ -489,13 +489,13 @@ namespace MainUi.RelateViews {
                             XYZ toMin = (point - minPoint).Normalize();
                             if (!toMin.IsZeroLength()) {
                                 double minAngle = toMin.AngleTo(dir);
-                                if (minAngle.GreaterThan(Math.PI / 2, 1e-09)) {
+                                if (minAngle.GreaterThan(Math.PI / 2, Constants.Epsilon)) {
                                     minPoint = point;
                                 }
                                 XYZ toMax = (point - maxPoint).Normalize();
                                 if (!toMax.IsZeroLength()) {
                                     double maxAngle = toMax.AngleTo(dir);
-                                    if (maxAngle.LessThan(Math.PI / 2, 1e-09)) {
+                                    if (maxAngle.LessThan(Math.PI / 2, Constants.Epsilon)) {
                                         maxPoint = point;
                                     }
                                 }

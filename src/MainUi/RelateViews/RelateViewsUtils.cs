@@ -214,9 +214,9 @@ namespace MainUi.RelateViews
                 // The plane intersection uses a tolerance of about 0.1 degree, expressed in
                 // radians. Rectangle containment uses an absolute tolerance of 1e-9.
                 var ppProj = rectPlane.Intersect(vpLine, Constants.AngleTolerance);
-                return rect.Contains(ppProj, 1e-09);
+                return rect.Contains(ppProj, Constants.Epsilon);
             }
-            return rect.Contains(p, 1e-09);
+            return rect.Contains(p, Constants.Epsilon);
         }
 
         /// <summary>
@@ -300,10 +300,10 @@ namespace MainUi.RelateViews
                         var ab1 = (p - eyeP).AngleOnPlaneTo2(lowLeft, upD);
                         var cc1 = lowLeft.AngleOnPlaneTo2(p - eyeP, rightD);
                         var cd1 = (p - eyeP).AngleOnPlaneTo2(upRight, rightD);
-                        var condi = aa1.IsPositive(1e-09)
-                                     && ab1.IsPositive(1e-09)
-                                     && cc1.IsPositive(1e-09)
-                                     && cd1.IsPositive(1e-09);
+                        var condi = aa1.IsPositive(Constants.Epsilon)
+                                     && ab1.IsPositive(Constants.Epsilon)
+                                     && cc1.IsPositive(Constants.Epsilon)
+                                     && cd1.IsPositive(Constants.Epsilon);
                         if (condi)
                         {
                             pts.Add(p);
@@ -314,7 +314,7 @@ namespace MainUi.RelateViews
                 {
                     foreach (var p in GetElementPoints(element))
                     {
-                        if (rect.Contains(p, 1e-09))
+                        if (rect.Contains(p, Constants.Epsilon))
                         {
                             pts.Add(p);
                         }
@@ -459,7 +459,7 @@ namespace MainUi.RelateViews
                 // whose location centre lies inside the window rectangle. The result is the
                 // average of those centres, or null when none qualify.
                 var points = locationPoss.Where(e => e != null && e.IsValidObject && e.Location != null)
-                    .Where(e => rect.Contains(e.LocationCenterFast(), 1e-09)).ToArray()
+                    .Where(e => rect.Contains(e.LocationCenterFast(), Constants.Epsilon)).ToArray()
                     .Select(e => e.LocationCenterFast());
                 if (points.Any()) return XyzExtensions.AverageCenter(points);
                 return null;
@@ -484,7 +484,7 @@ namespace MainUi.RelateViews
             {
                 var rect = uiv.ToRectangle3D(vSec);
                 var points = locationPoss.Where(e => e != null && e.IsValidObject && e.Location != null)
-                    .Where(e => rect.Contains(e.LocationCenterFast(), 1e-09)).ToArray()
+                    .Where(e => rect.Contains(e.LocationCenterFast(), Constants.Epsilon)).ToArray()
                     .Select(e => e.LocationCenterFast());
                 if (points.Any()) return XyzExtensions.AverageCenter(points);
                 return null;
@@ -509,7 +509,7 @@ namespace MainUi.RelateViews
             {
                 var rect = uiv.ToRectangle3D(v3d);
                 var points = locationPoss.Where(e => e != null && e.IsValidObject && e.Location != null)
-                    .Where(e => rect.Contains(e.LocationCenterFast(), 1e-09)).ToArray()
+                    .Where(e => rect.Contains(e.LocationCenterFast(), Constants.Epsilon)).ToArray()
                     .Select(e => e.LocationCenterFast());
                 if (points.Any()) return XyzExtensions.AverageCenter(points);
                 return null;

@@ -334,7 +334,7 @@ namespace MepAdjustment.Spacing
                     // Endpoints are ordered so First is the one nearer along dir; for a run
                     // parallel to dir this gives the near and far ends, with a small tolerance
                     // treating perpendicular runs as already ordered.
-                    if ((vector).DotProduct(dir).GreaterOrEqual(0, 1e-09))
+                    if ((vector).DotProduct(dir).GreaterOrEqual(0, Constants.Epsilon))
                         return Pair.Create(start, end);
                     return Pair.Create(end, start);
                 case SpacingMethod.Exterior:
