@@ -257,7 +257,7 @@ namespace MepAdjustment {
                  .ThenByDescending(connector => conns.Where(x => !x.IsSameAs(connector)).Any(x => x.BasisZ().IsOppositeDirection(connector.BasisZ(), Constants.AngleTolerance)) ? 1 : 0)
                  .ThenBy((Connector x) => x.BasisZ().AngleTo(GetRotateAxis(x.BasisZ(), out var _, out _)))
                  .ThenByDescending(x => x.GetSelfRoughness())
-                 .ThenBy(x => x.Owner?.IsValidObject == true ? (int)x.Owner.Id.IntegerValue : int.MaxValue)
+                 .ThenBy(x => x.Owner?.IsValidObject == true ? x.Owner.Id.IntegerValue : int.MaxValue)
                 ;
         }
     }

@@ -54,7 +54,7 @@ namespace RevitCommon
                             // The probe instance sits at the origin as a non-structural instance.
                             // It exists only to test the change and is discarded by the rollback.
                             FamilyInstance fi = doc.Create.NewFamilyInstance(XYZ.Zero, fs, StructuralType.NonStructural);
-                            PartType pt = (PartType) fi.GetMepPartType();
+                            PartType pt = fi.GetMepPartType();
                             if (fi.IsMepTee())
                             {
                                 Connector conn2 = null;
@@ -164,7 +164,7 @@ namespace RevitCommon
                         {
                             FamilySymbol fs = symb as FamilySymbol;
                             FamilyInstance fi = doc.Create.NewFamilyInstance(XYZ.Zero, fs, StructuralType.NonStructural);
-                            PartType pt = (PartType) fi.GetMepPartType();
+                            PartType pt = fi.GetMepPartType();
                             if (fi.IsMepTee())
                             {
                                 Connector conn2 = null;
@@ -266,7 +266,7 @@ namespace RevitCommon
                         {
                             FamilySymbol fs = symb as FamilySymbol;
                             FamilyInstance fi = doc.Create.NewFamilyInstance(XYZ.Zero, fs, StructuralType.NonStructural);
-                            PartType pt = (PartType) fi.GetMepPartType();
+                            PartType pt = fi.GetMepPartType();
                             if (fi.IsMepTee())
                             {
                                 Connector conn2 = null;
@@ -367,7 +367,7 @@ namespace RevitCommon
                         {
                             FamilySymbol fs = symb as FamilySymbol;
                             FamilyInstance fi = doc.Create.NewFamilyInstance(XYZ.Zero, fs, StructuralType.NonStructural);
-                            PartType pt = (PartType) fi.GetMepPartType();
+                            PartType pt = fi.GetMepPartType();
                             if (fi.IsMepTee())
                             {
                                 Connector conn2 = null;

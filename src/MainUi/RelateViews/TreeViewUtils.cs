@@ -94,7 +94,7 @@ namespace MainUi.RelateViews
             // Validation comes first so an invalid or deleted element never reaches the property
             // reads below.
             view.AssertValidElement(nameof(view));
-            ViewElement = view as View;
+            ViewElement = view;
             ViewType = view.ViewType;
             Title = view.Name;
             ViewId = view.Id;
@@ -119,9 +119,7 @@ namespace MainUi.RelateViews
             if (!(doc.GetElement(viewId) is View view))
                 throw new Exception("文档 " + Path.GetFileName(doc.PathName) + " 中不存在ID为 " + viewId +
                                     " 的视图图元。");
-            // The cast is redundant since view is already a View; behaviour is the same either
-            // way.
-            ViewElement = view as View;
+            ViewElement = view;
             ViewType = view.ViewType;
             Title = view.Name;
             ViewId = viewId;
@@ -135,7 +133,7 @@ namespace MainUi.RelateViews
         {
             // Shares the same View reference, so a clone points at the same Revit element as its
             // source.
-            ViewElement = other.ViewElement as View;
+            ViewElement = other.ViewElement;
             ViewType = other.ViewType;
             // Name simply returns Title, so this copies the source's title.
             Title = other.Name;
