@@ -105,9 +105,7 @@ namespace Detection
         {
             uniqueId.AssertNotEmpty("uniqueId");
 
-            var result = dictionary.Remove(uniqueId);
-
-            return result;
+            return dictionary.Remove(uniqueId);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -204,8 +204,7 @@ namespace Detection
 
         public override IKind Clone()
         {
-            var kind = new CategoryKind(this);
-            return kind;
+            return new CategoryKind(this);
         }
 
         #region ISerializable

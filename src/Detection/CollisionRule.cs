@@ -84,8 +84,7 @@ namespace Detection
         public override IRule Clone(bool cloneId)
         {
             // cloneId is passed to the base, which decides whether the copy keeps the same id.
-            var rule = new CollisionRule(this, cloneId);
-            return rule;
+            return new CollisionRule(this, cloneId);
         }
 
         #region ISerializable

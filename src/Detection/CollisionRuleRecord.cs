@@ -75,8 +75,7 @@ namespace Detection
         public override IRuleRecord Clone(bool cloneId)
         {
             // cloneId decides in the base whether the copy keeps this record's id.
-            var record = new CollisionRuleRecord(this, cloneId);
-            return record;
+            return new CollisionRuleRecord(this, cloneId);
         }
         #endregion
 

@@ -85,8 +85,7 @@ namespace Detection
         public override IRule Clone(bool cloneId)
         {
             // cloneId is handed to the base, which decides whether the copy gets a new id.
-            var rule = new CrossRule(this, cloneId);
-            return rule;
+            return new CrossRule(this, cloneId);
         }
 
         #region ISerializable

@@ -76,8 +76,7 @@ namespace Detection {
 
         /// <inheritdoc />
         public override IRuleRecord Clone(bool cloneId) {
-            var result = new CrossRuleRecord(this, cloneId);
-            return result;
+            return new CrossRuleRecord(this, cloneId);
         }
 
 

@@ -89,8 +89,7 @@ namespace Detection
             }
             // Zero tolerance: boxes that only touch still count as intersecting, which leaves the
             // decision to the collider and solid checks.
-            var inter = outline1.Intersects(outline2, 0);
-            return inter;
+            return outline1.Intersects(outline2, 0);
         }
 
         #endregion

@@ -150,8 +150,7 @@ namespace Detection
             if (detectChain == null)
             { return false; }
 
-            var result = detectChain.All(x => x is FamilyInstance);
-            return result;
+            return detectChain.All(x => x is FamilyInstance);
         }
 
         #endregion

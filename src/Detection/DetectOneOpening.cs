@@ -1098,8 +1098,7 @@ namespace Detection
                     throw new NotSupportedException("不支持的截面类型。");
             }
 
-            var res = section.GetSectionSizeOn(dirMain, dirHeight);
-            return res;
+            return section.GetSectionSizeOn(dirMain, dirHeight);
         }
 
         /// <summary>

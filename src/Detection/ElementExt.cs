@@ -220,8 +220,7 @@ namespace Detection
                 return null;
             }
 
-            var box = new SolidsCollider(solids);
-            return box;
+            return new SolidsCollider(solids);
         }
 
         /// <summary>

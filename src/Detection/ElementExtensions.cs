@@ -175,8 +175,7 @@ namespace Detection
 
                 Line line = mepCurve.GetLine();
                 var basisX = line.Direction.GetSectionBasisX();
-                var result = new RectObbCollider(line, width, height, basisX) {ElemWrap = (ElemWrap)elem};
-                return result;
+                return new RectObbCollider(line, width, height, basisX) {ElemWrap = (ElemWrap)elem};
             }
 
             switch (elem)

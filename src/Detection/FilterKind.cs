@@ -179,8 +179,7 @@ namespace Detection {
 
         /// <inheritdoc />
         public override IKind Clone() {
-            var result = new FilterKind(this);
-            return result;
+            return new FilterKind(this);
         }
 
 

@@ -246,8 +246,7 @@ namespace Detection {
         /// <returns>克隆后的新对象。</returns>
         public override IKind Clone()
         {
-            var kg = new KindGroup(this);
-            return kg;
+            return new KindGroup(this);
         }
 
         /// <summary>检测类型组合是否等于指定的对象。</summary>

@@ -172,8 +172,7 @@ namespace Detection
                 convertedResult = maxData + steps;
             }
 
-            var result = UnitUtils.Convert(convertedResult, resultUnitType, valueUnitType);
-            return result;
+            return UnitUtils.Convert(convertedResult, resultUnitType, valueUnitType);
         }
 
         #endregion

@@ -114,8 +114,7 @@ namespace Detection {
         /// <returns>克隆后的新规则。</returns>
         public override IRule Clone(bool cloneId)
         {
-            var r = new OpeningRule(this, cloneId);
-            return r;
+            return new OpeningRule(this, cloneId);
         }
         #endregion
 

@@ -171,8 +171,7 @@ namespace Detection {
         /// <param name="cloneId">是否复刻ID。</param>
         /// <returns>克隆后的新对象。</returns>
         public override IRuleRecord Clone(bool cloneId) {
-            var rw = new OpeningRuleRecord(this, cloneId);
-            return rw;
+            return new OpeningRuleRecord(this, cloneId);
         }
         #endregion
         #region ISerializeble members

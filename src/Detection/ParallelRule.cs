@@ -69,8 +69,7 @@ namespace Detection {
         {
             // cloneId decides whether the copy keeps the source's id. The base constructor handles
             // it.
-            var r = new ParallelRule(this, cloneId);
-            return r;
+            return new ParallelRule(this, cloneId);
         }
         #endregion
 

@@ -68,8 +68,7 @@ namespace Detection
         [DebuggerNonUserCode]
         public override IRuleRecord Clone(Boolean cloneId)
         {
-            var record = new ParallelRuleRecord(this, cloneId);
-            return record;
+            return new ParallelRuleRecord(this, cloneId);
         }
 
         [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]

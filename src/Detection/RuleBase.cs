@@ -157,8 +157,7 @@ namespace Detection
                 return null;
             }
 
-            var record = Records[index];
-            return record;
+            return Records[index];
         }
 
         [DebuggerNonUserCode]
