@@ -105,8 +105,7 @@ namespace MainUi
             // it twice.
             var sym = (fi == null || e.Name.Equals(fi.Symbol.Name)) ? string.Empty : fi.Symbol.Name + " ";
             // Example: "FamilyInstance Doors Single 915 x 2134 <1234 Door>".
-            var s = string.Format("{0} {1}{2}{3}<{4} {5}>", type, cat, fam, sym, e.Id.IntegerValue, e.Name);
-            return s;
+            return string.Format("{0} {1}{2}{3}<{4} {5}>", type, cat, fam, sym, e.Id.IntegerValue, e.Name);
         }
     }
 }
