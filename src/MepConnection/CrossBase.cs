@@ -31,8 +31,7 @@ namespace MepConnection
             var crossConn = cross.GetConnectorByVector(-elemConnZ, ConnectorType.End);
             if (!elemConn.IsConnectedTo(crossConn))
             {
-                var tran = elem.Document.Create.NewTransitionFitting(elemConn, crossConn);
-                return tran;
+                return elem.Document.Create.NewTransitionFitting(elemConn, crossConn);
             }
 
             return null;

@@ -40,8 +40,7 @@ namespace MepConnection
                 return null;
             }
 
-            var newTee = tee.Document.Create.NewTransitionFitting(elemConn, teeConn);
-            return newTee;
+            return tee.Document.Create.NewTransitionFitting(elemConn, teeConn);
         }
 
         /// <summary>
