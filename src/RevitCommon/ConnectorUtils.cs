@@ -851,8 +851,7 @@ namespace RevitCommon
             point.AssertNotNull("point");
             // Of several connectors at equal distance the first is taken (the sort is stable), and
             // null comes back when the element has no connectors of that type.
-            var ret = (from conn in GetMepConnectors(elem, connectorType) select conn).OrderBy(a => a.Origin.DistanceTo(point)).FirstOrDefault();
-            return ret;
+            return (from conn in GetMepConnectors(elem, connectorType) select conn).OrderBy(a => a.Origin.DistanceTo(point)).FirstOrDefault();
         }
 
         /// <summary>
@@ -870,8 +869,7 @@ namespace RevitCommon
 
             // The connector whose Z axis makes the smallest angle with the vector is picked, so
             // the vector should point out of the face being looked for.
-            var ret = (from conn in GetMepConnectors(elem, connType) select conn).OrderBy(a => a.BasisZ().AngleTo(vector)).FirstOrDefault();
-            return ret;
+            return (from conn in GetMepConnectors(elem, connType) select conn).OrderBy(a => a.BasisZ().AngleTo(vector)).FirstOrDefault();
         }
 
         #endregion
@@ -1009,8 +1007,7 @@ namespace RevitCommon
 
             });
 
-            var ret = passed.First();
-            return ret;
+            return passed.First();
         }
 
         #endregion
@@ -1089,8 +1086,7 @@ namespace RevitCommon
                 }
                 if (sixth.Count > 1) throw new Exception("三通管件存在不止一个支路连接件");
 
-                var ret = sixth.FirstOrDefault();
-                return ret;
+                return sixth.FirstOrDefault();
             }
             else
             {

@@ -352,9 +352,7 @@ public static class CreationUtil
 
         Frame frame = new(center, basisX, basisY, basisZ);
 
-        Solid s = GeometryCreationUtilities.CreateRevolvedGeometry(frame, [lineLoop], 0, Math.PI * 2);
-
-        return s;
+        return GeometryCreationUtilities.CreateRevolvedGeometry(frame, [lineLoop], 0, Math.PI * 2);
     }
 
     /// <summary>

@@ -57,9 +57,7 @@ namespace RevitCommon {
             var section = GetSection(elemWrap, sizeType, isForOpening);
             // The vectors are used as given here. When the element is linked, the section has
             // already been transformed, so callers must pass vectors in host coordinates.
-            var result = section.GetSectionSizeOn(vector1, vector2);
-
-            return result;
+            return section.GetSectionSizeOn(vector1, vector2);
         }
 
         /// <summary>

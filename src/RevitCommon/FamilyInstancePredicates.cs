@@ -175,16 +175,14 @@ namespace RevitCommon
         public static bool IsMepTap(this FamilyInstance famInstance)
         {
             var partType = famInstance.GetMepPartType();
-            var result = partType == PartType.TapAdjustable || partType == PartType.TapPerpendicular;
-            return result;
+            return partType == PartType.TapAdjustable || partType == PartType.TapPerpendicular;
         }
 
         /// <summary> 判断管件是否为机电管道 Cap 管件。 </summary>
         public static bool IsMepCap(this FamilyInstance famInstance)
         {
             var partType = famInstance.GetMepPartType();
-            var result = partType == PartType.Cap || partType == PartType.BoxClosure;
-            return result;
+            return partType == PartType.Cap || partType == PartType.BoxClosure;
         }
 
         /// <summary> 判断管件是否为机电管道 Cross 管件。 </summary>

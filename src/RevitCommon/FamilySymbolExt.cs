@@ -25,8 +25,7 @@ namespace RevitCommon
                 try
                 {
                     var famInstance = document.Create.NewFamilyInstance(XYZ.Zero, symbol, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
-                    var result = famInstance.GetTeeBranchConnector().CanSetAngle();
-                    return result;
+                    return famInstance.GetTeeBranchConnector().CanSetAngle();
                 }
                 finally
                 {
@@ -51,8 +50,7 @@ namespace RevitCommon
                 return PartType.Undefined;
             }
 
-            var result = symbol.Family.GetMepPartType();
-            return result;
+            return symbol.Family.GetMepPartType();
         }
 
         #endregion 族类型系统分类类型属性

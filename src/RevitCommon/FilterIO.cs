@@ -1429,9 +1429,7 @@ namespace RevitCommon
         public static ParameterFilterElementModel ReadFilterModelXml(string path)
         {
             path.AssertNotNullOrEmpty(nameof(path));
-            ParameterFilterElementModel xml = ParameterFilterElementModel.Load(path);
-
-            return xml;
+            return ParameterFilterElementModel.Load(path);
         }
         #endregion
     }

@@ -551,8 +551,7 @@ namespace RevitCommon
         public static Tuple<double, double, double, double, double> GetSectionSize(this MEPCurve elem, XYZ v1, XYZ v2, SizeType st)
         {
             var section = elem.GetSection(st);
-            var t = section.GetSectionSizeOn(v1, v2);
-            return t;
+            return section.GetSectionSizeOn(v1, v2);
         }
 
         #endregion

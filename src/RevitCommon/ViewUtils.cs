@@ -134,8 +134,7 @@ namespace RevitCommon
             // only windows already open are searched. Nothing is activated.
             var tmpUiDoc = new UIDocument( view.Document );
             var newViews = tmpUiDoc.GetOpenUIViews( );
-            var result = newViews.FirstOrDefault( a => a.ViewId == view.Id );
-            return result;
+            return newViews.FirstOrDefault( a => a.ViewId == view.Id );
         }
 
         /// <summary>
@@ -213,8 +212,7 @@ namespace RevitCommon
             var corners = uiv.GetZoomCorners( );
             // The result is the midpoint of the first and last zoom corners, which are the
             // opposite corners of the visible area.
-            var result = ( corners.First( ) + corners.Last( ) ) / 2;
-            return result;
+            return ( corners.First( ) + corners.Last( ) ) / 2;
         }
 
         /// <summary>
@@ -497,8 +495,7 @@ namespace RevitCommon
             double d = basePoint.DistanceTo( leftBottom ) * zoomFactor;
             // The offsets run along the view's own right and up axes from the bottom-left zoom
             // corner, so the result lies in the view plane through that corner.
-            XYZ rvt = zoomCorners[ 0 ] + right * distanceX + up * distanceY;
-            return rvt;
+            return zoomCorners[ 0 ] + right * distanceX + up * distanceY;
         }
 
         /// <summary>
@@ -1057,8 +1054,7 @@ namespace RevitCommon
             ReferenceIntersector ri = CreateReferenceIntersector( view, out isAllVisibleView );
             // Linked models are only searched when the caller's view is itself a 3D view.
             ri.FindReferencesInRevitLinks = isAllVisibleView;
-            ReferenceWithContext rvt = ri.FindNearest( point2, -( direction ) );
-            return rvt;
+            return ri.FindNearest( point2, -( direction ) );
         }
 
         /// <summary>
@@ -1079,8 +1075,7 @@ namespace RevitCommon
             bool isAllVisibleView;
             ReferenceIntersector ri = CreateReferenceIntersector( view, out isAllVisibleView );
             ri.FindReferencesInRevitLinks = isAllVisibleView;
-            IList<ReferenceWithContext> rvt = ri.Find( point2, -( direction ) );
-            return rvt;
+            return ri.Find( point2, -( direction ) );
         }
 
         private static ReferenceIntersector CreateReferenceIntersector( View a, out bool isAllVisibleView )
