@@ -21,7 +21,7 @@ using static MainUi.Tests.TestModel;
 namespace MainUi.Tests
 {
     /// <summary>
-    /// The MEP editing jobs (PLAN.md jobs 7-14), each through its command's own code as the program joins it:
+    /// The MEP editing commands, each through its own code as the program joins it:
     /// licensed commands from behind the licence check (their Execute override), windowed ones through the view
     /// model or engine that the command's window drives.
     /// </summary>

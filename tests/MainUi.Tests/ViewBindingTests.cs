@@ -18,7 +18,7 @@ namespace MainUi.Tests
     {
         /// <summary>
         /// A view (path under src/), its view model's type name (null: it has none of its own, its parts
-        /// bring theirs) and whether it gets it from the Locator (../shared/VIEWS.md).
+        /// bring theirs) and whether it gets it from the Locator.
         /// </summary>
         private static readonly (string View, string ViewModel, bool FromLocator)[] views =
         {

@@ -64,7 +64,7 @@ namespace MainUi.Tests
             return view;
         }
 
-        // Job 2: the register window's view model shows the licence state and refuses any key.
+        // The register window's view model shows the licence state and refuses any key.
         [Fact]
         public void RegisterShowsTheUnlicensedStateAndRefusesAnyKey()
         {
@@ -95,7 +95,7 @@ namespace MainUi.Tests
             Assert.Throws<ArgumentException>(() => KeyManager.Register("  "));
         }
 
-        // Job 3: the rule manager that RulesCmd opens starts on the rule last imported (its file name), once.
+        // The rule manager that RulesCmd opens starts on the rule last imported (its file name), once.
         [Fact]
         public void RuleManagerOpensOnTheLastImportedRuleOnceAndEditsACopy()
         {
@@ -132,7 +132,7 @@ namespace MainUi.Tests
             }
         }
 
-        // Job 3: a rule added in the rule manager keeps its records on disk when it is applied, edited and applied again.
+        // A rule added in the rule manager keeps its records on disk when it is applied, edited and applied again.
         [Fact]
         public void ARuleAddedAppliedEditedAndAppliedAgainKeepsItsRecords()
         {
@@ -169,7 +169,7 @@ namespace MainUi.Tests
             }
         }
 
-        // Job 15: the view overrides dialog applies the active view's filter overrides to the views picked,
+        // The view overrides dialog applies the active view's filter overrides to the views picked,
         // and its exported file brings them into another model.
         [Fact]
         public void ViewOverridesApplyToPickedViewsAndTheirExportImportsIntoAnotherModel()
@@ -271,7 +271,7 @@ namespace MainUi.Tests
 
         private static XYZ Centre(UIView view) => (view.GetZoomCorners()[0] + view.GetZoomCorners()[1]) / 2;
 
-        // Job 16: related views: the views checked in the dialog follow the driving one on idle, until cancelled.
+        // Related views: the views checked in the dialog follow the driving one on idle, until cancelled.
         [Fact]
         public void RelatedViewsFollowTheDrivingViewUntilCancelled()
         {
@@ -312,7 +312,7 @@ namespace MainUi.Tests
             }
         }
 
-        // Job 16: the view the user moves drives the others from then on; with one view left open the linkage ends.
+        // The view the user moves drives the others from then on; with one view left open the linkage ends.
         [Fact]
         public void RelatedViewsFollowTheViewTheUserMovedAndEndWhenOneIsLeft()
         {
@@ -348,7 +348,7 @@ namespace MainUi.Tests
             }
         }
 
-        // Job 17: migrating filters stops before its dialog when there is nothing to copy or nowhere to copy it.
+        // Migrating filters stops before its dialog when there is nothing to copy or nowhere to copy it.
         [Fact]
         public void MigrateViewFilterRefusesAViewWithoutFiltersOrWithoutOtherViews()
         {
@@ -363,7 +363,7 @@ namespace MainUi.Tests
             Assert.Equal("当前文档只有一个有效的视图。", message);
         }
 
-        // Job 17: a selection filter applied to the view is left out; the view's other filters are still read.
+        // A selection filter applied to the view is left out; the view's other filters are still read.
         [Fact]
         public void MigrateViewFilterLeavesOutASelectionFilterOfTheView()
         {
@@ -379,7 +379,7 @@ namespace MainUi.Tests
             Assert.Equal("当前文档只有一个有效的视图。", message);
         }
 
-        // Job 17: the export dialog lists the model's filters by name and exports nothing unless some are checked.
+        // The export dialog lists the model's filters by name and exports nothing unless some are checked.
         [Fact]
         public void ExportFilterListsTheFiltersByNameAndAsksForAChoice()
         {
@@ -408,7 +408,7 @@ namespace MainUi.Tests
             }
         }
 
-        // Job 18: the about window shows the program's version.
+        // The about window shows the program's version.
         [Fact]
         public void AboutShowsTheVersionOfMainUi()
         {
@@ -419,7 +419,7 @@ namespace MainUi.Tests
             Assert.Contains(DateTime.Now.Year.ToString(), vm.CopyRight);
         }
 
-        // Job 18: the console button shows the log in a console, and a second press hides it again.
+        // The console button shows the log in a console, and a second press hides it again.
         [Fact]
         public void ShowConsoleTogglesTheLogConsole()
         {
@@ -433,7 +433,7 @@ namespace MainUi.Tests
             Assert.Equal(before, NLog.LogManager.Configuration?.FindTargetByName("ConsoleManager") != null);
         }
 
-        // Job 18: the tooltip names the element under the cursor; its window cannot open here.
+        // The tooltip names the element under the cursor; its window cannot open here.
         [Fact]
         public void TooltipNamesTheElementUnderTheCursor()
         {
@@ -447,7 +447,7 @@ namespace MainUi.Tests
             Assert.Equal("<null>", info.Invoke(null, new object[] { null }));
         }
 
-        // Job 19: document update copies current models, converts older ones, skips newer ones and reports the rest.
+        // Document update copies current models, converts older ones, skips newer ones and reports the rest.
         [Fact]
         public void DocUpdateConvertsOlderModelsCopiesCurrentOnesAndReportsTheOthers()
         {
@@ -503,7 +503,7 @@ namespace MainUi.Tests
             }
         }
 
-        // Job 20: the debug ribbon's buttons name commands of MainUi.dll, and those that run here do what their code says.
+        // The debug ribbon's buttons name commands of MainUi.dll, and those that run here do what their code says.
         [Fact]
         public void DebugRibbonButtonsNameCommandsOfMainUiThatRunOnTheStandIn()
         {
