@@ -241,7 +241,6 @@ namespace Mep
             {
                 try
                 {
-                    var p = elem.get_Parameter(BuiltInParameter.RBS_REFERENCE_INSULATION_THICKNESS);
                     trans.Start();
                     GetDuctInsulation(elem).Thickness = thickness;
                     trans.Commit();
@@ -429,7 +428,6 @@ namespace Mep
                 {
                     try
                     {
-                        var p = elem.get_Parameter(BuiltInParameter.RBS_REFERENCE_LINING_THICKNESS);
                         trans.Start();
                         GetDuctLining(elem).Thickness = thickness;
                         trans.Commit();

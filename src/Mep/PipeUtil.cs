@@ -222,9 +222,6 @@ namespace Mep
 
                 try
                 {
-                    var p =
-                        elem.get_Parameter(BuiltInParameter
-                            .RBS_REFERENCE_INSULATION_THICKNESS);
                     trans.Start();
                     pipeIns.Thickness = thickness;
                     trans.Commit();

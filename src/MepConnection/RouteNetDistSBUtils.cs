@@ -102,19 +102,7 @@ namespace MepConnection
             List<XYZ> sameSurveyPipes = source.Distinct(XyzEqualityComparer.Fast)
                 .OrderBy(k => k, PointDirectionComparer.Create(paralDir)).ToList();
 
-            // 2. Max limit of points.
-            List<XYZ> sameSurveyPipesSlim;
-            if (sameSurveyPipes.Count > 2000)
-            {
-                // Middle points can hold the highest or nearest obstacle, so none are dropped.
-                sameSurveyPipesSlim = sameSurveyPipes;
-            }
-            else
-            {
-                sameSurveyPipesSlim = sameSurveyPipes;
-            }
-
-            return sameSurveyPipesSlim;
+            return sameSurveyPipes;
         }
 
         /// <summary>
