@@ -60,10 +60,9 @@ namespace Detection {
         /// </summary>
         /// <param name="other"></param>
         private FilterKind(FilterKind other) : base(other) {
-            // Only the name is copied; m_BuiltIn keeps its default of false, so a clone of a
-            // built-in filter resolves through RuleFilterManager, and the cached model is not
-            // shared and is looked up again on first use.
+            // The cached model is not shared and is looked up again on first use.
             m_Name = other.Name;
+            m_BuiltIn = other.BuiltIn;
         }
         #endregion
 

@@ -168,6 +168,15 @@ namespace MainUi.Tests
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void ACloneOfABuiltInFilterKindResolvesAmongTheBuiltInFilters()
+        {
+            var clone = (FilterKind)new FilterKind(Locale.FilterName.RectDuct, true).Clone();
+
+            Assert.True(clone.IsValid(out var errorInfo), errorInfo);
+            Assert.Equal(BuiltInCategory.OST_DuctCurves, Assert.Single(clone.Categories));
+        }
     }
 
     /// <summary>
