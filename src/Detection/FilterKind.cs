@@ -211,9 +211,8 @@ namespace Detection {
         [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]
         public override void GetObjectData(SerializationInfo info, StreamingContext context) {
             base.GetObjectData(info, context);
-            // The built-in flag is not written, so a deserialized kind always comes back as a
-            // managed filter.
             info.AddValue("Name", Name);
+            info.AddValue("BuiltIn", BuiltIn);
         }
 
 
@@ -224,6 +223,8 @@ namespace Detection {
         /// <param name="context">The context.</param>
         private FilterKind(SerializationInfo info, StreamingContext context) : base(info, context) {
             m_Name = info.GetString("Name");
+            // Files written without the flag hold managed filters.
+            foreach (var entry in info) if (entry.Name == "BuiltIn") m_BuiltIn = (bool)entry.Value;
             KindType = KindType.Filter;
         }
         #endregion

@@ -177,6 +177,24 @@ namespace MainUi.Tests
             Assert.True(clone.IsValid(out var errorInfo), errorInfo);
             Assert.Equal(BuiltInCategory.OST_DuctCurves, Assert.Single(clone.Categories));
         }
+
+        [Fact]
+        public void ABuiltInFilterKindComesBackFromItsRuleFileAsBuiltIn()
+        {
+            var rule = new CollisionRule("风管");
+            rule.Add(new CollisionRuleRecord { Kind1 = Cat(BuiltInCategory.OST_Walls), Kind2 = new FilterKind(Locale.FilterName.RectDuct, true) });
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".rule");
+            RuleManager.SaveRuleXml(rule, path);
+            try
+            {
+                var kind = (FilterKind)RuleManager.LoadRuleXml(path).Records[0].Kind2;
+                Assert.True(kind.IsValid(out var errorInfo), errorInfo);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 
     /// <summary>
