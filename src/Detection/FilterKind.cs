@@ -148,9 +148,8 @@ namespace Detection {
                 return false;
             }
 
-            // FilterModel is dereferenced without a check; a name that resolves to no filter
-            // throws here instead of returning false.
-            if (!FilterModel.IsMatch(elem)) {
+            // A name that resolves to no filter matches nothing.
+            if (FilterModel == null || !FilterModel.IsMatch(elem)) {
                 return false;
             }
 

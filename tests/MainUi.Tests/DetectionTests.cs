@@ -359,6 +359,15 @@ namespace MainUi.Tests
 
             Assert.Empty(result.Records);
         }
+
+        [Fact]
+        public void AFilterKindWhoseFilterNoLongerExistsMatchesNoElement()
+        {
+            var m = new DetectionModel();
+            var pipe = m.Model.Pipe(P(0, 0, 3000), P(8000, 0, 3000));
+
+            Assert.False(new FilterKind("已删除的过滤器").IsMatch(pipe));
+        }
     }
 
     /// <summary>The results the pane keeps per document and rule, and clearing them.</summary>
