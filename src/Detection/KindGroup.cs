@@ -273,7 +273,8 @@ namespace Detection {
         /// <returns>hashcode。</returns>
         public override int GetHashCode()
         {
-            return this.Name.GetHashCode();
+            // Order-independent, as Equals compares the members as sets.
+            return CategoryKindsSet.Concat<IKind>(FilterKindsSet).Aggregate(0, (h, k) => h ^ k.GetHashCode());
         }
         #endregion
 

@@ -195,6 +195,15 @@ namespace MainUi.Tests
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void KindGroupsOfTheSameKindsInAnotherOrderAreOneKeyOfAHashSet()
+        {
+            var group = new KindGroup(new IKind[] { Cat(BuiltInCategory.OST_PipeCurves), Cat(BuiltInCategory.OST_DuctCurves) });
+            var reordered = new KindGroup(new IKind[] { Cat(BuiltInCategory.OST_DuctCurves), Cat(BuiltInCategory.OST_PipeCurves) });
+
+            Assert.Contains(reordered, new HashSet<KindGroup> { group });
+        }
     }
 
     /// <summary>
