@@ -109,8 +109,8 @@ namespace Detection
 
             // Triggers are removed as well, so a later Register() starts from an empty trigger
             // set.
-            Autodesk.Revit.DB.UpdaterRegistry.UnregisterUpdater(updaterId);
             Autodesk.Revit.DB.UpdaterRegistry.RemoveAllTriggers(updaterId);
+            Autodesk.Revit.DB.UpdaterRegistry.UnregisterUpdater(updaterId);
             RegisterChanged?.Invoke(this, new UpdaterEventArgs(false));
         }
 

@@ -787,5 +787,26 @@ namespace MainUi.Tests
                 Workspace.AppConfig.Save();
             }
         }
+
+        [Fact]
+        public void TurningTheLinkageOffUnregistersTheUpdater()
+        {
+            _ = StartedAddIn.Session;
+            var updater = Singleton<OpeningUpdater>.Instance;
+            var wasRegistered = updater.IsRegistered();
+            updater.Register();
+            try
+            {
+                updater.Unregister();
+                Assert.False(updater.IsRegistered());
+            }
+            finally
+            {
+                if (wasRegistered)
+                {
+                    updater.Register();
+                }
+            }
+        }
     }
 }

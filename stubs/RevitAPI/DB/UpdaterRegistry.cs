@@ -59,7 +59,8 @@ namespace Autodesk.Revit.DB
 
         public static void RemoveAllTriggers(UpdaterId id)
         {
-            Find(id)?.Triggers.Clear();
+            Registration registration = Find(id) ?? throw new Autodesk.Revit.Exceptions.ArgumentException("The updater is not registered.");
+            registration.Triggers.Clear();
         }
 
         public static void SetIsUpdaterOptional(UpdaterId id, bool isOptional)
