@@ -269,7 +269,7 @@ namespace Detection
                 var lookupTable = LookupTableManager.GetTable(type);
                 // When Diameter is NaN, diff becomes NaN too, so no comparison holds and
                 // notReallyMax stays NaN.
-                var diameter = OpeningData.Diameter.IsNaN() ? pipeElem.GetDiameterForOpening(RuleInsulation() ? SizeType.Insulation : SizeType.Outside) : OpeningData.Diameter;
+                var diameter = pipeElem.GetDiameterForOpening(RuleInsulation() ? SizeType.Insulation : SizeType.Outside);
                 var diff = OpeningData.Diameter - diameter;
                 var notReallyMax = OpeningData.Diameter;
                 // A casing diameter only a little larger than the pipe's own opening diameter is

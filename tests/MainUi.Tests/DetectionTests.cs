@@ -742,5 +742,22 @@ namespace MainUi.Tests
                 Workspace.AppConfig.Save();
             }
         }
+
+        [Fact]
+        public void ASleeveOnAPipeSlightlyAskewThroughAWallKeepsThePipesOwnSize()
+        {
+            var m = new DetectionModel();
+            LoadFamily(m, "钢套管", "Pipe Fittings", "钢套管", true);
+            var wall = m.Model.Wall(P(3000, -2000, 0), P(3000, 2000, 0));
+            // 240 mm off over 6000 mm: through the 200 mm wall the crossing shifts 8 mm sideways.
+            var pipe = m.Model.Pipe(P(0, 0, 1500), P(6000, 240, 1500), 100);
+            var model = new CreateOpeningModel { Insulation = false };
+            model.SetDefaultSymbolName(OpeningSpecies.Pipe, "钢套管");
+
+            var record = CreateOpenings(m, model.CreateRule(), wall, pipe).Single();
+
+            // 108 mm is within 10 mm of the pipe's 100 mm, so the table is read at 100 mm: DN100, not DN125.
+            Assert.Equal(100, ParamMm(m.Doc.GetElement(record.OpeningId), "直径"));
+        }
     }
 }
