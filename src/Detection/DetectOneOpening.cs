@@ -1529,8 +1529,8 @@ namespace Detection
             {
                 case ConnectorProfileType.Round:
                     // A round connector's box is its insulated diameter, with an X axis built from
-                    // its normal. Rectangular and oval connectors add the thickness to each side
-                    // once, not twice.
+                    // its normal. Rectangular and oval connectors add the thickness on both sides
+                    // too.
                     width = (connector.Radius + insulationThickness) * 2;
                     height = width;
                     //全局坐标系下的X
@@ -1538,8 +1538,8 @@ namespace Detection
                     break;
                 case ConnectorProfileType.Rectangular:
                 case ConnectorProfileType.Oval:
-                    width = connector.Width + insulationThickness;
-                    height = connector.Height + insulationThickness;
+                    width = connector.Width + insulationThickness * 2;
+                    height = connector.Height + insulationThickness * 2;
                     break;
                 default:
                     return null;

@@ -759,5 +759,31 @@ namespace MainUi.Tests
             // 108 mm is within 10 mm of the pipe's 100 mm, so the table is read at 100 mm: DN100, not DN125.
             Assert.Equal(100, ParamMm(m.Doc.GetElement(record.OpeningId), "直径"));
         }
+
+        [Fact]
+        public void AnInsulatedDuctFittingThroughAWallGetsAnOpeningWithTheInsulationOnBothSides()
+        {
+            var m = new DetectionModel();
+            LoadFamily(m, "矩形风管套管-带密闭肋", "Duct Fittings", "标准", false);
+            var wall = m.Model.Wall(P(3000, -2000, 0), P(3000, 2000, 0));
+            var a = m.Model.Duct(P(0, 0, 1500), P(2800, 0, 1500), 400, 200);
+            var b = m.Model.Duct(P(3200, 0, 1500), P(6000, 0, 1500), 400, 200);
+            FamilyInstance union = null;
+            m.Model.InTransaction(() =>
+            {
+                union = m.Doc.Create.NewUnionFitting(a.ConnectorManager.Connectors.Cast<Connector>().First(c => c.Origin.IsAlmostEqualTo(P(2800, 0, 1500))),
+                    b.ConnectorManager.Connectors.Cast<Connector>().First(c => c.Origin.IsAlmostEqualTo(P(3200, 0, 1500))));
+                Autodesk.Revit.DB.Mechanical.DuctInsulation.Create(m.Doc, union.Id, ElementId.InvalidElementId, Mm(50));
+            });
+            var model = new CreateOpeningModel { Insulation = true };
+            model.SetDefaultSymbolName(OpeningSpecies.RectDuct, "标准");
+
+            var record = CreateOpenings(m, model.CreateRule(), wall, union).Single();
+
+            // 400 × 200 mm with 50 mm of insulation all round.
+            var opening = m.Doc.GetElement(record.OpeningId);
+            Assert.Equal(500, ParamMm(opening, "宽度"));
+            Assert.Equal(300, ParamMm(opening, "高度"));
+        }
     }
 }
