@@ -474,8 +474,8 @@ namespace RevitCommon
 			{
 				// When the headings tie, a second key from the end coordinates is compared, then
 				// the distances of the end points from the world origin.
-				double D1 = (point12.X * point11.Y - point12.Y * point11.Y) / vec1.GetLength();
-				double D2 = (point22.X * point21.Y - point22.Y * point21.Y) / vec2.GetLength();
+				double D1 = (point12.X * point11.Y - point12.Y * point11.X) / vec1.GetLength();
+				double D2 = (point22.X * point21.Y - point22.Y * point21.X) / vec2.GetLength();
 
 				result = D1.Compare(D2);
 

@@ -642,5 +642,14 @@ namespace MainUi.Tests
 
             Assert.Throws<ArgumentException>(() => MepCurveUtils.BreakCurve(tray, P(2000, 0, 3000)));
         }
+
+        [Fact]
+        public void LinesOfOneHeadingCompareByTheirOffset()
+        {
+            var near = Line.CreateBound(P(0, 1000, 0), P(1000, 1000, 0));
+            var far = Line.CreateBound(P(0, 2000, 0), P(1000, 2000, 0));
+            Assert.True(LineUtils.Compare(near, far) < 0);
+            Assert.True(LineUtils.Compare(far, near) > 0);
+        }
     }
 }
