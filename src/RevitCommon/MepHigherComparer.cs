@@ -95,7 +95,7 @@ namespace RevitCommon
 
 
                 //02.排序为高低排序（0比1高）
-                XYZ pjUpDir = pjL2 - pjL1;
+                XYZ pjUpDir = pjL1 - pjL2;
                 // Higher curves sort first: if y's midpoint lies above x's, x compares as greater.
                 if (pjUpDir.IsSameDirectionAs(UpDir))
                     return -1;

@@ -651,5 +651,21 @@ namespace MainUi.Tests
             Assert.True(LineUtils.Compare(near, far) < 0);
             Assert.True(LineUtils.Compare(far, near) > 0);
         }
+
+        [Fact]
+        public void HigherComparerPutsTheHigherPipeFirst()
+        {
+            var model = new TestModel();
+            Pipe low = null, high = null;
+            model.InTransaction(() =>
+            {
+                low = model.Pipe(P(0, 0, 3000), P(4000, 0, 3000));
+                high = model.Pipe(P(0, 1000, 4000), P(4000, 1000, 4000));
+            });
+
+            var sorted = new List<MEPCurve> { low, high };
+            sorted.Sort(MepHigherComparer.Default);
+            Assert.Equal(new[] { high.Id, low.Id }, sorted.Select(c => c.Id));
+        }
     }
 }
