@@ -470,8 +470,8 @@ namespace RevitCommon
                 ids.Add(pf.Item3.Id);
             }
             // The curve and every fitting on the chosen side are copied in one call with a zero
-            // offset; the first id in the result is taken as the copied curve, so the curve must
-            // stay first in ids.
+            // offset; the copied ids come back in no set order, so the copied curve is looked up
+            // among them.
             var dupIdsNe = ElementTransformUtils.CopyElements(elem.Document, ids, XYZ.Zero).ToList();
 
             // 储存分支附属件
@@ -485,7 +485,7 @@ namespace RevitCommon
             var p1 = baseLine.GetEndPoint(e1);
 
             // x . . . . p->
-            var eNeN = dupIdsNe.First();
+            var eNeN = dupIdsNe.First(id => elem.Document.GetElement(id) is MEPCurve);
             var mopNew = elem.Document.GetElement(eNeN) as MEPCurve;
 
             var conne0 = mopNew.GetConnectorAt(p0);

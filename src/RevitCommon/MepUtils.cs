@@ -110,7 +110,7 @@ namespace RevitCommon
                 idsToCopy.Add(item.Item3.Id);
             }
             // Copying with a zero offset duplicates the curve and its good fittings in place. The
-            // first returned id is assumed to be the copied curve because it was listed first.
+            // copied ids come back in no set order, so the copied curve is looked up among them.
             var newIds = ElementTransformUtils.CopyElements
                 (elem.Document, idsToCopy, XYZ.Zero).ToList();
             var startingAdjs = new List<Tuple<XYZ, Element, Connector, Connector>>();
@@ -122,7 +122,7 @@ namespace RevitCommon
             }
             var newEndpoint = line.GetEndPoint(index);
             var newOpposite = line.GetEndPoint(oppoIndex);
-            var newElemId = newIds.First();
+            var newElemId = newIds.First(id => elem.Document.GetElement(id) is MEPCurve);
             var newElem = elem.Document.GetElement(newElemId) as MEPCurve;
             var startingConnector = newElem.GetConnectorAt(newEndpoint, ConnectorType.End);
             var oppositeConnector = newElem.GetConnectorAt(newOpposite, ConnectorType.End);
