@@ -209,9 +209,6 @@ namespace RevitCommon
                 else
                 {
                     box.ExpandToContain(e_box);
-                    // The box is expanded on every element after the first, so the growth
-                    // compounds: with three elements and zoomFactor 1.1, it is applied twice.
-                    box.Expand(zoomFactor);
                 }
             }
 
@@ -224,9 +221,7 @@ namespace RevitCommon
             }
             else
             {
-                // The factor is not passed on, so the single-element case and the multi-element
-                // case scale differently.
-                ZoomToFit(uiView, box);
+                ZoomToFit(uiView, box, zoomFactor);
             }
         }
         #endregion // 缩放适合视图

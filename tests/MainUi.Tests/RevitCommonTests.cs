@@ -667,5 +667,24 @@ namespace MainUi.Tests
             sorted.Sort(MepHigherComparer.Default);
             Assert.Equal(new[] { high.Id, low.Id }, sorted.Select(c => c.Id));
         }
+
+        [Fact]
+        public void ZoomToFitWidensTheBoxOfAllElementsOnceByTheFactor()
+        {
+            var model = new TestModel();
+            var pipes = new List<Pipe>();
+            model.InTransaction(() =>
+            {
+                for (var y = 0; y <= 2000; y += 1000)
+                    pipes.Add(model.Pipe(P(0, y, 3000), P(4000, y, 3000)));
+            });
+            var span = pipes.Max(p => p.get_BoundingBox(model.View).Max.X) - pipes.Min(p => p.get_BoundingBox(model.View).Min.X);
+            var uiView = model.UiDoc.GetOpenUIViews().Single(v => v.ViewId == model.View.Id);
+
+            ViewUtil.ZoomToFit(uiView, 2.0, pipes);
+
+            var corners = uiView.GetZoomCorners();
+            Assert.Equal(2 * span, corners[1].X - corners[0].X, 6);
+        }
     }
 }
