@@ -872,6 +872,7 @@ namespace RevitCommon
 
             IEnumerable<Element> elemsInView = GetLocationElems(v);
             XYZ ret = null;
+            int count = 1;
 
             if (elemsInView.Any())
             {
@@ -887,10 +888,9 @@ namespace RevitCommon
                         }
                         else
                         {
-                            // This is a running pairwise average, not a true mean: each new center
-                            // weighs half, so later elements weigh more. For example, centers at
-                            // 0, 0 and 4 give 2, not 1.33.
-                            ret = (ret + e.LocationCenterFast()) / 2.0;
+                            // A running mean: each new center moves it by 1/count of the way, so
+                            // every center weighs alike.
+                            ret = ret + (center - ret) / ++count;
                         }
                     }
                 }

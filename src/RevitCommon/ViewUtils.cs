@@ -577,8 +577,9 @@ namespace RevitCommon
 
             //visible center
             XYZ vc = null;
-            // Each new center is averaged with the running value, so later elements weigh more
-            // than earlier ones. Elements with no center are skipped. If none is found, it throws.
+            var count = 1;
+            // Each new center moves the running mean by 1/count of the way, so every element weighs
+            // alike. Elements with no center are skipped. If none is found, it throws.
             if ( elems.Any( ) )
             {
                 foreach ( var e in elems )
@@ -592,7 +593,7 @@ namespace RevitCommon
                         }
                         else
                         {
-                            vc = ( vc + e.LocationCenterFast( ) ) / 2;
+                            vc = vc + ( c - vc ) / ++count;
                         }
                     }
                 }

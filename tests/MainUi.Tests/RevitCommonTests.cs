@@ -686,5 +686,18 @@ namespace MainUi.Tests
             var corners = uiView.GetZoomCorners();
             Assert.Equal(2 * span, corners[1].X - corners[0].X, 6);
         }
+
+        [Fact]
+        public void VisibleCenterOfAViewWeighsEveryElementAlike()
+        {
+            var model = new TestModel();
+            model.InTransaction(() =>
+            {
+                foreach (var y in new[] { 0, 1000, 5000 })
+                    model.Pipe(P(0, y, 3000), P(2000, y, 3000));
+            });
+            Assert.True(ViewExt.VisibleCenter(model.View).IsAlmostEqualTo(P(1000, 2000, 3000)));
+            Assert.True(ViewExtensions.VisibleCenter(model.View).IsAlmostEqualTo(P(1000, 2000, 3000)));
+        }
     }
 }
