@@ -83,9 +83,7 @@ namespace RevitCommon
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public static void RemoveLining(this Autodesk.Revit.DB.Element e)
 		{
-			// Forwards to RemoveInsulation, the same call as the method above, not to a
-			// lining-specific helper.
-			RevitCommon.MepElementUtil.RemoveInsulation(e);
+			RevitCommon.MepElementUtil.RemoveLining(e);
 		}
 
 		/// <summary>

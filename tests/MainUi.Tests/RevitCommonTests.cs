@@ -699,5 +699,23 @@ namespace MainUi.Tests
             Assert.True(ViewExt.VisibleCenter(model.View).IsAlmostEqualTo(P(1000, 2000, 3000)));
             Assert.True(ViewExtensions.VisibleCenter(model.View).IsAlmostEqualTo(P(1000, 2000, 3000)));
         }
+
+        [Fact]
+        public void RemoveLiningKeepsTheInsulation()
+        {
+            var model = new TestModel();
+            MEPCurve duct = null;
+            model.InTransaction(() =>
+            {
+                duct = model.Duct(P(0, 0, 3000), P(5000, 0, 3000));
+                Autodesk.Revit.DB.Mechanical.DuctInsulation.Create(model.Doc, duct.Id, ElementId.InvalidElementId, Mm(50));
+                Autodesk.Revit.DB.Mechanical.DuctLining.Create(model.Doc, duct.Id, ElementId.InvalidElementId, Mm(25));
+            });
+
+            model.InTransaction(() => MepElementExt.RemoveLining(duct));
+
+            Assert.Empty(InsulationLiningBase.GetLiningIds(model.Doc, duct.Id));
+            Assert.Single(InsulationLiningBase.GetInsulationIds(model.Doc, duct.Id));
+        }
     }
 }
