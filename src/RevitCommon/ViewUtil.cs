@@ -209,9 +209,6 @@ namespace RevitCommon
                 else
                 {
                     box.ExpandToContain(e_box);
-                    // The box is expanded on every element after the first, so the growth
-                    // compounds: with three elements and zoomFactor 1.1, it is applied twice.
-                    box.Expand(zoomFactor);
                 }
             }
 
@@ -224,9 +221,7 @@ namespace RevitCommon
             }
             else
             {
-                // The factor is not passed on, so the single-element case and the multi-element
-                // case scale differently.
-                ZoomToFit(uiView, box);
+                ZoomToFit(uiView, box, zoomFactor);
             }
         }
         #endregion // 缩放适合视图
@@ -877,6 +872,7 @@ namespace RevitCommon
 
             IEnumerable<Element> elemsInView = GetLocationElems(v);
             XYZ ret = null;
+            int count = 1;
 
             if (elemsInView.Any())
             {
@@ -892,10 +888,9 @@ namespace RevitCommon
                         }
                         else
                         {
-                            // This is a running pairwise average, not a true mean: each new center
-                            // weighs half, so later elements weigh more. For example, centers at
-                            // 0, 0 and 4 give 2, not 1.33.
-                            ret = (ret + e.LocationCenterFast()) / 2.0;
+                            // A running mean: each new center moves it by 1/count of the way, so
+                            // every center weighs alike.
+                            ret = ret + (center - ret) / ++count;
                         }
                     }
                 }

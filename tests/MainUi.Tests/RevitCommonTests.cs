@@ -642,5 +642,80 @@ namespace MainUi.Tests
 
             Assert.Throws<ArgumentException>(() => MepCurveUtils.BreakCurve(tray, P(2000, 0, 3000)));
         }
+
+        [Fact]
+        public void LinesOfOneHeadingCompareByTheirOffset()
+        {
+            var near = Line.CreateBound(P(0, 1000, 0), P(1000, 1000, 0));
+            var far = Line.CreateBound(P(0, 2000, 0), P(1000, 2000, 0));
+            Assert.True(LineUtils.Compare(near, far) < 0);
+            Assert.True(LineUtils.Compare(far, near) > 0);
+        }
+
+        [Fact]
+        public void HigherComparerPutsTheHigherPipeFirst()
+        {
+            var model = new TestModel();
+            Pipe low = null, high = null;
+            model.InTransaction(() =>
+            {
+                low = model.Pipe(P(0, 0, 3000), P(4000, 0, 3000));
+                high = model.Pipe(P(0, 1000, 4000), P(4000, 1000, 4000));
+            });
+
+            var sorted = new List<MEPCurve> { low, high };
+            sorted.Sort(MepHigherComparer.Default);
+            Assert.Equal(new[] { high.Id, low.Id }, sorted.Select(c => c.Id));
+        }
+
+        [Fact]
+        public void ZoomToFitWidensTheBoxOfAllElementsOnceByTheFactor()
+        {
+            var model = new TestModel();
+            var pipes = new List<Pipe>();
+            model.InTransaction(() =>
+            {
+                for (var y = 0; y <= 2000; y += 1000)
+                    pipes.Add(model.Pipe(P(0, y, 3000), P(4000, y, 3000)));
+            });
+            var span = pipes.Max(p => p.get_BoundingBox(model.View).Max.X) - pipes.Min(p => p.get_BoundingBox(model.View).Min.X);
+            var uiView = model.UiDoc.GetOpenUIViews().Single(v => v.ViewId == model.View.Id);
+
+            ViewUtil.ZoomToFit(uiView, 2.0, pipes);
+
+            var corners = uiView.GetZoomCorners();
+            Assert.Equal(2 * span, corners[1].X - corners[0].X, 6);
+        }
+
+        [Fact]
+        public void VisibleCenterOfAViewWeighsEveryElementAlike()
+        {
+            var model = new TestModel();
+            model.InTransaction(() =>
+            {
+                foreach (var y in new[] { 0, 1000, 5000 })
+                    model.Pipe(P(0, y, 3000), P(2000, y, 3000));
+            });
+            Assert.True(ViewExt.VisibleCenter(model.View).IsAlmostEqualTo(P(1000, 2000, 3000)));
+            Assert.True(ViewExtensions.VisibleCenter(model.View).IsAlmostEqualTo(P(1000, 2000, 3000)));
+        }
+
+        [Fact]
+        public void RemoveLiningKeepsTheInsulation()
+        {
+            var model = new TestModel();
+            MEPCurve duct = null;
+            model.InTransaction(() =>
+            {
+                duct = model.Duct(P(0, 0, 3000), P(5000, 0, 3000));
+                Autodesk.Revit.DB.Mechanical.DuctInsulation.Create(model.Doc, duct.Id, ElementId.InvalidElementId, Mm(50));
+                Autodesk.Revit.DB.Mechanical.DuctLining.Create(model.Doc, duct.Id, ElementId.InvalidElementId, Mm(25));
+            });
+
+            model.InTransaction(() => MepElementExt.RemoveLining(duct));
+
+            Assert.Empty(InsulationLiningBase.GetLiningIds(model.Doc, duct.Id));
+            Assert.Single(InsulationLiningBase.GetInsulationIds(model.Doc, duct.Id));
+        }
     }
 }
