@@ -6,12 +6,11 @@ namespace Connection
     public static class AngleUtils
     {
         /// <summary>
-        /// Result lies in [0, π/2]; negative inputs keep their sign after %, so those results are
-        /// zero or negative.
+        /// Result lies in [0, π/2].
         /// </summary>
         public static double ToAcute(double rad)
         {
-            rad = ToObtuse(rad);
+            rad = Math.Abs(ToObtuse(rad));
 
             if (rad >= Math.PI / 2)
             {
