@@ -120,4 +120,19 @@ namespace MainUi.Tests
             }
         }
     }
+
+    public class NamedPipeTests
+    {
+        [Fact]
+        public void StartReceiveFaultsWhenThePipeCannotBeCreated()
+        {
+            using (var pipe = new Shared.Progress.NamedPipe())
+            {
+                var receiving = pipe.StartReceive("");
+
+                Assert.ThrowsAny<ArgumentException>(() => receiving.GetAwaiter().GetResult());
+                Assert.Equal(Shared.Progress.ReceivingState.Disconnected, pipe.ReceivingState);
+            }
+        }
+    }
 }

@@ -210,7 +210,11 @@ namespace Shared.Progress
             }
             catch (Exception)
             {
-
+                // A failure faults the returned task, after the same reset as below.
+                ReceivingState = ReceivingState.Disconnected;
+                _namedPipeServerStream = null;
+                CancellationTokenSource = null;
+                throw;
             }
 
             // This reset runs on every exit path except the ObjectDisposedException return above.
