@@ -225,5 +225,14 @@ namespace MainUi.Tests
                 return context;
             }
         }
+
+        [Fact]
+        public void UnreadableLengthLeavesTheBoundValueAsItWas()
+        {
+            var converter = new MainUi.GuiCommon.FootToMmConverter();
+
+            Assert.Same(System.Windows.Data.Binding.DoNothing, converter.ConvertBack("", typeof(double), null, System.Globalization.CultureInfo.InvariantCulture));
+            Assert.Same(System.Windows.Data.Binding.DoNothing, converter.ConvertBack("abc", typeof(double), null, System.Globalization.CultureInfo.InvariantCulture));
+        }
     }
 }

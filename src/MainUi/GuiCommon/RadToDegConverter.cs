@@ -20,7 +20,8 @@ namespace MainUi.GuiCommon
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Numbers and parsable strings turn back into radians; anything else becomes 0.
+            // Numbers and parsable strings turn back into radians; anything else leaves the model's
+            // value as it was.
             if (value is double || value is int || value is float || value is short)
             {
                 return System.Convert.ToDouble(value).DegToRad();
@@ -30,7 +31,7 @@ namespace MainUi.GuiCommon
             {
                 return result.DegToRad();
             }
-            return 0d;
+            return Binding.DoNothing;
         }
     }
 
@@ -51,8 +52,7 @@ namespace MainUi.GuiCommon
         {
             try
             {
-                // Unreadable input and any exception both return 0 feet, so a bad entry is written
-                // back as zero length.
+                // Unreadable input and any exception both leave the model's length as it was.
                 if (value is double || value is int || value is float || value is short)
                 {
                     return System.Convert.ToDouble(value).UnitMmToFt();
@@ -61,12 +61,12 @@ namespace MainUi.GuiCommon
                 {
                     return v.UnitMmToFt();
                 }
-                return 0d;
+                return Binding.DoNothing;
             }
             catch (Exception)
             {
 
-                return 0d;
+                return Binding.DoNothing;
             }
 
         }
