@@ -1419,7 +1419,7 @@ namespace RevitCommon
             ParameterFilterElementModel filter = null;
             using (var fs = File.OpenRead(filePath))
             {
-                var bf = new BinaryFormatter();
+                var bf = new BinaryFormatter { Binder = new ModelSerializationBinder() };
                 filter = (ParameterFilterElementModel)bf.Deserialize(fs);
             }
 

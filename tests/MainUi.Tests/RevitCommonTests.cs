@@ -1,7 +1,10 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using AppContext;
 using AppContext.Protector;
 using Autodesk.Revit.DB;
@@ -395,6 +398,24 @@ namespace MainUi.Tests
             Assert.Equal(new[] { existing.Id }, target.View.GetFilters());
             Assert.True(target.View.GetFilterOverrides(existing.Id).Halftone);
             Assert.Equal(OverrideGraphicSettings.InvalidPenNumber, target.View.GetFilterOverrides(existing.Id).ProjectionLineWeight);
+        }
+
+        [Fact]
+        public void BinaryFilterFileLoadsAndAFileOfAnotherTypeIsRefused()
+        {
+            var model = new TestModel();
+            var path = TempFile("大管.filter");
+            FilterIO.SaveFilterModelBinary(ParameterFilterElementModel.FromParameterFilterElement(BigPipesFilter(model, "大管")), path);
+            var loaded = FilterIO.ReadFilterModelBinary(path);
+            Assert.Equal("大管", loaded.Name);
+            Assert.True(loaded.IsMatch(model.Pipe(P(0, 0, 3000), P(5000, 0, 3000), 200)));
+
+            var other = TempFile("其他.filter");
+            using (var fs = File.Create(other))
+            {
+                new BinaryFormatter().Serialize(fs, new Hashtable { { "大管", 1 } });
+            }
+            Assert.Throws<SerializationException>(() => FilterIO.ReadFilterModelBinary(other));
         }
     }
 
