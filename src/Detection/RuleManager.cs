@@ -180,7 +180,7 @@ namespace Detection
         public static IRule LoadRuleBinary(string path)
         {
             if (string.IsNullOrEmpty(path)) throw new ArgumentNullException(nameof(path));
-            var formatter = new BinaryFormatter();
+            var formatter = new BinaryFormatter { Binder = new ModelSerializationBinder() };
 
             IRule rule = null;
             using (var fs = File.OpenRead(path))

@@ -168,6 +168,33 @@ namespace MainUi.Tests
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void BinaryRuleFileLoadsAndAFileOfAnotherTypeIsRefused()
+        {
+            var rule = new CrossRule("交叉");
+            rule.Add(new CrossRuleRecord { Kind1 = new KindGroup(new IKind[] { new FilterKind("管道及管件"), Cat(BuiltInCategory.OST_CableTray) }), Kind2 = Cat(BuiltInCategory.OST_DuctCurves), Distance = 150 });
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".rule");
+            var other = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".rule");
+            try
+            {
+                RuleManager.SaveRuleBinary(rule, path);
+                var record = (CrossRuleRecord)Assert.IsType<CrossRule>(RuleManager.LoadRuleBinary(path)).Records.Single();
+                Assert.Equal(rule.Records[0].Kind1, record.Kind1);
+                Assert.Equal(150, record.Distance);
+
+                using (var fs = File.Create(other))
+                {
+                    new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(fs, new System.Collections.Hashtable { { "交叉", 150 } });
+                }
+                Assert.Throws<System.Runtime.Serialization.SerializationException>(() => RuleManager.LoadRuleBinary(other));
+            }
+            finally
+            {
+                File.Delete(path);
+                File.Delete(other);
+            }
+        }
     }
 
     /// <summary>
