@@ -47,7 +47,7 @@ namespace Common
 
             using (var fileStream = File.OpenRead(filePath))
             {
-                return (T)new NetDataContractSerializer().ReadObject(fileStream);
+                return (T)new NetDataContractSerializer { Binder = new ModelSerializationBinder() }.ReadObject(fileStream);
             }
         }
     }

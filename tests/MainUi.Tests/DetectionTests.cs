@@ -195,6 +195,21 @@ namespace MainUi.Tests
                 File.Delete(other);
             }
         }
+
+        [Fact]
+        public void ARuleFileHoldingAnotherTypeIsRefused()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".rule");
+            XmlSerializeHelper.SaveAs(new Version(1, 2), path);
+            try
+            {
+                Assert.Throws<System.Runtime.Serialization.SerializationException>(() => RuleManager.LoadRuleXml(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 
     /// <summary>
