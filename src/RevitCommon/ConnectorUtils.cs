@@ -1156,13 +1156,13 @@ namespace RevitCommon
                     {
                         w = conn.Height;
                         h = conn.Width;
-                        dirToWH = basisX;
+                        dirToWH = basisY;
                     }
                     else
                     {
                         w = conn.Width;
                         h = conn.Height;
-                        dirToWH = basisY;
+                        dirToWH = basisX;
                     }
                     double r = h / 2;
                     double extralen = w - h;

@@ -9,6 +9,7 @@ using AppContext;
 using AppContext.Protector;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
+using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using RevitCommon;
@@ -662,6 +663,20 @@ namespace MainUi.Tests
             Assert.Equal(3, model.All<CableTray>().Length);
 
             Assert.Throws<ArgumentException>(() => MepCurveUtils.BreakCurve(tray, P(2000, 0, 3000)));
+        }
+
+        [Fact]
+        public void AnOvalConnectorProjectsItsWholeWidthAcrossTheLine()
+        {
+            var model = new TestModel();
+            model.DuctType.Shape = ConnectorProfileType.Oval;
+            Duct duct = null;
+            model.InTransaction(() => duct = model.Duct(P(0, 0, 3000), P(5000, 0, 3000), 600, 200));
+
+            var conn = ConnectorUtils.GetConnectorAt(duct, P(5000, 0, 3000), ConnectorType.End, 1e-6);
+            var ends = ConnectorUtils.Project(conn, Line.CreateBound(P(5000, -1000, 3000), P(5000, 1000, 3000)));
+            Assert.Equal(Mm(-300), ends.First.Y, 6);
+            Assert.Equal(Mm(300), ends.Second.Y, 6);
         }
     }
 }
