@@ -105,7 +105,7 @@ namespace RevitCommon
 
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             var collector = new FilteredElementCollector(doc);
@@ -132,7 +132,7 @@ namespace RevitCommon
 
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             var elements = new List<Element>();
@@ -161,7 +161,7 @@ namespace RevitCommon
 
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             var elements = new List<Element>();
@@ -185,7 +185,7 @@ namespace RevitCommon
 
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             // 获取指定名称的选择过滤器元素
@@ -210,7 +210,7 @@ namespace RevitCommon
 
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             var collector = new FilteredElementCollector(doc);
@@ -232,7 +232,7 @@ namespace RevitCommon
 
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             switch (shape)
@@ -286,7 +286,7 @@ namespace RevitCommon
 
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             name.AssertNotNullOrEmpty(nameof(name));
@@ -307,7 +307,7 @@ namespace RevitCommon
 
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             name.AssertNotNullOrEmpty(nameof(name));
@@ -334,7 +334,7 @@ namespace RevitCommon
 
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             filterModel.AssertNotNull(nameof(filterModel));
@@ -353,7 +353,7 @@ namespace RevitCommon
 
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             path.AssertNotNullOrEmpty(nameof(path));
@@ -383,7 +383,7 @@ namespace RevitCommon
 
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             var collector = new FilteredElementCollector(doc);
@@ -402,7 +402,7 @@ namespace RevitCommon
 
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             name.AssertNotNullOrEmpty(nameof(name));
@@ -423,7 +423,7 @@ namespace RevitCommon
 
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             var filter = doc.GetSelectionFilter(name);
@@ -1219,7 +1219,7 @@ namespace RevitCommon
 
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             // The Guid is stored under the fixed name "DocumentGuid". The create flag is passed
@@ -1304,7 +1304,7 @@ namespace RevitCommon
 
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             // This may switch the active document window in order to show the element.
@@ -1329,7 +1329,7 @@ namespace RevitCommon
 
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             elem.AssertNotNullAndValid(nameof(elem));
@@ -1346,7 +1346,7 @@ namespace RevitCommon
         {
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             UIDocument uiDoc = doc.GetUiDocument(true);
@@ -1371,7 +1371,7 @@ namespace RevitCommon
         {
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             familyPath.AssertNotNullOrEmpty(nameof(familyPath));
@@ -1403,7 +1403,7 @@ namespace RevitCommon
         {
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             familyPath.AssertNotNullOrEmpty(nameof(familyPath));
@@ -1450,7 +1450,7 @@ namespace RevitCommon
         {
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             familyPath.AssertNotNullOrEmpty(nameof(familyPath));

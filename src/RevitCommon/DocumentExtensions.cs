@@ -206,10 +206,10 @@ namespace RevitCommon
         public static FamilySymbol GetOrLoadAllSymbol(Document doc, string familyPath, string symbolName)
         {
             // Family documents are rejected because loading a family into a family document is not
-            // what these helpers are meant for. The check relies on ArgumentWrongType to throw.
+            // what these helpers are meant for. The check throws the exception that ArgumentWrongType builds.
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             familyPath.AssertNotNullOrEmpty(nameof(familyPath));
@@ -255,7 +255,7 @@ namespace RevitCommon
         {
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             familyPath.AssertNotNullOrEmpty(nameof(familyPath));
@@ -287,7 +287,7 @@ namespace RevitCommon
         {
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             familyPath.AssertNotNullOrEmpty(nameof(familyPath));
@@ -449,7 +449,7 @@ namespace RevitCommon
             doc.AssertNotNull(nameof(doc));
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             var collector = new FilteredElementCollector(doc);
@@ -472,7 +472,7 @@ namespace RevitCommon
             doc.AssertNotNull(nameof(doc));
             if (doc.IsFamilyDocument)
             {
-                ExceptionHelper.ArgumentWrongType(nameof(doc));
+                throw ExceptionHelper.ArgumentWrongType(nameof(doc));
             }
 
             switch (shape)

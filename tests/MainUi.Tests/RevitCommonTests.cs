@@ -678,5 +678,15 @@ namespace MainUi.Tests
             Assert.Equal(Mm(-300), ends.First.Y, 6);
             Assert.Equal(Mm(300), ends.Second.Y, 6);
         }
+
+        [Fact]
+        public void AFamilyDocumentIsRefusedByTheProjectHelpers()
+        {
+            var model = new TestModel();
+            model.Doc.IsFamilyDocument = true;
+
+            Assert.Throws<ArgumentException>(() => model.Doc.GetFirstElement<Level>());
+            Assert.Throws<ArgumentException>(() => DocumentExtensions.GetOrLoadFamily(model.Doc, "钢套管.rfa"));
+        }
     }
 }
