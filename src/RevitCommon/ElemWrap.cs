@@ -737,7 +737,7 @@ namespace RevitCommon
                 // equal.
                 return Id == other.Id && LinkInstanceWrap.Equals( other.LinkInstanceWrap );
             }
-            return Id == other.Id;
+            return Id == other.Id && !other.IsLinked;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

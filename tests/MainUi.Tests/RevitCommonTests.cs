@@ -688,5 +688,21 @@ namespace MainUi.Tests
             Assert.Throws<ArgumentException>(() => model.Doc.GetFirstElement<Level>());
             Assert.Throws<ArgumentException>(() => DocumentExtensions.GetOrLoadFamily(model.Doc, "钢套管.rfa"));
         }
+
+        [Fact]
+        public void AnElementAndTheSameIdThroughALinkAreDifferentWraps()
+        {
+            var model = new TestModel();
+            Pipe pipe = null;
+            RevitLinkInstance link = null;
+            model.InTransaction(() =>
+            {
+                var type = RevitLinkType.Create(model.Doc, new Document(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Linked.rvt")));
+                link = RevitLinkInstance.Place(model.Doc, type, Transform.Identity);
+                pipe = model.Pipe(P(0, 0, 3000), P(4000, 0, 3000));
+            });
+
+            Assert.False(new ElemWrap(pipe).Equals(ElemWrap.Create(pipe, link)));
+        }
     }
 }
