@@ -12,12 +12,6 @@ namespace RevitCommon
     public static class FileUtils
     {
         /// <summary>
-        /// Cached once per process, not per document: after the first successful call, every
-        /// document gets the same folder.
-        /// </summary>
-        private static string sm_tempDocWorkDir;
-
-        /// <summary>
         ///     尝试获取给定文档的工作目录。
         /// </summary>
         /// <exception cref="DocumentHasNoGuidException">
@@ -29,22 +23,15 @@ namespace RevitCommon
         {
             doc.AssertNotNullAndValid("doc");
 
-            // Only the first call reads a Guid; later calls skip both the document lookup and the
-            // no-Guid exception.
-            if (sm_tempDocWorkDir.IsNullOrEmpty())
+            Guid guid;
+            if (!DocInfoManager.TryGetGuid(doc, out guid))
             {
-                Guid guid;
-                if (!DocInfoManager.TryGetGuid(doc, out guid))
-                {
-                    throw new DocumentHasNoGuidException("文档没有 Guid。");
-                }
-
-                // Folder is the app local directory plus the document Guid text, so the first
-                // document's Guid fixes the path.
-                sm_tempDocWorkDir = Path.Combine(AppContext.AppPathUtils.GetNaiveAppLocalDir(), guid.ToString());
+                throw new DocumentHasNoGuidException("文档没有 Guid。");
             }
 
-            return sm_tempDocWorkDir;
+            // Folder is the app local directory plus the document Guid text, so each document
+            // gets its own folder.
+            return Path.Combine(AppContext.AppPathUtils.GetNaiveAppLocalDir(), guid.ToString());
         }
 
         /// <summary>

@@ -704,5 +704,16 @@ namespace MainUi.Tests
 
             Assert.False(new ElemWrap(pipe).Equals(ElemWrap.Create(pipe, link)));
         }
+
+        [Fact]
+        public void EachDocumentHasItsOwnWorkFolder()
+        {
+            var first = new TestModel();
+            var second = new TestModel();
+            first.InTransaction(() => DocInfoManager.CreateGuid(first.Doc));
+            second.InTransaction(() => DocInfoManager.CreateGuid(second.Doc));
+
+            Assert.NotEqual(FileUtils.GetDocWorkDir(first.Doc), FileUtils.GetDocWorkDir(second.Doc));
+        }
     }
 }
