@@ -1,11 +1,15 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using AppContext;
 using AppContext.Protector;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
+using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using RevitCommon;
@@ -396,6 +400,24 @@ namespace MainUi.Tests
             Assert.True(target.View.GetFilterOverrides(existing.Id).Halftone);
             Assert.Equal(OverrideGraphicSettings.InvalidPenNumber, target.View.GetFilterOverrides(existing.Id).ProjectionLineWeight);
         }
+
+        [Fact]
+        public void BinaryFilterFileLoadsAndAFileOfAnotherTypeIsRefused()
+        {
+            var model = new TestModel();
+            var path = TempFile("大管.filter");
+            FilterIO.SaveFilterModelBinary(ParameterFilterElementModel.FromParameterFilterElement(BigPipesFilter(model, "大管")), path);
+            var loaded = FilterIO.ReadFilterModelBinary(path);
+            Assert.Equal("大管", loaded.Name);
+            Assert.True(loaded.IsMatch(model.Pipe(P(0, 0, 3000), P(5000, 0, 3000), 200)));
+
+            var other = TempFile("其他.filter");
+            using (var fs = File.Create(other))
+            {
+                new BinaryFormatter().Serialize(fs, new Hashtable { { "大管", 1 } });
+            }
+            Assert.Throws<SerializationException>(() => FilterIO.ReadFilterModelBinary(other));
+        }
     }
 
     /// <summary>The geometry and MEP helpers of RevitCommon that the MEP jobs rest on.</summary>
@@ -716,6 +738,57 @@ namespace MainUi.Tests
 
             Assert.Empty(InsulationLiningBase.GetLiningIds(model.Doc, duct.Id));
             Assert.Single(InsulationLiningBase.GetInsulationIds(model.Doc, duct.Id));
+        }
+
+        [Fact]
+        public void AnOvalConnectorProjectsItsWholeWidthAcrossTheLine()
+        {
+            var model = new TestModel();
+            model.DuctType.Shape = ConnectorProfileType.Oval;
+            Duct duct = null;
+            model.InTransaction(() => duct = model.Duct(P(0, 0, 3000), P(5000, 0, 3000), 600, 200));
+
+            var conn = ConnectorUtils.GetConnectorAt(duct, P(5000, 0, 3000), ConnectorType.End, 1e-6);
+            var ends = ConnectorUtils.Project(conn, Line.CreateBound(P(5000, -1000, 3000), P(5000, 1000, 3000)));
+            Assert.Equal(Mm(-300), ends.First.Y, 6);
+            Assert.Equal(Mm(300), ends.Second.Y, 6);
+        }
+
+        [Fact]
+        public void AFamilyDocumentIsRefusedByTheProjectHelpers()
+        {
+            var model = new TestModel();
+            model.Doc.IsFamilyDocument = true;
+
+            Assert.Throws<ArgumentException>(() => model.Doc.GetFirstElement<Level>());
+            Assert.Throws<ArgumentException>(() => DocumentExtensions.GetOrLoadFamily(model.Doc, "钢套管.rfa"));
+        }
+
+        [Fact]
+        public void AnElementAndTheSameIdThroughALinkAreDifferentWraps()
+        {
+            var model = new TestModel();
+            Pipe pipe = null;
+            RevitLinkInstance link = null;
+            model.InTransaction(() =>
+            {
+                var type = RevitLinkType.Create(model.Doc, new Document(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Linked.rvt")));
+                link = RevitLinkInstance.Place(model.Doc, type, Transform.Identity);
+                pipe = model.Pipe(P(0, 0, 3000), P(4000, 0, 3000));
+            });
+
+            Assert.False(new ElemWrap(pipe).Equals(ElemWrap.Create(pipe, link)));
+        }
+
+        [Fact]
+        public void EachDocumentHasItsOwnWorkFolder()
+        {
+            var first = new TestModel();
+            var second = new TestModel();
+            first.InTransaction(() => DocInfoManager.CreateGuid(first.Doc));
+            second.InTransaction(() => DocInfoManager.CreateGuid(second.Doc));
+
+            Assert.NotEqual(FileUtils.GetDocWorkDir(first.Doc), FileUtils.GetDocWorkDir(second.Doc));
         }
     }
 }
