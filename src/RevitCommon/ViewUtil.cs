@@ -570,8 +570,12 @@ namespace RevitCommon
             Guid activeDocGuid = Workspace.UiDoc.Document.GetGuid();
             UIDocument uiDoc = null;
 
+            // A view of another document is made active only by switching to its document; without
+            // that it stays as it is.
             if (viewDocGuid != activeDocGuid && allowSwitchDoc)
                 uiDoc = view.Document.GetUiDocument(allowSwitchDoc);
+            else if (viewDocGuid != activeDocGuid)
+                return false;
             else
                 uiDoc = Workspace.UiDoc;
 

@@ -121,6 +121,11 @@ namespace Autodesk.Revit.UI
                 throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(view));
             }
 
+            if (view.Document != Document)
+            {
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The view is not a view of this document.");
+            }
+
             var previous = Document.ActiveView;
             var uiApp = Application;
             uiApp?.RaiseViewActivating(new ViewActivatingEventArgs(previous, view));

@@ -710,6 +710,22 @@ namespace MainUi.Tests
         }
 
         [Fact]
+        public void AViewOfAnotherDocumentIsNotMadeActiveWithoutSwitching()
+        {
+            var active = new TestModel();
+            var other = new TestModel();
+            active.Doc.GetGuid(true);
+            other.Doc.GetGuid(true);
+            View3D view = null;
+            other.InTransaction(() => view = View3D.CreateIsometric(other.Doc, other.Doc.GetDefaultElementTypeId(ElementTypeGroup.ViewType3D)));
+            Workspace.UiApp = active.UiApp;
+
+            Assert.False(ViewUtil.SetActive(view));
+            Assert.Equal(active.View.Id, active.Doc.ActiveView.Id);
+            Assert.Equal(other.View.Id, other.Doc.ActiveView.Id);
+        }
+
+        [Fact]
         public void VisibleCenterOfAViewWeighsEveryElementAlike()
         {
             var model = new TestModel();
