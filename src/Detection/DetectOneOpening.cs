@@ -1291,6 +1291,8 @@ namespace Detection
             endPointPair.AssertNotNull(nameof(endPointPair));
             var wallElem = Elem.Elem as Wall;
             var arc = wallElem.GetArc().Clone() as Arc;
+            if (Elem.IsLinked)
+                arc = arc.CreateTransformed(Elem.LinkInstanceWrap.GetTransform(IsUpdatingCheck)) as Arc;
             var frame = new Frame(new XYZ(arc.Center.X, arc.Center.Y, 0), XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ);
             var cylindricalSurface = CylindricalSurface.Create(frame, arc.Radius);
 
