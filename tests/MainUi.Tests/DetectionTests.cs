@@ -610,11 +610,15 @@ namespace MainUi.Tests
         }
 
         /// <summary>What the command does once the user has picked: analyse, then create an opening for each record.</summary>
-        private static IList<OpeningResultRecord> CreateOpenings(DetectionModel m, OpeningRule rule, params Element[] picked)
+        private static IList<OpeningResultRecord> CreateOpenings(DetectionModel m, OpeningRule rule, params Element[] picked) =>
+            CreateOpenings(m, rule, false, picked.Select(e => ElemWrap.Create(e)).ToArray());
+
+        /// <summary>The same for picks as wraps, some of them picked through a link when links are on.</summary>
+        private static IList<OpeningResultRecord> CreateOpenings(DetectionModel m, OpeningRule rule, bool revitLink, params ElemWrap[] picked)
         {
             OpeningManager.GetOrCreateCache(m.Doc);
-            var agent = new DetectAgent { Doc = m.Doc, DetectRange = DetectRange.Selection, DetectView = m.Doc.ActiveView };
-            agent.SelectedElements.AddRange(picked.Select(e => ElemWrap.Create(e)));
+            var agent = new DetectAgent { Doc = m.Doc, DetectRange = DetectRange.Selection, RevitLink = revitLink, DetectView = m.Doc.ActiveView };
+            agent.SelectedElements.AddRange(picked);
             var result = new OpeningResult(m.Doc, rule);
             agent.Rules.Add(new Pair<IRule, IResult>(rule, result));
             agent.Detect();
@@ -892,6 +896,34 @@ namespace MainUi.Tests
             var opening = m.Doc.GetElement(record.OpeningId);
             Assert.Equal(500, ParamMm(opening, "宽度"));
             Assert.Equal(300, ParamMm(opening, "高度"));
+        }
+
+        [Fact]
+        public void ADuctFittingThroughAnArcWallOfALinkedModelGetsItsOpeningWhereItCrosses()
+        {
+            var m = new DetectionModel();
+            LoadFamily(m, "矩形风管套管-带密闭肋", "Duct Fittings", "标准", false);
+            // In the linked model an arc wall of radius 3000 mm about its origin; the link is placed 1000 mm
+            // along X, so the wall crosses the X axis at 4000 mm.
+            var linked = new Document(Path.Combine(Path.GetTempPath(), "Linked.rvt"));
+            var wallType = new WallType { Name = "基本墙", Width = Mm(200) };
+            linked.AddElement(wallType);
+            var arc = Arc.Create(XYZ.Zero, Mm(3000), -Math.PI / 6, Math.PI / 6, XYZ.BasisX, XYZ.BasisY);
+            var wall = Wall.Create(linked, arc, wallType.Id, Level.Create(linked, 0).Id, Mm(3000), 0);
+            RevitLinkInstance link = null;
+            m.Model.InTransaction(() => link = RevitLinkInstance.Place(m.Doc, RevitLinkType.Create(m.Doc, linked), Transform.CreateTranslation(P(1000, 0, 0))));
+            var a = m.Model.Duct(P(0, 0, 1500), P(3800, 0, 1500), 400, 200);
+            var b = m.Model.Duct(P(4200, 0, 1500), P(8000, 0, 1500), 400, 200);
+            FamilyInstance union = null;
+            m.Model.InTransaction(() => union = m.Doc.Create.NewUnionFitting(a.ConnectorManager.Connectors.Cast<Connector>().First(c => c.Origin.IsAlmostEqualTo(P(3800, 0, 1500))),
+                b.ConnectorManager.Connectors.Cast<Connector>().First(c => c.Origin.IsAlmostEqualTo(P(4200, 0, 1500)))));
+            var model = new CreateOpeningModel { Insulation = false };
+            model.SetDefaultSymbolName(OpeningSpecies.RectDuct, "标准");
+
+            var record = CreateOpenings(m, model.CreateRule(), true, ElemWrap.Create(wall, link), ElemWrap.Create(union)).Single();
+
+            var at = ((LocationPoint)m.Doc.GetElement(record.OpeningId).Location).Point;
+            Assert.True(at.IsAlmostEqualTo(P(4000, 0, 1500)), at.ToString());
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the host's Autodesk.Revit.DB.Wall (RevitAPI): a wall along its location line, of its wall
-// type's width, standing on its base level with a base offset and an unconnected height.
+// Stand-in for the host's Autodesk.Revit.DB.Wall (RevitAPI): a wall along its location line or arc, of its
+// wall type's width, standing on its base level with a base offset and an unconnected height.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -113,7 +113,7 @@ namespace Autodesk.Revit.DB
             get { return ((Document?.GetElement(LevelId) as Level)?.Elevation ?? 0.0) + baseOffset; }
         }
 
-        /// <summary>The wall's body: its width about the location line (in plan), from its base up its height.</summary>
+        /// <summary>The wall's body: its width about the location line or arc (in plan), from its base up its height.</summary>
         internal override IList<Solid> GetSolids()
         {
             Curve curve = (Location as LocationCurve)?.Curve;
@@ -122,11 +122,24 @@ namespace Autodesk.Revit.DB
                 return base.GetSolids();
             }
             double z = BaseElevation;
+            var lines = new List<Curve>();
+            if (curve is Arc arc)
+            {
+                // An arc wall: its outer and inner arcs about the same centre, closed by its two ends.
+                XYZ c = new XYZ(arc.Center.X, arc.Center.Y, z);
+                double t0 = arc.GetEndParameter(0), t1 = arc.GetEndParameter(1);
+                Curve outer = Arc.Create(c, arc.Radius + Width / 2, t0, t1, arc.XDirection, arc.YDirection);
+                Curve inner = Arc.Create(c, arc.Radius - Width / 2, t0, t1, arc.XDirection, arc.YDirection);
+                lines.Add(outer);
+                lines.Add(Line.CreateBound(outer.GetEndPoint(1), inner.GetEndPoint(1)));
+                lines.Add(inner.CreateReversed());
+                lines.Add(Line.CreateBound(inner.GetEndPoint(0), outer.GetEndPoint(0)));
+                return new List<Solid> { GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { CurveLoop.Create(lines) }, XYZ.BasisZ, height) };
+            }
             XYZ a = curve.GetEndPoint(0), b = curve.GetEndPoint(1);
             XYZ start = new XYZ(a.X, a.Y, z), end = new XYZ(b.X, b.Y, z);
             XYZ side = Orientation * (Width / 2);
             var corners = new[] { start - side, end - side, end + side, start + side };
-            var lines = new List<Curve>();
             for (int i = 0; i < 4; i++)
             {
                 lines.Add(Line.CreateBound(corners[i], corners[(i + 1) % 4]));
