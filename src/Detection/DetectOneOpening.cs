@@ -1331,6 +1331,7 @@ namespace Detection
             OpeningData.Height = delta.Item3 + deltaY;
             OpeningData.Diameter = delta.Item5 + verticalLength;
             OpeningData.Position = pointOnCurve;
+            OpeningData.Length = width;
             OpeningData.Orthogonal = IsOrthogonal();
             #endregion
 

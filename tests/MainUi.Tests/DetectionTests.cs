@@ -922,8 +922,10 @@ namespace MainUi.Tests
 
             var record = CreateOpenings(m, model.CreateRule(), true, ElemWrap.Create(wall, link), ElemWrap.Create(union)).Single();
 
-            var at = ((LocationPoint)m.Doc.GetElement(record.OpeningId).Location).Point;
+            var opening = m.Doc.GetElement(record.OpeningId);
+            var at = ((LocationPoint)opening.Location).Point;
             Assert.True(at.IsAlmostEqualTo(P(4000, 0, 1500)), at.ToString());
+            Assert.Equal(200, ParamMm(opening, "长度"));
         }
     }
 }
